@@ -98,7 +98,7 @@ namespace WebApplication1.Controllers
                 {
                     try
                     {
-                        string query = "insert into tbltreatmentmaster (Treatmentname,status1,zipsastatus,Statusdepartment) values(@Treatmentname,'0','N',@Statusdepartment)";
+                        string query = "insert into tbltreatmentmaster (Treatmentname,Status,status1,zipsastatus,Statusdepartment) values(@Treatmentname,'0','0','N',@Statusdepartment)";
                         cmd = new SqlCommand(query, connection);
                         cmd.Parameters.AddWithValue("@Treatmentname", model.Treatmentname ?? "");
                         cmd.Parameters.AddWithValue("@Statusdepartment", (object)Global.userdepartmentassigne?.ToString() ?? "");

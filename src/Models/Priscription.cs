@@ -12,11 +12,6 @@ namespace WebApplication1.Models
     /// </summary>
     public class Priscription
     {
-        /// <summary>
-        /// AllowHtml lets markup in this field pass request validation. It belongs to the
-        /// System.Web.Mvc attribute set, not the ASP.NET Core one used elsewhere in this class.
-        /// </summary>
-        [System.Web.Mvc.AllowHtml]
         public string Description { get; set; }
         public string HospitalnameTestname { get; set; }
         public string HospitalnameTestnameusername { get; set; }

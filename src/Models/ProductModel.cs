@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using System.Web.Mvc;
 
 namespace WebApplication1.Models
 {
@@ -9,11 +8,6 @@ namespace WebApplication1.Models
     /// </summary>
     public record ProductModel
     {
-        /// <summary>
-        /// AllowHtml lets this rich-text commentary pass HTML markup through MVC request
-        /// validation.
-        /// </summary>
-        [AllowHtml]
         public string Descriptioncomment { get; set; }
         public string widalreprot { get; set; }
         public string Test_id { get; set; }
