@@ -11,6 +11,8 @@ builder.Services.AddDbContext<AppDbContext>(options =>
     options.UseSqlServer(builder.Configuration.GetConnectionString("DatabaseConnection")));
 builder.Services.AddScoped<IUserService, UserService>();
 
+HtmltoPDF.ValnelorPDF.ChromiumPath = builder.Configuration["Pdf:ChromiumPath"];
+
 var app = builder.Build();
 
 // The first user, from settings, when nobody can log in yet.
