@@ -9,7 +9,6 @@ using System.Data;
 using System.IO;
 using System.Net;
 using WebApplication1.Models;
-using VALLATRO.Models;
 
 namespace WebApplication1.Controllers
 {
@@ -164,7 +163,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter5 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter5.Fill(dataSet5);
                     if (dataSet5 != null && dataSet5.Tables[0].Rows.Count != 0)
@@ -200,7 +199,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter6 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter6.Fill(dataSet6);
                     if (dataSet6 != null && dataSet6.Tables[0].Rows.Count != 0)
@@ -236,7 +235,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter7 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter7.Fill(dataSet7);
                     if (dataSet7 != null && dataSet7.Tables[0].Rows.Count != 0)
@@ -272,7 +271,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter8 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter8.Fill(dataSet8);
                     if (dataSet8 != null && dataSet8.Tables[0].Rows.Count != 0)
@@ -306,7 +305,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter9 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter9.Fill(dataSet9);
                     if (dataSet9 != null && dataSet9.Tables[0].Rows.Count != 0)
@@ -343,7 +342,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter10 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter10.Fill(dataSet10);
                     if (dataSet10 != null && dataSet10.Tables[0].Rows.Count != 0)
@@ -411,7 +410,7 @@ namespace WebApplication1.Controllers
                     }
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter12 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter12.Fill(dataSet12);
                     if (dataSet12 != null && dataSet12.Tables[0].Rows.Count != 0)
@@ -499,7 +498,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter13 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter13.Fill(dataSet13);
                     if (dataSet13 != null && dataSet13.Tables[0].Rows.Count != 0)
@@ -532,7 +531,7 @@ namespace WebApplication1.Controllers
                     sqlCommand = new SqlCommand(cmdText, sqlConnection);
                     sqlCommand.Parameters.AddWithValue("@id", text);
                     sqlCommand.Parameters.AddWithValue("@date", text10);
-                    sqlCommand.Parameters.AddWithValue("@session", VALLATRO.Models.Global.Activesession + "");
+                    sqlCommand.Parameters.AddWithValue("@session", Global.Activesession + "");
                     SqlDataAdapter sqlDataAdapter14 = new SqlDataAdapter(sqlCommand);
                     sqlDataAdapter14.Fill(dataSet14);
                     if (dataSet14 != null && dataSet14.Tables[0].Rows.Count != 0)

@@ -10,10 +10,8 @@ using WebApplication1.Models;
 
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
-    public class IPDPrescriptionController : Controller
+    public partial class IPDPrescriptionController : Controller
     {
-        private readonly IConfiguration _configuration;
         [HttpPost]
         public async Task<JsonResult> Insertchiefcomplaint([FromBody] List<Priscription> user)
         {
