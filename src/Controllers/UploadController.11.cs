@@ -1,7 +1,7 @@
 using System;
 using System.Runtime;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -10,9 +10,9 @@ using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
 using System.IO;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using DataTable = System.Data.DataTable;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 
 namespace WebApplication1.Controllers

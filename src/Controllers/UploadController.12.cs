@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Hosting;
@@ -31,7 +31,7 @@ namespace WebApplication1.Controllers
         {
             int quantity = 1;
             string conString = _configuration.GetConnectionString("DatabaseConnection");
-            System.Data.SqlClient.SqlConnection scon = new System.Data.SqlClient.SqlConnection(conString);
+            SqlConnection scon = new SqlConnection(conString);
 
             string Transactiondate12 = "None";
             string gender = "";
@@ -571,7 +571,7 @@ namespace WebApplication1.Controllers
 
 
             // Create a FhirJsonSerializer instance for serializing the bundle.
-            var F = new FhirJsonSerializer(null);
+            var F = new FhirJsonSerializer();
 
           
 

@@ -1,6 +1,4 @@
-using Azure.Core;
 using Hl7.Fhir.Utility;
-using HtmlAgilityPack;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
@@ -8,12 +6,7 @@ using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
-using PuppeteerSharp.BrowserData;
-using PuppeteerSharp.Media;
-using RestSharp;
-using System.Data.SqlClient;
 using System.Dynamic;
-using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Headers;
 using System.Net.WebSockets;
 using System.Runtime.InteropServices.ComTypes;
@@ -23,19 +16,14 @@ using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Utilities.Encoders;
 using Org.BouncyCastle.X509;
-using static Dapper.SqlMapper;
-using dotenv.net;
 using System.Net.Http;
 using Hl7.Fhir.Utility;
 using Org.BouncyCastle.Crypto.Parameters;
 using System.Security.Cryptography;
-using static Dapper.SqlMapper;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Options;
 using System.Security.Cryptography.X509Certificates;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 
 namespace WebApplication1.Controllers
 {

@@ -6,7 +6,7 @@ using Org.BouncyCastle.Crypto;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 
@@ -244,7 +244,7 @@ namespace WebApplication1.Controllers
                             // The identifier value is a fixed literal, not a value read from the
                             // database.
                             System = "https://healthid.ndhm.gov.in",
-                            Type = new CodeableConcept("http://terminology.hl7.org/CodeSystem/v2-0203", code: "MR", display: "Medical record number"),
+                            Type = new CodeableConcept("http://terminology.hl7.org/CodeSystem/v2-0203", code: "MR", display: "Medical record number", text: null),
                             Value = "22-7225-4829-5255"
                         },
 
@@ -292,7 +292,7 @@ namespace WebApplication1.Controllers
                         new Identifier
                         {
                             System = "https://doctor.ndhm.gov.in",
-                            Type = new CodeableConcept("http://terminology.hl7.org/CodeSystem/v2-0203", code: "MD", display: "Medical License number"),
+                            Type = new CodeableConcept("http://terminology.hl7.org/CodeSystem/v2-0203", code: "MD", display: "Medical License number", text: null),
                             Value = "21-1521-3828-3227"
                         }
                     },
@@ -334,7 +334,7 @@ namespace WebApplication1.Controllers
                             // Organization identifiers and contacts are fixed literals. Only Name
                             // comes from the query, the Lab_name column.
                             System = "https://facility.ndhm.gov.in",
-                            Type = new CodeableConcept("http://terminology.hl7.org/CodeSystem/v2-0203", code: "PRN", display: "Provider number"),
+                            Type = new CodeableConcept("http://terminology.hl7.org/CodeSystem/v2-0203", code: "PRN", display: "Provider number", text: null),
                             Value = "4567823"
                         }
                     },
@@ -678,7 +678,7 @@ namespace WebApplication1.Controllers
                                                  new ResourceReference("urn:uuid:" + _Sendingwellnewspractitionerid.ToString(), "Practitioner")
                                                 },
                         
-                            BodySite = new CodeableConcept("http://snomed.info/sct", code: "368209003", display: "Right arm"),
+                            BodySite = new CodeableConcept("http://snomed.info/sct", code: "368209003", display: "Right arm", text: null),
                             Interpretation = new List<CodeableConcept> { new CodeableConcept("http://terminology.hl7.org/CodeSystem/v3-ObservationInterpretation", "L", "Below low normal") },
                             Component = new List<Observation.ComponentComponent>
                    {

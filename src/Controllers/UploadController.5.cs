@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System;
 using System.IO;
 using System.Security.Policy;

@@ -9,7 +9,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Dynamic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -20,7 +20,6 @@ using WebApplication1.Models;
 
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
     public partial class UploadController : Controller
     {
 

@@ -4,7 +4,7 @@ using Hl7.Fhir.Serialization;
 using Hl7.Fhir.Specification;
 using HtmltoPDF;
 using Microsoft.AspNetCore.Mvc;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
 using Org.BouncyCastle.Asn1.Ocsp;
 using Org.BouncyCastle.Asn1.X509;

@@ -1,7 +1,7 @@
 using Hl7.Fhir.Utility;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.VisualBasic.CompilerServices;
 using Newtonsoft.Json;

@@ -6,12 +6,10 @@ using Org.BouncyCastle.Crypto;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 using WebApplication1.Models;
-using WebApplication1.View;
-using WebApplication1.View.DifferentTextBoxControls;
 namespace WebApplication1.Controllers
 {
 
@@ -522,7 +520,7 @@ namespace WebApplication1.Controllers
                         Type = new CodeableConcept(
                             system: "http://terminology.hl7.org/CodeSystem/v2-0203",
                             code: "MR",
-                            display: "Medical record number"
+                            display: "Medical record number", text: null
                         ),
                         Value = "22-7225-4829-5255"
                     }
@@ -563,7 +561,7 @@ namespace WebApplication1.Controllers
                         Type = new CodeableConcept(
                             system: "http://terminology.hl7.org/CodeSystem/v2-0203",
                             code: "MD",
-                            display: "Medical License number"
+                            display: "Medical License number", text: null
                         ),
                         Value = "21-1521-3828-3227"
                     }
@@ -596,7 +594,7 @@ namespace WebApplication1.Controllers
                         Type = new CodeableConcept(
                             system: "http://terminology.hl7.org/CodeSystem/v2-0203",
                             code: "PRN",
-                            display: "Provider number"
+                            display: "Provider number", text: null
                         ),
                         Value = "4567823"
                     } },
@@ -756,13 +754,13 @@ namespace WebApplication1.Controllers
                                             new CodeableConcept(
                                                 system: "http://terminology.hl7.org/CodeSystem/observation-category",
                                                 code: "vital-signs",
-                                                display: "Vital Signs"
+                                                display: "Vital Signs", text: null
                                             )
                                         },
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "9279-1",
-                                display: observationdata
+                                display: observationdata, text: null
                             ),
                             Subject = new ResourceReference
                             {
@@ -806,13 +804,13 @@ namespace WebApplication1.Controllers
                                             new CodeableConcept(
                                                 system: "http://terminology.hl7.org/CodeSystem/observation-category",
                                                 code: "vital-signs",
-                                                display: "Vital Signs"
+                                                display: "Vital Signs", text: null
                                             )
                                         },
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "8867-4",
-                                display: observationdata
+                                display: observationdata, text: null
                             ),
                             Subject = new ResourceReference
                             {
@@ -858,13 +856,13 @@ namespace WebApplication1.Controllers
                                             new CodeableConcept(
                                                 system: "http://terminology.hl7.org/CodeSystem/observation-category",
                                                 code: "vital-signs",
-                                                display: null
+                                                display: null, text: null
                                             )
                                         },
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "2708-6",
-                                display: observationdata
+                                display: observationdata, text: null
                             ),
                             Subject = new ResourceReference
                             {
@@ -883,7 +881,7 @@ namespace WebApplication1.Controllers
                                         new CodeableConcept(
                                             system: "http://terminology.hl7.org/CodeSystem/v3-ObservationInterpretation",
                                             code: "N",
-                                            display: "Normal"
+                                            display: "Normal", text: null
                                         ) }
                         };
                         observation3 = observation22;
@@ -913,13 +911,13 @@ namespace WebApplication1.Controllers
                                             new CodeableConcept(
                                                 system: "http://terminology.hl7.org/CodeSystem/observation-category",
                                                 code: "vital-signs",
-                                                display: null
+                                                display: null, text: null
                                             )
                                         },
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "2708-6",
-                                display: observationdata
+                                display: observationdata, text: null
                             ),
                             Subject = new ResourceReference
                             {
@@ -938,7 +936,7 @@ namespace WebApplication1.Controllers
                             new CodeableConcept(
                                 system: "http://terminology.hl7.org/CodeSystem/v3-ObservationInterpretation",
                                 code: "N",
-                                display: "Normal"
+                                display: "Normal", text: null
                             )}
                         };
                         observation4 = observation33;
@@ -987,13 +985,13 @@ namespace WebApplication1.Controllers
                                             new CodeableConcept(
                                                 system: "http://terminology.hl7.org/CodeSystem/observation-category",
                                                 code: "vital-signs",
-                                                display: null
+                                                display: null, text: null
                                             )
                                         },
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "85354-9",
-                                display: "Blood pressure panel with all children optional"
+                                display: "Blood pressure panel with all children optional", text: null
                             ),
                             Subject = new ResourceReference(
                                 reference: "urn:uuid:" + pattientid,
@@ -1009,13 +1007,13 @@ namespace WebApplication1.Controllers
                             BodySite = new CodeableConcept(
                                 system: "http://snomed.info/sct",
                                 code: "368209003",
-                                display: "Right arm"
+                                display: "Right arm", text: null
                             ),
                             Interpretation = new List<CodeableConcept> {
                                         new CodeableConcept(
                                             system: "http://terminology.hl7.org/CodeSystem/v3-ObservationInterpretation",
                                             code: "L",
-                                            display: "Below low normal"
+                                            display: "Below low normal", text: null
                                         )
                                     },
                             Component = new List<Observation.ComponentComponent> {
@@ -1025,7 +1023,7 @@ namespace WebApplication1.Controllers
                                             Code = new CodeableConcept(
                                                 system: "http://loinc.org",
                                                 code: "8480-6",
-                                                display: observationdata
+                                                display: observationdata, text: null
                                             ),
                                             Value = new Quantity
                                             {
@@ -1038,7 +1036,7 @@ namespace WebApplication1.Controllers
                                                     new CodeableConcept(
                                                         system: "http://terminology.hl7.org/CodeSystem/v3-ObservationInterpretation",
                                                         code: "N",
-                                                        display:"Normal"
+                                                        display:"Normal", text: null
                                                     )
                                                 }
                                         },
@@ -1046,7 +1044,7 @@ namespace WebApplication1.Controllers
                                             Code = new CodeableConcept(
                                                 system: "http://loinc.org",
                                                 code: "8462-4",
-                                                display: observationdata4
+                                                display: observationdata4, text: null
                                             ),
                                             Value = new Quantity
                                             {
@@ -1059,7 +1057,7 @@ namespace WebApplication1.Controllers
                                                 new CodeableConcept(
                                                     system: "http://terminology.hl7.org/CodeSystem/v3-ObservationInterpretation",
                                                     code: "L",
-                                                    display: "Below low normal"
+                                                    display: "Below low normal", text: null
                                                 )
                                             }
                                         }
@@ -1200,7 +1198,7 @@ namespace WebApplication1.Controllers
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "73708-0",
-                                display: observationdata9
+                                display: observationdata9, text: null
                             ),
                             Subject = new ResourceReference(
                                 reference: "urn:uuid:" + pattientid,
@@ -1246,7 +1244,7 @@ namespace WebApplication1.Controllers
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "73708-0",
-                                display: observationdata9
+                                display: observationdata9, text: null
                             ),
                             Subject = new ResourceReference(
                                 reference: "urn:uuid:" + pattientid,
@@ -1292,7 +1290,7 @@ namespace WebApplication1.Controllers
                             Code = new CodeableConcept(
                                 system: "http://loinc.org",
                                 code: "73708-0",
-                                display: observationdata9
+                                display: observationdata9, text: null
                             ),
                             Subject = new ResourceReference(
                                 reference: "urn:uuid:" + pattientid,
@@ -1352,7 +1350,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "297142003",
-                display: symptomsmaster.ToString()
+                display: symptomsmaster.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1386,7 +1384,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "297142003",
-                display: treatmentprovisional.ToString()
+                display: treatmentprovisional.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1421,7 +1419,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "297142003",
-                display: investigationmaster.ToString()
+                display: investigationmaster.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1454,7 +1452,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "297142003",
-                display: Mlc.ToString()
+                display: Mlc.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1487,7 +1485,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "297142003",
-                display: drnotesfinding.ToString()
+                display: drnotesfinding.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1520,7 +1518,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "297142003",
-                display: Familyhistory.ToString()
+                display: Familyhistory.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1559,7 +1557,7 @@ namespace WebApplication1.Controllers
                 Code = new CodeableConcept(
                 system: "http://snomed.info/sct",
                 code: "716186003",
-                display: procedureodpmaster.ToString()
+                display: procedureodpmaster.ToString(), text: null
             ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + pattientid,
@@ -1618,19 +1616,19 @@ namespace WebApplication1.Controllers
                         Use = new CodeableConcept(
                             system: "http://snomed.info/sct",
                             code: "39154008",
-                            display: "Clinical diagnosis")
+                            display: "Clinical diagnosis", text: null)
                     }, new Encounter.DiagnosisComponent {
                         Condition = new ResourceReference { Reference = "urn:uuid:" + Provisionalid , Display = "Condition" },
                         Use = new CodeableConcept(
                             system: "http://snomed.info/sct",
                             code: "39154008",
-                            display: "Clinical diagnosis")
+                            display: "Clinical diagnosis", text: null)
                     }, new Encounter.DiagnosisComponent {
                         Condition = new ResourceReference { Reference = "urn:uuid:" + symptommasterid1 , Display = "Condition" },
                         Use = new CodeableConcept(
                             system: "http://snomed.info/sct",
                             code: "39154008",
-                            display: "Clinical diagnosis")
+                            display: "Clinical diagnosis", text: null)
                     }
                 }
             };
@@ -1659,7 +1657,7 @@ namespace WebApplication1.Controllers
                 Type = new CodeableConcept(
                     system: "http://snomed.info/sct",
                     code: "4241000179101",
-                    display: "OPConsultation report"
+                    display: "OPConsultation report", text: null
                 ),
                 Subject = new ResourceReference(
                 reference: "urn:uuid:" + patientid,
