@@ -100,7 +100,7 @@ namespace WebApplication1.Controllers
             {
                 // A Global field is cleared before the report call, so a value left from an
                 // earlier request is not picked up if generation fails.
-                Global.pdfbyteforsavetimepdfopepriscriptionrecorfd = "";
+                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
                 try
                 {
                     // The report call runs inside its own try block. If it fails, reportbyte takes

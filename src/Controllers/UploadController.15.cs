@@ -118,14 +118,12 @@ namespace WebApplication1.Controllers
             }
             catch { }
             // When the stored PDF is missing, it is rebuilt and saved.
-            // Global.OPDwellnewssPriscriptionfinalrecord is cleared first.
-            // OPDwellnesspdfbyteforsavint is expected to leave the result in
-            // Global.pdfbytefepriscriptionrecorfdFinalpdfonle, which is read right after it. Any
-            // exception from the rebuild is swallowed, so whatever that Global held before is
-            // used.
+            // OPDwellnesspdfbyteforsavint leaves the result in
+            // Global.pdfbytefepriscriptionrecorfdFinalpdfonle, cleared first and read right after
+            // it, so a failed rebuild leaves it empty.
             if (pdfbyte == "" || pdfbyte == null)
             {
-                Global.OPDwellnewssPriscriptionfinalrecord = "";
+                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
                 try
                 {
                     OPDwellnesspdfbyteforsavint(Patientid);

@@ -224,7 +224,7 @@ namespace WebApplication1.Controllers
                                                     {
                                                         Global.receivephrbundaleTransactionmaster = Transactionidids;
                                                         var dataPushUrliids = ((object)jsonObject["hiRequest"]["consent"]["id"]).ToString();
-                                                        Global.RamRequestid = dataPushUrliids;
+                                                        Global.RamConsentid = dataPushUrliids;
                                                         var dataPushUrliid = ((object)jsonObject["hiRequest"]["dataPushUrl"]).ToString();
                                                         var keyValueids = ((object)jsonObject["hiRequest"]["keyMaterial"]["dhPublicKey"]["keyValue"]).ToString();
                                                         var nonceids = ((object)jsonObject["hiRequest"]["keyMaterial"]["nonce"]).ToString();
@@ -366,9 +366,7 @@ namespace WebApplication1.Controllers
                                     var consentId = doc.RootElement.GetProperty("notification").GetProperty("consentId").GetString();
 
                                     // The notify row's EventType is sent as the request id of the
-                                    // acknowledgement; the poll below later replaces
-                                    // Global.RamRequestid with the consent id from the data
-                                    // request.
+                                    // acknowledgement.
                                     Global.RamRequestid = EventType;
                                     Global.RamConsentid = consentId;
                                     try
@@ -430,7 +428,7 @@ namespace WebApplication1.Controllers
                                                                 {
                                                                     Global.receivephrbundaleTransactionmaster = Transactionidids;
                                                                     var dataPushUrliids = ((object)jsonObject["hiRequest"]["consent"]["id"]).ToString();
-                                                                    Global.RamRequestid = dataPushUrliids;
+                                                                    Global.RamConsentid = dataPushUrliids;
                                                                     var dataPushUrliid = ((object)jsonObject["hiRequest"]["dataPushUrl"]).ToString();
                                                                     var keyValueids = ((object)jsonObject["hiRequest"]["keyMaterial"]["dhPublicKey"]["keyValue"]).ToString();
                                                                     var nonceids = ((object)jsonObject["hiRequest"]["keyMaterial"]["nonce"]).ToString();

@@ -790,7 +790,7 @@ namespace WebApplication1.Controllers
 
                 // The Global field is cleared before generation so a failed generation does not
                 // reuse bytes from an earlier visit in the update below.
-                Global.OPDwellnexxpdfbyteforsavetimepdffinlare = "";
+                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
 
 
                 try

@@ -92,12 +92,12 @@ namespace WebApplication1.Controllers
             if(base64String=="" || base64String==null)
             {
                 // Cleared before regeneration so the call below starts from an empty value.
-                Global.OPDConsultPriscriptionrecorfd = "";
+                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
                 try
                 {
                     // OPDconsultantsavetime is expected to leave the rendered PDF as base64 in
                     // Global.pdfbytefepriscriptionrecorfdFinalpdfonle. Any exception is swallowed,
-                    // and the previous global value is then used.
+                    // and the global, cleared above, is then empty.
                     OPDconsultantsavetime(pattientid);
                 }
                 catch

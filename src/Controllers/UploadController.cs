@@ -628,9 +628,9 @@ namespace WebApplication1.Controllers
 
 
 
-                        // Every stored callback is cleared before linking starts, not only the
-                        // ones for this patient.
-                        string query211 = "TRUNCATE TABLE Callbacks";
+                        // The callbacks this upload waits for are cleared before linking starts;
+                        // those of other flows stay.
+                        string query211 = "delete  from Callbacks  where (callname='on_carecontext' or callname='hip/notify' or callname='hip/healthinformationrequest')";
                         using (SqlCommand command211 = new SqlCommand(query211, con))
                         {
 
