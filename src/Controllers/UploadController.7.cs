@@ -16,8 +16,7 @@ using Org.BouncyCastle.Security;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Drawing;
-using System.Drawing.Imaging;
+using SkiaSharp;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -131,7 +130,7 @@ namespace WebApplication1.Controllers
                         try
                         {
                             abhaaddrestopatientregistration = fullname2.Tables[0].Rows[0]["20newrecord1"].ToString();
-                            wellnesspdfbytr1 = fullname2.Tables[0].Rows[0]["wellnestpdfbyte"].ToString();
+                            wellnesspdfbytr1 = fullname2.Tables[0].Rows[0]["pdfbyte"].ToString();
                             laborenotnameandnumberwithpdf = fullname2.Tables[0].Rows[0]["Lab_name"].ToString();
                             patineyName = fullname2.Tables[0].Rows[0]["Patientname1"].ToString();
 
@@ -507,7 +506,7 @@ namespace WebApplication1.Controllers
         /// </summary>
         public static byte[] CombineImagesFromBytes(List<byte[]> imageBytesList, bool vertical = false)
         {
-            List<Image> imagesToCombine = new List<Image>();
+            List<SKBitmap> imagesToCombine = new List<SKBitmap>();
 
             try
             {
@@ -525,13 +524,9 @@ namespace WebApplication1.Controllers
                     {
                         using (MemoryStream ms = new MemoryStream(imageBytes))
                         {
-                            // validateImageData makes corrupt data fail here rather than when the
-                            // image is drawn. The image is copied into a Bitmap so it stays usable
-                            // after the stream is disposed.
-                            using (var tempImg = Image.FromStream(ms, useEmbeddedColorManagement: true, validateImageData: true))
-                            {
-                                imagesToCombine.Add(new Bitmap(tempImg));
-                            }
+                            // Corrupt data fails here rather than when the image is drawn; the
+                            // decoded bitmap stays usable after the stream is disposed.
+                            imagesToCombine.Add(SKBitmap.Decode(ms) ?? throw new ArgumentException("Not an image."));
                         }
                     }
                     catch
@@ -567,19 +562,19 @@ namespace WebApplication1.Controllers
                     }
                 }
 
-                // If no image decoded, both sizes are zero and the Bitmap constructor throws.
-                using (Bitmap combined = new Bitmap(totalWidth, totalHeight))
-                using (Graphics g = Graphics.FromImage(combined))
+                // If no image decoded, both sizes are zero and the PNG encoding throws.
+                using (SKBitmap combined = new SKBitmap(totalWidth, totalHeight))
+                using (SKCanvas g = new SKCanvas(combined))
                 {
                     // The canvas is filled with white so that gaps next to shorter or narrower
                     // images are not transparent.
-                    g.Clear(Color.White);
+                    g.Clear(SKColors.White);
 
                     int x = 0, y = 0;
 
                     foreach (var img in imagesToCombine)
                     {
-                        g.DrawImage(img, x, y);
+                        g.DrawBitmap(img, x, y);
 
                         if (vertical)
                             y += img.Height;
@@ -589,7 +584,7 @@ namespace WebApplication1.Controllers
 
                     using (MemoryStream output = new MemoryStream())
                     {
-                        combined.Save(output, ImageFormat.Png);
+                        if (!combined.Encode(output, SKEncodedImageFormat.Png, 100)) throw new ArgumentException("No image to combine.");
                         return output.ToArray();
                     }
                 }
