@@ -1,0 +1,276 @@
+// Stand-in for the ABDM network and outside services: the health-information exchange gateway
+// (sessions, link tokens, care-context linking, consents, data flow), the hospital's callback inbox
+// and a health-information user that receives pushed data. Where the network would call the
+// hospital back, the stand-in writes the row the hospital code reads (table Callbacks, and for the
+// hospital's own consent requests the received record in abdmtblaccessuhidfinal) before it answers,
+// and keeps the callback as the latest one in the inbox. The patient's side (granting a consent,
+// sharing a profile by scanning the hospital's QR code) happens at once or through /standin/ paths.
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace AbdmStandIn;
+
+public sealed partial class AbdmServer
+{
+    /// <summary>Key pair of the stand-in health-information user (Curve25519 in Weierstrass form,
+    /// public key as an uncompressed point, private key as a big-endian integer), made for this
+    /// stand-in; with it a test can decrypt the data the hospital pushed.</summary>
+    public const string HiuPublicKey = "BDdeti0jTrMfv3M/CXSSHvIpuVpTDsSSl1vvcuCOkagxVWnhBofu1AV4WgRsflYranV7m6UvIv9FseqoLMJ/V+E=";
+    public const string HiuPrivateKey = "AzyuOWr4JcDO5q69I1Ac4/viJ8laTwI14slokvgQNIU=";
+
+    private sealed record Consent(string HipId, string Patient, string[] CareContexts, string[] HiTypes);
+    private sealed record ConsentRequest(string HiuId, JsonElement Request);
+
+    private readonly Dictionary<string, Consent> consents = new();                // consent id -> consent given to a HIP
+    private readonly Dictionary<string, ConsentRequest> consentRequests = new();  // the hospital's own requests as HIU
+    private readonly HashSet<string> granted = new();
+    private readonly List<string> inbox = new();
+
+    // A callback as the hospital's receiver stores it: a Callbacks row (status '0' = new) and the
+    // latest entry of the inbox the code polls.
+    private void Callback(string callname, string hospitalId, string eventType, object eventData)
+    {
+        string data = JsonSerializer.Serialize(eventData, JsonOut);
+        lock (gate) inbox.Add(data);
+        Execute("insert into Callbacks (EventType, EventData, ReceivedAt, status, callname, hospitalid) values (@EventType, @EventData, @ReceivedAt, '0', @callname, @hospitalid)",
+            ("@EventType", eventType), ("@EventData", data), ("@ReceivedAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")),
+            ("@callname", callname), ("@hospitalid", hospitalId));
+    }
+
+    private static object Permission(string from, string to, string eraseAt) => new
+    {
+        accessMode = "VIEW", dateRange = new { from, to }, dataEraseAt = eraseAt,
+        frequency = new { unit = "HOUR", value = 1, repeats = 0 },
+    };
+
+    private void MapGateway(WebApplication app)
+    {
+        const string cm = "/api/hiecm";
+
+        app.MapPost(cm + "/gateway/v3/sessions", () =>
+            Json(new { accessToken = NewToken(), expiresIn = 1200, refreshExpiresIn = 1800, refreshToken = NewToken(), tokenType = "bearer" }));
+
+        // Link token: the token comes back as the on-generate-token callback.
+        app.MapPost(cm + "/v3/token/generate-token", (HttpContext context) =>
+        {
+            string address = Text(Body(context)?["abhaAddress"]);
+            string requestId = context.Request.Headers["REQUEST-ID"].ToString();
+            Callback("hip/token/on-generate-token", context.Request.Headers["X-HIP-ID"].ToString(), requestId,
+                new { abhaAddress = address, linkToken = NewToken(), response = new { requestId } });
+            return Results.StatusCode(202);
+        });
+
+        // Care-context linking; the patient then grants a consent for them at once (hip/notify).
+        app.MapPost(cm + "/hip/v3/link/carecontext", (HttpContext context) =>
+        {
+            var body = Body(context);
+            string address = Text(body?["abhaAddress"]), hipId = context.Request.Headers["X-HIP-ID"].ToString();
+            var patients = body?["patient"]?.AsArray() ?? new JsonArray();
+            string[] references = patients.SelectMany(p => p?["careContexts"]?.AsArray() ?? new JsonArray())
+                .Select(c => Text(c?["careContextReference"]) is { Length: > 0 } r ? r : Text(c?["referenceNumber"])).ToArray();
+            string[] hiTypes = patients.Select(p => Text(p?["hiType"])).Distinct().ToArray();
+            if (references.Length == 0) return Error(400, "No care context to link");
+
+            string consentId = Guid.NewGuid().ToString(), requestId = Guid.NewGuid().ToString();
+            lock (gate) consents[consentId] = new Consent(hipId, address, references, hiTypes);
+            Callback("hip/notify", hipId, requestId, new
+            {
+                requestId, timestamp = Now(),
+                notification = new
+                {
+                    status = "GRANTED", consentId,
+                    consentDetail = new
+                    {
+                        consentId, createdAt = Now(), patient = new { id = address },
+                        careContexts = references.Select(r => new { patientReference = Text(patients[0]?["referenceNumber"]), careContextReference = r }),
+                        purpose = new { text = "Care Management", code = "CAREMGT" }, hip = new { id = hipId },
+                        consentManager = new { id = "abdm" }, hiTypes,
+                        permission = Permission(DateTime.UtcNow.AddYears(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), Now(), DateTime.UtcNow.AddMonths(1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ")),
+                    },
+                },
+            });
+            return Results.StatusCode(202);
+        });
+
+        // Consent acknowledged by the HIP; the health-information user then asks for the data.
+        app.MapPost(cm + "/consent/v3/request/hip/on-notify", (HttpContext context) =>
+        {
+            var body = Body(context);
+            string consentId = Text((body?["acknowledgement"] ?? body?["consent"])?["consentId"]);
+            Consent? consent;
+            lock (gate) consent = consents.GetValueOrDefault(consentId);
+            if (consent == null) return Error(400, "Unknown consent id");
+
+            string requestId = Guid.NewGuid().ToString();
+            Callback("hip/healthinformationrequest", consent.HipId, requestId, new
+            {
+                requestId, timestamp = Now(), transactionId = Guid.NewGuid().ToString(),
+                hiRequest = new
+                {
+                    consent = new { id = consentId },
+                    dateRange = new { from = DateTime.UtcNow.AddYears(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), to = Now() },
+                    dataPushUrl = BaseUrl + "/hiu/data/push",
+                    keyMaterial = new
+                    {
+                        cryptoAlg = "ECDH", curve = "Curve25519",
+                        dhPublicKey = new { expiry = DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), parameters = "Curve25519/32byte random key", keyValue = HiuPublicKey },
+                        nonce = Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(Guid.NewGuid().ToByteArray()).ToArray()),
+                    },
+                },
+            });
+            return Results.StatusCode(202);
+        });
+
+        app.MapPost(cm + "/data-flow/v3/health-information/hip/on-request", () => Results.Ok());
+        app.MapPost(cm + "/data-flow/v3/health-information/notify", () => Results.StatusCode(202));
+        app.MapPost(cm + "/v3/link/patient/links/sms/notify2", () => Results.StatusCode(202));
+        app.MapPost(cm + "/user-initiated-linking/v3/patient/care-context/on-discover", () => Results.StatusCode(202));
+
+        // The health-information user's push URL: what arrives is kept in Received.
+        app.MapPost("/hiu/data/push", () => Results.Ok());
+
+        // The hospital as health-information user: its consent request gets an id (on-init), and
+        // when it asks for the status the patient has granted it (notify) and the data of the
+        // stand-in's own clinic has arrived in the hospital's received-record table.
+        app.MapPost(cm + "/consent/v3/request/init", (HttpContext context) =>
+        {
+            var body = Body(context);
+            if (body?["consent"] == null) return Error(400, "consent is required");
+            string id = Guid.NewGuid().ToString(), hiuId = Text(body["consent"]?["hiu"]?["id"]);
+            using (var document = JsonDocument.Parse((string)context.Items["body"]!))
+                lock (gate) consentRequests[id] = new ConsentRequest(hiuId, document.RootElement.GetProperty("consent").Clone());
+            Callback("hiu/consent/request/on-init", hiuId,
+                JsonSerializer.Serialize(new Dictionary<string, string> { ["Request-Id"] = Guid.NewGuid().ToString() }),
+                new { consentRequest = new { id }, response = new { requestId = context.Request.Headers["REQUEST-ID"].ToString() } });
+            return Results.StatusCode(202);
+        });
+
+        app.MapPost(cm + "/consent/v3/request/status", (HttpContext context) =>
+        {
+            string id = Text(Body(context)?["consentRequestId"]);
+            ConsentRequest? request;
+            bool first;
+            lock (gate)
+            {
+                request = consentRequests.GetValueOrDefault(id);
+                first = request != null && granted.Add(id);
+            }
+            if (request == null) return Error(400, "Unknown consent request id");
+            if (first) Grant(id, request);
+            return Results.StatusCode(202);
+        });
+
+        // The hospital's callback inbox: the latest callback.
+        app.MapGet("/webhook/callback", () =>
+        {
+            lock (gate) return inbox.Count == 0 ? Results.NotFound() : Results.Text(inbox[^1], "application/json");
+        });
+        app.MapPost("/api/callback/callback", () => Results.Ok("Callback received"));
+        app.MapPost("/v3/hip/token/on-generate-token", () => Results.Ok());
+        app.MapPost("/{relay}/v3/hip/token/on-generate-token", () => Results.Ok());
+
+        // A patient shares their ABHA profile with the hospital (scan and share): body
+        // {"abhaAddress": "..."} or {"abhaNumber": "..."}, else the account last used. The profile
+        // lands in tblcallbackprofileshare under the next token number of the day.
+        app.MapPost("/standin/profile-share", (HttpContext context) =>
+        {
+            var body = Body(context);
+            string address = Text(body?["abhaAddress"]), number = Text(body?["abhaNumber"]);
+            Account? a;
+            lock (gate)
+                a = address != "" || number != ""
+                    ? accounts.FirstOrDefault(o => (address != "" && string.Equals(o.Address, address, StringComparison.OrdinalIgnoreCase)) || (number != "" && o.Number.Replace("-", "") == number.Replace("-", "")))
+                    : Current;
+            if (a == null) return Error(404, "No such ABHA account");
+
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            string token = (Convert.ToInt32(ScalarOf("select count(*) from tblcallbackprofileshare where currenttoken=@today", ("@today", today)) ?? 0) + 1).ToString();
+            Execute("insert into tblcallbackprofileshare (tokenno, f1, f2, f3, f4, f5, f6, f7, f8, f9, f10, status, currenttoken, seconddate) values (@tokenno, @f1, @f2, @f3, @f4, @f5, @f6, @f7, @f8, @f9, @f10, '0', @currenttoken, @seconddate)",
+                ("@tokenno", token), ("@f1", a.Number), ("@f2", a.Address), ("@f3", a.Name), ("@f4", a.Gender == "M" ? "Male" : "Female"),
+                ("@f5", Dob(a)), ("@f6", a.Mobile), ("@f7", a.Line), ("@f8", a.District), ("@f9", a.State), ("@f10", a.Pincode),
+                ("@currenttoken", today), ("@seconddate", DateTime.Now.AddMinutes(30).ToString("yyyy-MM-dd HH:mm:ss")));
+            return Json(new { tokenNumber = token, abhaNumber = a.Number, abhaAddress = a.Address, name = a.Name });
+        });
+    }
+
+    // The patient grants the hospital's consent request for one care context of the stand-in's
+    // clinic, whose prescription record then reaches the hospital.
+    private void Grant(string consentRequestId, ConsentRequest request)
+    {
+        var consent = request.Request;
+        string Get(params string[] path)
+        {
+            JsonElement e = consent;
+            foreach (string p in path)
+                if (e.ValueKind != JsonValueKind.Object || !e.TryGetProperty(p, out e)) return "";
+            return e.ValueKind == JsonValueKind.String ? e.GetString()! : "";
+        }
+        string patient = Get("patient", "id"), artefactId = Guid.NewGuid().ToString();
+        string careContext = "SC-" + consentRequestId[..8];
+        string[] hiTypes = consent.TryGetProperty("hiTypes", out var types) && types.ValueKind == JsonValueKind.Array
+            ? types.EnumerateArray().Select(t => t.ToString()).ToArray() : ["Prescription"];
+
+        Callback("hiu/consent/request/notify", request.HiuId,
+            JsonSerializer.Serialize(new Dictionary<string, string> { ["Request-Id"] = Guid.NewGuid().ToString() }),
+            new
+            {
+                requestId = Guid.NewGuid().ToString(), timestamp = Now(),
+                notification = new
+                {
+                    consentRequestId, status = "GRANTED", consentId = artefactId,
+                    consentDetail = new
+                    {
+                        consentId = artefactId, createdAt = Now(), patient = new { id = patient },
+                        purpose = new { text = Get("purpose", "text"), code = Get("purpose", "code") },
+                        permission = Permission(Get("permission", "dateRange", "from"), Get("permission", "dateRange", "to"), Get("permission", "dataEraseAt")),
+                        hip = new { id = "STANDIN-HIP", name = "Stand-in Clinic", type = "HIP" },
+                        requester = new { name = Get("requester", "name") },
+                        hiTypes,
+                        careContexts = new[] { new { patientReference = "SC-PT-1", careContextReference = careContext } },
+                    },
+                },
+            });
+
+        Account? account;
+        lock (gate) account = accounts.FirstOrDefault(o => string.Equals(o.Address, patient, StringComparison.OrdinalIgnoreCase));
+        Execute("insert into abdmtblaccessuhidfinal (masterid, contenddetailsd, uploadid, privatekey, publickeys, publickeyx509) values (@masterid, @contenddetailsd, @uploadid, '', @publickeys, 'Prescription')",
+            ("@masterid", careContext), ("@contenddetailsd", PrescriptionBundle(account?.Name ?? patient, account?.Gender == "F" ? "female" : "male")),
+            ("@uploadid", artefactId), ("@publickeys", consentRequestId));
+    }
+
+    // A FHIR R4 prescription document: composition, patient and one medication request.
+    private static string PrescriptionBundle(string patientName, string gender)
+    {
+        string composition = Guid.NewGuid().ToString(), patient = Guid.NewGuid().ToString(), medication = Guid.NewGuid().ToString();
+        return JsonSerializer.Serialize(new
+        {
+            resourceType = "Bundle", id = Guid.NewGuid().ToString(), type = "document", timestamp = Now(),
+            entry = new object[]
+            {
+                new
+                {
+                    fullUrl = "urn:uuid:" + composition,
+                    resource = new
+                    {
+                        resourceType = "Composition", id = composition, status = "final", date = Now(), title = "Prescription record",
+                        type = new { coding = new[] { new { system = "http://snomed.info/sct", code = "440545006", display = "Prescription record" } } },
+                        subject = new { reference = "urn:uuid:" + patient }, author = new[] { new { display = "Stand-in Clinic" } },
+                        section = new[] { new { title = "Medications", entry = new[] { new { reference = "urn:uuid:" + medication } } } },
+                    },
+                },
+                new { fullUrl = "urn:uuid:" + patient, resource = new { resourceType = "Patient", id = patient, name = new[] { new { text = patientName } }, gender } },
+                new
+                {
+                    fullUrl = "urn:uuid:" + medication,
+                    resource = new
+                    {
+                        resourceType = "MedicationRequest", id = medication, status = "active", intent = "order", authoredOn = DateTime.UtcNow.ToString("yyyy-MM-dd"),
+                        medicationCodeableConcept = new { coding = new[] { new { system = "http://snomed.info/sct", code = "322236009", display = "Paracetamol 500 mg oral tablet" } } },
+                        subject = new { reference = "urn:uuid:" + patient },
+                        dosageInstruction = new[] { new { text = "One tablet twice a day after food" } },
+                    },
+                },
+            },
+        }, JsonOut);
+    }
+}
