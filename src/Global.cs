@@ -160,6 +160,27 @@ namespace WebApplication1
         public static string Finalsendhipandhurndaleapiworkglobal = "https://apis.abdm.gov.in/api/hiecm/data-flow/v3/health-information/notify";
        public static string Firstapim3workistatus1 = "https://apis.abdm.gov.in/api/hiecm/consent/v3/request/init";
 
+        /// <summary>
+        /// Addresses the controllers used to write out in full, held here like the ones above so
+        /// that the start can point every outside call at the servers named in the settings.
+        /// </summary>
+        public static string consentstatusapiworkglobal = "https://apis.abdm.gov.in/api/hiecm/consent/v3/request/status";
+        public static string profileaccountapiworkglobal = "https://abha.abdm.gov.in/api/abha/v3/profile/account";
+        public static string profileaccountrequestotpapiworkglobal = "https://abha.abdm.gov.in/api/abha/v3/profile/account/request/otp";
+        public static string profileaccountverifyapiworkglobal = "https://abha.abdm.gov.in/api/abha/v3/profile/account/verify";
+        public static string verifyloginuserapiworkglobal = "https://abha.abdm.gov.in/api/abha/v3/profile/login/verify/user";
+        public static string phrabhasearchapiworkglobal = "https://phr.abdm.gov.in/api/phr/web/v3/login/abha/search";
+        public static string phrabhaprofileapiworkglobal = "https://apis.abdm.gov.in/phr/api/phr/app/v3/phr/web/login/profile/abha-profile";
+        public static string phrcardapiworkglobal = "https://apis.abdm.gov.in/phr/api/phr/app/v3/phr/web/login/profile/abha/phr-card";
+        public static string devlinktokengenerateapiworkglobal = "https://dev.abdm.gov.in/api/hiecm/v3/token/generate-token";
+        public static string devlinkcarecontextapiworkglobal = "https://dev.abdm.gov.in/api/hiecm/hip/v3/link/carecontext";
+        public static string devondiscoverapiworkglobal = "https://dev.abdm.gov.in/api/hiecm/user-initiated-linking/v3/patient/care-context/on-discover";
+        public static string terminologysearchapiworkglobal = "http://terminology-server.example:8080/csnoserv/api/search/search?term=";
+        public static string callbacktestapiworkglobal = "https://127.0.0.1:62767/api/callback/callback";
+        public static string ipdtokenrelayapiworkglobal = "https://webhook.site/your-webhook-id/v3/hip/token/on-generate-token";
+        public static string opdtokenrelayapiworkglobal = "https://callback.example/v3/hip/token/on-generate-token";
+        public static string opdwtokenrelayapiworkglobal = "https://webhook.site/00000000-0000-0000-0000-000000000000/v3/hip/token/on-generate-token";
+
 
         /// <summary>
         /// Fields from here on start empty and are filled at run time; because they are static,
