@@ -662,7 +662,7 @@ namespace WebApplication1.Controllers
 
 
                     var client = new HttpClient();
-                    var request = new HttpRequestMessage(HttpMethod.Post, "https://phr.abdm.gov.in/api/phr/web/v3/login/abha/search");
+                    var request = new HttpRequestMessage(HttpMethod.Post, Global.phrabhasearchapiworkglobal);
 
                     request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

@@ -150,7 +150,7 @@ namespace WebApplication1.Controllers
 
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
-                var response = await client.PostAsync("https://127.0.0.1:62767/api/callback/callback", content);
+                var response = await client.PostAsync(Global.callbacktestapiworkglobal, content);
                 var result = await response.Content.ReadAsStringAsync();
 
                 return Content($"Status: {response.StatusCode}, Response: {result}");
@@ -508,7 +508,7 @@ namespace WebApplication1.Controllers
 
                     }
 
-                    var request = new HttpRequestMessage(HttpMethod.Post, "https://apis.abdm.gov.in/api/hiecm/consent/v3/request/init");
+                    var request = new HttpRequestMessage(HttpMethod.Post, Global.Firstapim3workistatus1);
                     finalrequestdetailsforpatient = Guid.NewGuid().ToString();
                     request.Headers.Add("REQUEST-ID", finalrequestdetailsforpatient);
                     request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -654,7 +654,7 @@ namespace WebApplication1.Controllers
                     {
 
 
-                        var request = new HttpRequestMessage(HttpMethod.Post, "https://apis.abdm.gov.in/api/hiecm/consent/v3/request/status");
+                        var request = new HttpRequestMessage(HttpMethod.Post, Global.consentstatusapiworkglobal);
                         request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());

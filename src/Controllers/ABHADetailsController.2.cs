@@ -67,7 +67,7 @@ namespace WebApplication1.Controllers
                         if (Global.checkstatusbothtop2ornot == "3")
                         {
                             var client1 = new HttpClient();
-                            var request = new HttpRequestMessage(HttpMethod.Get, "https://apis.abdm.gov.in/phr/api/phr/app/v3/phr/web/login/profile/abha/phr-card");
+                            var request = new HttpRequestMessage(HttpMethod.Get, Global.phrcardapiworkglobal);
                             request.Headers.Add("X-token", "Bearer " + Global.XtokenSessionmastername);
                             request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

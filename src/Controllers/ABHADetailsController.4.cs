@@ -217,7 +217,7 @@ namespace WebApplication1.Controllers
                     var apiurlccccgenerate = Global.abhaaddressverifyusingaadharcardnootpapi;
 
                     var client = new HttpClient();
-                    var requestss = new HttpRequestMessage(HttpMethod.Post, "https://phr.abdm.gov.in/api/phr/web/v3/login/abha/search");
+                    var requestss = new HttpRequestMessage(HttpMethod.Post, Global.phrabhasearchapiworkglobal);
 
                     requestss.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     requestss.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

@@ -82,7 +82,7 @@ namespace WebApplication1.Controllers
                         Sessiontokevalues = Global.Sessionmastername;
 
                         var client5 = new HttpClient();
-                        var requestchanhes = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account");
+                        var requestchanhes = new HttpRequestMessage(HttpMethod.Get, Global.profileaccountapiworkglobal);
                         requestchanhes.Headers.Add("X-token", "Bearer " + tokenencoded);
                         requestchanhes.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         requestchanhes.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

@@ -79,7 +79,7 @@ namespace WebApplication1.Controllers
                         try
                         {
                             var client = new HttpClient();
-                            var request = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account");
+                            var request = new HttpRequestMessage(HttpMethod.Get, Global.profileaccountapiworkglobal);
                             request.Headers.Add("X-token", "Bearer " + xtokenrkek);
                             request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -240,7 +240,7 @@ namespace WebApplication1.Controllers
                             {
                                 try
                                 {
-                                    var requestdata = new HttpRequestMessage(HttpMethod.Get, "https://apis.abdm.gov.in/phr/api/phr/app/v3/phr/web/login/profile/abha-profile");
+                                    var requestdata = new HttpRequestMessage(HttpMethod.Get, Global.phrabhaprofileapiworkglobal);
 
                                     requestdata.Headers.Add("X-token", "Bearer " + xtokenrkek + "");
                                     requestdata.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
@@ -274,7 +274,7 @@ namespace WebApplication1.Controllers
 
                                 try
                                 {
-                                    requestdotxx = new HttpRequestMessage(HttpMethod.Post, "https://abha.abdm.gov.in/api/abha/v3/profile/login/verify/user");
+                                    requestdotxx = new HttpRequestMessage(HttpMethod.Post, Global.verifyloginuserapiworkglobal);
                                     requestdotxx.Headers.Add("T-token", "Bearer " + xtokenrkek + "");
                                     requestdotxx.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                                     requestdotxx.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -299,7 +299,7 @@ namespace WebApplication1.Controllers
                                     }
                                 }
                                 catch { }
-                                requestdotxx = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account");
+                                requestdotxx = new HttpRequestMessage(HttpMethod.Get, Global.profileaccountapiworkglobal);
                                 requestdotxx.Headers.Add("X-token", "Bearer " + xtokenrkek + "");
                                 requestdotxx.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                                 requestdotxx.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -314,7 +314,7 @@ namespace WebApplication1.Controllers
                             {
                                 try
                                 {
-                                    var requestdataresponcontd = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account");
+                                    var requestdataresponcontd = new HttpRequestMessage(HttpMethod.Get, Global.profileaccountapiworkglobal);
                                     requestdataresponcontd.Headers.Add("X-token", "Bearer " + xtokenrkek + "");
                                     requestdataresponcontd.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                                     requestdataresponcontd.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

@@ -159,7 +159,7 @@ namespace WebApplication1.Controllers
                     HttpClient client = new HttpClient();
 
                     // Create an HTTP request message
-                    HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account/abha-card");
+                    HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, Global.accountabhacardapiworkglobal);
 
                     // Add headers to the request
                     request.Headers.Add("X-Token", "Bearer " + Global.abdmxTOKENFORFERIYABDM);

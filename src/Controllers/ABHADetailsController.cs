@@ -228,7 +228,7 @@ namespace WebApplication1.Controllers
                     {
                         using (var client = new HttpClient())
                         {
-                            var request1 = new HttpRequestMessage(HttpMethod.Get, "https://apis.abdm.gov.in/phr/api/phr/app/v3/phr/web/login/profile/abha/phr-card");
+                            var request1 = new HttpRequestMessage(HttpMethod.Get, Global.phrcardapiworkglobal);
                             request1.Headers.Add("X-token", "Bearer " + Global.XtokenSessionmastername);
                             request1.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -256,7 +256,7 @@ namespace WebApplication1.Controllers
                     {
                         using (var client = new HttpClient())
                         {
-                            var request1 = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account/abha-card");
+                            var request1 = new HttpRequestMessage(HttpMethod.Get, Global.accountabhacardapiworkglobal);
                             request1.Headers.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
                             request1.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

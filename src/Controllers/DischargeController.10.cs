@@ -422,7 +422,7 @@ namespace WebApplication1.Controllers
         {
 
             string json = "";
-            var url = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + Uri.EscapeDataString(aadhaarno ?? "") + "&state=active&semantictag=all&acceptability=all&groupbyconcept=false&returnlimit=10";
+            var url = Global.terminologysearchapiworkglobal + Uri.EscapeDataString(aadhaarno ?? "") + "&state=active&semantictag=all&acceptability=all&groupbyconcept=false&returnlimit=10";
 
             using (HttpClient client = new HttpClient())
             {

@@ -88,14 +88,14 @@ namespace WebApplication1.Controllers
              if (encryptiondsedd == "ChiefComplaints")
             {
 
-                apiUrl = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + term + "&semantictag=finding&acceptability=all&groupbyconcept=false&returnlimit=10";
+                apiUrl = Global.terminologysearchapiworkglobal + term + "&semantictag=finding&acceptability=all&groupbyconcept=false&returnlimit=10";
 
             }
             
             else if (encryptiondsedd == "Diagnosis")
             {
 
-                apiUrl = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + term + "&semantictag=disorder&acceptability=all&groupbyconcept=false&returnlimit=10";
+                apiUrl = Global.terminologysearchapiworkglobal + term + "&semantictag=disorder&acceptability=all&groupbyconcept=false&returnlimit=10";
 
             }
 
@@ -103,7 +103,7 @@ namespace WebApplication1.Controllers
             else if (encryptiondsedd == "Pathology")
             {
 
-                apiUrl = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + term + "&semantictag=procedure&acceptability=all&groupbyconcept=false&returnlimit=10";
+                apiUrl = Global.terminologysearchapiworkglobal + term + "&semantictag=procedure&acceptability=all&groupbyconcept=false&returnlimit=10";
 
             }
 
@@ -111,7 +111,7 @@ namespace WebApplication1.Controllers
             else if (encryptiondsedd == "Medicines")
             {
 
-                apiUrl = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + term + "&state=active&semantictag=clinical%20drug&acceptability=all&groupbyconcept=false&returnlimit=10";
+                apiUrl = Global.terminologysearchapiworkglobal + term + "&state=active&semantictag=clinical%20drug&acceptability=all&groupbyconcept=false&returnlimit=10";
 
             }
 
@@ -119,7 +119,7 @@ namespace WebApplication1.Controllers
             {
 
 
-                apiUrl = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + term + "&state=active&semantictag=all&acceptability=all&groupbyconcept=false&returnlimit=10";
+                apiUrl = Global.terminologysearchapiworkglobal + term + "&state=active&semantictag=all&acceptability=all&groupbyconcept=false&returnlimit=10";
 
             }
 

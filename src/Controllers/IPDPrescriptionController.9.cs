@@ -378,7 +378,7 @@ namespace WebApplication1.Controllers
                     Sessiontokevalues = Global.Sessionmastername;
                     var dictResp = new Dictionary<string, string>();
 
-                    var url = "https://dev.abdm.gov.in/api/hiecm/v3/token/generate-token";
+                    var url = Global.devlinktokengenerateapiworkglobal;
                     using (var client = new HttpClient())
                     {
                         var requestBody = JsonConvert.SerializeObject(new
@@ -524,7 +524,7 @@ namespace WebApplication1.Controllers
                     Sessiontokevalues = Global.Sessionmastername;
                     var dictResp = new Dictionary<string, string>();
 
-                    var apiUrl = "https://dev.abdm.gov.in/api/hiecm/hip/v3/link/carecontext";
+                    var apiUrl = Global.devlinkcarecontextapiworkglobal;
                     var transactionId = "78858";
                     var requestId12 = "78858";
                     var patientReferenceNumber = "Final Record Last Evening";
@@ -532,7 +532,7 @@ namespace WebApplication1.Controllers
 
                     using (var client = new HttpClient())
                     {
-                        var requestMessage = new HttpRequestMessage(HttpMethod.Post, "https://dev.abdm.gov.in/api/hiecm/user-initiated-linking/v3/patient/care-context/on-discover");
+                        var requestMessage = new HttpRequestMessage(HttpMethod.Post, Global.devondiscoverapiworkglobal);
                         requestMessage.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         requestMessage.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         requestMessage.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
@@ -578,7 +578,7 @@ namespace WebApplication1.Controllers
                 }
 
                 var httpClient = _httpClientFactory.CreateClient();
-                var gatewayServiceUrl = "https://webhook.site/your-webhook-id/v3/hip/token/on-generate-token";
+                var gatewayServiceUrl = Global.ipdtokenrelayapiworkglobal;
                 var content = new StringContent(System.Text.Json.JsonSerializer.Serialize(tokenRequest), Encoding.UTF8, "application/json");
 
                 try

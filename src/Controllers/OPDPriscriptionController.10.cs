@@ -467,7 +467,7 @@ namespace WebApplication1.Controllers
                 {
                     Sessiontokevalues = Global.Sessionmastername;
                     var dictResp = new Dictionary<string, string>();
-                    var abdlkurl = "https://dev.abdm.gov.in/api/hiecm/v3/token/generate-token";
+                    var abdlkurl = Global.devlinktokengenerateapiworkglobal;
                     using (var client = new HttpClient())
                     {
                        
@@ -599,7 +599,7 @@ namespace WebApplication1.Controllers
                 {
                     Sessiontokevalues = Global.Sessionmastername;
                     var dictResp = new Dictionary<string, string>();
-                    var abdlkurl = "https://dev.abdm.gov.in/api/hiecm/hip/v3/link/carecontext";
+                    var abdlkurl = Global.devlinkcarecontextapiworkglobal;
                     var finalabdpatientmasterid = "78858";
                     var aadhaarNo1 = "78858";
                     string patientdetails = "Final Record Last Evening";
@@ -626,7 +626,7 @@ namespace WebApplication1.Controllers
                     });
                     using (var client = new HttpClient())
                     {
-                        var request1 = new HttpRequestMessage(HttpMethod.Post, "https://dev.abdm.gov.in/api/hiecm/user-initiated-linking/v3/patient/care-context/on-discover");
+                        var request1 = new HttpRequestMessage(HttpMethod.Post, Global.devondiscoverapiworkglobal);
                         request1.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request1.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
@@ -683,7 +683,7 @@ namespace WebApplication1.Controllers
                 // The client comes from the injected factory, so its handler lifetime is managed
                 // by the factory rather than by a per-call using block.
                 var client = _httpClientFactory.CreateClient();
-                var url = "https://callback.example/v3/hip/token/on-generate-token";
+                var url = Global.opdtokenrelayapiworkglobal;
                 // This uses System.Text.Json rather than Newtonsoft, so property names follow
                 // TokenRequest exactly as declared.
                 var jsonContent = System.Text.Json.JsonSerializer.Serialize(tokenRequest);

@@ -381,23 +381,23 @@ namespace WebApplication1.Controllers
             {
                 // The term is joined into the query string without URL encoding, so spaces, & or #
                 // in typed text change or cut off the request.
-                url = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + aadhaarno + "&semantictag=finding&acceptability=all&groupbyconcept=false&returnlimit=10";
+                url = Global.terminologysearchapiworkglobal + aadhaarno + "&semantictag=finding&acceptability=all&groupbyconcept=false&returnlimit=10";
             }
             else if (encryptiondsedd == "Diagnosis")
             {
-                url = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + aadhaarno + "&semantictag=disorder&acceptability=all&groupbyconcept=false&returnlimit=10";
+                url = Global.terminologysearchapiworkglobal + aadhaarno + "&semantictag=disorder&acceptability=all&groupbyconcept=false&returnlimit=10";
             }
             else if (encryptiondsedd == "Pathology")
             {
-                url = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + aadhaarno + "&semantictag=procedure&acceptability=all&groupbyconcept=false&returnlimit=10";
+                url = Global.terminologysearchapiworkglobal + aadhaarno + "&semantictag=procedure&acceptability=all&groupbyconcept=false&returnlimit=10";
             }
             else if (encryptiondsedd == "Medicines")
             {
-                url = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + aadhaarno + "&state=active&semantictag=clinical%20drug&acceptability=all&groupbyconcept=false&returnlimit=10";
+                url = Global.terminologysearchapiworkglobal + aadhaarno + "&state=active&semantictag=clinical%20drug&acceptability=all&groupbyconcept=false&returnlimit=10";
             }
             else
             {
-                url = "http://terminology-server.example:8080/csnoserv/api/search/search?term=" + aadhaarno + "&state=active&semantictag=all&acceptability=all&groupbyconcept=false&returnlimit=10";
+                url = Global.terminologysearchapiworkglobal + aadhaarno + "&state=active&semantictag=all&acceptability=all&groupbyconcept=false&returnlimit=10";
             }
             // A new HttpClient is made per call, and network errors are not caught here. They come
             // out through .Result as an AggregateException to the caller.

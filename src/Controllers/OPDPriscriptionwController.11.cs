@@ -332,7 +332,7 @@ namespace WebApplication1.Controllers
                 {
                     if (Global.Sessionmastername != "")
                     {
-                        string url = "https://dev.abdm.gov.in/api/hiecm/v3/token/generate-token";  
+                        string url = Global.devlinktokengenerateapiworkglobal;  
                         Sessiontokevalues = Global.Sessionmastername;
                         Dictionary<string, string> dictResp = new Dictionary<string, string>();
                         using (HttpClient client = new HttpClient())
@@ -454,7 +454,7 @@ namespace WebApplication1.Controllers
                     Sessiontokevalues = Global.Sessionmastername;
 
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
-                    string url = "https://dev.abdm.gov.in/api/hiecm/hip/v3/link/carecontext";
+                    string url = Global.devlinkcarecontextapiworkglobal;
                     string orderid = "78858";
                     string reqid = "78858";
 
@@ -462,7 +462,7 @@ namespace WebApplication1.Controllers
                     string ff = "OPConsultation";
                     using (HttpClient client = new HttpClient())
                     {
-                        var request = new HttpRequestMessage(HttpMethod.Post, "https://dev.abdm.gov.in/api/hiecm/user-initiated-linking/v3/patient/care-context/on-discover");
+                        var request = new HttpRequestMessage(HttpMethod.Post, Global.devondiscoverapiworkglobal);
                         request.Headers.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
                         request.Headers.Add("TIMESTAMP", System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));                       
                         request.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
@@ -510,7 +510,7 @@ namespace WebApplication1.Controllers
                 }
 
                 var client = _httpClientFactory.CreateClient();
-                var sourceUrl = "https://webhook.site/00000000-0000-0000-0000-000000000000/v3/hip/token/on-generate-token";
+                var sourceUrl = Global.opdwtokenrelayapiworkglobal;
 
                 var jsonPayload = System.Text.Json.JsonSerializer.Serialize(tokenRequest);
                 var content = new StringContent(jsonPayload, Encoding.UTF8, "application/json");

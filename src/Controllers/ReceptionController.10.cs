@@ -47,7 +47,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiUrl = "https://abha.abdm.gov.in/api/abha/v3/profile/login/request/otp";
+                    string apiUrl = Global.Verifyloginrequestotpworkglobal;
                     using (var client = new HttpClient())
                     {
                         // Create the request content
@@ -149,7 +149,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiUrl = "https://abha.abdm.gov.in/api/abha/v3/profile/login/verify";
+                    string apiUrl = Global.Verifyloginotpworkglobal;
                     using (var client = new HttpClient())
                     {
                         // Create the request content
@@ -276,7 +276,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiUrl = "https://abha.abdm.gov.in/api/abha/v3/profile/login/request/otp";
+                    string apiUrl = Global.Verifyloginrequestotpworkglobal;
                     using (var client = new HttpClient())
                     {
                         // Create the request content
@@ -382,7 +382,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiUrl = "https://abha.abdm.gov.in/api/abha/v3/profile/login/verify";
+                    string apiUrl = Global.Verifyloginotpworkglobal;
                     using (var client = new HttpClient())
                     {
                         // Create the request content
@@ -509,7 +509,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiUrl = "https://abha.abdm.gov.in/api/abha/v3/profile/login/request/otp";
+                    string apiUrl = Global.Verifyloginrequestotpworkglobal;
                     using (HttpClient client = new HttpClient())
                     {
                         // Create the request content

@@ -33,7 +33,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiEndpoint = "https://abha.abdm.gov.in/api/abha/v3/profile/login/verify";
+                    string apiEndpoint = Global.Verifyloginotpworkglobal;
 
 
                     using (HttpClient client = new HttpClient())
@@ -172,7 +172,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiEndpoint = "https://abha.abdm.gov.in/api/abha/v3/profile/account/verify";
+                    string apiEndpoint = Global.profileaccountverifyapiworkglobal;
 
 
                     using (HttpClient client = new HttpClient())
@@ -369,7 +369,7 @@ namespace WebApplication1.Controllers
                 try
                 {
 
-                    HttpResponseMessage response1 = await client.PostAsync("https://abha.abdm.gov.in/api/abha/v3/profile/login/request/otp", content);
+                    HttpResponseMessage response1 = await client.PostAsync(Global.Verifyloginrequestotpworkglobal, content);
 
                     if (response1.IsSuccessStatusCode)
                     {
@@ -450,7 +450,7 @@ namespace WebApplication1.Controllers
                 try
                 {
 
-                    HttpResponseMessage response1 = await client.PostAsync("https://abha.abdm.gov.in/api/abha/v3/profile/login/verify", content);
+                    HttpResponseMessage response1 = await client.PostAsync(Global.Verifyloginotpworkglobal, content);
 
                     if (response1.IsSuccessStatusCode)
                     {
@@ -548,7 +548,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string apiEndpoint = "https://abha.abdm.gov.in/api/abha/v3/enrollment/enrol/byAadhaar";
+                    string apiEndpoint = Global.enrolbyaadhaarapiworkglobal;
 
 
 

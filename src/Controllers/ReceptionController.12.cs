@@ -38,7 +38,7 @@ namespace WebApplication1.Controllers
                     string encryptedResult = Valnelor(datavalue, publickkey);
 
                     Dictionary<string, String> dictResp = new Dictionary<string, string>();
-                    string requestUrl = "https://abha.abdm.gov.in/api/abha/v3/enrollment/enrol/byAadhaar";
+                    string requestUrl = Global.enrolbyaadhaarapiworkglobal;
 
 
                     using (HttpClient client = new HttpClient())
@@ -94,7 +94,7 @@ namespace WebApplication1.Controllers
                     Sessiontokevalues = Global.Sessionmastername;
                     string encryptedResult = Valnelor(datavalue, publickkey);
                     Dictionary<string, String> dictResp = new Dictionary<string, string>();
-                    string requestUrl = "https://abha.abdm.gov.in/api/abha/v3/enrollment/request/otp";
+                    string requestUrl = Global.requestotpapiworkglobal;
 
 
                     using (HttpClient client = new HttpClient())
@@ -150,7 +150,7 @@ namespace WebApplication1.Controllers
                     Sessiontokevalues = Global.Sessionmastername;
                     string encryptedResult = Valnelor(datavalue, publickkey);
                     Dictionary<string, String> dictResp = new Dictionary<string, string>();
-                    string requestUrl = "https://abha.abdm.gov.in/api/abha/v3/enrollment/auth/byAbdm";
+                    string requestUrl = Global.enrollmentauthbyabdmapiworkglobal;
 
 
                     using (HttpClient client = new HttpClient())
@@ -287,7 +287,7 @@ namespace WebApplication1.Controllers
                     string encryptedResult = Valnelor(datavalue, publickkey);
 
                     Dictionary<string, String> dictResp = new Dictionary<string, string>();
-                    string requestUrl = "https://abha.abdm.gov.in/api/abha/v3/enrollment/request/otp";
+                    string requestUrl = Global.requestotpapiworkglobal;
 
 
                     using (HttpClient client = new HttpClient())

@@ -268,7 +268,7 @@ namespace WebApplication1.Controllers
                     string checkfinaluserverifydetisldf = "";
                     try
                     {
-                        var request1 = new HttpRequestMessage(HttpMethod.Post, "https://abha.abdm.gov.in/api/abha/v3/profile/login/verify/user");
+                        var request1 = new HttpRequestMessage(HttpMethod.Post, Global.verifyloginuserapiworkglobal);
                         request1.Headers.Add("T-token", "Bearer " + xtokenrkek);
                         request1.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -298,7 +298,7 @@ namespace WebApplication1.Controllers
                     }
                     try
                     {
-                        var request2 = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/profile/account");
+                        var request2 = new HttpRequestMessage(HttpMethod.Get, Global.profileaccountapiworkglobal);
                         request2.Headers.Add("X-token", "Bearer " + xtokenrkek);
                         request2.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request2.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));

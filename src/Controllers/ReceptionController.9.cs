@@ -360,7 +360,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> SendHttpRequestAsyndownloadabhacarddetailsd(string accessddd)
         {
             HttpClient client = new HttpClient();
-            string url = "https://abha.abdm.gov.in/api/abha/v3/profile/account/abha-card";
+            string url = Global.accountabhacardapiworkglobal;
             client.DefaultRequestHeaders.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
             client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
             client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -419,7 +419,7 @@ namespace WebApplication1.Controllers
                     Sessiontokevalues = Global.Sessionmastername;
                     try
                     {
-                        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://abha.abdm.gov.in/api/abha/v3/enrollment/enrol/suggestion");
+                        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, Global.enrollmentsuggestionpiworkglobal);
                         request.Headers.Add("Transaction_Id", Global.oldtxtidSessionmastername.ToString());
                         request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -481,7 +481,7 @@ namespace WebApplication1.Controllers
                     string abhaAddress = aadhaarno.ToString();
                     Sessiontokevalues = Global.Sessionmastername;
                     Valnelor(abhaAddress, publicKey);
-                    string url = "https://abha.abdm.gov.in/api/abha/v3/enrollment/enrol/abha-address";
+                    string url = Global.enrollmentabhaaddressapiworkglobal;
                     using (HttpClient client = new HttpClient())
                     {
                         string body = JsonConvert.SerializeObject(new { txnId = Global.oldtxtidSessionmastername, abhaAddress = abhaAddress, preferred = "1" });

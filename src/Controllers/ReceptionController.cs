@@ -387,7 +387,7 @@ namespace WebApplication1.Controllers
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
 
 
-                    string backendurl = "https://abha.abdm.gov.in/api/abha/v3/profile/account/request/otp";
+                    string backendurl = Global.profileaccountrequestotpapiworkglobal;
 
                     using (HttpClient client = new HttpClient())
                     {
