@@ -11,6 +11,7 @@ builder.Services.AddDbContext<AppDbContext>(options =>
     options.UseSqlServer(builder.Configuration.GetConnectionString("DatabaseConnection")));
 builder.Services.AddScoped<IUserService, UserService>();
 
+WebApplication1.GlobalSettings.Apply(builder.Configuration);
 HtmltoPDF.ValnelorPDF.ChromiumPath = builder.Configuration["Pdf:ChromiumPath"];
 
 var app = builder.Build();
