@@ -1,6 +1,7 @@
 using System.Data;
 using System.Net;
 using AbdmStandIn;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.SqlClient;
 using SqlServerStandIn;
@@ -35,6 +36,7 @@ namespace WebApplication1.Tests
             Abdm = await AbdmServer.StartAsync(Sql.ConnectionString);
             Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b =>
             {
+                b.UseContentRoot(SourceRoot);
                 b.UseSetting("ConnectionStrings:DatabaseConnection", Sql.ConnectionString);
                 b.UseSetting("Abdm:BaseUrl", Abdm.BaseUrl);
                 b.UseSetting("Terminology:BaseUrl", Abdm.BaseUrl);
