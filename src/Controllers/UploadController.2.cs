@@ -80,6 +80,23 @@ namespace WebApplication1.Controllers
                                 // returned nothing.
                                 if (statusdd == "Accepted" || statusdd=="")
                                 {
+                                    // The link token comes back in the on-generate-token callback, the
+                                    // latest one in the callback inbox; it is stored for the select below.
+                                    try
+                                    {
+                                        JObject tokencallback = JObject.Parse(new HttpClient().GetStringAsync(Global.callbackurlstatic).Result);
+                                        if (tokencallback["linkToken"] != null && tokencallback["abhaAddress"]?.ToString() == abhaaddress)
+                                        {
+                                            cmd = new SqlCommand("insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber) values(@linktoken,@abhaaddress,@abhanumber)", callbackconsset);
+                                            cmd.Parameters.AddWithValue("@linktoken", tokencallback["linkToken"].ToString());
+                                            cmd.Parameters.AddWithValue("@abhaaddress", abhaaddress.ToString());
+                                            cmd.Parameters.AddWithValue("@abhanumber", abhanumber11.ToString());
+                                            cmd.ExecuteNonQuery();
+                                        }
+                                    }
+                                    catch
+                                    {
+                                    }
                                     string queryToToken1 = "select linktoken from a200abdmlinktoken where abhaaddress=@abhaaddress  order by id desc";
                                     string gettokendetails = "";
                                     cmd = new SqlCommand(queryToToken1, callbackconsset);

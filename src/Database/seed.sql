@@ -220,3 +220,53 @@ SET IDENTITY_INSERT [medicinemaster] OFF;
 
 -- IPD wards/beds (tblipddetailsforbad.roomno joins tblroomename.id).
 INSERT INTO [tblroomename] ([id], [roomno]) VALUES (1, 'General Ward - Bed 1'), (2, 'General Ward - Bed 2');
+
+-- UploadController
+-- The ABDM upload queue: one OPD visit (rep_detailid 9101) with a record of each OPD type waiting, and one IPD
+-- visit (9102) with its discharge summary waiting. patientautoid = the visit's [20newrecord5], patientmasterid =
+-- rep_detailid, statustype 0 = not uploaded yet; patientautoidcomnile is the care-context reference base.
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [20newrecord5], [Patientname], [fax], [Sex], [checkdate], [phno], [address], [remark], [FinancialYear]) VALUES
+ (9101, '9101', 'Meena Joshi', 'Mrs.', 'Female', '1985-03-12', '9822000001', 'Kothrud, Pune', 'W/o Suresh Joshi', '7'),
+ (9102, '9102', 'Arun Patil', 'Mr.', 'Male', '1970-08-20', '9822000002', 'Aundh, Pune', 'S/o Ramesh Patil', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [20newrecord5], [20newrecord1], [abhaaddress], [abhanumber], [Currentdate], [Time], [FinancialYear], [goudno], [opdnoipdno], [remark], [Status], [Statusdepartment]) VALUES
+ (9101, 9101, 'UP9101', 'Dr. Asha Rao', 'meena.joshi@sbx', '91-5555-6666-7777', '2026-01-10', '10:30 AM', '7', 9101, 501, 'OPD', 2, 'ALL'),
+ (9102, 9102, 'UP9102', 'Dr. Vikram Singh', 'arun.patil@sbx', '91-4444-3333-2222', '2026-01-05', '09:00 AM', '7', 9102, 601, 'IPD', 2, 'ALL');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+SET IDENTITY_INSERT [tblopdbilling] ON;
+INSERT INTO [tblopdbilling] ([id], [patienthid], [Departmentbillno], [currentdate], [androidstatus4], [Discount], [totalbalance], [Activesession], [Statusdepartment]) VALUES
+ (9101, 9101, 701, '2026-01-10', 1180, 0, 0, '7', 'ALL');
+SET IDENTITY_INSERT [tblopdbilling] OFF;
+-- The vaccine given at the visit (billed as type 'SV'): Subcategory = vaccine, chargname = maker, types = lot, status2n = dose.
+INSERT INTO [tblchargmaster] ([id], [Categoryname], [Subcategory], [chargname], [chargamount], [status], [Status1], [status5], [Status6], [Statusfi1], [zipsastatus], [Statusdepartment], [secondstatus], [types]) VALUES
+ (91, 'Vaccination', 'Hepatitis B vaccine', 'Serum Institute of India', '250', '0', '5', 'HBV01', '1', '1', 'N', 'ALL', '', 'LOT-HB-2026');
+INSERT INTO [tblopdbillingdetails] ([opdmasteid], [patienthid], [testid], [type], [status1n], [status2n], [currentdate], [Activesession]) VALUES
+ (9101, 9101, 91, 'SV', 1, '1', '2026-01-10', '7');
+-- What the doctor wrote: complaint, vitals, body measurement, one medicine, one test with its result, the follow-up.
+INSERT INTO [tblreceptiondetails] ([Recptid], [Symptomsid], [doctorid], [FinancialYear]) VALUES (9101, 1, 'D1', '7');
+INSERT INTO [tblreceptioncheckupdetails] ([Recptid], [Checkupid], [Result], [FinancialYear]) VALUES (9101, 1, '72', '7'), (9101, 4, '58', '7');
+INSERT INTO [tblreceptionmedicineopddetails] ([Recptid], [medicineid], [Disageid], [wayofuse], [a20newrecord5], [field3], [FinancialYear]) VALUES
+ (9101, 1, 2, 1, 'For fever', 'Oral', '7');
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [FinancialYear]) VALUES (9101, 'D1', 1, '7'), (9102, 'D2', 2, '7');
+INSERT INTO [tblopdtable] ([Patientid], [Patientname], [Finaldate], [Status5], [Status6], [FinancialYear]) VALUES
+ (9101, 'Meena Joshi', '2026-01-10', '2026-01-17 10:30 AM', '2026-01-17 11:00 AM', '7');
+SET IDENTITY_INSERT [tblreceptiontestopddetails] ON;
+INSERT INTO [tblreceptiontestopddetails] ([rectestopdsid], [Recptid], [testid], [teststatus], [status], [Date], [Time], [status5], [FinancialYear]) VALUES
+ (9101, 9101, 1, '4', '0', '2026-01-10', '10:45 AM', '', '7');
+SET IDENTITY_INSERT [tblreceptiontestopddetails] OFF;
+INSERT INTO [tblpathologyprocess] ([receiptmasterid], [patientid], [testid], [featureid], [actualvalues], [dated], [timedd], [testtype], [valuestatus]) VALUES
+ (9101, 9101, 1, '2', '13.2', '2026-01-10', '11:30 AM', '', '');
+INSERT INTO [aaatbllabidforpathlab] ([patinethid], [Status2]) VALUES (9101, 1);
+SET IDENTITY_INSERT [19abdmpriscriptiondetailsdfi] ON;
+INSERT INTO [19abdmpriscriptiondetailsdfi] ([id], [prescriptiontype], [abhanumber], [addressnew], [patientautoid], [patientmasterid], [statustype], [count11], [patientautoidcomnile], [secondid]) VALUES
+ (9101, 'Prescription', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-2', '2'),
+ (9102, 'OPConsultation', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-3', '3'),
+ (9103, 'WellnessRecord', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-4', '4'),
+ (9104, 'DiagnosticReport', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-5', '5'),
+ (9105, 'ImmunizationRecord', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-6', '6'),
+ (9106, 'HealthDocumentRecord', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-7', '7'),
+ (9107, 'Invoice', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-9', '9'),
+ (9108, 'DischargeSummary', '91-4444-3333-2222', 'arun.patil@sbx', 'UP9102', 9102, 0, 0, 'UP9102-8', '8');
+SET IDENTITY_INSERT [19abdmpriscriptiondetailsdfi] OFF;
