@@ -1,4 +1,3 @@
-using WebApplication1.ClassConstant;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using System;
@@ -9,7 +8,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using Microsoft.Extensions.Configuration;
 using WebApplication1.Models;
-using Global = WebApplication1.ClassConstant.Global;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;

@@ -3,21 +3,13 @@ using WebApplication1.Models;
 using Microsoft.Extensions.Configuration;
 using System.Net;
 using System.Data;
-using WebApplication1.Utility;
 using Microsoft.Data.SqlClient;
-using WebApplication1.Pages;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System;
-using static WebApplication1.Controllers.FHIRController;
-using WebApplication1.DataBase.Interfacs;
-using WebApplication1.DataBase.Models;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using WebApplication1.HostedService.Consumer;
-using static WebApplication1.Controllers.ABHAPHMDEMOrefernce;
-using static WebApplication1.Models.Patientportalrequest;
 
 namespace WebApplication1.Controllers
 {

@@ -1,0 +1,106 @@
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace WebApplication1.Controllers
+{
+    /// <summary>
+    /// The gateway session, the encryption of the values sent to the network, the login OTP request of
+    /// the ABHA-address search and the enrolment by Aadhaar OTP, which the other pieces call
+    /// (as ReceptionController's GetAccessAsync, Valnelor and Belderen do).
+    /// </summary>
+    public partial class ABHADetailsController : Controller
+    {
+        /// <summary>Opens a gateway session; returns the reply (accessToken, expiresIn), or "" / "Error: ..." when it fails.</summary>
+        private async Task<string> GetAccessAsync()
+        {
+            try
+            {
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid);
+                client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+                client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
+                string body = JsonConvert.SerializeObject(new { clientId = "YOUR_CLIENT_ID", clientSecret = "YOUR_CLIENT_SECRET", grantType = Global.grantTypework });
+                var response = await client.PostAsync(Global.SMSapiworkglobal, new StringContent(body, Encoding.UTF8, "application/json"));
+                return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : "";
+            }
+            catch (Exception ex)
+            {
+                return "Error: " + ex.Message;
+            }
+        }
+
+        /// <summary>RSA-OAEP (SHA-1) encryption of str with the network's public key secondstr (base64 SubjectPublicKeyInfo); base64 result.</summary>
+        private static string Valnelor(string str, string secondstr)
+        {
+            using var rsa = RSA.Create();
+            rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(secondstr), out _);
+            return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(str), RSAEncryptionPadding.OaepSHA1));
+        }
+
+        /// <summary>
+        /// Requests the login OTP for an ABHA address found by the search: through its ABHA number when it has one
+        /// (globalabhaaddressyesornot "No"), else as a PHR address login ("Yes"); otpType "Mobile OTP" or Aadhaar OTP.
+        /// Keeps the txnId and leaves the message (or the raw reply) in finalresultofabdmworkinkdkd.
+        /// </summary>
+        private void verifySendabhaREQUESTOTP(string abhaNumber, string abhaAddress, string otpType)
+        {
+            bool mobile = otpType == "Mobile OTP";
+            Global.globalabhaaddressyesornot = abhaNumber != "" ? "No" : "Yes";
+            string reply = Task.Run(() => abhaNumber != ""
+                ? (mobile ? SendHttpRequestAsyncverifySendabhaREQUESTOTP(abhaNumber, "encryptiondsedd") : SendHttpRequestAsyncverifySendAADHARCARDREQUESTOTP1abha(abhaNumber, "encryptiondsedd"))
+                : (mobile ? SendHttpRequestAsyncverifySendabhaREQUESTOTPaddressfirst(abhaAddress, "encryptiondsedd") : SendHttpRequestAsyncverifySendAADHARCARDREQUESTOTP1addresssecondde(abhaAddress, "encryptiondsedd"))).Result;
+            finalresultofabdmworkinkdkd = reply;
+            if (reply.Contains("txnId"))
+            {
+                JObject json = JObject.Parse(reply);
+                Global.oldtxtidSessionmastername = json["txnId"].ToString();
+                finalresultofabdmworkinkdkd = json["message"]?.ToString() ?? "";
+            }
+        }
+
+        /// <summary>Enrols by Aadhaar OTP (the txnId of the Aadhaar OTP request); returns the reply, or its status code / "Error: ...".</summary>
+        private async Task<string> Belderensecond(string aadhaarno, string encryptiondsedd)
+        {
+            try
+            {
+                if (Global.Sessionmastername == "")
+                {
+                    return "";
+                }
+                var body = new
+                {
+                    authData = new
+                    {
+                        authMethods = new[] { "otp" },
+                        otp = new
+                        {
+                            timeStamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
+                            txnId = Global.oldtxtidSessionmastername,
+                            otpValue = Valnelor(aadhaarno, Global.publicipaddress),
+                            mobile = "9000000000"
+                        }
+                    },
+                    consent = new { code = "abha-enrollment", version = "1.4" }
+                };
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid);
+                client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
+                client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Global.Sessionmastername);
+                var response = await client.PostAsync(Global.enrolbyaadhaarapiworkglobal, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"));
+                return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : response.StatusCode.ToString();
+            }
+            catch (Exception ex)
+            {
+                return "Error: " + ex.Message;
+            }
+        }
+    }
+}
