@@ -568,6 +568,8 @@ namespace WebApplication1.Controllers
                         Global.finalrecordvaluetakeintextbox = responsedata.ToString();
                         Global.checkstatusbothtop2ornot = "4";
                         var Messageremionaldata = JObject.Parse(responsedata);
+                        Global.abhanumberpresentornot = (bool?)Messageremionaldata["isNew"] == true ? "New" : "Old";
+                        Global.abdmcheckmobilenumber = (string)Messageremionaldata["ABHAProfile"]?["mobile"] ?? "";
                         var Messagetwo = JObject.Parse(responsedata);
                         try
                         {
