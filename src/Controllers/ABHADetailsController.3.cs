@@ -409,11 +409,11 @@ namespace WebApplication1.Controllers
                     string aadharcardrequ = Valnelor(aadhaargivenno, publicip);
 
                     Dictionary<string, string> dictResp = new Dictionary<string, string>();
-                    string url = Global.Verifyloginrequestotpworkglobal;
+                    string url = Global.requestotpapiworkglobal;
 
                     using (var client = new HttpClient())
                     {
-                        String json = JsonConvert.SerializeObject(new { scope = new List<string> { "abha-login", "aadhaar-verify" }, loginHint = "aadhaar", loginId = aadharcardrequ.ToString(), otpSystem = "aadhaar" });
+                        String json = JsonConvert.SerializeObject(new { scope = new List<string> { "abha-enrol" }, loginHint = "aadhaar", loginId = aadharcardrequ.ToString(), otpSystem = "aadhaar" });
 
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
