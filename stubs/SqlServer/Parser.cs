@@ -16,7 +16,7 @@ sealed record Tok(TT T, string S, int Pos)
 
 // ---- expressions ----
 abstract class Expr { }
-sealed class ELit : Expr { public object Value; public string Text; }          // string, long, decimal literal text, null
+sealed class ELit : Expr { public object Value; public string Text; public bool Number; }   // string, long, number text (Number), null
 sealed class EParam : Expr { public string Name; }
 sealed class EVar : Expr { public string Name; }
 sealed class ECol : Expr { public string Qual; public string Name; }
@@ -673,7 +673,7 @@ sealed class Parser
         {
             case TT.Num:
                 _i++;
-                if (t.S.Contains('.') || t.S.Contains('e') || t.S.Contains('E')) return new ELit { Value = t.S, Text = t.S };
+                if (t.S.Contains('.') || t.S.Contains('e') || t.S.Contains('E')) return new ELit { Value = t.S, Text = t.S, Number = true };
                 return new ELit { Value = long.Parse(t.S, CultureInfo.InvariantCulture), Text = t.S };
             case TT.Hex: _i++; return new ELit { Value = Convert.FromHexString(t.S.Length % 2 == 1 ? "0" + t.S : t.S), Text = t.S };
             case TT.Str: _i++; return new ELit { Value = t.S, Text = t.S };

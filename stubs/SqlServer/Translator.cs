@@ -486,7 +486,7 @@ sealed class Translator
             case null: return new X("NULL", SqlType.Unknown);
             case long n: return new X(n.ToString(), n > int.MaxValue || n < int.MinValue ? SqlType.BigInt : SqlType.Int);
             case byte[] b: return new X("X'" + Convert.ToHexString(b) + "'", SqlType.VarBinaryMax);
-            case string s when l.Text != s || !(char.IsDigit(s.FirstOrDefault()) || s.StartsWith('.')):
+            case string s when !l.Number:
                 return new X(Lit(s), new SqlType(Kind.NVarChar, Math.Max(1, s.Length)));
             case string num:
                 if (num.Contains('e') || num.Contains('E')) return new X(num, SqlType.Float);
