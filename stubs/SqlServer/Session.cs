@@ -41,7 +41,15 @@ sealed class Session : IDisposable
         try { _db.Dispose(); } catch { }
     }
 
+    string _declared = "", _statement = "";
+
     public SqlType ParamType(string name) => _params.TryGetValue(name, out var p) ? p.Type : null;
+
+    /// <summary>The error SQL Server gives for a parameter that has no value.</summary>
+    public SqlError MissingParam(string name) =>
+        System.Text.RegularExpressions.Regex.IsMatch(_declared, "(^|[^@\\w])" + System.Text.RegularExpressions.Regex.Escape(name) + "(?![\\w@$#])", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+            ? new SqlError(8178, $"The parameterized query '({_declared}){_statement}' expects the parameter '{name}', which was not supplied.")
+            : new SqlError(137, $"Must declare the scalar variable \"{name}\".");
 
     // ---------------- the connection ----------------
     public void Serve(TcpClient client)
@@ -71,6 +79,7 @@ sealed class Session : IDisposable
                         var r = new TdsReader(msg.Data);
                         r.SkipAllHeaders();
                         _params = new(StringComparer.OrdinalIgnoreCase);
+                        _declared = "";
                         RunBatch(Encoding.Unicode.GetString(msg.Data, r.Pos, msg.Data.Length - r.Pos), w, false);
                         w.FinishBatch();
                         break;
@@ -154,16 +163,16 @@ sealed class Session : IDisposable
             if (nameLen == 0xFFFF) { procId = r.U16(); proc = procId == 10 ? "sp_executesql" : "#" + procId; }
             else proc = r.Ucs2(nameLen);
             r.U16();   // option flags
-            var args = new List<(string Name, object Value, SqlType Type)>();
+            var args = new List<(string Name, object Value, SqlType Type, bool Default)>();
             SqlError bad = null;
             try
             {
                 while (r.More && r.Peek != 0x80 && r.Peek != 0xFF && r.Peek != 0xFE)
                 {
                     string name = r.BVarChar();
-                    r.U8();   // status flags
+                    byte flags = r.U8();
                     var (v, t) = r.ParamValue();
-                    args.Add((name, v, t));
+                    args.Add((name, v, t, (flags & 0x02) != 0));
                 }
             }
             catch (SqlError e) { bad = e; r.Pos = d.Length; }
@@ -173,7 +182,10 @@ sealed class Session : IDisposable
             else if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 _params = new(StringComparer.OrdinalIgnoreCase);
-                for (int i = 2; i < args.Count; i++) _params[args[i].Name] = (args[i].Value, args[i].Type);
+                for (int i = 2; i < args.Count; i++)
+                    if (!args[i].Default) _params[args[i].Name] = (args[i].Value, args[i].Type);
+                _declared = args.Count > 1 ? args[1].Value as string ?? "" : "";
+                _statement = args.Count > 0 ? args[0].Value as string ?? "" : "";
                 if (args.Count > 0 && args[0].Value is string sql) RunBatch(sql, w, true);
             }
             else if (proc.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) ResetConnection(w);

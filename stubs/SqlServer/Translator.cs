@@ -500,7 +500,7 @@ sealed class Translator
 
     X Param(string name)
     {
-        var t = _s.ParamType(name) ?? throw new SqlError(137, $"Must declare the scalar variable \"{name}\".");
+        var t = _s.ParamType(name) ?? throw _s.MissingParam(name);
         if (!_plan.Params.TryGetValue(name, out var sn)) { sn = "@p" + _plan.Params.Count; _plan.Params[name] = sn; }
         return new X(sn, t);
     }
@@ -660,6 +660,7 @@ sealed class Translator
             case "SYSUTCDATETIME": return new X("tsql_now(1)", SqlType.DateTime2);
             case "FORMAT":
                 Need(2, 3);
+                if (a[0].T.IsText) throw new SqlError(8116, "Argument data type nvarchar is invalid for argument 1 of format function.");
                 return new X($"tsql_format({a[0].S}, {a[1].S}, '{a[0].T.Code}'{(a.Count > 2 ? ", " + a[2].S : "")})", SqlType.NVarChar);
             case "CONCAT":
                 if (a.Count < 2) throw new SqlError(189, "The concat function requires 2 to 254 arguments.");
