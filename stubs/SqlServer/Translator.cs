@@ -49,7 +49,7 @@ sealed class Scope
 {
     public Scope Parent;
     public List<Src> Srcs = new();
-    public List<(string Name, SqlType Type)> Aliases;   // select-list names, for ORDER BY
+    public List<(string Name, SqlType Type, string Sql)> Aliases;   // select-list names and what ORDER BY writes for them
 }
 
 sealed class Translator
@@ -337,7 +337,7 @@ sealed class Translator
         }
         if (s.OrderBy.Count > 0)
         {
-            sc.Aliases = names.Select((n, k) => (n, types[k])).ToList();
+            sc.Aliases = names.Select((n, k) => (n, types[k], s.Items[k].Alias != null ? Q(s.Items[k].Alias) : items[k])).ToList();
             sb.Append(" ORDER BY " + string.Join(", ", s.OrderBy.Select(o => OrderItem(o, sc))));
         }
         if (s.Top != null)
@@ -356,13 +356,12 @@ sealed class Translator
     string OrderItem(OrderItem o, Scope sc)
     {
         X x;
-        if (o.E is ECol c && c.Qual == null && sc.Aliases.Any(a => Eq(a.Name, c.Name)) && !IsColumnOf(c, sc)) x = new X(Q(c.Name), SqlType.Unknown);
+        var item = o.E is ECol { Qual: null } c ? sc.Aliases.FirstOrDefault(a => Eq(a.Name, c.Name)) : default;
+        if (item.Name != null) x = new X(item.Sql, item.Type);
         else if (o.E is ELit { Value: long n } && n >= 1 && n <= sc.Aliases.Count) x = new X(n.ToString(), SqlType.Unknown);
         else x = E(o.E, sc);
         return x.S + (o.Desc ? " DESC" : "");
     }
-
-    static bool IsColumnOf(ECol c, Scope sc) => sc.Srcs.Any(s => s.Cols.Any(k => Eq(k.Name, c.Name)));
 
     (List<string> items, List<string> names, List<SqlType> types) Items(List<SelItem> list, Scope sc)
     {
@@ -527,16 +526,16 @@ sealed class Translator
                 var col = src.Cols.FirstOrDefault(k => Eq(k.Name, c.Name)) ?? throw new SqlError(207, $"Invalid column name '{c.Name}'.");
                 return new X((src.Emit != null ? Q(src.Emit) + "." : "") + Q(col.Name), col.Type, true);
             }
-            foreach (var src in s.Srcs)
-            {
-                if (Eq(src.Alias, "DELETED")) continue;
-                var col = src.Cols.FirstOrDefault(k => Eq(k.Name, c.Name));
-                if (col != null) return new X((src.Emit != null ? Q(src.Emit) + "." : "") + Q(col.Name), col.Type, true);
-            }
+            var found = s.Srcs.Where(src => !Eq(src.Alias, "DELETED"))
+                             .Select(src => (src, col: src.Cols.FirstOrDefault(k => Eq(k.Name, c.Name))))
+                             .Where(p => p.col != null).ToList();
+            if (found.Count > 1) throw new SqlError(209, $"Ambiguous column name '{c.Name}'.");
+            if (found.Count == 1)
+                return new X((found[0].src.Emit != null ? Q(found[0].src.Emit) + "." : "") + Q(found[0].col.Name), found[0].col.Type, true);
             if (s.Aliases != null)
             {
                 var a = s.Aliases.FirstOrDefault(x => Eq(x.Name, c.Name));
-                if (a.Name != null) return new X(Q(a.Name), a.Type);
+                if (a.Name != null) return new X(a.Sql, a.Type);
             }
         }
         if (c.Qual != null) throw new SqlError(4104, $"The multi-part identifier \"{c.Qual}.{c.Name}\" could not be bound.");
