@@ -3,6 +3,7 @@
 using System.Globalization;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace SqlServerStandIn;
@@ -47,7 +48,7 @@ sealed class Session : IDisposable
 
     /// <summary>The error SQL Server gives for a parameter that has no value.</summary>
     public SqlError MissingParam(string name) =>
-        System.Text.RegularExpressions.Regex.IsMatch(_declared, "(^|[^@\\w])" + System.Text.RegularExpressions.Regex.Escape(name) + "(?![\\w@$#])", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+        Regex.IsMatch(_declared, "(^|[^@\\w])" + Regex.Escape(name) + "(?![\\w@$#])", RegexOptions.IgnoreCase)
             ? new SqlError(8178, $"The parameterized query '({_declared}){_statement}' expects the parameter '{name}', which was not supplied.")
             : new SqlError(137, $"Must declare the scalar variable \"{name}\".");
 
@@ -305,7 +306,7 @@ sealed class Session : IDisposable
         foreach (var st in stmts)
         {
             try { Run(st, w, done); }
-            catch (Exception e) when (e is SqlError or SqliteException or InvalidOperationException or FormatException or OverflowException)
+            catch (Exception e) when (e is not IOException)
             {
                 var (num, msg) = Map(e);
                 w.Error(num, msg);
