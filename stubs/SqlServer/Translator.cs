@@ -586,6 +586,9 @@ sealed class Translator
                 if (r.T.IsDate && l.T.IsNumber) return new X($"tsql_dateadd('day', {l.S}, {r.S})", r.T);
                 if ((l.T.IsText && r.T.IsNumber) || (r.T.IsText && l.T.IsNumber)) return new X($"({l.S} + {r.S})", l.T.IsNumber ? l.T : r.T);
                 return new X($"tsql_add({l.S}, {r.S})", l.T.IsText || r.T.IsText ? SqlType.NVarChar : SqlType.Wider(l.T, r.T));
+            case "-" or "*" or "/" or "%" when l.T.IsText && r.T.IsText:
+                string name = b.Op switch { "-" => "subtract", "*" => "multiply", "/" => "divide", _ => "modulo" };
+                throw new SqlError(8117, $"Operand data type nvarchar is invalid for {name} operator.");
             case "-":
                 if (l.T.IsDate && r.T.IsNumber) return new X($"tsql_dateadd('day', -({r.S}), {l.S})", l.T);
                 return new X($"({l.S} - {r.S})", SqlType.Wider(l.T, r.T));
