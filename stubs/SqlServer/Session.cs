@@ -383,8 +383,7 @@ sealed class Session : IDisposable
 
     void RunPlan(Plan plan, TokenWriter w, byte done)
     {
-        plan.Effect?.Invoke();
-        if (plan.Sql.Count == 0) { w.Done(done, TokenWriter.DoneMore, 0, 0); return; }
+        if (plan.Sql.Count == 0) { plan.Effect?.Invoke(); w.Done(done, TokenWriter.DoneMore, 0, 0); return; }
         long count;
         if (plan.Query)
         {
@@ -405,6 +404,7 @@ sealed class Session : IDisposable
             }
             count = n;
         }
+        plan.Effect?.Invoke();
         if (plan.InsertTable?.Identity != null && count > 0)
         {
             using var cmd = _db.CreateCommand();

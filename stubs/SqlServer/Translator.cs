@@ -127,6 +127,7 @@ sealed class Translator
         var t = new Table { Name = ct.Name };
         var defs = new List<string>();
         bool hasIdentity = ct.Cols.Any(c => c.Identity);
+        bool onePk = ct.Pk.Count == 0 && ct.Cols.Count(x => x.Pk) == 1;
         foreach (var c in ct.Cols)
         {
             t.Cols.Add(new Column { Name = c.Name, Type = c.Type, Identity = c.Identity, Default = c.Default, NotNull = c.NotNull });
@@ -142,11 +143,12 @@ sealed class Translator
             };
             var sb = new StringBuilder($"{Q(c.Name)} {decl}");
             if (c.NotNull) sb.Append(" NOT NULL");
-            if ((c.Pk && !hasIdentity && ct.Cols.Count(x => x.Pk) == 1) || c.Unique || (c.Pk && hasIdentity)) sb.Append(c.Pk && !hasIdentity ? " PRIMARY KEY" : " UNIQUE");
+            if (c.Pk && onePk) sb.Append(hasIdentity ? " UNIQUE" : " PRIMARY KEY");
+            else if (c.Unique) sb.Append(" UNIQUE");
             defs.Add(sb.ToString());
         }
         var pk = ct.Pk.Count > 0 ? ct.Pk : ct.Cols.Count(x => x.Pk) > 1 ? ct.Cols.Where(x => x.Pk).Select(x => x.Name).ToList() : null;
-        if (pk != null && !hasIdentity) defs.Add("PRIMARY KEY (" + string.Join(", ", pk.Select(Q)) + ")");
+        if (pk != null) defs.Add((hasIdentity ? "UNIQUE (" : "PRIMARY KEY (") + string.Join(", ", pk.Select(Q)) + ")");
         _plan.Sql.Add($"CREATE TABLE {Q(ct.Name)} (\n  " + string.Join(",\n  ", defs) + "\n)");
         var idc = ct.Cols.FirstOrDefault(c => c.Identity);
         if (idc != null && idc.Seed != 1) _plan.Sql.Add($"INSERT INTO sqlite_sequence (name, seq) VALUES ({Lit(ct.Name)}, {idc.Seed - 1})");
