@@ -25,6 +25,7 @@ sealed class Session : IDisposable
     public int TranCount;
     public readonly int Spid = Interlocked.Increment(ref _nextSpid);
     byte[] _tranId;
+    string _declared = "", _statement = "";   // sp_executesql's parameter list and statement, for messages
 
     public Session(Catalog cat, string databaseFile)
     {
@@ -41,8 +42,6 @@ sealed class Session : IDisposable
     {
         try { _db.Dispose(); } catch { }
     }
-
-    string _declared = "", _statement = "";
 
     public SqlType ParamType(string name) => _params.TryGetValue(name, out var p) ? p.Type : null;
 
