@@ -676,7 +676,7 @@ sealed class Parser
                 if (t.S.Contains('.') || t.S.Contains('e') || t.S.Contains('E')) return new ELit { Value = t.S, Text = t.S, Number = true };
                 return new ELit { Value = long.Parse(t.S, CultureInfo.InvariantCulture), Text = t.S };
             case TT.Hex: _i++; return new ELit { Value = Convert.FromHexString(t.S.Length % 2 == 1 ? "0" + t.S : t.S), Text = t.S };
-            case TT.Str: _i++; return new ELit { Value = t.S, Text = "N'" + t.S + "'" };
+            case TT.Str: _i++; return new ELit { Value = t.S, Text = t.S };
             case TT.Param: _i++; return new EParam { Name = t.S };
             case TT.Var: _i++; return new EVar { Name = t.S.ToUpperInvariant() };
             case TT.Op when t.S == "(":
