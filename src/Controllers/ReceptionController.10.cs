@@ -162,7 +162,7 @@ namespace WebApplication1.Controllers
                                 otp = new
                                 {
                                     txnId = Global.oldtxtidSessionmastername,
-                                    otpvalue = encryptedData12.ToString()
+                                    otpValue = encryptedData12.ToString()
                                 }
                             }
 
@@ -395,7 +395,7 @@ namespace WebApplication1.Controllers
                                 otp = new
                                 {
                                     txnId = Global.oldtxtidSessionmastername,
-                                    otpvalue = encryptedData12.ToString()
+                                    otpValue = encryptedData12.ToString()
                                 }
                             }
 

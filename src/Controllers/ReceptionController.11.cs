@@ -508,6 +508,8 @@ namespace WebApplication1.Controllers
 
 
                     response = jsonResponse["message"].ToString();
+                    Global.oldtxtidSessionmastername = txnId;
+                    Global.finalrecordvaluetakeintextbox = response_VFY_ABDMOTP_RESPONSE;
 
                 }
 
@@ -825,6 +827,7 @@ namespace WebApplication1.Controllers
 
 
 
+        [HttpPost]
         public IActionResult SendAadharOTP(string name, string email)
         {
             string aadhaarNo1 = name;

@@ -43,7 +43,7 @@ namespace WebApplication1.Controllers
 
                     using (HttpClient client = new HttpClient())
                     {
-                        StringContent content = new StringContent("{\n    \"authData\": {\n        \"authMethods\": [\n            \"otp\"\n        ],\n        \"otp\": {\n            \"timeStamp\": \"" + System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\",\n    \"txnId\": \"" + Global.oldtxtidSessionmastername.ToString() + " \",\n            \"otpValue\": \"" + encryptedResult + "\",\n            \"mobile\": \"9000000000\"\n        }\n    },\n    \"consent\": {\n        \"code\": \"abha-enrollment\",\n        \"version\": \"1.4\"\n    }\n}", null,"application/json");
+                        StringContent content = new StringContent("{\n    \"authData\": {\n        \"authMethods\": [\n            \"otp\"\n        ],\n        \"otp\": {\n            \"timeStamp\": \"" + System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\",\n    \"txnId\": \"" + Global.oldtxtidSessionmastername.ToString() + "\",\n            \"otpValue\": \"" + encryptedResult + "\",\n            \"mobile\": \"9000000000\"\n        }\n    },\n    \"consent\": {\n        \"code\": \"abha-enrollment\",\n        \"version\": \"1.4\"\n    }\n}", null,"application/json");
 
 
 

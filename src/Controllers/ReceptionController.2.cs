@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
 using WebApplication1.Models;
-using WebApplication1.Common;
 using System.Data;
 using System;
 using Microsoft.Extensions.Configuration;
@@ -55,7 +54,7 @@ namespace WebApplication1.Controllers
                     }
                     else
                     {
-                        uhidnonew = model.ComUhidno.ToString();
+                        uhidnonew = model.ComUhidno.ToString().Split('-').Last();
                     }
                 }
             }
@@ -180,7 +179,7 @@ namespace WebApplication1.Controllers
                 }
                 else
                 {
-                    uhidnonew = model.ComUhidno.ToString();
+                    uhidnonew = model.ComUhidno.ToString().Split('-').Last();
                 }
 
             }

@@ -12,7 +12,6 @@ using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WebApplication1.Common;
 using WebApplication1.Models;
 
 namespace WebApplication1.Controllers
@@ -392,7 +391,7 @@ namespace WebApplication1.Controllers
                 }
                 else
                 {
-                    UHID = model.ComUhidno.ToString();
+                    UHID = model.ComUhidno.ToString().Split('-').Last();
                 }
             }
             catch

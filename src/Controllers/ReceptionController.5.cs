@@ -1053,6 +1053,7 @@ namespace WebApplication1.Controllers
 
                     if (PatientName != "")
                     {
+                        try { dobyeartinsert = String.Format("{0:yyyy}", DateTime.Parse(dateofbirtsfinal)).ToString(); } catch { dobyeartinsert = currentyear; }
                         string uhidautoid = "0";
 
                         try
@@ -1118,7 +1119,7 @@ namespace WebApplication1.Controllers
                                     ddlfirstnamehhh1 = " ";
                                 }
                             }
-                            PatientName = ddlfirstnamehhh.Trim() + ddlfirstnamehhh1 + ddlfirstnamehhh2.Trim();
+                            PatientName = string.Join(" ", new[] { ddlfirstnamehhh.Trim(), ddlfirstnamehhh1.Trim(), ddlfirstnamehhh2.Trim() }.Where(s => s != ""));
 
                         }
 

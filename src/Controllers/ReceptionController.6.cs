@@ -52,7 +52,7 @@ namespace WebApplication1.Controllers
                         using (HttpClient client = new HttpClient())
                         {
                             string currentTime = DateTime.UtcNow.ToString("o");
-                            string data = Newtonsoft.Json.JsonConvert.SerializeObject(new { requestId = Guid.NewGuid().ToString(), timestamp = currentTime, notification = new { phoneNo = mobilenumer, hip = new { name = Global.xsmdidhiuname, id = Global.xhiUmasteid } } });
+                            string data = Newtonsoft.Json.JsonConvert.SerializeObject(new { requestId = Guid.NewGuid().ToString(), timestamp = currentTime, notification = new { phoneNo = mobilenumer, hip = new { name = Global.xsmdidhiuname, id = Global.xhipmasteid } } });
 
                             client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                             client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
@@ -345,7 +345,7 @@ namespace WebApplication1.Controllers
                     {
                         middle = " ";
                     }
-                    fullna = namejk.Trim() + middle + last.Trim();
+                    fullna = string.Join(" ", new[] { namejk.Trim(), middle.Trim(), last.Trim() }.Where(s => s != ""));
 
                 }
                 string cleaddress = "";
@@ -480,6 +480,7 @@ namespace WebApplication1.Controllers
                     if (!string.IsNullOrEmpty(customers[i].Patietnautoid.ToString()))
                     {
                         ccatpidds = customers[i].Patietnautoid.ToString();
+                        Global.finalabdpatientmasterid = Uhidprefixe + customers[i].Uhidautoid + ccatpidds;
                     }
                     string currentookkfinal = "N";
                     try
@@ -888,11 +889,11 @@ namespace WebApplication1.Controllers
                             gender = "F";
                         }
                         //abdm
-                        if (cleccardadreaa == "" || adharcardnumber == "")
+                        if (j == 0 && (cleccardadreaa == "" || adharcardnumber == ""))
                         {
                             SendHttpRequestsmsrecord(cleaphone);
                         }
-                        else if(Global.thischangestatusforadbmsendornot == "1")
+                        else if(j == 0 && Global.thischangestatusforadbmsendornot == "1")
                         {
                             try
                             {

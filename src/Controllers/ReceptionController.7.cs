@@ -244,7 +244,7 @@ namespace WebApplication1.Controllers
                             tcs = " ";
                         }
                     }
-                    name1 = name.Trim() + tcs + tss.Trim();
+                    name1 = string.Join(" ", new[] { name.Trim(), tcs.Trim(), tss.Trim() }.Where(s => s != ""));
                 }
                 string address = "";
                 if (!string.IsNullOrEmpty(customers[ik].ComAddress))
@@ -1016,6 +1016,7 @@ namespace WebApplication1.Controllers
                             cmd.ExecuteNonQuery();
                         }
                         catch { }
+                        if (i == 0 || type12345 == "C")
                         try
                         {
                             Global.finalabdpatientmasterid = uhidprefixr + repid + up;
@@ -1068,13 +1069,13 @@ namespace WebApplication1.Controllers
                             gender12 = "F";
                         }
 
-                        if (adharnp == "" || comAdharcardno == "")
+                        if (i == 0 && (adharnp == "" || comAdharcardno == ""))
                         {
                             SendHttpRequestsmsrecord(phoneno);
                         }
                         else
                         {
-                            if (Global.thischangestatusforadbmsendornot == "1")
+                            if (i == 0 && Global.thischangestatusforadbmsendornot == "1")
                             {
                                 try
                                 {

@@ -297,9 +297,9 @@ namespace WebApplication1.Controllers
                         {
                             abhaNumber = abhanumber11,
                             abhaAddress = abhaaddress.ToString(),
-                            namepatient = patientname,
-                            genderofpatient = gender.ToString(),
-                            yearsofpatient = yeaderofdate,
+                            name = patientname,
+                            gender = gender.ToString(),
+                            yearOfBirth = yeaderofdate,
                         });
                         // These headers go on a new client per call, so they are not shared across
                         // requests. REQUEST-ID is a fresh GUID each time, and TIMESTAMP is UTC
@@ -460,9 +460,7 @@ namespace WebApplication1.Controllers
         [ValidateAntiForgeryToken]
         public IActionResult SaveOPD(Priscription model)
         {
-            // The "~/Home/MainOpd" string is passed as an action name within this controller, not
-            // as a path.
-            return RedirectToAction("~/Home/MainOpd");
+            return RedirectToAction("MainOpd", "Home");
         }
 
 

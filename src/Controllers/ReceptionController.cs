@@ -246,6 +246,7 @@ namespace WebApplication1.Controllers
 
             }
 
+            if (ABDMFullName != "")
             try
             {
 
