@@ -1,4 +1,3 @@
-using WebApplication1.ClassConstant;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using System;
@@ -9,7 +8,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using Microsoft.Extensions.Configuration;
 using WebApplication1.Models;
-using Global = WebApplication1.ClassConstant.Global;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
@@ -67,7 +65,7 @@ namespace WebApplication1.Controllers
                         if (Global.checkstatusbothtop2ornot == "3")
                         {
                             var client1 = new HttpClient();
-                            var request = new HttpRequestMessage(HttpMethod.Get, "https://apis.abdm.gov.in/phr/api/phr/app/v3/phr/web/login/profile/abha/phr-card");
+                            var request = new HttpRequestMessage(HttpMethod.Get, Global.phrcardapiworkglobal);
                             request.Headers.Add("X-token", "Bearer " + Global.XtokenSessionmastername);
                             request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
