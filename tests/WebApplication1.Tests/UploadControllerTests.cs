@@ -5,6 +5,7 @@ using System.Text.Json;
 using Org.BouncyCastle.Crypto.Agreement;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
+using UglyToad.PdfPig;
 using Xunit;
 
 namespace WebApplication1.Tests
@@ -51,7 +52,113 @@ namespace WebApplication1.Tests
             Assert.Equal("440545006", Resource(bundle, "Composition").GetProperty("type").GetProperty("coding")[0].GetProperty("code").GetString());
             Assert.Equal("Mrs. Meena Joshi", Resource(bundle, "Patient").GetProperty("name")[0].GetProperty("text").GetString());
             Assert.Equal("Paracetamol 500 mg", Resource(bundle, "MedicationRequest").GetProperty("medicationCodeableConcept").GetProperty("text").GetString());
-            Assert.StartsWith("%PDF", Pdf(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
+            Assert.Contains("Paracetamol 500 mg", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
+        }
+
+        [Fact]
+        public async Task Upload_of_an_op_consultation_sends_the_complaint_vitals_medicine_and_follow_up()
+        {
+            JsonElement bundle = await Upload(9102, 9101);
+            Assert.Equal("Consultation Report", Resource(bundle, "Composition").GetProperty("title").GetString());
+            Assert.Contains(Resources(bundle, "Condition"), c => c.GetProperty("code").GetProperty("coding")[0].GetProperty("display").GetString() == "Fever");
+            Assert.Contains(Resources(bundle, "Observation"), o => o.GetProperty("valueQuantity").GetProperty("value").GetDecimal() == 58m);
+            Assert.Equal("Paracetamol 500 mg", Resource(bundle, "MedicationRequest").GetProperty("medicationCodeableConcept").GetProperty("coding")[0].GetProperty("display").GetString());
+            Assert.StartsWith("2026-01-17T10:30", Resource(bundle, "Appointment").GetProperty("start").GetString());
+            Assert.Contains("Meena Joshi", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
+            Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9102").Rows[0][0]));
+        }
+
+        [Fact]
+        public async Task Upload_of_a_wellness_record_sends_the_measurements()
+        {
+            JsonElement bundle = await Upload(9103, 9101);
+            Assert.Equal("225337009", Resource(bundle, "Composition").GetProperty("type").GetProperty("coding")[0].GetProperty("code").GetString());
+            var weight = Resources(bundle, "Observation").Single(o => o.GetProperty("code").GetProperty("text").GetString() == "Weight");
+            Assert.Equal(58m, weight.GetProperty("valueQuantity").GetProperty("value").GetDecimal());
+            Assert.Equal("kg", weight.GetProperty("valueQuantity").GetProperty("unit").GetString());
+            Assert.Contains("Meena Joshi", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
+            Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9103").Rows[0][0]));
+        }
+
+        [Fact]
+        public async Task Upload_of_an_immunization_record_sends_the_vaccine_billed_at_the_visit()
+        {
+            JsonElement bundle = await Upload(9105, 9101);
+            var vaccine = Resource(bundle, "Immunization");
+            Assert.Equal("Hepatitis B vaccine", vaccine.GetProperty("vaccineCode").GetProperty("text").GetString());
+            Assert.Equal("LOT-HB-2026", vaccine.GetProperty("lotNumber").GetString());
+            Assert.Equal("Serum Institute of India", vaccine.GetProperty("manufacturer").GetProperty("display").GetString());
+            Assert.Equal(1, vaccine.GetProperty("protocolApplied")[0].GetProperty("doseNumberPositiveInt").GetInt32());
+            Assert.Contains("Hepatitis B vaccine", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
+        }
+
+        [Fact]
+        public async Task Upload_of_a_health_document_sends_the_scanned_pages_as_one_pdf()
+        {
+            byte[] png;
+            using (var bitmap = new SkiaSharp.SKBitmap(40, 30))
+            {
+                bitmap.Erase(SkiaSharp.SKColors.Red);
+                png = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray();
+            }
+            app.Query("insert into tblpatientdocumentuploadforamdb (patientid, patientautoid, Name, ContentType, Data, status, pdfbyte) values ('UP9101', 9101, 'scan.png', 'image/png', @data, '0', @pdfbyte)",
+                ("@data", png), ("@pdfbyte", Convert.ToBase64String(png)));
+
+            JsonElement bundle = await Upload(9106, 9101);
+            Assert.Equal("Mrs. Meena Joshi", Resource(bundle, "Patient").GetProperty("name")[0].GetProperty("text").GetString());
+            using var pdf = PdfDocument.Open(Convert.FromBase64String(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment").GetProperty("data").GetString()));
+            Assert.NotEmpty(pdf.GetPage(1).GetImages());
+        }
+
+        [Fact]
+        public async Task Upload_of_an_invoice_splits_the_bill_into_rate_and_gst()
+        {
+            JsonElement bundle = await Upload(9107, 9101);
+            var invoice = Resource(bundle, "Invoice");
+            Assert.Equal(1180m, invoice.GetProperty("totalGross").GetProperty("value").GetDecimal());
+            var prices = invoice.GetProperty("lineItem")[0].GetProperty("priceComponent").EnumerateArray()
+                .ToDictionary(p => p.GetProperty("code").GetProperty("text").GetString(), p => p.GetProperty("amount").GetProperty("value").GetDecimal());
+            Assert.Equal(1000m, prices["Rate"]);
+            Assert.Equal(90m, prices["CGST"]);
+            Assert.Equal(90m, prices["SGST"]);
+        }
+
+        [Fact]
+        public async Task Upload_of_a_discharge_summary_sends_the_summary_pdf_of_the_admission()
+        {
+            JsonElement bundle = await Upload(9108, 9102);
+            Assert.Equal("373942005", Resource(bundle, "Composition").GetProperty("type").GetProperty("coding")[0].GetProperty("code").GetString());
+            Assert.Equal("Mr. Arun Patil", Resource(bundle, "Patient").GetProperty("name")[0].GetProperty("text").GetString());
+            Assert.Equal("Dr. Vikram Singh", Resource(bundle, "Practitioner").GetProperty("name")[0].GetProperty("text").GetString());
+            string text = PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment"));
+            Assert.Contains("Discharge Summary", text);
+            Assert.Contains("Arun Patil", text);
+            Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9108").Rows[0][0]));
+        }
+
+        [Fact]
+        public async Task Upload_of_a_diagnostic_report_sends_the_pathology_report_with_its_result()
+        {
+            JsonElement bundle = await Upload(9104, 9101);
+            var report = Resource(bundle, "DiagnosticReport");
+            Assert.Equal("final", report.GetProperty("status").GetString());
+            string text = PdfText(report.GetProperty("presentedForm")[0]);
+            Assert.Contains("Haemoglobin", text);
+            Assert.Contains("13.2", text);
+            Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9104").Rows[0][0]));
+        }
+
+        [Fact]
+        public async Task A_record_that_used_up_its_fifteen_attempts_is_not_sent_again()
+        {
+            app.Query("insert into [19abdmpriscriptiondetailsdfi] (prescriptiontype, abhanumber, addressnew, patientautoid, patientmasterid, statustype, count11, patientautoidcomnile) values ('WellnessRecord', '91-4444-3333-2222', 'arun.patil@sbx', 'UP9102', 9102, 0, 15, 'UP9102-4')");
+            string id = app.Query("select max(id) from [19abdmpriscriptiondetailsdfi]").Rows[0][0].ToString();
+            int sent = app.Abdm.Received.Count;
+
+            var response = await app.Client.GetAsync($"/Upload/Uploadrecordabdm?data1=9102&uploadmasteautoid={id}&abhaautoid=0");
+            Assert.Equal("/Upload/UploadRecord", response.Headers.Location.OriginalString);
+            Assert.Equal(sent, app.Abdm.Received.Count);
+            Assert.Equal(15, Convert.ToInt32(app.Query("select count11 from [19abdmpriscriptiondetailsdfi] where id=@id", ("@id", id)).Rows[0][0]));
         }
 
         // Uploads one queued row and returns the FHIR bundle the health-information user received,
@@ -94,7 +201,13 @@ namespace WebApplication1.Tests
         private static JsonElement Resource(JsonElement bundle, string type) =>
             bundle.GetProperty("entry").EnumerateArray().Select(e => e.GetProperty("resource")).First(r => r.GetProperty("resourceType").GetString() == type);
 
-        private static string Pdf(JsonElement attachment) =>
-            Encoding.ASCII.GetString(Convert.FromBase64String(attachment.GetProperty("data").GetString()).Take(4).ToArray());
+        private static IEnumerable<JsonElement> Resources(JsonElement bundle, string type) =>
+            bundle.GetProperty("entry").EnumerateArray().Select(e => e.GetProperty("resource")).Where(r => r.GetProperty("resourceType").GetString() == type);
+
+        private static string PdfText(JsonElement attachment)
+        {
+            using var pdf = PdfDocument.Open(Convert.FromBase64String(attachment.GetProperty("data").GetString()));
+            return string.Join(" ", pdf.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));
+        }
     }
 }
