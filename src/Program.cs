@@ -1,6 +1,9 @@
 using Microsoft.EntityFrameworkCore;
 using WebApplication1.Models;
 
+// RtfPipe (pathology interpretations) reads the RTF code pages, which .NET Core loads only through this provider.
+System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
 var builder = WebApplication.CreateBuilder(args);
 
 builder.Services.AddControllersWithViews();

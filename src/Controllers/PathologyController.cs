@@ -716,15 +716,6 @@ namespace WebApplication1.Controllers
                                                     {
 
                                                     }
-                                                    try
-                                                    {
-                                                        string sqlrxxx = "delete from Callbacks";
-                                                        if (connection.State == ConnectionState.Closed) { connection.Open(); }
-                                                        cmdsd = new SqlCommand(sqlrxxx, connection);
-                                                        cmdsd.ExecuteNonQuery();
-                                                    }
-                                                    catch
-                                                    { }
                                                 }
                                             }
                                             catch
@@ -1089,9 +1080,9 @@ namespace WebApplication1.Controllers
             try
             {
 
-                string pgdr = "0";
-                string recoid = "2133";
-                Patientid = 10733;
+                string g = HttpContext.Session.GetString("Regularpathsex");
+                string pgdr = (g == "Baby" || g == "Babyof" || g == "Master") ? "2" : g == "Male" ? "0" : "1";
+                string recoid = Treatementmasteiddd;
                 string sql = "select distinct t.testid as 'Test_id',t1.Feature_id, '' as 'Actual_value',t1.Feature_name, t1.Min_value,t1.Max_value,t1.unit,t1.Status2,t1.Status3,t1.Status1,t1.Status5 as 'Formula',t1.Duration,'' as 'remark' from tblreceptiontestopddetails t inner join tblfeaturename t1 on(t.testid =t1.Test_id) where t.Recptid=@recptid and t.testid=@testid and t.rectestopdsid=@rectestopdsid  and t.status='0' and t1.sex=@sex and t1.status='1' order by t1.Status1 ,t1.Feature_id";
 
                 using (SqlConnection connection = new SqlConnection(connectionString))
@@ -1624,11 +1615,12 @@ namespace WebApplication1.Controllers
             }
             return SupList;
         }
-        public IActionResult Regularpath(string data1, string data2)
+        public IActionResult Regularpath(string data1, string data2, string ptype)
         {
             try
             {
                 HttpContext.Session.SetString("Regularpath", data1);
+                HttpContext.Session.SetString("ptypeRegularpath", ptype ?? "");
             }
             catch { }
             try
