@@ -1271,7 +1271,7 @@ namespace WebApplication1.Controllers
                     query = "select t.[20newrecord5] as 'uh',t1.opdnoipdno,concat(t.fax,' ',t.Patientname)'Patientname1',t.remark as 'Fathername',t.adharcard,t.phno,t1.[20newrecord1] as 'dr',t.address,t.Sex,t.repid as 'un',Max(t1.rep_detailid) as 'PatientID',t1.remark" +
                                  " from tblreception t inner join tblreception_detail t1 on(t.repid=t1.repid)" +
                                             " inner join tblopdrediologytable t3 on (t3.Patientid=t1.rep_detailid) inner join tblradiologymaster t4  on (t4.Id=t3.RadilogyMasterid) inner join tbldr_profile t5 on (t1.totalamount=t5.Dr_id) " +
-                                             " where t3.status='2' and t3.FinancialYear=@fy and t3.goudno=@uhid" +
+                                             " where t3.status='2' and t3.FinancialYear=@fy and t1.goudno=@uhid" +
 
                                              " group by t1.rep_detailid,t.[20newrecord5],t.repid,t1.opdnoipdno,t1.Status2,t.fax,t.Sex,t.Patientname,t.adharcard,t.address,t.phno,t1.[20newrecord1],t1.remark,t.patinetage,t.remark,t1.remark order by t1.opdnoipdno desc";
                     decider = "R";
