@@ -220,3 +220,19 @@ SET IDENTITY_INSERT [medicinemaster] OFF;
 
 -- IPD wards/beds (tblipddetailsforbad.roomno joins tblroomename.id).
 INSERT INTO [tblroomename] ([id], [roomno]) VALUES (1, 'General Ward - Bed 1'), (2, 'General Ward - Bed 2');
+
+-- Pathology
+-- A widal-type test (create_date and RATE '1': each parameter takes five dilution readings), with the
+-- interpretation the lab keeps in RTF (the entry page shows it as HTML and the report prints it).
+INSERT INTO [tblgroup] ([Id], [Groupname]) VALUES (3, 'Serology');
+SET IDENTITY_INSERT [test_master] ON;
+INSERT INTO [test_master] ([Test_Id], [Test_name], [groupid], [remark], [status], [Status6], [zipsastatus], [create_date], [RATE], [interpetation], [commentsd], [combinerecord], [abdmstcode]) VALUES
+ (3, 'Widal Test', 3, '200', 0, '', 'N', '1', '1', '{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0 Arial;}}\f0\fs20 A titre of 1/80 or more suggests enteric fever.\par}', '', 'Widal Test', '');
+SET IDENTITY_INSERT [test_master] OFF;
+INSERT INTO [tblfeaturename] ([Feature_id], [Test_id], [Feature_name], [Min_value], [Max_value], [unit], [sex], [status], [Status1], [Status2], [Status3], [Status5], [Duration], [firstvarlue], [secondvalure], [thirdvaluesd]) VALUES
+ ('7', 3, 'Salmonella Typhi O', '', '', '', '0', '1', '1', '0', '0', '', '', '', '', ''),
+ ('8', 3, 'Salmonella Typhi H', '', '', '', '0', '1', '2', '0', '0', '', '', '', '', ''),
+ ('9', 3, 'Salmonella Typhi O', '', '', '', '1', '1', '1', '0', '0', '', '', '', '', ''),
+ ('10', 3, 'Salmonella Typhi H', '', '', '', '1', '1', '2', '0', '0', '', '', '', '', ''),
+ ('11', 3, 'Salmonella Typhi O', '', '', '', '2', '1', '1', '0', '0', '', '', '', '', ''),
+ ('12', 3, 'Salmonella Typhi H', '', '', '', '2', '1', '2', '0', '0', '', '', '', '', '');
