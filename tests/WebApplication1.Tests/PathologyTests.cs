@@ -102,7 +102,7 @@ namespace WebApplication1.Tests
             BookTest(v, 1);
             string list = await app.Client.GetStringAsync("/Pathology/Mainindex");
             Assert.Contains("Mr. Kiran Patil", list);
-            Assert.Contains($"/Pathology/Regularpath?data1={v.Id}&amp;data2=Male&amp;ptype=OPD", list);
+            Assert.Contains($"/Pathology/Regularpath?data1={v.Id}&data2=Male&ptype=OPD", list);
 
             string byUhid = await (await app.Post("/Pathology/Mainindex", ("ComUhidno", v.Uhid.ToString()))).Content.ReadAsStringAsync();
             Assert.Contains("Mr. Kiran Patil", byUhid);
@@ -154,7 +154,7 @@ namespace WebApplication1.Tests
             Assert.Equal(HttpStatusCode.OK, (await EnterResults(v, "Male", rid, "92")).StatusCode);
 
             string list = await app.Client.GetStringAsync("/Pathology/MainindexUpdateIndex");
-            Assert.Contains($"/Pathology/Regularpathupdate?data1={v.Id}&amp;data2=Male&amp;ptype=OPD", list);
+            Assert.Contains($"/Pathology/Regularpathupdate?data1={v.Id}&data2=Male&ptype=OPD", list);
             await app.Client.GetAsync($"/Pathology/Regularpathupdate?data1={v.Id}&data2=Male&ptype=OPD");
             Assert.Contains($"<option value=\"{rid}\">Blood Sugar Fasting", await app.Client.GetStringAsync("/Pathology/PathologyUpdateIndex"));
             var features = await Features("/Pathology/GetCitiesByDepartmentupdate", rid);
@@ -182,7 +182,7 @@ namespace WebApplication1.Tests
             await app.Client.GetAsync($"/Pathology/Regularpathreport?data1={v.Id}&data2=Female");
             string reports = await app.Client.GetStringAsync("/Pathology/PathologyReportIndex");
             string link = $"/Pathology/PathologyReportIndexsecond?data1={v.Id}&data2=1&data3={rid}&data4=1";
-            Assert.Contains(link.Replace("&", "&amp;"), reports);
+            Assert.Contains(link, reports);
 
             var print = await app.Client.GetAsync(link);
             Assert.Equal("/Pathology/PrintPathlab", print.Headers.Location.OriginalString);
@@ -291,7 +291,7 @@ namespace WebApplication1.Tests
         {
             var v = NewVisit("Vijay Shinde", "Male");
             BookImaging(v, 1);
-            Assert.Contains($"/Imaging/Regularimaging?data1={v.Id}&amp;data2=OPD", await app.Client.GetStringAsync("/Imaging/Mainindex"));
+            Assert.Contains($"/Imaging/Regularimaging?data1={v.Id}&data2=OPD", await app.Client.GetStringAsync("/Imaging/Mainindex"));
             await app.Client.GetAsync($"/Imaging/Regularimaging?data1={v.Id}&data2=OPD");
             string page = await app.Client.GetStringAsync("/Imaging/imagingIndex");
             Assert.Contains("<option value=\"1\">Chest X-Ray PA View</option>", page);
@@ -303,7 +303,7 @@ namespace WebApplication1.Tests
             Assert.Equal("<p>Lungs are clear.</p>", row["status7"].ToString());
             Assert.Equal("OPD", row["typecase"].ToString());
             Assert.Equal("2", Scalar("select status from tblopdrediologytable where Patientid=@id", ("@id", v.Id)).ToString());
-            Assert.DoesNotContain($"data1={v.Id}&amp;", await app.Client.GetStringAsync("/Imaging/Mainindex"));
+            Assert.DoesNotContain($"data1={v.Id}&", await app.Client.GetStringAsync("/Imaging/Mainindex"));
         }
 
         [Fact]
@@ -314,7 +314,7 @@ namespace WebApplication1.Tests
             await app.Client.GetAsync($"/Imaging/Regularimaging?data1={v.Id}&data2=OPD");
             await SaveImagingReport("InsertCustomers", v, 2, "<p>Liver normal.</p>");
 
-            Assert.Contains($"/Imaging/Regularimagingupdate?data1={v.Id}&amp;data2=OPD", await app.Client.GetStringAsync("/Imaging/MainindexUpdateIndex"));
+            Assert.Contains($"/Imaging/Regularimagingupdate?data1={v.Id}&data2=OPD", await app.Client.GetStringAsync("/Imaging/MainindexUpdateIndex"));
             await app.Client.GetAsync($"/Imaging/Regularimagingupdate?data1={v.Id}&data2=OPD");
             Assert.Contains("<option value=\"2\">USG Whole Abdomen</option>", await app.Client.GetStringAsync("/Imaging/ImagingIndexupdate"));
             var saved = JsonDocument.Parse(await app.Client.GetStringAsync($"/Imaging/Getratedetalofchargeno?pid={v.Id}&ptype=OPD&radiologymasteid=2&Treatementmasteiddd=2")).RootElement;
@@ -337,7 +337,7 @@ namespace WebApplication1.Tests
             string found = await (await app.Post("/Imaging/MainindexReport", ("ComUhidno", v.Uhid.ToString()))).Content.ReadAsStringAsync();
             Assert.Contains($"/Imaging/Regularimagingreport?data1={v.Id}", found);
             await app.Client.GetAsync($"/Imaging/Regularimagingreport?data1={v.Id}&data2=OPD");
-            Assert.Contains($"/Imaging/ImagingReportIndexsecond?data1={v.Id}&amp;data4=1", await app.Client.GetStringAsync("/Imaging/imagingReportIndex"));
+            Assert.Contains($"/Imaging/ImagingReportIndexsecond?data1={v.Id}&data4=1", await app.Client.GetStringAsync("/Imaging/imagingReportIndex"));
 
             var print = await app.Client.GetAsync($"/Imaging/ImagingReportIndexsecond?data1={v.Id}&data4=1");
             Assert.Equal("/Imaging/Printimglab", print.Headers.Location.OriginalString);
@@ -373,10 +373,10 @@ namespace WebApplication1.Tests
         {
             var v = BilledVisit("Pooja Naik");
             string list = await app.Client.GetStringAsync("/documentupload/Index");
-            Assert.Contains($"/documentupload/RegularProcess?data1={v.Id}&amp;data2=UH{v.Uhid}", list);
+            Assert.Contains($"/documentupload/RegularProcess?data1={v.Id}&data2=UH{v.Uhid}", list);
             string found = await (await app.Post("/documentupload/Index", ("ComUhidno", v.Uhid.ToString()))).Content.ReadAsStringAsync();
             Assert.Contains("Ms. Pooja Naik", found);
-            Assert.Contains($"data1={v.Id}&amp;", found);
+            Assert.Contains($"data1={v.Id}&", found);
         }
 
         [Fact]
