@@ -87,7 +87,7 @@ namespace WebApplication1.Tests
             return await PostJson("/Pathology/SaveProductValues", Rows(features, values));
         }
 
-        private static string PdfText(byte[] pdf)
+        internal static string PdfText(byte[] pdf)
         {
             using var doc = PdfDocument.Open(pdf);
             return string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));

@@ -70,7 +70,7 @@ namespace WebApplication1.Tests
             new { Departmentfinalname = department, Name = item, Rate1 = rate, testmasterid = id };
 
         // Registers a new patient with a consultation of Dr. Asha Rao; returns (repid, rep_detailid, shown UHID).
-        private async Task<(int Repid, int Visit, string Uhid)> Register(string first, string last, string mobile, string abhaNumber = "", string abhaAddress = "")
+        internal async Task<(int Repid, int Visit, string Uhid)> Register(string first, string last, string mobile, string abhaNumber = "", string abhaAddress = "")
         {
             var reply = await PostJson("/Reception/InsertCustomers",
                 Form(Patient(first, "", last, mobile, 300, abhaNumber: abhaNumber, abhaAddress: abhaAddress), Line("General Medicine", "Dr. Asha Rao", "300", await AshaSlot())));

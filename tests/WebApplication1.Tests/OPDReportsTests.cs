@@ -1,0 +1,90 @@
+using System.Net;
+using Xunit;
+
+namespace WebApplication1.Tests
+{
+    /// <summary>
+    /// OPD reprints (card and bill as PDF), the OPD collection, the OPD registers and the account
+    /// reports, over patients registered at the front desk.
+    /// </summary>
+    [Collection("app")]
+    public class OPDReportsTests
+    {
+        private readonly AppFixture app;
+
+        public OPDReportsTests(AppFixture app) => this.app = app;
+
+        private static string Today => DateTime.Now.ToString("yyyy-MM-dd");
+
+        private Task<(int Repid, int Visit, string Uhid)> Register(string first, string last, string mobile, string abhaNumber = "", string abhaAddress = "") =>
+            new ReceptionControllerTests(app).Register(first, last, mobile, abhaNumber, abhaAddress);
+
+        private async Task<string> Report(string url) =>
+            await (await app.Post(url, ("FirstCurrentdate", Today), ("secondCurrentdate", Today))).Content.ReadAsStringAsync();
+
+        private string Pdf(string name) =>
+            PathologyTests.PdfText(File.ReadAllBytes(Path.Combine(app.SourceRoot, "wwwroot", "pdfipd", name)));
+
+        [Fact]
+        public async Task OPD_collection_lists_todays_bills_with_their_amounts()
+        {
+            var p = await Register("Kavya", "Menon", "9000000071");
+            string page = await Report("/OPD/Index");
+            Assert.Contains("Kavya Menon", page);
+            Assert.Contains(p.Uhid, page);
+            Assert.Contains("<td>300</td>", page);
+            Assert.Contains("Kavya Menon", await Report("/AccountReport/OPDcollectionIndex"));
+        }
+
+        [Fact]
+        public async Task OPD_card_reprint_makes_a_pdf_of_the_visit()
+        {
+            var p = await Register("Rohan", "Das", "9000000072");
+            Assert.Contains("Rohan Das", await app.Client.GetStringAsync("/OPD/IndexDuplicateCard"));
+            var reply = await app.Client.GetAsync($"/OPD/Reportprocessdetiasd?data1={p.Visit}");
+            Assert.Equal("/OPD/Printcard", reply.Headers.Location.OriginalString);
+            string card = Pdf("opdcard.pdf");
+            Assert.Contains("Rohan", card);
+            Assert.Contains("Asha", card);
+            Assert.Equal(HttpStatusCode.OK, (await app.Client.GetAsync("/OPD/Printcard")).StatusCode);
+        }
+
+        [Fact]
+        public async Task OPD_bill_reprint_makes_a_pdf_of_the_bill_lines()
+        {
+            var p = await Register("Ishaan", "Roy", "9000000073");
+            string search = await (await app.Post("/OPD/IndexDuplicatebill", ("ComUhidno", p.Uhid), ("PhoneNumber", ""))).Content.ReadAsStringAsync();
+            Assert.Contains("Ishaan Roy", search);
+            string bill = app.Query("select id from tblopdbilling where patienthid=@v", ("@v", p.Visit)).Rows[0]["id"].ToString();
+            var reply = await app.Client.GetAsync($"/OPD/ReportBillprocessdetiasd?data1={p.Visit}&data2={bill}");
+            Assert.Equal("/OPD/PrintPdf", reply.Headers.Location.OriginalString);
+            string text = Pdf("opdbill.pdf");
+            Assert.Contains("Ishaan", text);
+            Assert.Contains("300", text);
+        }
+
+        [Fact]
+        public async Task OPD_registers_list_the_visits_and_the_ABHA_list_only_those_with_an_ABHA()
+        {
+            await Register("Nisha", "Pal", "9000000074", "91-5555-6666-7777", "nisha.pal@abdm");
+            await Register("Arjun", "Sen", "9000000075");
+            string abha = await Report("/OPDReport/Index");
+            Assert.Contains("nisha.pal@abdm", abha);
+            Assert.DoesNotContain("Arjun Sen", abha);
+            string register = await Report("/OPDReport/Indexrreport");
+            Assert.Contains("Nisha Pal", register);
+            Assert.Contains("Arjun Sen", register);
+            // The wa list is the same register without the ABHA filter.
+            Assert.Contains("Arjun Sen", await Report("/OPDReportwa/Index"));
+            Assert.Contains("Arjun Sen", await Report("/OPDReportwa/Indexrreport"));
+        }
+
+        [Fact]
+        public async Task A_report_of_another_day_leaves_out_todays_visits()
+        {
+            await Register("Tara", "Bose", "9000000076");
+            string page = await (await app.Post("/OPD/Index", ("FirstCurrentdate", "2020-01-01"), ("secondCurrentdate", "2020-01-02"))).Content.ReadAsStringAsync();
+            Assert.DoesNotContain("Tara Bose", page);
+        }
+    }
+}
