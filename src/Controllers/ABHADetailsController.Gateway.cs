@@ -1,7 +1,6 @@
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
@@ -17,32 +16,11 @@ namespace WebApplication1.Controllers
     /// </summary>
     public partial class ABHADetailsController : Controller
     {
-        /// <summary>Opens a gateway session; returns the reply (accessToken, expiresIn), or "" / "Error: ..." when it fails.</summary>
-        private async Task<string> GetAccessAsync()
-        {
-            try
-            {
-                using var client = new HttpClient();
-                client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid);
-                client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
-                client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
-                string body = JsonConvert.SerializeObject(new { clientId = "YOUR_CLIENT_ID", clientSecret = "YOUR_CLIENT_SECRET", grantType = Global.grantTypework });
-                var response = await client.PostAsync(Global.SMSapiworkglobal, new StringContent(body, Encoding.UTF8, "application/json"));
-                return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : "";
-            }
-            catch (Exception ex)
-            {
-                return "Error: " + ex.Message;
-            }
-        }
+        /// <summary>Opens a gateway session, as the front desk does; returns the reply (accessToken, expiresIn), or "" / "Error: ...".</summary>
+        private Task<string> GetAccessAsync() => new ReceptionController(_configuration).GetAccessAsync();
 
-        /// <summary>RSA-OAEP (SHA-1) encryption of str with the network's public key secondstr (base64 SubjectPublicKeyInfo); base64 result.</summary>
-        private static string Valnelor(string str, string secondstr)
-        {
-            using var rsa = RSA.Create();
-            rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(secondstr), out _);
-            return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(str), RSAEncryptionPadding.OaepSHA1));
-        }
+        /// <summary>Encrypts a value for the network with its public key, as the front desk does.</summary>
+        private static string Valnelor(string str, string secondstr) => ReceptionController.Valnelor(str, secondstr);
 
         /// <summary>
         /// Requests the login OTP for an ABHA address found by the search: through its ABHA number when it has one
