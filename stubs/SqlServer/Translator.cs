@@ -49,7 +49,7 @@ sealed class Scope
 {
     public Scope Parent;
     public List<Src> Srcs = new();
-    public List<(string Name, SqlType Type)> Aliases;   // select-list names, for ORDER BY
+    public List<(string Name, SqlType Type, string Sql)> Aliases;   // select-list names and what ORDER BY writes for them
 }
 
 sealed class Translator
@@ -127,6 +127,7 @@ sealed class Translator
         var t = new Table { Name = ct.Name };
         var defs = new List<string>();
         bool hasIdentity = ct.Cols.Any(c => c.Identity);
+        bool onePk = ct.Pk.Count == 0 && ct.Cols.Count(x => x.Pk) == 1;
         foreach (var c in ct.Cols)
         {
             t.Cols.Add(new Column { Name = c.Name, Type = c.Type, Identity = c.Identity, Default = c.Default, NotNull = c.NotNull });
@@ -142,11 +143,12 @@ sealed class Translator
             };
             var sb = new StringBuilder($"{Q(c.Name)} {decl}");
             if (c.NotNull) sb.Append(" NOT NULL");
-            if ((c.Pk && !hasIdentity && ct.Cols.Count(x => x.Pk) == 1) || c.Unique || (c.Pk && hasIdentity)) sb.Append(c.Pk && !hasIdentity ? " PRIMARY KEY" : " UNIQUE");
+            if (c.Pk && onePk) sb.Append(hasIdentity ? " UNIQUE" : " PRIMARY KEY");
+            else if (c.Unique) sb.Append(" UNIQUE");
             defs.Add(sb.ToString());
         }
         var pk = ct.Pk.Count > 0 ? ct.Pk : ct.Cols.Count(x => x.Pk) > 1 ? ct.Cols.Where(x => x.Pk).Select(x => x.Name).ToList() : null;
-        if (pk != null && !hasIdentity) defs.Add("PRIMARY KEY (" + string.Join(", ", pk.Select(Q)) + ")");
+        if (pk != null) defs.Add((hasIdentity ? "UNIQUE (" : "PRIMARY KEY (") + string.Join(", ", pk.Select(Q)) + ")");
         _plan.Sql.Add($"CREATE TABLE {Q(ct.Name)} (\n  " + string.Join(",\n  ", defs) + "\n)");
         var idc = ct.Cols.FirstOrDefault(c => c.Identity);
         if (idc != null && idc.Seed != 1) _plan.Sql.Add($"INSERT INTO sqlite_sequence (name, seq) VALUES ({Lit(ct.Name)}, {idc.Seed - 1})");
@@ -337,7 +339,7 @@ sealed class Translator
         }
         if (s.OrderBy.Count > 0)
         {
-            sc.Aliases = names.Select((n, k) => (n, types[k])).ToList();
+            sc.Aliases = names.Select((n, k) => (n, types[k], s.Items[k].Alias != null ? Q(s.Items[k].Alias) : items[k])).ToList();
             sb.Append(" ORDER BY " + string.Join(", ", s.OrderBy.Select(o => OrderItem(o, sc))));
         }
         if (s.Top != null)
@@ -356,13 +358,12 @@ sealed class Translator
     string OrderItem(OrderItem o, Scope sc)
     {
         X x;
-        if (o.E is ECol c && c.Qual == null && sc.Aliases.Any(a => Eq(a.Name, c.Name)) && !IsColumnOf(c, sc)) x = new X(Q(c.Name), SqlType.Unknown);
+        var item = o.E is ECol { Qual: null } c ? sc.Aliases.FirstOrDefault(a => Eq(a.Name, c.Name)) : default;
+        if (item.Name != null) x = new X(item.Sql, item.Type);
         else if (o.E is ELit { Value: long n } && n >= 1 && n <= sc.Aliases.Count) x = new X(n.ToString(), SqlType.Unknown);
         else x = E(o.E, sc);
         return x.S + (o.Desc ? " DESC" : "");
     }
-
-    static bool IsColumnOf(ECol c, Scope sc) => sc.Srcs.Any(s => s.Cols.Any(k => Eq(k.Name, c.Name)));
 
     (List<string> items, List<string> names, List<SqlType> types) Items(List<SelItem> list, Scope sc)
     {
@@ -486,7 +487,7 @@ sealed class Translator
             case null: return new X("NULL", SqlType.Unknown);
             case long n: return new X(n.ToString(), n > int.MaxValue || n < int.MinValue ? SqlType.BigInt : SqlType.Int);
             case byte[] b: return new X("X'" + Convert.ToHexString(b) + "'", SqlType.VarBinaryMax);
-            case string s when l.Text != s || !(char.IsDigit(s.FirstOrDefault()) || s.StartsWith('.')):
+            case string s when !l.Number:
                 return new X(Lit(s), new SqlType(Kind.NVarChar, Math.Max(1, s.Length)));
             case string num:
                 if (num.Contains('e') || num.Contains('E')) return new X(num, SqlType.Float);
@@ -500,7 +501,7 @@ sealed class Translator
 
     X Param(string name)
     {
-        var t = _s.ParamType(name) ?? throw new SqlError(137, $"Must declare the scalar variable \"{name}\".");
+        var t = _s.ParamType(name) ?? throw _s.MissingParam(name);
         if (!_plan.Params.TryGetValue(name, out var sn)) { sn = "@p" + _plan.Params.Count; _plan.Params[name] = sn; }
         return new X(sn, t);
     }
@@ -527,16 +528,16 @@ sealed class Translator
                 var col = src.Cols.FirstOrDefault(k => Eq(k.Name, c.Name)) ?? throw new SqlError(207, $"Invalid column name '{c.Name}'.");
                 return new X((src.Emit != null ? Q(src.Emit) + "." : "") + Q(col.Name), col.Type, true);
             }
-            foreach (var src in s.Srcs)
-            {
-                if (Eq(src.Alias, "DELETED")) continue;
-                var col = src.Cols.FirstOrDefault(k => Eq(k.Name, c.Name));
-                if (col != null) return new X((src.Emit != null ? Q(src.Emit) + "." : "") + Q(col.Name), col.Type, true);
-            }
+            var found = s.Srcs.Where(src => !Eq(src.Alias, "DELETED"))
+                             .Select(src => (src, col: src.Cols.FirstOrDefault(k => Eq(k.Name, c.Name))))
+                             .Where(p => p.col != null).ToList();
+            if (found.Count > 1) throw new SqlError(209, $"Ambiguous column name '{c.Name}'.");
+            if (found.Count == 1)
+                return new X((found[0].src.Emit != null ? Q(found[0].src.Emit) + "." : "") + Q(found[0].col.Name), found[0].col.Type, true);
             if (s.Aliases != null)
             {
                 var a = s.Aliases.FirstOrDefault(x => Eq(x.Name, c.Name));
-                if (a.Name != null) return new X(Q(a.Name), a.Type);
+                if (a.Name != null) return new X(a.Sql, a.Type);
             }
         }
         if (c.Qual != null) throw new SqlError(4104, $"The multi-part identifier \"{c.Qual}.{c.Name}\" could not be bound.");
@@ -587,6 +588,9 @@ sealed class Translator
                 if (r.T.IsDate && l.T.IsNumber) return new X($"tsql_dateadd('day', {l.S}, {r.S})", r.T);
                 if ((l.T.IsText && r.T.IsNumber) || (r.T.IsText && l.T.IsNumber)) return new X($"({l.S} + {r.S})", l.T.IsNumber ? l.T : r.T);
                 return new X($"tsql_add({l.S}, {r.S})", l.T.IsText || r.T.IsText ? SqlType.NVarChar : SqlType.Wider(l.T, r.T));
+            case "-" or "*" or "/" or "%" when l.T.IsText && r.T.IsText:
+                string name = b.Op switch { "-" => "subtract", "*" => "multiply", "/" => "divide", _ => "modulo" };
+                throw new SqlError(8117, $"Operand data type nvarchar is invalid for {name} operator.");
             case "-":
                 if (l.T.IsDate && r.T.IsNumber) return new X($"tsql_dateadd('day', -({r.S}), {l.S})", l.T);
                 return new X($"({l.S} - {r.S})", SqlType.Wider(l.T, r.T));
@@ -660,6 +664,7 @@ sealed class Translator
             case "SYSUTCDATETIME": return new X("tsql_now(1)", SqlType.DateTime2);
             case "FORMAT":
                 Need(2, 3);
+                if (a[0].T.IsText) throw new SqlError(8116, "Argument data type nvarchar is invalid for argument 1 of format function.");
                 return new X($"tsql_format({a[0].S}, {a[1].S}, '{a[0].T.Code}'{(a.Count > 2 ? ", " + a[2].S : "")})", SqlType.NVarChar);
             case "CONCAT":
                 if (a.Count < 2) throw new SqlError(189, "The concat function requires 2 to 254 arguments.");
