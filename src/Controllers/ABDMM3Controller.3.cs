@@ -14,12 +14,8 @@ using WebApplication1.Models;
 
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
-    public class ABDMM3Controller : Controller
+    public partial class ABDMM3Controller : Controller
     {
-        private readonly IConfiguration _configuration;
-
-        private Bundle bundle;
         private string GetObservationValueText(Observation obs)
         {
             if (obs?.Value == null) return "";

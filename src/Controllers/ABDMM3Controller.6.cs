@@ -10,7 +10,6 @@ using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WebApplication1.Models;
-using WebApplication1.Service;
 namespace WebApplication1.Controllers
 {
     public partial class ABDMM3Controller : Controller

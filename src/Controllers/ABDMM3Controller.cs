@@ -30,7 +30,7 @@ using Microsoft.AspNetCore.Identity;
 namespace WebApplication1.Controllers
 {
     [SessionCheck]
-    public class ABDMM3Controller : Controller
+    public partial class ABDMM3Controller : Controller
     {
         private readonly IConfiguration _configuration;
         private Bundle bundle;
@@ -101,7 +101,7 @@ namespace WebApplication1.Controllers
             Org.BouncyCastle.Asn1.X9.X9ECParameters ecSpec = CustomNamedCurves.GetByName(Constants.CURVE);
             ECDomainParameters domainParameters = new ECDomainParameters(
               ecSpec.Curve, ecSpec.G, ecSpec.N, ecSpec.H, ecSpec.GetSeed());
-            ECPoint point = ecSpec.Curve.DecodePoint(publicKeyBytes);
+            Org.BouncyCastle.Math.EC.ECPoint point = ecSpec.Curve.DecodePoint(publicKeyBytes);
             ECPublicKeyParameters publicKeyParameters = new ECPublicKeyParameters(point, domainParameters);
 
           
