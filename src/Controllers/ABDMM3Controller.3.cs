@@ -106,7 +106,7 @@ namespace WebApplication1.Controllers
                     
                 }
 
-                if (base64Data == null)
+                if (string.IsNullOrEmpty(base64Data))
                     return null;
 
                 imagedata = Convert.FromBase64String(base64Data);

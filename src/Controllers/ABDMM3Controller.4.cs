@@ -69,9 +69,9 @@ namespace WebApplication1.Controllers
                     // First pass over every callback whose EventData contains "notification",
                     // newest first. It takes the patient id, the permission dates and the hiTypes
                     // from the first row whose JSON has notification.consentDetail.createdAt.
-                    // These values feed the per-hiType inserts later on. The query is not filtered
-                    // by status or by request, so an older callback belonging to a different
-                    // request can supply them.
+                    // These values feed the per-hiType inserts later on. Only a row that names
+                    // this consent request (requestid) is taken, so a callback belonging to a
+                    // different request cannot supply them.
                     string bmghj = "select id, EventType,EventData,ReceivedAt from Callbacks where EventData like '%notification%'  order by id desc";
                     sqlcmd = new SqlCommand(bmghj, abhaconn);
 
@@ -92,7 +92,7 @@ namespace WebApplication1.Controllers
                             // that is not valid JSON throws from JObject.Parse, and the outer
                             // catch abandons the rest of this scan for the current pass.
                             var notificationtype = jsondd["notification"]?["consentDetail"]?["createdAt"];
-                            if (notificationtype != null)
+                            if (notificationtype != null && datadetails.Contains(requestid))
                             {
                                 var json = JObject.Parse(datadetails);
 
@@ -251,12 +251,11 @@ namespace WebApplication1.Controllers
                                     // Check if 'consentRequestId' exists at the notification level
                                     if (consentRequestIdd != null)
                                     {
-                                        // conseedndid is copied from the shared
-                                        // Global.Publicconsentmasteid before the gateway call. It
-                                        // is later used as the consent id when reading from
+                                        // conseedndid is the consent request the notification is
+                                        // for. It is later used as the consent id when reading from
                                         // a19abhanumberconsentrequestfirst and when inserting into
                                         // a19abhanumberconsentrequestsecond.
-                                        receivedRequest.conseedndid = Global.Publicconsentmasteid;
+                                        receivedRequest.conseedndid = consentRequestIdd.ToString();
                                         // Async gateway call made synchronously with
                                         // Task.Run(...).Wait(), so the request thread is blocked
                                         // until it completes. Only the exact result "Accepted"
@@ -293,7 +292,7 @@ namespace WebApplication1.Controllers
                                                     {
                                                         try
                                                         {
-                                                            ABDMM3Controller receivedRequest1 = new ABDMM3Controller();
+                                                            ABDMM3Controller receivedRequest1 = new ABDMM3Controller { date1 = date1, date2 = date2, date3 = date3 };
                                                             bhgf = sqlds.Tables[0].Rows[p]["id"].ToString().Trim();
                                                             eventtype = sqlds.Tables[0].Rows[p]["EventType"].ToString().Trim();
                                                             jsonObj = JObject.Parse(eventtype);
@@ -573,7 +572,7 @@ namespace WebApplication1.Controllers
                                                                                                                 catch { }
                                                                                                                 // If the first query found no notification with
                                                                                                                 // createdAt, fromdate is still "". In that case the
-                                                                                                                // dates are loaded from
+                                                                                                                // dates, hiTypes and ABHA address are loaded from
                                                                                                                 // a19abhanumberconsentrequestfirst by conseedndid.
                                                                                                                 // TRY_CONVERT style 127 reads ISO 8601 text, and
                                                                                                                 // style 120 turns it back into "yyyy-MM-dd
@@ -607,6 +606,8 @@ namespace WebApplication1.Controllers
                                                                                                                             fromdate = sqldsfirst.Tables[0].Rows[0]["fromdate"].ToString().Trim();
                                                                                                                             todated = sqldsfirst.Tables[0].Rows[0]["todated"].ToString().Trim();
                                                                                                                             expiredatef = sqldsfirst.Tables[0].Rows[0]["expiredatef"].ToString().Trim();
+                                                                                                                            contentrec = string.Join(",", sqldsfirst.Tables[0].AsEnumerable().Select(r => r["contentrec"].ToString()));
+                                                                                                                            callquavirixservice.abhaaddress = sqldsfirst.Tables[0].Rows[0]["abhaaddress"].ToString();
                                                                                                                         }
                                                                                                                     }
                                                                                                                     catch { }
@@ -646,8 +647,8 @@ namespace WebApplication1.Controllers
                                                                                                                                 // Inserts one a19abhanumberconsentrequestsecond row
                                                                                                                                 // per hiType, always with statusd 'Granted'.
                                                                                                                                 // consentid comes from receivedRequest.conseedndid,
-                                                                                                                                // which was copied from Global.Publicconsentmasteid
-                                                                                                                                // before the gateway call. requestid holds the
+                                                                                                                                // the consent request the notification is for.
+                                                                                                                                // requestid holds the
                                                                                                                                 // consentDetail id from this callback. Nothing
                                                                                                                                 // checks for an existing row, so processing the same
                                                                                                                                 // consent again adds duplicates.
@@ -948,7 +949,7 @@ namespace WebApplication1.Controllers
                                                                                                                 catch { }
                                                                                                                 // Same fallback as in the first artefact branch.
                                                                                                                 // When the notification query gave no dates, they
-                                                                                                                // are read from a19abhanumberconsentrequestfirst by
+                                                                                                                // (and the hiTypes and ABHA address) are read from a19abhanumberconsentrequestfirst by
                                                                                                                 // conseedndid and converted with style 127, then
                                                                                                                 // 120. Missing or unparsable values end as "", and
                                                                                                                 // the per-hiType insert below then fails inside its
@@ -978,6 +979,8 @@ namespace WebApplication1.Controllers
                                                                                                                             fromdate = sqldsfirst.Tables[0].Rows[0]["fromdate"].ToString().Trim();
                                                                                                                             todated = sqldsfirst.Tables[0].Rows[0]["todated"].ToString().Trim();
                                                                                                                             expiredatef = sqldsfirst.Tables[0].Rows[0]["expiredatef"].ToString().Trim();
+                                                                                                                            contentrec = string.Join(",", sqldsfirst.Tables[0].AsEnumerable().Select(r => r["contentrec"].ToString()));
+                                                                                                                            callquavirixservice.abhaaddress = sqldsfirst.Tables[0].Rows[0]["abhaaddress"].ToString();
                                                                                                                         }
                                                                                                                     }
                                                                                                                     catch { }

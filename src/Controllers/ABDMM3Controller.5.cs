@@ -118,7 +118,9 @@ namespace WebApplication1.Controllers
                             {
                                 connection12.Open();
                             }
-                            cmd12 = new SqlCommand(rambuspgetdetails, connection12);
+                            using SqlConnection connection13 = new SqlConnection(connnectionnnss);
+                            connection13.Open();
+                            cmd12 = new SqlCommand(rambuspgetdetails, connection13);
                             cmd12.Parameters.AddWithValue("@id", r111["id"].ToString());
                             cmd12.ExecuteNonQuery();
                         }
@@ -163,7 +165,9 @@ namespace WebApplication1.Controllers
                             {
                                 connection12.Open();
                             }
-                            cmd12 = new SqlCommand(rambuspgetdetails, connection12);
+                            using SqlConnection connection13 = new SqlConnection(connnectionnnss);
+                            connection13.Open();
+                            cmd12 = new SqlCommand(rambuspgetdetails, connection13);
                             cmd12.Parameters.AddWithValue("@id", r111["id"].ToString());
                             cmd12.ExecuteNonQuery();
                         }
@@ -434,7 +438,7 @@ namespace WebApplication1.Controllers
                     String strData = aadhaarno.ToString();
                     Sessiontokevalues = Global.Sessionmastername;
 
-                    string urValuessss = "";
+                    string urValuessss = Valnelor(strData, getpublicip);
                     Dictionary<string, string> dictResp1 = new Dictionary<string, string>();
 
 

@@ -578,7 +578,7 @@ namespace WebApplication1.Controllers
                                     system = "https://www.mciindia.org",
                                 }
                             },
-                            hiTypes = new[] { fialselelctvalues },
+                            hiTypes = fialselelctvalues.Split(','),
                             permission = new
                             {
                                 accessMode = "VIEW",
