@@ -32,6 +32,8 @@ namespace WebApplication1
             }
             // The inbox the code reads the latest ABDM callback from; Global.cs leaves it empty.
             if (callbacks != "") Global.callbackurlstatic = callbacks + "/webhook/callback";
+            // Where providers push the health information the hospital asked for (HiuDataPushController).
+            if (configuration["Hiu:DataPushUrl"] is { Length: > 0 } push) Global.callbackurlfinalhiushowrecordlink = push;
         }
     }
 }

@@ -7,10 +7,14 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Org.BouncyCastle.Asn1.X9;
 using Org.BouncyCastle.Crypto.EC;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Math.EC;
 using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Utilities.Encoders;
 
 namespace WebApplication1.Controllers
 {
@@ -48,6 +52,24 @@ namespace WebApplication1.Controllers
         /// (HiuDataPushController) decrypts with them.
         /// </summary>
         internal static readonly ConcurrentDictionary<string, string[]> HiuKeyMaterial = new ConcurrentDictionary<string, string[]>();
+
+        /// <summary>
+        /// Curve25519 in Weierstrass form (the network's curve), for where
+        /// CustomNamedCurves.GetByName(Constants.CURVE) finds nothing: the BouncyCastle release in
+        /// use no longer serves that named curve.
+        /// </summary>
+        private static readonly X9ECParameters Curve25519 = MakeCurve25519();
+
+        private static X9ECParameters MakeCurve25519()
+        {
+            BigInteger n = new BigInteger("1000000000000000000000000000000014DEF9DEA2F79CD65812631A5CF5D3ED", 16);
+            var curve = new FpCurve(new BigInteger("7FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFED", 16),
+                new BigInteger("2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA984914A144", 16),
+                new BigInteger("7B425ED097B425ED097B425ED097B425ED097B425ED097B4260B5E9C7710C864", 16), n, BigInteger.ValueOf(8));
+            return new X9ECParameters(curve, new X9ECPoint(curve, Hex.Decode("04"
+                + "2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAD245A"
+                + "20AE19A1B8A086B4E01EDD2C7748D14C923D4D7E6D7C61B229E9C5A27ECED3D9")), n, BigInteger.ValueOf(8));
+        }
 
         // Consent artefact flow: the consent request's status, the acknowledgement of the
         // notification (the {status, consentId} list in kdkdkdkdkdkdkkd), the fetch of artefact
@@ -99,7 +121,7 @@ namespace WebApplication1.Controllers
         /// </summary>
         private Task<string> SendHttpRequestAsyncHiuhealthinformationrequest(string consentId, string name, string from, string to, string expiry)
         {
-            var ec = CustomNamedCurves.GetByName(Constants.CURVE);
+            var ec = CustomNamedCurves.GetByName(Constants.CURVE) ?? Curve25519;
             var generator = new ECKeyPairGenerator();
             generator.Init(new ECKeyGenerationParameters(new ECDomainParameters(ec.Curve, ec.G, ec.N, ec.H, ec.GetSeed()), new SecureRandom()));
             var keyPair = generator.GenerateKeyPair();

@@ -98,7 +98,7 @@ namespace WebApplication1.Controllers
         {
 
             byte[] publicKeyBytes = DecodeBase64ToBytes(base64PublicKey);
-            Org.BouncyCastle.Asn1.X9.X9ECParameters ecSpec = CustomNamedCurves.GetByName(Constants.CURVE);
+            Org.BouncyCastle.Asn1.X9.X9ECParameters ecSpec = CustomNamedCurves.GetByName(Constants.CURVE) ?? Curve25519;
             ECDomainParameters domainParameters = new ECDomainParameters(
               ecSpec.Curve, ecSpec.G, ecSpec.N, ecSpec.H, ecSpec.GetSeed());
             Org.BouncyCastle.Math.EC.ECPoint point = ecSpec.Curve.DecodePoint(publicKeyBytes);
@@ -132,7 +132,7 @@ namespace WebApplication1.Controllers
         {
 
             byte[] privateKeyBytes = DecodeBase64ToBytes(base64PrivateKey);
-            Org.BouncyCastle.Asn1.X9.X9ECParameters ec = CustomNamedCurves.GetByName(Constants.CURVE);
+            Org.BouncyCastle.Asn1.X9.X9ECParameters ec = CustomNamedCurves.GetByName(Constants.CURVE) ?? Curve25519;
             ECDomainParameters domainParameters = new ECDomainParameters(
                     ec.Curve, ec.G, ec.N, ec.H, ec.GetSeed());
             Org.BouncyCastle.Math.BigInteger D = new Org.BouncyCastle.Math.BigInteger(privateKeyBytes);
@@ -500,10 +500,11 @@ namespace WebApplication1.Controllers
         public IActionResult ReceivedViewrecordAll(int abhaautoid)
         {
             Global.automasteidviewrecordworkig = abhaautoid.ToString();
-            return RedirectToAction("ViewRecord");
+            return RedirectToAction("ViewRecord", new { id = abhaautoid });
         }
         public IActionResult ViewRecordAll()
         {
+            ViewRecord(Global.automasteidviewrecordworkig);
             return View(bundle);
         }
     }
