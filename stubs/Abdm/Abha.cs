@@ -249,12 +249,15 @@ public sealed partial class AbdmServer
             lock (gate) return Json(new { txnId = NewTransaction(Current), message = OtpSent(Current) });
         });
 
+        // An Aadhaar OTP's transaction names no account (the number came encrypted): the login is
+        // for the account last looked up by ABHA address.
         app.MapPost(phr + "/login/abha/verify", (HttpContext context) =>
         {
             string txnId = Text(Body(context)?["authData"]?["otp"]?["txnId"]);
             lock (gate)
             {
-                if (!transactions.TryGetValue(txnId, out Account? a) || a == null) return Error(400, "Invalid transaction id");
+                if (!transactions.TryGetValue(txnId, out Account? a)) return Error(400, "Invalid transaction id");
+                a ??= Current;
                 return Json(new
                 {
                     txnId, message = "OTP verified successfully", token = NewUserToken(a),

@@ -1,12 +1,22 @@
 // Stand-in for the ABDM network and outside services: the health-information exchange gateway
 // (sessions, link tokens, care-context linking, consents, data flow), the hospital's callback inbox
 // and a health-information user that receives pushed data. Where the network would call the
-// hospital back, the stand-in writes the row the hospital code reads (table Callbacks, and for the
-// hospital's own consent requests the received record in abdmtblaccessuhidfinal) before it answers,
-// and keeps the callback as the latest one in the inbox. The patient's side (granting a consent,
+// hospital back, the stand-in writes the row the hospital code reads (table Callbacks) before it
+// answers, and keeps the callback as the latest one in the inbox; the data of the hospital's own
+// consent requests is pushed, encrypted, to the hospital's receiver before the answer too. The patient's side (granting a consent,
 // sharing a profile by scanning the hospital's QR code) happens at once or through /standin/ paths.
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Org.BouncyCastle.Asn1.X9;
+using Org.BouncyCastle.Crypto.Agreement;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Math.EC;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Utilities.Encoders;
 
 namespace AbdmStandIn;
 
@@ -20,9 +30,11 @@ public sealed partial class AbdmServer
 
     private sealed record Consent(string HipId, string Patient, string[] CareContexts, string[] HiTypes);
     private sealed record ConsentRequest(string HiuId, JsonElement Request);
+    private sealed record Artefact(string ConsentRequestId, ConsentRequest Request, string CareContext);
 
     private readonly Dictionary<string, Consent> consents = new();                // consent id -> consent given to a HIP
     private readonly Dictionary<string, ConsentRequest> consentRequests = new();  // the hospital's own requests as HIU
+    private readonly Dictionary<string, Artefact> artefacts = new();               // consent artefact id -> the hospital's granted request
     private readonly HashSet<string> granted = new();
     private readonly List<string> inbox = new();
 
@@ -42,6 +54,10 @@ public sealed partial class AbdmServer
         accessMode = "VIEW", dateRange = new { from, to }, dataEraseAt = eraseAt,
         frequency = new { unit = "HOUR", value = 1, repeats = 0 },
     };
+
+    /// <summary>How the stand-in reaches the hospital's own addresses (the data push); null: over
+    /// the network. A test sets the in-memory handler of the application it runs.</summary>
+    public HttpMessageHandler? HospitalHandler { get; set; }
 
     private void MapGateway(WebApplication app)
     {
@@ -160,6 +176,59 @@ public sealed partial class AbdmServer
             return Results.StatusCode(202);
         });
 
+        // The hospital as health-information user acknowledges the notification, fetches the
+        // artefact (on-fetch) and asks for its health information: the clinic's record is pushed to
+        // the dataPushUrl, encrypted for the key material sent, after the on-request callback.
+        app.MapPost(cm + "/consent/v3/request/hiu/on-notify", () => Results.StatusCode(202));
+
+        app.MapPost(cm + "/consent/v3/fetch", (HttpContext context) =>
+        {
+            string id = Text(Body(context)?["consentId"]);
+            Artefact? artefact;
+            lock (gate) artefact = artefacts.GetValueOrDefault(id);
+            if (artefact == null) return Error(400, "Unknown consent id");
+            var consent = artefact.Request.Request;
+            Callback("hiu/consent/on-fetch", artefact.Request.HiuId,
+                JsonSerializer.Serialize(new Dictionary<string, string> { ["Request-Id"] = Guid.NewGuid().ToString() }),
+                new
+                {
+                    consent = new
+                    {
+                        status = "GRANTED",
+                        consentDetail = new
+                        {
+                            schemaVersion = "v3", consentId = id, createdAt = Now(), patient = new { id = Field(consent, "patient", "id") },
+                            careContexts = new[] { new { patientReference = "SC-PT-1", careContextReference = artefact.CareContext } },
+                            purpose = new { text = Field(consent, "purpose", "text"), code = Field(consent, "purpose", "code") },
+                            hip = new { id = "STANDIN-HIP", name = "Stand-in Clinic" }, hiu = new { id = artefact.Request.HiuId },
+                            consentManager = new { id = "abdm" }, requester = new { name = Field(consent, "requester", "name") },
+                            hiTypes = HiTypes(consent),
+                            permission = Permission(Field(consent, "permission", "dateRange", "from"), Field(consent, "permission", "dateRange", "to"), Field(consent, "permission", "dataEraseAt")),
+                        },
+                        signature = "stand-in",
+                    },
+                    response = new { requestId = context.Request.Headers["REQUEST-ID"].ToString() },
+                });
+            return Results.StatusCode(202);
+        });
+
+        app.MapPost(cm + "/data-flow/v3/health-information/request", async (HttpContext context) =>
+        {
+            var hiRequest = Body(context)?["hiRequest"];
+            Artefact? artefact;
+            lock (gate) artefact = artefacts.GetValueOrDefault(Text(hiRequest?["consent"]?["id"]));
+            var keyMaterial = hiRequest?["keyMaterial"];
+            if (artefact == null) return Error(400, "Unknown consent id");
+            if (Text(keyMaterial?["dhPublicKey"]?["keyValue"]) == "" || Text(keyMaterial?["nonce"]) == "") return Error(400, "keyMaterial is required");
+
+            string transactionId = Guid.NewGuid().ToString();
+            Callback("hiu/health-information/on-request", artefact.Request.HiuId,
+                JsonSerializer.Serialize(new Dictionary<string, string> { ["Request-Id"] = Guid.NewGuid().ToString() }),
+                new { hiRequest = new { transactionId, sessionStatus = "REQUESTED" }, response = new { requestId = context.Request.Headers["REQUEST-ID"].ToString() } });
+            await PushAsync(Text(hiRequest?["dataPushUrl"]), transactionId, artefact, Text(keyMaterial?["dhPublicKey"]?["keyValue"]), Text(keyMaterial?["nonce"]));
+            return Results.StatusCode(202);
+        });
+
         // The hospital's callback inbox: the latest callback.
         app.MapGet("/webhook/callback", () =>
         {
@@ -194,54 +263,99 @@ public sealed partial class AbdmServer
     }
 
     // The patient grants the hospital's consent request for one care context of the stand-in's
-    // clinic, whose prescription record then reaches the hospital.
+    // clinic: the notification names the consent artefact, which the hospital then fetches.
     private void Grant(string consentRequestId, ConsentRequest request)
     {
-        var consent = request.Request;
-        string Get(params string[] path)
-        {
-            JsonElement e = consent;
-            foreach (string p in path)
-                if (e.ValueKind != JsonValueKind.Object || !e.TryGetProperty(p, out e)) return "";
-            return e.ValueKind == JsonValueKind.String ? e.GetString()! : "";
-        }
-        string patient = Get("patient", "id"), artefactId = Guid.NewGuid().ToString();
-        string careContext = "SC-" + consentRequestId[..8];
-        string[] hiTypes = consent.TryGetProperty("hiTypes", out var types) && types.ValueKind == JsonValueKind.Array
-            ? types.EnumerateArray().Select(t => t.ToString()).ToArray() : ["Prescription"];
-
+        string artefactId = Guid.NewGuid().ToString();
+        lock (gate) artefacts[artefactId] = new Artefact(consentRequestId, request, "SC-" + consentRequestId[..8]);
         Callback("hiu/consent/request/notify", request.HiuId,
             JsonSerializer.Serialize(new Dictionary<string, string> { ["Request-Id"] = Guid.NewGuid().ToString() }),
             new
             {
                 requestId = Guid.NewGuid().ToString(), timestamp = Now(),
-                notification = new
-                {
-                    consentRequestId, status = "GRANTED", consentId = artefactId,
-                    consentDetail = new
-                    {
-                        consentId = artefactId, createdAt = Now(), patient = new { id = patient },
-                        purpose = new { text = Get("purpose", "text"), code = Get("purpose", "code") },
-                        permission = Permission(Get("permission", "dateRange", "from"), Get("permission", "dateRange", "to"), Get("permission", "dataEraseAt")),
-                        hip = new { id = "STANDIN-HIP", name = "Stand-in Clinic", type = "HIP" },
-                        requester = new { name = Get("requester", "name") },
-                        hiTypes,
-                        careContexts = new[] { new { patientReference = "SC-PT-1", careContextReference = careContext } },
-                    },
-                },
+                notification = new { consentRequestId, status = "GRANTED", consentArtefacts = new[] { new { id = artefactId } } },
             });
-
-        Account? account;
-        lock (gate) account = accounts.FirstOrDefault(o => string.Equals(o.Address, patient, StringComparison.OrdinalIgnoreCase));
-        Execute("insert into abdmtblaccessuhidfinal (masterid, contenddetailsd, uploadid, privatekey, publickeys, publickeyx509) values (@masterid, @contenddetailsd, @uploadid, '', @publickeys, 'Prescription')",
-            ("@masterid", careContext), ("@contenddetailsd", PrescriptionBundle(account?.Name ?? patient, account?.Gender == "F" ? "female" : "male")),
-            ("@uploadid", artefactId), ("@publickeys", consentRequestId));
     }
 
-    // A FHIR R4 prescription document: composition, patient and one medication request.
+    // A string at path in a JSON object ("" when absent).
+    private static string Field(JsonElement e, params string[] path)
+    {
+        foreach (string p in path)
+            if (e.ValueKind != JsonValueKind.Object || !e.TryGetProperty(p, out e)) return "";
+        return e.ValueKind == JsonValueKind.String ? e.GetString()! : "";
+    }
+
+    private static string[] HiTypes(JsonElement consent) =>
+        consent.TryGetProperty("hiTypes", out var types) && types.ValueKind == JsonValueKind.Array
+            ? types.EnumerateArray().Select(t => t.ToString()).ToArray() : ["Prescription"];
+
+    // Curve25519 in Weierstrass form (the network's curve; BouncyCastle 2 no longer names it).
+    private static readonly X9ECParameters Curve25519 = MakeCurve25519();
+
+    private static X9ECParameters MakeCurve25519()
+    {
+        BigInteger n = new("1000000000000000000000000000000014DEF9DEA2F79CD65812631A5CF5D3ED", 16);
+        var curve = new FpCurve(new BigInteger("7FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFED", 16),
+            new BigInteger("2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA984914A144", 16),
+            new BigInteger("7B425ED097B425ED097B425ED097B425ED097B425ED097B4260B5E9C7710C864", 16), n, BigInteger.ValueOf(8));
+        return new X9ECParameters(curve, new X9ECPoint(curve, Hex.Decode("04"
+            + "2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAD245A"
+            + "20AE19A1B8A086B4E01EDD2C7748D14C923D4D7E6D7C61B229E9C5A27ECED3D9")), n, BigInteger.ValueOf(8));
+    }
+
+    // The clinic pushes the prescription record of the artefact's care context to the hospital,
+    // encrypted as the network does: ECDH on Curve25519 between a fresh key pair and the key the
+    // hospital sent, HKDF-SHA256 over the shared secret with the first 20 bytes of the XOR of both
+    // nonces as salt, AES-GCM with its last 12 bytes as IV (ciphertext followed by the tag).
+    private async Task PushAsync(string url, string transactionId, Artefact artefact, string hiuPublicKey, string hiuNonce)
+    {
+        string patient = Field(artefact.Request.Request, "patient", "id");
+        Account? account;
+        lock (gate) account = accounts.FirstOrDefault(o => string.Equals(o.Address, patient, StringComparison.OrdinalIgnoreCase));
+        byte[] record = Encoding.UTF8.GetBytes(PrescriptionBundle(account?.Name ?? patient, account?.Gender == "F" ? "female" : "male"));
+        try
+        {
+            var curve = Curve25519;
+            var domain = new ECDomainParameters(curve.Curve, curve.G, curve.N, curve.H, curve.GetSeed());
+            var generator = new ECKeyPairGenerator();
+            generator.Init(new ECKeyGenerationParameters(domain, new SecureRandom()));
+            var pair = generator.GenerateKeyPair();
+            var agreement = new ECDHBasicAgreement();
+            agreement.Init(pair.Private);
+            byte[] secret = agreement.CalculateAgreement(new ECPublicKeyParameters(curve.Curve.DecodePoint(Convert.FromBase64String(hiuPublicKey)), domain)).ToByteArray();
+            byte[] nonce = RandomNumberGenerator.GetBytes(32), theirs = Convert.FromBase64String(hiuNonce);
+            byte[] xor = nonce.Zip(theirs, (a, b) => (byte)(a ^ b)).ToArray();
+            byte[] key = HKDF.DeriveKey(HashAlgorithmName.SHA256, secret, 32, xor[..20]);
+            byte[] sealedRecord = new byte[record.Length + 16];
+            using (var aes = new AesGcm(key, 16))
+                aes.Encrypt(xor[^12..], record, sealedRecord.AsSpan(0, record.Length), sealedRecord.AsSpan(record.Length));
+            string body = JsonSerializer.Serialize(new
+            {
+                pageNumber = 1, pageCount = 1, transactionId,
+                entries = new[] { new { content = Convert.ToBase64String(sealedRecord), media = "application/fhir+json", checksum = Convert.ToBase64String(MD5.HashData(record)), careContextReference = artefact.CareContext } },
+                keyMaterial = new
+                {
+                    cryptoAlg = "ECDH", curve = "Curve25519",
+                    dhPublicKey = new { expiry = DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), parameters = "Curve25519/32byte random key", keyValue = Convert.ToBase64String(((ECPublicKeyParameters)pair.Public).Q.GetEncoded(false)) },
+                    nonce = Convert.ToBase64String(nonce),
+                },
+            }, JsonOut);
+            using var client = HospitalHandler == null ? new HttpClient() : new HttpClient(HospitalHandler, disposeHandler: false);
+            using var response = await client.PostAsync(url, new StringContent(body, Encoding.UTF8, "application/json"));
+            if (!response.IsSuccessStatusCode)
+                Console.Error.WriteLine($"ABDM stand-in: the push to {url} was answered {(int)response.StatusCode}: {await response.Content.ReadAsStringAsync()}");
+        }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine($"ABDM stand-in: could not push to \"{url}\": {e.Message}");
+        }
+    }
+
+    // A FHIR R4 prescription document: composition, patient, one medication request and the
+    // prescription as a PDF (DocumentReference).
     private static string PrescriptionBundle(string patientName, string gender)
     {
-        string composition = Guid.NewGuid().ToString(), patient = Guid.NewGuid().ToString(), medication = Guid.NewGuid().ToString();
+        string composition = Guid.NewGuid().ToString(), patient = Guid.NewGuid().ToString(), medication = Guid.NewGuid().ToString(), document = Guid.NewGuid().ToString();
         return JsonSerializer.Serialize(new
         {
             resourceType = "Bundle", id = Guid.NewGuid().ToString(), type = "document", timestamp = Now(),
@@ -255,7 +369,11 @@ public sealed partial class AbdmServer
                         resourceType = "Composition", id = composition, status = "final", date = Now(), title = "Prescription record",
                         type = new { coding = new[] { new { system = "http://snomed.info/sct", code = "440545006", display = "Prescription record" } } },
                         subject = new { reference = "urn:uuid:" + patient }, author = new[] { new { display = "Stand-in Clinic" } },
-                        section = new[] { new { title = "Medications", entry = new[] { new { reference = "urn:uuid:" + medication } } } },
+                        section = new[]
+                        {
+                            new { title = "Medications", entry = new[] { new { reference = "urn:uuid:" + medication } } },
+                            new { title = "Document Reference", entry = new[] { new { reference = "urn:uuid:" + document } } },
+                        },
                     },
                 },
                 new { fullUrl = "urn:uuid:" + patient, resource = new { resourceType = "Patient", id = patient, name = new[] { new { text = patientName } }, gender } },
@@ -270,7 +388,43 @@ public sealed partial class AbdmServer
                         dosageInstruction = new[] { new { text = "One tablet twice a day after food" } },
                     },
                 },
+                new
+                {
+                    fullUrl = "urn:uuid:" + document,
+                    resource = new
+                    {
+                        resourceType = "DocumentReference", id = document, status = "current", type = new { text = "Prescription" },
+                        subject = new { reference = "urn:uuid:" + patient },
+                        content = new[] { new { attachment = new { contentType = "application/pdf", title = "Prescription", data = Convert.ToBase64String(Pdf("Prescription: Paracetamol 500 mg oral tablet")) } } },
+                    },
+                },
             },
         }, JsonOut);
+    }
+
+    // A one-page PDF showing one line of text.
+    private static byte[] Pdf(string text)
+    {
+        string stream = "BT /F1 14 Tf 72 720 Td (" + text + ") Tj ET";
+        string[] objects =
+        {
+            "<< /Type /Catalog /Pages 2 0 R >>",
+            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+            "<< /Length " + stream.Length + " >>\nstream\n" + stream + "\nendstream",
+            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+        };
+        var pdf = new StringBuilder("%PDF-1.4\n");
+        var offsets = new List<int>();
+        for (int i = 0; i < objects.Length; i++)
+        {
+            offsets.Add(pdf.Length);
+            pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
+        }
+        int xref = pdf.Length;
+        pdf.Append($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");
+        foreach (int offset in offsets) pdf.Append($"{offset:D10} 00000 n \n");
+        pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
+        return Encoding.ASCII.GetBytes(pdf.ToString());
     }
 }
