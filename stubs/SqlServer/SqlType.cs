@@ -268,7 +268,7 @@ static class Conv
             {
                 case Kind.NVarChar:
                 {
-                    string s = v is string str ? str : ToText(v, src, style);
+                    string s = v is string str && (style == null || !src.IsDate) ? str : ToText(v, src, style);
                     if (mode == 0 && to.Length > 0 && s.Length > to.Length) s = s[..to.Length];
                     return s;
                 }
