@@ -163,7 +163,8 @@ namespace WebApplication1.Controllers
                 // Main scan: unprocessed callbacks (status '0') that mention "notification",
                 // newest first. Each row is handled by one of three paths: a granted notification
                 // carrying "hip", a consentRequestId notification that starts the artefact
-                // exchange, or a status-only row checked for DENIED.
+                // exchange, or a status-only row checked for DENIED. Rows of other consent
+                // requests are skipped.
                 string sqlStatementc = "select id, EventType,EventData,ReceivedAt from Callbacks where status='0' and EventData like '%notification%' order by id desc";
                 sqlcmd = new SqlCommand(sqlStatementc, abhaconn);
                 if (abhaconn.State == System.Data.ConnectionState.Closed)
@@ -203,6 +204,7 @@ namespace WebApplication1.Controllers
                             nconsentid = receivedRequest.Requestmasteidkd111;
                             callquavirixservice.consentRequestId = receivedRequest.Requestmasteidkd111;
                             string data = sqlds1.Tables[0].Rows[j]["EventData"].ToString().Trim();
+                            if (!data.Contains(requestid)) continue;
                             // Each row's EventData is read twice: once as the typed
                             // RootObjectCallback and once as a JObject for the optional
                             // consentRequestId lookup. A row that is not valid JSON throws, and
@@ -304,6 +306,7 @@ namespace WebApplication1.Controllers
                                                             callquavirixservice.consentRequestId = receivedRequest.Requestmasteidkd111;
 
                                                             data = sqlds.Tables[0].Rows[p]["EventData"].ToString().Trim();
+                                                            if (!data.Contains(requestid)) continue;
 
                                                             RootObjectCallback json2object12 = JsonConvert.DeserializeObject<RootObjectCallback>(data);
 
