@@ -36,6 +36,7 @@ public sealed partial class AbdmServer
     private readonly Dictionary<string, ConsentRequest> consentRequests = new();  // the hospital's own requests as HIU
     private readonly Dictionary<string, Artefact> artefacts = new();               // consent artefact id -> the hospital's granted request
     private readonly HashSet<string> granted = new();
+    private readonly HashSet<string> denying = new(StringComparer.OrdinalIgnoreCase);  // patients who deny the hospital's requests
     private readonly List<string> inbox = new();
 
     // A callback as the hospital's receiver stores it: a Callbacks row (status '0' = new) and the
@@ -172,7 +173,11 @@ public sealed partial class AbdmServer
                 first = request != null && granted.Add(id);
             }
             if (request == null) return Error(400, "Unknown consent request id");
-            if (first) Grant(id, request);
+            if (first && denying.Contains(Field(request.Request, "patient", "id")))
+                Callback("hiu/consent/request/notify", request.HiuId,
+                    JsonSerializer.Serialize(new Dictionary<string, string> { ["Request-Id"] = Guid.NewGuid().ToString() }),
+                    new { requestId = Guid.NewGuid().ToString(), timestamp = Now(), notification = new { consentRequestId = id, status = "DENIED" } });
+            else if (first) Grant(id, request);
             return Results.StatusCode(202);
         });
 
@@ -237,6 +242,13 @@ public sealed partial class AbdmServer
         app.MapPost("/api/callback/callback", () => Results.Ok("Callback received"));
         app.MapPost("/v3/hip/token/on-generate-token", () => Results.Ok());
         app.MapPost("/{relay}/v3/hip/token/on-generate-token", () => Results.Ok());
+
+        // A patient who denies the hospital's consent requests from now on: body {"abhaAddress": "..."}.
+        app.MapPost("/standin/consent-deny", (HttpContext context) =>
+        {
+            lock (gate) denying.Add(Text(Body(context)?["abhaAddress"]));
+            return Results.Ok();
+        });
 
         // A patient shares their ABHA profile with the hospital (scan and share): body
         // {"abhaAddress": "..."} or {"abhaNumber": "..."}, else the account last used. The profile
