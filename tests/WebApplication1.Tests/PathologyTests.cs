@@ -357,7 +357,7 @@ namespace WebApplication1.Tests
         private Visit BilledVisit(string name, string abha = "")
         {
             var v = NewVisit(name, "Female", abha);
-            app.Query("insert into tblopdbilling (patienthid,currentdate,toalreceive,Activesession) values (@id,@today,300,'7')", ("@id", v.Id), ("@today", Today));
+            app.Query("insert into tblopdbilling (patienthid,currentdate,toalreceive,Activesession,Departmentbillno) values (@id,@today,300,'7',@id)", ("@id", v.Id), ("@today", Today));
             return v;
         }
 
