@@ -11,7 +11,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using WebApplication1.Models;
-using WebApplication1.Models.PrescriptionListModel2;
 
 namespace WebApplication1.Controllers
 {
@@ -393,7 +392,7 @@ namespace WebApplication1.Controllers
                                     // through 10 July.
                                     currentDateTime = currentDateTime.AddMonths(monthtovalid);
                                     string validmonthdate = string.Format(dateformatchane, DateTime.Parse(currentDateTime.ToShortDateString())).ToString();
-                                    string query3 = "insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber,validmonth,namepatient,gendername,years,patientid,typeofpatien) values(@linktoken,@abhaaddress,@abhanumber,@validmonth,@namepatient,@gendername,@years)";
+                                    string query3 = "insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber,validmonth,namepatient,gendername,years) values(@linktoken,@abhaaddress,@abhanumber,@validmonth,@namepatient,@gendername,@years)";
                                     cmd3 = new SqlCommand(query3, con);
                                     cmd3.Parameters.AddWithValue("@linktoken", tokenshows);
                                     cmd3.Parameters.AddWithValue("@abhaaddress", abhaaddress.ToString());
@@ -658,6 +657,7 @@ namespace WebApplication1.Controllers
             public string conceptId { get; set; }
             public string term { get; set; }
         }
+    }
 
         /// <summary>
         /// Receives the gateway's on-generate-token callback and relays the body to a fixed
@@ -709,5 +709,4 @@ namespace WebApplication1.Controllers
                 }
             }
         }
-    }
 }

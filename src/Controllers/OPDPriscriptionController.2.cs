@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Mvc;
 using System.Text;
 using WebApplication1.Models;
 using Microsoft.VisualBasic;
-using WebApplication1.Interface;
 
 namespace WebApplication1.Controllers
 {

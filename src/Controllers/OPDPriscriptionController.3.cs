@@ -777,7 +777,17 @@ namespace WebApplication1.Controllers
             string folderName = System.IO.Directory.GetCurrentDirectory();
             string filepath = System.IO.Path.Combine(folderName, "wwwroot", "pdfipd", "OPDPriscription.pdf");
             var pdfResult = HtmltoPDF.ValnelorPDF.GeneratePdf(pagecontents, filename, filepath);
+            pdfbyteforsavetimepdf = pdfResult.Base64;
             return File(pdfResult.Bytes, "application/pdf", "OPDPriscription.pdf");
+        }
+
+        /// <summary>
+        /// Builds the prescription PDF while the visit is finalised (Insertremarkandnextappointment),
+        /// leaving its base64 in pdfbyteforsavetimepdf.
+        /// </summary>
+        private void OPDPriscriptionreportnewreportsavetime(string data1)
+        {
+            OPDPriscriptionreportnewreport(data1);
         }
     }
 }

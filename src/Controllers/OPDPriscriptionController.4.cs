@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
-using Microsoft.Reporting.Map.WebForms.BingMaps;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

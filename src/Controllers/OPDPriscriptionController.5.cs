@@ -11,10 +11,8 @@ using static System.Net.Mime.MediaTypeNames;
 
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
-    public class OPDPriscriptionController : Controller
+    public partial class OPDPriscriptionController : Controller
     {
-        private readonly IConfiguration _configuration;
         private List<SelectListItem> bindUsingDataReadermedicinename()
         {
             var items = new List<SelectListItem>();

@@ -575,6 +575,13 @@ namespace WebApplication1.Controllers
                             con.Open();
                         }
                         oda.ExecuteNonQuery();
+                        // The printed prescription reads the next appointment from zzzzzzzzzsendopdsms.
+                        oda = new SqlCommand("delete from zzzzzzzzzsendopdsms where patientid=@patientid; insert into zzzzzzzzzsendopdsms (patientid,date1,doctorid,departmen,doctorname) values(@patientid,@date1,@doctorid,@departmen,'')", con);
+                        oda.Parameters.AddWithValue("@patientid", Patietnautoid);
+                        oda.Parameters.AddWithValue("@date1", remark1);
+                        oda.Parameters.AddWithValue("@doctorid", doctorid);
+                        oda.Parameters.AddWithValue("@departmen", treatmentid);
+                        oda.ExecuteNonQuery();
                         con.Close();
                     }
                     catch
