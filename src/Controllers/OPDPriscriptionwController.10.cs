@@ -12,7 +12,6 @@ using System.Net.Http.Headers;
 using System.Linq;
 using System.Data.Common;
 using System.Data;
-using WebApplication1.Models.ViewModels;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 
@@ -822,7 +821,7 @@ namespace WebApplication1.Controllers
             var filepath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDPriscription.pdf");
             var pdfBytes = HtmltoPDF.ValnelorPDF.GeneratePdf(strBody, "OPDPriscription.pdf", filepath);
 
-            OPDconsultpdfbyteforsavetimepdf = pdfBytes.Base64;
+            pdfbyteforsavetimepdf = pdfBytes.Base64;
             return File(pdfBytes.Bytes, "application/pdf", "OPDPriscription.pdf");
         }
 

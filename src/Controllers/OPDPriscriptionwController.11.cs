@@ -20,17 +20,8 @@ using System.Threading.Tasks;
 using WebApplication1.Models;
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
-    public class OPDPriscriptionwController : Controller
+    public partial class OPDPriscriptionwController : Controller
     {
-        private readonly IConfiguration _configuration;
-        private string Sessiontokevalues;
-        private string patientname;
-        private string abhanumber11;
-        private string abhaaddress;
-        private string gender;
-        private string yeaderofdate;
-        private string linktokenvaluesfocontextsession;
 
         public  void LinkContextenctPriscription(string abhanumber11,string abhaaddress)
         {
@@ -278,7 +269,7 @@ namespace WebApplication1.Controllers
                                 {
                                     int validmonths = Global.validmonthlinktoken;
                                     string validmonth = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.AddMonths(validmonths).ToShortDateString())).ToString();
-                                    string strinsert = "insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber,validmonth,namepatient,gendername,years,patientid,typeofpatien) values(@linktoken,@abhaaddress,@abhanumber,@validmonth,@namepatient,@gendername,@years)";
+                                    string strinsert = "insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber,validmonth,namepatient,gendername,years) values(@linktoken,@abhaaddress,@abhanumber,@validmonth,@namepatient,@gendername,@years)";
                                     cmd = new SqlCommand(strinsert, sqlCon);
                                     cmd.Parameters.AddWithValue("@linktoken", linktoken);
                                     cmd.Parameters.AddWithValue("@abhaaddress", abhaaddress.ToString());

@@ -19,14 +19,14 @@ namespace WebApplication1.Controllers
         {
             try
             {
-                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Corwin")
+                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Ram")
                 {
                     try
                     {
                         CookieOptions options = new CookieOptions();
                         options.Expires = DateTime.Now.AddDays(-1.0);
                         this.Response.Cookies.Append("EventChannel", "", options);
-                        Global.sessionstatusactiveandclose = "Corwin";
+                        Global.sessionstatusactiveandclose = "Ram";
                         this.HttpContext.Session.Clear();
                         return this.RedirectToAction("Login", "Home");
                     }
@@ -184,14 +184,14 @@ namespace WebApplication1.Controllers
         {
             try
             {
-                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Corwin")
+                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Ram")
                 {
                     try
                     {
                         CookieOptions options = new CookieOptions();
                         options.Expires = DateTime.Now.AddDays(-1.0);
                         this.Response.Cookies.Append("EventChannel", "", options);
-                        Global.sessionstatusactiveandclose = "Corwin";
+                        Global.sessionstatusactiveandclose = "Ram";
                         this.HttpContext.Session.Clear();
                         return this.RedirectToAction("Login", "Home");
                     }

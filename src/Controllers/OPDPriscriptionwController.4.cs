@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
     public partial class OPDPriscriptionwController : Controller
     {
 

@@ -7,10 +7,8 @@ using WebApplication1.Models;
 
 namespace WebApplication1.Controllers
 {
-        [SessionCheck]
-        public class OPDPriscriptionwController : Controller
+        public partial class OPDPriscriptionwController : Controller
         {
-                private readonly IConfiguration _configuration;
                 [HttpPost]
                 public async Task<JsonResult> Insertchiefcomplaint([FromBody] List<Priscription> user)
                 {

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using WebApplication1.Models;
+using HtmltoPDF;
 
 namespace WebApplication1.Controllers
 {
