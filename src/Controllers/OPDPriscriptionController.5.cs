@@ -113,7 +113,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     AYId = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }
@@ -276,7 +276,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     AYId = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }
@@ -412,7 +412,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     Dosage = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }
@@ -546,7 +546,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     Dosage = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }

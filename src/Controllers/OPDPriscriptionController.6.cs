@@ -74,7 +74,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] split = user[p].Chiefcomplaintname.ToString().Split('-');
+                    string[] split = System.Text.RegularExpressions.Regex.Split(user[p].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     Crecords = split[0];
                     combinecode = split.Length > 1 ? split[1] : "";
                 }
@@ -250,7 +250,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] split = user[i].Chiefcomplaintname.ToString().Split('-');
+                    string[] split = System.Text.RegularExpressions.Regex.Split(user[i].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     fidnings = split[0];
                     abdmstcode = split.Length > 1 ? split[1] : "";
                 }
@@ -412,7 +412,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] split = user[i].Chiefcomplaintname.ToString().Split('-');
+                    string[] split = System.Text.RegularExpressions.Regex.Split(user[i].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     dignosis = split[0];
                     abdmstcode = split.Length > 1 ? split[1] : "";
                 }
@@ -582,7 +582,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] split = user[i].Chiefcomplaintname.ToString().Split('-');
+                    string[] split = System.Text.RegularExpressions.Regex.Split(user[i].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     dignosis = split[0];
                     abdmstcode = split.Length > 1 ? split[1] : "";
                 }

@@ -112,7 +112,7 @@ namespace WebApplication1.Controllers
 
                 try
                 {
-                    string[] parts = user[i].Chiefcomplaintname.ToString().Split('-');
+                    string[] parts = System.Text.RegularExpressions.Regex.Split(user[i].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     status1 = parts[0];
                     combinecode = parts.Length > 1 ? parts[1] : "";
                 }
