@@ -37,7 +37,7 @@ namespace WebApplication1
     {
         public string abhaAddress { get; set; }
         public string linkToken { get; set; }
-        public System.Text.Json.JsonElement response { get; set; }
-        public System.Text.Json.JsonElement error { get; set; }
+        public System.Text.Json.JsonElement? response { get; set; }
+        public System.Text.Json.JsonElement? error { get; set; }
     }
 }
