@@ -85,15 +85,15 @@ namespace WebApplication1.Tests
             day.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + " 10:00 AM - " + day.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + " 10:30 AM";
 
         [Fact]
-        public async Task Todays_visit_waiting_for_a_prescription_is_listed_with_its_ABHA()
+        public async Task Todays_registered_visit_waiting_for_a_prescription_is_listed_with_its_ABHA()
         {
-            var v = OpdVisit.Create(app, "Kavya Joshi", "91-1111-2222-3333", "kavya@abdm");
+            var p = await new ReceptionControllerTests(app).Register("Kavya", "Joshi", "9822200001", "91-1111-2222-3333", "kavya@abdm");
 
             string page = await app.Client.GetStringAsync("/OPDPriscription/Index");
 
-            Assert.Contains("Mrs. Kavya Joshi", page);
+            Assert.Contains("Kavya Joshi", page);
             Assert.Contains("kavya@abdm", page);
-            Assert.Contains($"/OPDPriscription/Regularupdate?data1={v.Id}", page);
+            Assert.Contains($"/OPDPriscription/Regularupdate?data1={p.Visit}", page);
         }
 
         [Fact]

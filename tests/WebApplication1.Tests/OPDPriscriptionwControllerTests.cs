@@ -28,14 +28,14 @@ namespace WebApplication1.Tests
         [Fact]
         public async Task Todays_billed_visit_is_listed_found_by_UHID_and_opened_for_a_new_prescription()
         {
-            var v = OpdVisit.Create(app, "Tara Bhosale");
+            var p = await new ReceptionControllerTests(app).Register("Tara", "Bhosale", "9822200002");
 
-            Assert.Contains($"Regular?data1={v.Id}", await app.Client.GetStringAsync("/OPDPriscriptionw/Index"));
-            string found = await (await app.Post("/OPDPriscriptionw/Index", ("ComUhidno", v.Uhid.ToString()))).Content.ReadAsStringAsync();
-            Assert.Contains("Mrs. Tara Bhosale", found);
+            Assert.Contains($"Regular?data1={p.Visit}", await app.Client.GetStringAsync("/OPDPriscriptionw/Index"));
+            string found = await (await app.Post("/OPDPriscriptionw/Index", ("ComUhidno", p.Uhid))).Content.ReadAsStringAsync();
+            Assert.Contains("Tara Bhosale", found);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(found, "Regular\\?data1="));
 
-            var open = await app.Client.GetAsync($"/OPDPriscriptionw/Regular?data1={v.Id}");
+            var open = await app.Client.GetAsync($"/OPDPriscriptionw/Regular?data1={p.Visit}");
             Assert.Equal("/OPDPriscriptionw/OPDPriscription", open.Headers.Location?.OriginalString);
         }
 
