@@ -4,8 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using WebApplication1.Models;
-using WebApplication1.Repository;
-using WebApplication1.SHL;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
