@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
-using WebApplication1.Repository.Modells;
 using WebApplication1.Controllers;
 using System;
 using System.Security.Cryptography;

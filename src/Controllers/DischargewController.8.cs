@@ -1910,9 +1910,9 @@ namespace WebApplication1.Controllers
             {
                 try
                 {
-                    // This call is expected to fill pdfbyteforsavetimepdf, which is stored next.
+                    // DischargeController builds the save-time PDF; its base64 is stored next.
                     // If the call throws, the value stored is whatever the field already held.
-                    IPDPriscriptionreportnewreportsavetime(ipdno);
+                    pdfbyteforsavetimepdf = Convert.ToBase64String(((FileContentResult)new DischargeController(_webHostEnvironment, _configuration).IPDPriscriptionreportnewreportsavetime(ipdno)).FileContents);
                 }
                 catch
                 {
