@@ -271,7 +271,7 @@ namespace WebApplication1.Controllers
                     // status1 '0' becomes one section, sorted by the status text. Because the sort
                     // is on text, "10" and "11" sort before "2". The status value then selects
                     // which detail query fills the section.
-                    sql = "select id,Head,status1,status,STATUS2,STATUS3,new6 from a100 where status1='0' and Head!='....' order by status asc";
+                    sql = "select id,Head,status1,status,STATUS2,STATUS3,new6 from a100 where status1='0' order by status asc";
                     if (cone.State == ConnectionState.Closed)
                     {
                         cone.Open();
