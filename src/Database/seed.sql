@@ -220,3 +220,25 @@ SET IDENTITY_INSERT [medicinemaster] OFF;
 
 -- IPD wards/beds (tblipddetailsforbad.roomno joins tblroomename.id).
 INSERT INTO [tblroomename] ([id], [roomno]) VALUES (1, 'General Ward - Bed 1'), (2, 'General Ward - Bed 2');
+
+-- DischargeController / DischargewController
+-- Two inpatients (tblreception_detail remark 'IPD', FinancialYear the open session): 901 admitted (Status 1) in bed 1,
+-- 902 discharged (Status 6) from bed 2. A bed row with Status '2' (held), the patient-type row with Status '0', the
+-- treating doctor, and the tblpatientdischarge row (no code inserts it; the summary save updates it).
+-- ABHA no./address are kept in tblreception (pancard/voteridcard) and tblreception_detail (abhanumber/abhaaddress).
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [fax], [Patientname], [remark], [adharcard], [phno], [address], [Sex], [patinetage], [pancard], [voteridcard], [checkdate], [FinancialYear]) VALUES
+ (901, 'Mr.', 'Ravi Kulkarni', 'Suresh Kulkarni', '91-1111-2222-3333', '9876500901', 'Kothrud, Pune', 'Male', '45', '91-1111-2222-3333', 'ravi.k@sbx', '1980-03-05', '7'),
+ (902, 'Mrs.', 'Meena Joshi', 'Anil Joshi', '', '9876500902', 'Baner, Pune', 'Female', '38', '', '', '1987-07-21', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdno], [remark], [Status], [FinancialYear], [Currentdate], [Time], [20newrecord5], [abhanumber], [abhaaddress], [weight]) VALUES
+ (901, 901, 901, 501, 'IPD', 1, '7', '2025-01-10', '10:00 AM', '9001', '91-1111-2222-3333', 'ravi.k@sbx', '70'),
+ (902, 902, 902, 502, 'IPD', 6, '7', '2025-01-08', '09:30 AM', '9002', '', '', '60');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+INSERT INTO [tblipddetailsforbad] ([Patientid], [RoomCategoryid], [roomno], [Status]) VALUES (901, '1', 1, '2'), (902, '1', 2, '2');
+INSERT INTO [tblpatienttypeofaccordingcompnayandtpa] ([receptionid], [Status], [Status3], [Status5], [tpaid]) VALUES (901, '0', '', '', ''), (902, '0', '', '', '');
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES (901, 'D1', 1, 'IPD', '7', '2025-01-10'), (902, 'D1', 1, 'IPD', '7', '2025-01-08');
+INSERT INTO [tblpatientdischarge] ([patienthid], [currentdiscar], [Time], [Status4], [dateofoperation], [statusf1], [statusf2], [statusf3], [statusf4], [Financialyear], [dischargeid]) VALUES
+ (901, '2025-01-15', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '1'),
+ (902, '2025-01-12', '12:00 PM', 'Normal', '', '', '', '', 'IPD', '7', '2');
