@@ -183,7 +183,7 @@ namespace WebApplication1.Controllers
             string tmpopdno = tmpdata;
             try
             {
-                cs2 = "select treatmentid, doctorid from tblreceptiontreatmentdetails t where Recptid = @recptid and type = 'OPD' and FinancialYear = @financialyear";
+                cs2 = "select treatmentid, doctorid from tblreceptiontreatmentdetails t where Recptid = @recptid and type = 'IPD' and FinancialYear = @financialyear";
                 List<Priscription> lstrecpd = new List<Priscription>();
                 using (SqlConnection conn = new SqlConnection(cs))
                 {

@@ -927,7 +927,7 @@ namespace WebApplication1.Controllers
             try
             {
                 {
-                    string ipdtablesql = "select Patientid from tblipdtable where   Patientid=@Patientid and FinancialYear=@FinancialYear";
+                    string ipdtablesql = "select Patientid from tblopdtable where   Patientid=@Patientid and FinancialYear=@FinancialYear";
                     if (cons.State == System.Data.ConnectionState.Closed)
                     {
                         cons.Open();
@@ -943,7 +943,7 @@ namespace WebApplication1.Controllers
                         try
                         {
 
-                            string ipdtableinsert = "insert into tblipdtable(Patientid, Currenttime, FinancialYear, Patientname, Status1, Address) values(@Patientid, @Currenttime, @FinancialYear, 'Self', '1', @Address)";
+                            string ipdtableinsert = "insert into tblopdtable(Patientid, Currenttime, FinancialYear, Patientname, Status1, Address) values(@Patientid, @Currenttime, @FinancialYear, 'Self', '1', @Address)";
                             cmd = new SqlCommand(ipdtableinsert, cons);
                             cmd.Parameters.AddWithValue("@Patientid", regid);
                             cmd.Parameters.AddWithValue("@Currenttime", datetime);
@@ -973,7 +973,7 @@ namespace WebApplication1.Controllers
                         try
                         {
 
-                            string ipdtableinsert = "update tblipdtable set Finaldate = @Finaldate, Status = '1',Address=@Address Where Patientid = @Patientid and FinancialYear = @FinancialYear";
+                            string ipdtableinsert = "update tblopdtable set Finaldate = @Finaldate, Status = '1',Address=@Address Where Patientid = @Patientid and FinancialYear = @FinancialYear";
                             cmd = new SqlCommand(ipdtableinsert, cons);
                             cmd.Parameters.AddWithValue("@Finaldate", datetime);
                             cmd.Parameters.AddWithValue("@Address", insertaddress);

@@ -305,7 +305,7 @@ namespace WebApplication1.Controllers
                                     DateTime now = DateTime.Now;
                                     now = now.AddMonths(+validlinkmonth);
                                     string validmonth = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(now.ToShortDateString()));
-                                    string linstokentableadd = "insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber,validmonth,namepatient,gendername,years,patientid,typeofpatien) values(@linktoken,@abhaaddress,@abhanumber,@validmonth,@namepatient,@gendername,@years)";
+                                    string linstokentableadd = "insert into a200abdmlinktoken (linktoken,abhaaddress,abhanumber,validmonth,namepatient,gendername,years) values(@linktoken,@abhaaddress,@abhanumber,@validmonth,@namepatient,@gendername,@years)";
                                     SqlCommand cmd = new SqlCommand(linstokentableadd, conn);
                                     cmd.Parameters.AddWithValue("@linktoken", value);
                                     cmd.Parameters.AddWithValue("@abhaaddress", abhaaddress.ToString());

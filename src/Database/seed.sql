@@ -242,3 +242,18 @@ INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid]
 INSERT INTO [tblpatientdischarge] ([patienthid], [currentdiscar], [Time], [Status4], [dateofoperation], [statusf1], [statusf2], [statusf3], [statusf4], [Financialyear], [dischargeid]) VALUES
  (901, '2025-01-15', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '1'),
  (902, '2025-01-12', '12:00 PM', 'Normal', '', '', '', '', 'IPD', '7', '2');
+
+-- IPDPrescriptionController
+-- An admitted patient of its own (911, Status 1: in the ward), apart from the discharge pages' patients: the
+-- admitted list joins dischargedoctorandtreatment; the prescription page takes the department and doctor from
+-- tblreceptiontreatmentdetails (type 'IPD'). ABHA no./address in tblreception pancard/voteridcard.
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [fax], [Patientname], [remark], [adharcard], [phno], [address], [Sex], [patinetage], [pancard], [voteridcard], [checkdate], [FinancialYear]) VALUES
+ (911, 'Mr.', 'Kiran Patil', 'Mohan Patil', '', '9876500911', 'Aundh, Pune', 'Male', '52', '91-4444-5555-6666', 'kiran.p@sbx', '1973-02-11', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdno], [remark], [Status], [FinancialYear], [Currentdate], [Time], [20newrecord1], [20newrecord5], [abhanumber], [abhaaddress]) VALUES
+ (911, 911, 911, 511, 'IPD', 1, '7', '2025-01-11', '11:00 AM', 'Dr. Asha Rao', '9011', '91-4444-5555-6666', 'kiran.p@sbx');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+INSERT INTO [dischargedoctorandtreatment] ([doctorid], [Recptid]) VALUES ('D1', 911);
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES (911, 'D1', 1, 'IPD', '7', '2025-01-11');
