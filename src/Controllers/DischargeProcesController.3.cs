@@ -1,4 +1,3 @@
-using admin.portal.healthcare.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Data.SqlClient;
@@ -7,7 +6,6 @@ using Org.BouncyCastle.Crypto;
 using System.Collections.Generic;
 using System.Data.Common;
 using WebApplication1.Models;
-using RadiologyReports;
 
 using System;
 

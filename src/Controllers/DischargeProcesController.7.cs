@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using System;
 using System.Net.Http;
 using System.Web;
-using static HealthcareSystem.Controllers.LoginController;
 namespace WebApplication1.Controllers
 
 {

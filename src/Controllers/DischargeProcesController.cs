@@ -12,7 +12,7 @@ namespace WebApplication1.Controllers
     /// action.
     /// </summary>
     [SessionCheck]
-    public class DischargeProcesController : Controller
+    public partial class DischargeProcesController : Controller
     {
         private readonly IConfiguration _configuration;
         private readonly IWebHostEnvironment _webHostEnvironment;
