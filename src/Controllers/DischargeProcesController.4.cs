@@ -62,7 +62,7 @@ namespace WebApplication1.Controllers
                 task.Wait();
                 var responseContent = task.Result;
 
-                users = JsonConvert.DeserializeObject<List<OPDPriscriptionController.ConceptItem>>(responseContent);
+                users = JsonConvert.DeserializeObject<List<OPDPriscriptionController.ConceptItem>>(responseContent) ?? users;
 
 
 

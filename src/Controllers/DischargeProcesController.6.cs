@@ -541,9 +541,8 @@ namespace WebApplication1.Controllers
                     catch { }
                 }
             }
-            // This block sits outside the flag check, so it runs on every call. When the flag is
-            // off, d_7 and d_5 are still empty at this point.
-            try
+            // Only a patient with a sharing address (read above when the flag is on) is queued.
+            if (d_5 != "") try
             {
                 DataSet ds1 = new DataSet();
                 string q11 = "select abhanumber from [19abdmpriscriptiondetailsdfi] where patientautoid=@patientautoid and patientmasterid=@patientid and prescriptiontype='DischargeSummary'";

@@ -257,3 +257,36 @@ INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdn
 SET IDENTITY_INSERT [tblreception_detail] OFF;
 INSERT INTO [dischargedoctorandtreatment] ([doctorid], [Recptid]) VALUES ('D1', 911);
 INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES (911, 'D1', 1, 'IPD', '7', '2025-01-11');
+
+-- DischargeProcesController
+-- Inpatients of its own, apart from the other pages' patients: 921, 923 and 924 admitted (Status 5: awaiting the
+-- summary), 925 discharged (Status 6); 924 has no ABHA. 922 is 921's last OPD visit, whose chief complaint the
+-- new summary starts from. Each has a bed, the patient-type row with Status '0', the IPD treatment row and the
+-- tblpatientdischarge row the finalise updates.
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [fax], [Patientname], [remark], [adharcard], [phno], [address], [Sex], [patinetage], [pancard], [voteridcard], [checkdate], [FinancialYear]) VALUES
+ (921, 'Mr.', 'Sunil Pawar', 'Ramesh Pawar', '91-2222-3333-4444', '9876500921', 'Wakad, Pune', 'Male', '61', '', '', '1964-05-01', '7'),
+ (923, 'Mrs.', 'Asha Kale', 'Prakash Kale', '', '9876500923', 'Kharadi, Pune', 'Female', '47', '', '', '1978-09-12', '7'),
+ (924, 'Mr.', 'Nitin Jadhav', 'Arun Jadhav', '', '9876500924', 'Warje, Pune', 'Male', '35', '', '', '1990-01-20', '7'),
+ (925, 'Ms.', 'Pooja Shinde', 'Dilip Shinde', '', '9876500925', 'Pimpri, Pune', 'Female', '30', '', '', '1995-06-30', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdno], [remark], [Status], [FinancialYear], [Currentdate], [Time], [20newrecord5], [abhanumber], [abhaaddress]) VALUES
+ (921, 921, 921, 521, 'IPD', 5, '7', '2025-01-12', '09:00 AM', '9021', '91-2222-3333-4444', 'sunil.p@sbx'),
+ (922, 921, 921, 21, 'OPD', 2, '7', '2025-01-11', '10:00 AM', '9022', '', ''),
+ (923, 923, 923, 523, 'IPD', 5, '7', '2025-01-12', '10:00 AM', '9023', '91-5555-6666-7777', 'asha.k@sbx'),
+ (924, 924, 924, 524, 'IPD', 5, '7', '2025-01-12', '11:00 AM', '9024', '', ''),
+ (925, 925, 925, 525, 'IPD', 6, '7', '2025-01-05', '08:00 AM', '9025', '91-8888-9999-0000', 'pooja.s@sbx');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+INSERT INTO [tblipddetailsforbad] ([Patientid], [RoomCategoryid], [roomno], [Status]) VALUES (921, '1', 1, '2'), (923, '1', 2, '2'), (924, '1', 1, '2'), (925, '1', 2, '2');
+INSERT INTO [tblpatienttypeofaccordingcompnayandtpa] ([receptionid], [Status], [Status3], [Status5], [tpaid]) VALUES (921, '0', '', '', ''), (923, '0', '', '', ''), (924, '0', '', '', ''), (925, '0', '', '', '');
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES
+ (921, 'D1', 1, 'IPD', '7', '2025-01-12'), (922, 'D1', 1, 'OPD', '7', '2025-01-11'), (923, 'D1', 1, 'IPD', '7', '2025-01-12'),
+ (924, 'D2', 2, 'IPD', '7', '2025-01-12'), (925, 'D1', 1, 'IPD', '7', '2025-01-05');
+INSERT INTO [tblreceptiondetails] ([Recptid], [treatmentid], [doctorid], [Symptomsid], [date], [FinancialYear], [type], [Status1]) VALUES (922, 1, 'D1', 2, '2025-01-11', '7', 'OPD', '0');
+INSERT INTO [tblpatientdischarge] ([patienthid], [currentdiscar], [Time], [Status4], [dateofoperation], [statusf1], [statusf2], [statusf3], [statusf4], [Financialyear], [dischargeid]) VALUES
+ (921, '2025-01-20', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '21'),
+ (923, '2025-01-20', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '23'),
+ (924, '2025-01-20', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '24'),
+ (925, '2025-01-09', '10:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '25');
+INSERT INTO [tblreceptioncheckupdetails] ([Recptid], [Checkupid], [Result], [Date], [doctorid], [FinancialYear], [type]) VALUES (922, 1, '92', '2025-01-11', 'D1', '7', 'OPD');
