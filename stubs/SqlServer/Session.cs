@@ -3,6 +3,7 @@
 using System.Globalization;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace SqlServerStandIn;
@@ -24,6 +25,7 @@ sealed class Session : IDisposable
     public int TranCount;
     public readonly int Spid = Interlocked.Increment(ref _nextSpid);
     byte[] _tranId;
+    string _declared = "", _statement = "";   // sp_executesql's parameter list and statement, for messages
 
     public Session(Catalog cat, string databaseFile)
     {
@@ -42,6 +44,12 @@ sealed class Session : IDisposable
     }
 
     public SqlType ParamType(string name) => _params.TryGetValue(name, out var p) ? p.Type : null;
+
+    /// <summary>The error SQL Server gives for a parameter that has no value.</summary>
+    public SqlError MissingParam(string name) =>
+        Regex.IsMatch(_declared, "(^|[^@\\w])" + Regex.Escape(name) + "(?![\\w@$#])", RegexOptions.IgnoreCase)
+            ? new SqlError(8178, $"The parameterized query '({_declared}){_statement}' expects the parameter '{name}', which was not supplied.")
+            : new SqlError(137, $"Must declare the scalar variable \"{name}\".");
 
     // ---------------- the connection ----------------
     public void Serve(TcpClient client)
@@ -71,6 +79,7 @@ sealed class Session : IDisposable
                         var r = new TdsReader(msg.Data);
                         r.SkipAllHeaders();
                         _params = new(StringComparer.OrdinalIgnoreCase);
+                        _declared = "";
                         RunBatch(Encoding.Unicode.GetString(msg.Data, r.Pos, msg.Data.Length - r.Pos), w, false);
                         w.FinishBatch();
                         break;
@@ -154,16 +163,16 @@ sealed class Session : IDisposable
             if (nameLen == 0xFFFF) { procId = r.U16(); proc = procId == 10 ? "sp_executesql" : "#" + procId; }
             else proc = r.Ucs2(nameLen);
             r.U16();   // option flags
-            var args = new List<(string Name, object Value, SqlType Type)>();
+            var args = new List<(string Name, object Value, SqlType Type, bool Default)>();
             SqlError bad = null;
             try
             {
                 while (r.More && r.Peek != 0x80 && r.Peek != 0xFF && r.Peek != 0xFE)
                 {
                     string name = r.BVarChar();
-                    r.U8();   // status flags
+                    byte flags = r.U8();
                     var (v, t) = r.ParamValue();
-                    args.Add((name, v, t));
+                    args.Add((name, v, t, (flags & 0x02) != 0));
                 }
             }
             catch (SqlError e) { bad = e; r.Pos = d.Length; }
@@ -173,7 +182,10 @@ sealed class Session : IDisposable
             else if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 _params = new(StringComparer.OrdinalIgnoreCase);
-                for (int i = 2; i < args.Count; i++) _params[args[i].Name] = (args[i].Value, args[i].Type);
+                for (int i = 2; i < args.Count; i++)
+                    if (!args[i].Default) _params[args[i].Name] = (args[i].Value, args[i].Type);
+                _declared = args.Count > 1 ? args[1].Value as string ?? "" : "";
+                _statement = args.Count > 0 ? args[0].Value as string ?? "" : "";
                 if (args.Count > 0 && args[0].Value is string sql) RunBatch(sql, w, true);
             }
             else if (proc.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) ResetConnection(w);
@@ -293,7 +305,7 @@ sealed class Session : IDisposable
         foreach (var st in stmts)
         {
             try { Run(st, w, done); }
-            catch (Exception e) when (e is SqlError or SqliteException or InvalidOperationException or FormatException or OverflowException)
+            catch (Exception e) when (e is not IOException)
             {
                 var (num, msg) = Map(e);
                 w.Error(num, msg);
@@ -370,8 +382,7 @@ sealed class Session : IDisposable
 
     void RunPlan(Plan plan, TokenWriter w, byte done)
     {
-        plan.Effect?.Invoke();
-        if (plan.Sql.Count == 0) { w.Done(done, TokenWriter.DoneMore, 0, 0); return; }
+        if (plan.Sql.Count == 0) { plan.Effect?.Invoke(); w.Done(done, TokenWriter.DoneMore, 0, 0); return; }
         long count;
         if (plan.Query)
         {
@@ -392,6 +403,7 @@ sealed class Session : IDisposable
             }
             count = n;
         }
+        plan.Effect?.Invoke();
         if (plan.InsertTable?.Identity != null && count > 0)
         {
             using var cmd = _db.CreateCommand();
