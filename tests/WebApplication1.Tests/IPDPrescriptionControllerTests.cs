@@ -7,7 +7,7 @@ using Xunit;
 namespace WebApplication1.Tests
 {
     /// <summary>
-    /// IPD prescription: the admitted patient 911 of the seed, and an OPD visit of today (made here) for the
+    /// IPD prescription: the admitted patient 911 of the seed, and an OPD visit of today (made here; its ids come from the identity columns) for the
     /// lists of today's prescriptions.
     /// </summary>
     [Collection("app")]
@@ -34,15 +34,19 @@ namespace WebApplication1.Tests
             return string.Join(" ", doc.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));
         }
 
-        /// <summary>An OPD visit of today, billed (status 2), with its department and doctor: rep_detailid 931.</summary>
-        private void OpdVisitOfToday()
+        /// <summary>An OPD visit of today, billed (status 2), with its department and doctor; returns its rep_detailid.</summary>
+        private int OpdVisitOfToday()
         {
-            if (app.Query("select rep_detailid from tblreception_detail where rep_detailid=931").Rows.Count > 0) return;
             string today = DateTime.Now.ToString("yyyy-MM-dd");
-            app.Query("SET IDENTITY_INSERT [tblreception] ON; insert into tblreception (repid,fax,Patientname,remark,adharcard,phno,address,Sex,patinetage,pancard,voteridcard,FinancialYear) values (931,'Ms.','Leela Deshmukh','Vijay Deshmukh','','9876500931','Hadapsar, Pune','Female','29','','','7'); SET IDENTITY_INSERT [tblreception] OFF;");
-            app.Query("SET IDENTITY_INSERT [tblreception_detail] ON; insert into tblreception_detail (rep_detailid,repid,goudno,opdnoipdno,remark,Status,FinancialYear,Currentdate,[20newrecord1],[20newrecord5]) values (931,931,931,31,'OPD',2,'7',@d,'Dr. Vikram Singh','9031'); SET IDENTITY_INSERT [tblreception_detail] OFF;", ("@d", today));
-            app.Query("insert into tblopdbilling (patienthid,Departmentbillno,totalbalance,currentdate,Activesession) values (931,41,0,@d,'7')", ("@d", today));
-            app.Query("insert into tblreceptiontreatmentdetails (Recptid,doctorid,treatmentid,type,FinancialYear,date) values (931,'D2',2,'OPD','7',@d)", ("@d", today));
+            var found = app.Query("select t1.rep_detailid from tblreception t inner join tblreception_detail t1 on (t.repid=t1.repid) where t.phno='9876500931'");
+            if (found.Rows.Count > 0) return Convert.ToInt32(found.Rows[0][0]);
+            app.Query("insert into tblreception (fax,Patientname,remark,adharcard,phno,address,Sex,patinetage,pancard,voteridcard,FinancialYear) values ('Ms.','Leela Deshmukh','Vijay Deshmukh','','9876500931','Hadapsar, Pune','Female','29','','','7')");
+            int repid = Convert.ToInt32(app.Query("select repid from tblreception where phno='9876500931'").Rows[0][0]);
+            app.Query("insert into tblreception_detail (repid,goudno,opdnoipdno,remark,Status,FinancialYear,Currentdate,[20newrecord1],[20newrecord5]) values (@r,@r,31,'OPD',2,'7',@d,'Dr. Vikram Singh','9031')", ("@r", repid), ("@d", today));
+            int visit = Convert.ToInt32(app.Query("select rep_detailid from tblreception_detail where repid=@r", ("@r", repid)).Rows[0][0]);
+            app.Query("insert into tblopdbilling (patienthid,Departmentbillno,totalbalance,currentdate,Activesession) values (@v,41,0,@d,'7')", ("@v", visit), ("@d", today));
+            app.Query("insert into tblreceptiontreatmentdetails (Recptid,doctorid,treatmentid,type,FinancialYear,date) values (@v,'D2',2,'OPD','7',@d)", ("@v", visit), ("@d", today));
+            return visit;
         }
 
         [Fact]
@@ -137,20 +141,20 @@ namespace WebApplication1.Tests
         [Fact]
         public async Task Todays_prescriptions_list_the_billed_visit_and_its_edit_page_shows_what_was_saved()
         {
-            OpdVisitOfToday();
+            int visit = OpdVisitOfToday();
             string list = await app.Client.GetStringAsync("/IPDPrescription/Indexupdate");
             Assert.Contains("Leela Deshmukh", list);
-            Assert.Contains("/IPDPrescription/Regularupdate?data1=931", list);
+            Assert.Contains("/IPDPrescription/Regularupdate?data1=" + visit, list);
             string byPhone = await (await app.Post("/IPDPrescription/Indexupdate", ("ComUhidno", "0"), ("PhoneNumber", "9876500931"))).Content.ReadAsStringAsync();
             Assert.Contains("Leela Deshmukh", byPhone);
 
-            await Save("Insertchiefcomplaint", new Dictionary<string, object> { ["treatmentid"] = 2, ["Patietnautoid"] = 931, ["doctorid"] = "D2", ["Chiefcomplaintnameid"] = "2", ["Chiefcomplaintname"] = "Cough" });
-            await Save("Insertremarkandnextappointment", new Dictionary<string, object> { ["treatmentid"] = 2, ["Patietnautoid"] = 931, ["doctorid"] = "D2", ["Chiefcomplaintnameid"] = "Steam inhalation" });
+            await Save("Insertchiefcomplaint", new Dictionary<string, object> { ["treatmentid"] = 2, ["Patietnautoid"] = visit, ["doctorid"] = "D2", ["Chiefcomplaintnameid"] = "2", ["Chiefcomplaintname"] = "Cough" });
+            await Save("Insertremarkandnextappointment", new Dictionary<string, object> { ["treatmentid"] = 2, ["Patietnautoid"] = visit, ["doctorid"] = "D2", ["Chiefcomplaintnameid"] = "Steam inhalation" });
 
-            var pick = await app.Client.GetAsync("/IPDPrescription/Regularupdate?data1=931");
+            var pick = await app.Client.GetAsync("/IPDPrescription/Regularupdate?data1=" + visit);
             Assert.Equal("/IPDPrescription/IPDPrescriptionUpdate", pick.Headers.Location.OriginalString);
             string page = await app.Client.GetStringAsync("/IPDPrescription/IPDPrescriptionUpdate");
-            Assert.Contains("Patient no. 931 | Department 2 | Doctor D2", page);
+            Assert.Contains($"Patient no. {visit} | Department 2 | Doctor D2", page);
             Assert.Contains("<option value=\"2\" selected=\"selected\">Cough</option>", page);
             Assert.Contains("value=\"Steam inhalation\"", page);
         }
@@ -158,13 +162,13 @@ namespace WebApplication1.Tests
         [Fact]
         public async Task Prescription_report_lists_the_visit_and_prints_its_pdf()
         {
-            OpdVisitOfToday();
-            await Save("Insertdiagnosisdetailsd", new Dictionary<string, object> { ["treatmentid"] = 2, ["Patietnautoid"] = 931, ["doctorid"] = "D2", ["Chiefcomplaintnameid"] = "1", ["Chiefcomplaintname"] = "Viral fever" });
+            int visit = OpdVisitOfToday();
+            await Save("Insertdiagnosisdetailsd", new Dictionary<string, object> { ["treatmentid"] = 2, ["Patietnautoid"] = visit, ["doctorid"] = "D2", ["Chiefcomplaintnameid"] = "1", ["Chiefcomplaintname"] = "Viral fever" });
             Assert.Contains("Leela Deshmukh", await app.Client.GetStringAsync("/IPDPrescription/PriscriptionReport"));
-            string byUhid = await (await app.Post("/IPDPrescription/PriscriptionReport", ("ComUhidno", "931"), ("PhoneNumber", ""))).Content.ReadAsStringAsync();
-            Assert.Contains("/IPDPrescription/IPDPrescriptionreportnewreport?data1=931", byUhid);
+            string byUhid = await (await app.Post("/IPDPrescription/PriscriptionReport", ("ComUhidno", app.Query("select goudno from tblreception_detail where rep_detailid=@v", ("@v", visit)).Rows[0][0].ToString()), ("PhoneNumber", ""))).Content.ReadAsStringAsync();
+            Assert.Contains("/IPDPrescription/IPDPrescriptionreportnewreport?data1=" + visit, byUhid);
 
-            var reply = await app.Client.GetAsync("/IPDPrescription/IPDPrescriptionreportnewreport?data1=931");
+            var reply = await app.Client.GetAsync("/IPDPrescription/IPDPrescriptionreportnewreport?data1=" + visit);
             Assert.Equal("application/pdf", reply.Content.Headers.ContentType.MediaType);
             string text = PdfText(await reply.Content.ReadAsByteArrayAsync());
             Assert.Contains("Leela", text);
