@@ -236,3 +236,73 @@ INSERT INTO [tblfeaturename] ([Feature_id], [Test_id], [Feature_name], [Min_valu
  ('10', 3, 'Salmonella Typhi H', '', '', '', '1', '1', '2', '0', '0', '', '', '', '', ''),
  ('11', 3, 'Salmonella Typhi O', '', '', '', '2', '1', '1', '0', '0', '', '', '', '', ''),
  ('12', 3, 'Salmonella Typhi H', '', '', '', '2', '1', '2', '0', '0', '', '', '', '', '');
+
+-- DischargeController / DischargewController
+-- Two inpatients (tblreception_detail remark 'IPD', FinancialYear the open session): 901 admitted (Status 1) in bed 1,
+-- 902 discharged (Status 6) from bed 2. A bed row with Status '2' (held), the patient-type row with Status '0', the
+-- treating doctor, and the tblpatientdischarge row (no code inserts it; the summary save updates it).
+-- ABHA no./address are kept in tblreception (pancard/voteridcard) and tblreception_detail (abhanumber/abhaaddress).
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [fax], [Patientname], [remark], [adharcard], [phno], [address], [Sex], [patinetage], [pancard], [voteridcard], [checkdate], [FinancialYear]) VALUES
+ (901, 'Mr.', 'Ravi Kulkarni', 'Suresh Kulkarni', '91-1111-2222-3333', '9876500901', 'Kothrud, Pune', 'Male', '45', '91-1111-2222-3333', 'ravi.k@sbx', '1980-03-05', '7'),
+ (902, 'Mrs.', 'Meena Joshi', 'Anil Joshi', '', '9876500902', 'Baner, Pune', 'Female', '38', '', '', '1987-07-21', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdno], [remark], [Status], [FinancialYear], [Currentdate], [Time], [20newrecord5], [abhanumber], [abhaaddress], [weight]) VALUES
+ (901, 901, 901, 501, 'IPD', 1, '7', '2025-01-10', '10:00 AM', '9001', '91-1111-2222-3333', 'ravi.k@sbx', '70'),
+ (902, 902, 902, 502, 'IPD', 6, '7', '2025-01-08', '09:30 AM', '9002', '', '', '60');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+INSERT INTO [tblipddetailsforbad] ([Patientid], [RoomCategoryid], [roomno], [Status]) VALUES (901, '1', 1, '2'), (902, '1', 2, '2');
+INSERT INTO [tblpatienttypeofaccordingcompnayandtpa] ([receptionid], [Status], [Status3], [Status5], [tpaid]) VALUES (901, '0', '', '', ''), (902, '0', '', '', '');
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES (901, 'D1', 1, 'IPD', '7', '2025-01-10'), (902, 'D1', 1, 'IPD', '7', '2025-01-08');
+INSERT INTO [tblpatientdischarge] ([patienthid], [currentdiscar], [Time], [Status4], [dateofoperation], [statusf1], [statusf2], [statusf3], [statusf4], [Financialyear], [dischargeid]) VALUES
+ (901, '2025-01-15', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '1'),
+ (902, '2025-01-12', '12:00 PM', 'Normal', '', '', '', '', 'IPD', '7', '2');
+
+-- IPDPrescriptionController
+-- An admitted patient of its own (911, Status 1: in the ward), apart from the discharge pages' patients: the
+-- admitted list joins dischargedoctorandtreatment; the prescription page takes the department and doctor from
+-- tblreceptiontreatmentdetails (type 'IPD'). ABHA no./address in tblreception pancard/voteridcard.
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [fax], [Patientname], [remark], [adharcard], [phno], [address], [Sex], [patinetage], [pancard], [voteridcard], [checkdate], [FinancialYear]) VALUES
+ (911, 'Mr.', 'Kiran Patil', 'Mohan Patil', '', '9876500911', 'Aundh, Pune', 'Male', '52', '91-4444-5555-6666', 'kiran.p@sbx', '1973-02-11', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdno], [remark], [Status], [FinancialYear], [Currentdate], [Time], [20newrecord1], [20newrecord5], [abhanumber], [abhaaddress]) VALUES
+ (911, 911, 911, 511, 'IPD', 1, '7', '2025-01-11', '11:00 AM', 'Dr. Asha Rao', '9011', '91-4444-5555-6666', 'kiran.p@sbx');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+INSERT INTO [dischargedoctorandtreatment] ([doctorid], [Recptid]) VALUES ('D1', 911);
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES (911, 'D1', 1, 'IPD', '7', '2025-01-11');
+
+-- DischargeProcesController
+-- Inpatients of its own, apart from the other pages' patients: 921, 923 and 924 admitted (Status 5: awaiting the
+-- summary), 925 discharged (Status 6); 924 has no ABHA. 922 is 921's last OPD visit, whose chief complaint the
+-- new summary starts from. Each has a bed, the patient-type row with Status '0', the IPD treatment row and the
+-- tblpatientdischarge row the finalise updates.
+SET IDENTITY_INSERT [tblreception] ON;
+INSERT INTO [tblreception] ([repid], [fax], [Patientname], [remark], [adharcard], [phno], [address], [Sex], [patinetage], [pancard], [voteridcard], [checkdate], [FinancialYear]) VALUES
+ (921, 'Mr.', 'Sunil Pawar', 'Ramesh Pawar', '91-2222-3333-4444', '9876500921', 'Wakad, Pune', 'Male', '61', '', '', '1964-05-01', '7'),
+ (923, 'Mrs.', 'Asha Kale', 'Prakash Kale', '', '9876500923', 'Kharadi, Pune', 'Female', '47', '', '', '1978-09-12', '7'),
+ (924, 'Mr.', 'Nitin Jadhav', 'Arun Jadhav', '', '9876500924', 'Warje, Pune', 'Male', '35', '', '', '1990-01-20', '7'),
+ (925, 'Ms.', 'Pooja Shinde', 'Dilip Shinde', '', '9876500925', 'Pimpri, Pune', 'Female', '30', '', '', '1995-06-30', '7');
+SET IDENTITY_INSERT [tblreception] OFF;
+SET IDENTITY_INSERT [tblreception_detail] ON;
+INSERT INTO [tblreception_detail] ([rep_detailid], [repid], [goudno], [opdnoipdno], [remark], [Status], [FinancialYear], [Currentdate], [Time], [20newrecord5], [abhanumber], [abhaaddress]) VALUES
+ (921, 921, 921, 521, 'IPD', 5, '7', '2025-01-12', '09:00 AM', '9021', '91-2222-3333-4444', 'sunil.p@sbx'),
+ (922, 921, 921, 21, 'OPD', 2, '7', '2025-01-11', '10:00 AM', '9022', '', ''),
+ (923, 923, 923, 523, 'IPD', 5, '7', '2025-01-12', '10:00 AM', '9023', '91-5555-6666-7777', 'asha.k@sbx'),
+ (924, 924, 924, 524, 'IPD', 5, '7', '2025-01-12', '11:00 AM', '9024', '', ''),
+ (925, 925, 925, 525, 'IPD', 6, '7', '2025-01-05', '08:00 AM', '9025', '91-8888-9999-0000', 'pooja.s@sbx');
+SET IDENTITY_INSERT [tblreception_detail] OFF;
+INSERT INTO [tblipddetailsforbad] ([Patientid], [RoomCategoryid], [roomno], [Status]) VALUES (921, '1', 1, '2'), (923, '1', 2, '2'), (924, '1', 1, '2'), (925, '1', 2, '2');
+INSERT INTO [tblpatienttypeofaccordingcompnayandtpa] ([receptionid], [Status], [Status3], [Status5], [tpaid]) VALUES (921, '0', '', '', ''), (923, '0', '', '', ''), (924, '0', '', '', ''), (925, '0', '', '', '');
+INSERT INTO [tblreceptiontreatmentdetails] ([Recptid], [doctorid], [treatmentid], [type], [FinancialYear], [date]) VALUES
+ (921, 'D1', 1, 'IPD', '7', '2025-01-12'), (922, 'D1', 1, 'OPD', '7', '2025-01-11'), (923, 'D1', 1, 'IPD', '7', '2025-01-12'),
+ (924, 'D2', 2, 'IPD', '7', '2025-01-12'), (925, 'D1', 1, 'IPD', '7', '2025-01-05');
+INSERT INTO [tblreceptiondetails] ([Recptid], [treatmentid], [doctorid], [Symptomsid], [date], [FinancialYear], [type], [Status1]) VALUES (922, 1, 'D1', 2, '2025-01-11', '7', 'OPD', '0');
+INSERT INTO [tblpatientdischarge] ([patienthid], [currentdiscar], [Time], [Status4], [dateofoperation], [statusf1], [statusf2], [statusf3], [statusf4], [Financialyear], [dischargeid]) VALUES
+ (921, '2025-01-20', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '21'),
+ (923, '2025-01-20', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '23'),
+ (924, '2025-01-20', '11:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '24'),
+ (925, '2025-01-09', '10:00 AM', 'Normal', '', '', '', '', 'IPD', '7', '25');
+INSERT INTO [tblreceptioncheckupdetails] ([Recptid], [Checkupid], [Result], [Date], [doctorid], [FinancialYear], [type]) VALUES (922, 1, '92', '2025-01-11', 'D1', '7', 'OPD');
