@@ -11,10 +11,8 @@ using static System.Net.Mime.MediaTypeNames;
 
 namespace WebApplication1.Controllers
 {
-    [SessionCheck]
-    public class OPDPriscriptionController : Controller
+    public partial class OPDPriscriptionController : Controller
     {
-        private readonly IConfiguration _configuration;
         private List<SelectListItem> bindUsingDataReadermedicinename()
         {
             var items = new List<SelectListItem>();
@@ -115,7 +113,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     AYId = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }
@@ -278,7 +276,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     AYId = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }
@@ -414,7 +412,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     Dosage = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }
@@ -548,7 +546,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string[] Chiefcomplaintname2 = user[a].Chiefcomplaintname.ToString().Split('-');
+                    string[] Chiefcomplaintname2 = System.Text.RegularExpressions.Regex.Split(user[a].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     Dosage = Chiefcomplaintname2[0];
                     abdmcode = (Chiefcomplaintname2.Length > 1) ? Chiefcomplaintname2[1] : "";
                 }

@@ -112,7 +112,7 @@ namespace WebApplication1.Controllers
 
                 try
                 {
-                    string[] parts = user[i].Chiefcomplaintname.ToString().Split('-');
+                    string[] parts = System.Text.RegularExpressions.Regex.Split(user[i].Chiefcomplaintname.ToString(), "-(?=[^-]*$)");
                     status1 = parts[0];
                     combinecode = parts.Length > 1 ? parts[1] : "";
                 }
@@ -574,6 +574,13 @@ namespace WebApplication1.Controllers
                         {
                             con.Open();
                         }
+                        oda.ExecuteNonQuery();
+                        // The printed prescription reads the next appointment from zzzzzzzzzsendopdsms.
+                        oda = new SqlCommand("delete from zzzzzzzzzsendopdsms where patientid=@patientid; insert into zzzzzzzzzsendopdsms (patientid,date1,doctorid,departmen,doctorname) values(@patientid,@date1,@doctorid,@departmen,'')", con);
+                        oda.Parameters.AddWithValue("@patientid", Patietnautoid);
+                        oda.Parameters.AddWithValue("@date1", remark1);
+                        oda.Parameters.AddWithValue("@doctorid", doctorid);
+                        oda.Parameters.AddWithValue("@departmen", treatmentid);
                         oda.ExecuteNonQuery();
                         con.Close();
                     }
