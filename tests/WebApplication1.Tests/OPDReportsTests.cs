@@ -86,5 +86,25 @@ namespace WebApplication1.Tests
             string page = await (await app.Post("/OPD/Index", ("FirstCurrentdate", "2020-01-01"), ("secondCurrentdate", "2020-01-02"))).Content.ReadAsStringAsync();
             Assert.DoesNotContain("Tara Bose", page);
         }
+
+        [Fact]
+        public async Task IPD_admission_register_lists_the_admissions_of_the_range()
+        {
+            async Task<string> Register(string from, string to) =>
+                await (await app.Post("/AccountReport/IPDAdmissionTypeIndex", ("FirstCurrentdate", from), ("secondCurrentdate", to))).Content.ReadAsStringAsync();
+            string january = await Register("2025-01-01", "2025-01-31");
+            Assert.Contains("Ravi Kulkarni", january);
+            Assert.Contains("Meena Joshi", january);
+            Assert.DoesNotContain("Ravi Kulkarni", await Register("2025-02-01", "2025-02-28"));
+        }
+
+        [Fact]
+        public async Task IPD_pathology_collection_totals_discount_received_and_balance()
+        {
+            app.Query("insert into tblpatienttransaction (Amount,balanceamount,Date,FinancialYear,Patient_id,receiptmainid,ReturnAMount,Status3,transactioid,typeofdepartment) values (400,100,'2025-03-03','7',901,'R-77',0,50,'77','P')");
+            string page = await (await app.Post("/AccountReport/IPDPathologyIndex", ("FirstCurrentdate", "2025-03-01"), ("secondCurrentdate", "2025-03-31"))).Content.ReadAsStringAsync();
+            Assert.Contains("Ravi Kulkarni", page);
+            Assert.Contains("<td>550</td>", page);
+        }
     }
 }
