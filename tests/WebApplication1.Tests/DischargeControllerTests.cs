@@ -135,6 +135,19 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task M_editor_shows_the_patients_findings_and_medicines_by_name()
+        {
+            var p = app.Admit("Vijay Salunkhe");
+            await app.PostJson("/Discharge/Insertvitalname", new[] { DischargeData.Finding(p.Id, 1, "84/min") });
+            await app.PostJson("/Discharge/Insertmedicinedetailsffinal", new[] { DischargeData.Medicine(p.Id, "Paracetamol 500 mg-322236009", "1-0-1", "5", "After food", "Daily") });
+            Assert.Equal("/Discharge/DischargeIndex", (await app.Client.GetAsync($"/Discharge/ProcessdetailsdM?data1={p.Id}")).Headers.Location.OriginalString);
+            string page = await app.Client.GetStringAsync("/Discharge/DischargeIndex");
+            Assert.Contains($"Patient {p.Id}", page);
+            Assert.Contains("value=\"84/min\"", page);
+            Assert.Contains("value=\"Paracetamol 500 mg\"", page);
+        }
+
+        [Fact]
         public async Task Update_editor_shows_the_saved_summary_of_a_discharged_patient()
         {
             var p = app.Admit("Nitin Kale");
@@ -146,6 +159,68 @@ namespace WebApplication1.Tests
             Assert.Contains(">Viral fever</textarea>", page);
             Assert.Contains(">IV fluids for three days</textarea>", page);
             Assert.Contains(">Stable</textarea>", page);
+        }
+
+        [Fact]
+        public async Task Saving_findings_replaces_the_patients_earlier_findings()
+        {
+            var p = app.Admit("Manoj Bhosale");
+            await app.PostJson("/Discharge/Insertvitalname", new[] { DischargeData.Finding(p.Id, 1, "90/min") });
+            var reply = await app.PostJson("/Discharge/Insertvitalname", new[] { DischargeData.Finding(p.Id, 2, "120/80"), DischargeData.Finding(p.Id, 3, "99 F") });
+            Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
+            var rows = app.Query("select checkup,resulat,FinancialYear from tbldischagetonexaminationdetails where patientid=@id order by checkup", ("@id", p.Id.ToString())).Rows().ToList();
+            Assert.Equal(new[] { "2:120/80:7", "3:99 F:7" }, rows.Select(r => $"{r["checkup"]}:{r["resulat"]}:{r["FinancialYear"]}"));
+        }
+
+        [Fact]
+        public async Task Saving_medicines_stores_the_name_and_snomed_code_of_a_picked_term_and_the_dosage_by_its_text()
+        {
+            var p = app.Admit("Deepak Mane");
+            var reply = await app.PostJson("/Discharge/Insertmedicinedetailsffinal", new[] { DischargeData.Medicine(p.Id, "Ibuprofen 400 mg oral tablet-317896006", "1-1-1", "3", "After food", "TDS") });
+            Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
+            var master = app.Query("select id,abdmstcode,combinerecord from medicinemaster where Medicinename='Ibuprofen 400 mg oral tablet'").Rows().Single();
+            Assert.Equal("317896006", master["abdmstcode"].ToString());
+            Assert.Equal("Ibuprofen 400 mg oral tablet-317896006", master["combinerecord"].ToString());
+            var row = app.Query("select medicineid,Disageid,Status7,Status5,Status6 from tbldischagetmedicicaldetails where patientid=@id", ("@id", p.Id.ToString())).Rows().Single();
+            Assert.Equal(master["id"].ToString(), row["medicineid"].ToString());
+            Assert.Equal("3", row["Disageid"].ToString());  // '1-1-1'
+            Assert.Equal("3|After food|TDS", $"{row["Status7"]}|{row["Status5"]}|{row["Status6"]}");
+        }
+
+        [Fact]
+        public async Task Saving_the_summary_discharges_the_patient_and_queues_its_pdf_for_abdm()
+        {
+            var p = app.Admit("Rajesh Patil", abha: "91-5555-6666-7777");
+            await app.PostJson("/Discharge/Insertvitalname", new[] { DischargeData.Finding(p.Id, 1, "88/min") });
+            await app.PostJson("/Discharge/Insertmedicinedetailsffinal", new[] { DischargeData.Medicine(p.Id, "Paracetamol 500 mg-322236009", "1-0-1", "5", "After food", "Daily") });
+            var reply = await app.PostJson("/Discharge/Insertremarkandnextappointment", DischargeData.Summary(p.Id, "Dengue fever", "2025-01-25"));
+            Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
+
+            Assert.Equal("Dengue fever", app.Scalar("select t1.dignosis from tblDischargediagnosis t join tbldiagnosisprovisional t1 on t.dignosisname=t1.id where t.patientid=@id", ("@id", p.Id.ToString())));
+            Assert.Equal("Stable", app.Scalar("select t1.conditiondischargemasted from a11atbldischargeconditionondischarge t join a11aconditionondischargemaster t1 on t.conditionondischargeid=t1.id where t.patientid=@id", ("@id", p.Id.ToString())));
+            Assert.Equal("6", app.Scalar("select Status from tblreception_detail where rep_detailid=@id", ("@id", p.Id)).ToString());
+            Assert.Equal(new DateTime(2025, 1, 25), Convert.ToDateTime(app.Scalar("select nextappointment from tblpatientdischarge where patienthid=@id", ("@id", p.Id))));
+
+            var queued = app.Query("select abhanumber,addressnew,patientautoid,statustype,patientautoidcomnile from [19abdmpriscriptiondetailsdfi] where patientmasterid=@id and prescriptiontype='DischargeSummary'", ("@id", p.Id)).Rows().Single();
+            Assert.Equal("91-5555-6666-7777|patient@sbx|1", $"{queued["abhanumber"]}|{queued["addressnew"]}|{queued["statustype"]}");
+            Assert.Equal(p.AutoId + "-8", queued["patientautoidcomnile"].ToString());
+            string pdf = DischargeData.PdfText(Convert.FromBase64String(app.Scalar("select pdfbyte from tblreception_detail where rep_detailid=@id", ("@id", p.Id)).ToString()));
+            Assert.Contains("Rajesh Patil", pdf);
+            Assert.Contains("Dengue fever", pdf);
+            Assert.Contains("Pulse 88/min", pdf);
+            Assert.Contains("Paracetamol 500 mg", pdf);
+            Assert.Contains("25-01-2025", pdf);
+        }
+
+        [Fact]
+        public async Task Medicine_search_offers_snomed_terms_from_four_letters_and_names_from_the_medicine_master()
+        {
+            string terms = await app.Client.GetStringAsync("/Discharge/AutoComplete?prefix=ibuprofen&prefix1=ibuprofen");
+            Assert.Equal("[{\"ph\":\"Ibuprofen 400 mg oral tablet-317896006\",\"mm\":\"317896006\"}]", terms);
+            Assert.Contains(app.Abdm.Received, r => r.Path.StartsWith("/csnoserv/api/search/search?term=ibuprofen&"));
+            Assert.Equal("[]", await app.Client.GetStringAsync("/Discharge/AutoComplete?prefix=ibu&prefix1=ibu"));
+            Assert.Equal("[{\"ph\":\"Amoxicillin 500 mg\",\"mm\":\"Amoxicillin 500 mg\"}]",
+                await app.Client.GetStringAsync("/Discharge/AutoCompletemedicinefillrecord?prefix=Amox&prefix1=Amox"));
         }
 
         [Fact]
@@ -161,6 +236,21 @@ namespace WebApplication1.Tests
             Assert.Contains("15-01-2025-11:00", text);  // discharge date and time
             Assert.Contains("Malaria", text);
             Assert.Contains("IV fluids for three days", text);
+        }
+
+        [Fact]
+        public async Task Save_time_pdf_prints_the_birthdate_the_abha_of_the_admission_and_the_examination_findings()
+        {
+            var p = app.Admit("Kunal Deshpande", abha: "91-8888-9999-0000");
+            await app.PostJson("/Discharge/Insertvitalname", new[] { DischargeData.Finding(p.Id, 3, "101 F") });
+            var reply = await app.Client.GetAsync($"/Discharge/IPDPriscriptionreportnewreportsavetime?data1={p.Id}");
+            Assert.Equal("application/pdf", reply.Content.Headers.ContentType.MediaType);
+            string text = DischargeData.PdfText(await reply.Content.ReadAsByteArrayAsync());
+            Assert.Contains("Kunal Deshpande", text);
+            Assert.Contains("02-04-1985", text);
+            Assert.Contains("91-8888-9999-0000", text);
+            Assert.Contains("Temperature 101 F", text);
+            Assert.True(File.Exists(Path.Combine(app.SourceRoot, "wwwroot", "pdfipd", "DischargeSummary.pdf")));
         }
 
         [Fact]
