@@ -62,7 +62,7 @@ sealed class Session : IDisposable
             {
                 var msg = _tds.Read();
                 if (msg == null) break;
-                var w = new TokenWriter();
+                var w = new TokenWriter { PacketData = _tds.PacketSize - 8 };
                 if ((msg.Status & 0x18) != 0) ResetConnection(w);
                 switch (msg.Type)
                 {

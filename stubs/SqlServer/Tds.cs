@@ -76,6 +76,7 @@ sealed class TokenWriter
     readonly MemoryStream _ms = new();
     readonly BinaryWriter _w;
     int _lastDone = -1;
+    public int PacketData = 4088;   // packet size less the 8-byte header
     public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };   // SQL_Latin1_General_CP1_CI_AS
 
     public TokenWriter() { _w = new BinaryWriter(_ms, Encoding.Unicode); }
@@ -266,7 +267,12 @@ sealed class TokenWriter
     {
         if (bytes == null) { _w.Write(ulong.MaxValue); return; }
         _w.Write((ulong)bytes.Length);
-        if (bytes.Length > 0) { _w.Write((uint)bytes.Length); _w.Write(bytes); }
+        // each chunk ends where its packet ends: SqlClient reads a chunk's chars without heeding packet headers
+        for (int pos = 0, n; pos < bytes.Length; pos += n)
+        {
+            n = Math.Min(bytes.Length - pos, PacketData - (int)((_ms.Position + 4) % PacketData));
+            _w.Write((uint)n); _w.Write(bytes, pos, n);
+        }
         _w.Write((uint)0);
     }
 }
