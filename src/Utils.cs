@@ -1,4 +1,8 @@
 using System.Security.Cryptography;
+using Org.BouncyCastle.Asn1.X9;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Math.EC;
+using Org.BouncyCastle.Utilities.Encoders;
 
 namespace WebApplication1
 {
@@ -27,5 +31,23 @@ namespace WebApplication1
     public static class Constants
     {
         public const string CURVE = "curve25519";
+
+        /// <summary>
+        /// Curve25519 in Weierstrass form, the network's curve, for where
+        /// CustomNamedCurves.GetByName(CURVE) finds nothing: the BouncyCastle release in use no
+        /// longer serves that named curve.
+        /// </summary>
+        public static readonly X9ECParameters Curve25519 = MakeCurve25519();
+
+        private static X9ECParameters MakeCurve25519()
+        {
+            BigInteger n = new BigInteger("1000000000000000000000000000000014DEF9DEA2F79CD65812631A5CF5D3ED", 16);
+            var curve = new FpCurve(new BigInteger("7FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFED", 16),
+                new BigInteger("2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA984914A144", 16),
+                new BigInteger("7B425ED097B425ED097B425ED097B425ED097B425ED097B4260B5E9C7710C864", 16), n, BigInteger.ValueOf(8));
+            return new X9ECParameters(curve, new X9ECPoint(curve, Hex.Decode("04"
+                + "2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAD245A"
+                + "20AE19A1B8A086B4E01EDD2C7748D14C923D4D7E6D7C61B229E9C5A27ECED3D9")), n, BigInteger.ValueOf(8));
+        }
     }
 }

@@ -19,24 +19,7 @@ namespace WebApplication1.Controllers
     /// </summary>
     public partial class UploadController
     {
-        // Curve25519 in Weierstrass form (the library's own named curve "curve25519" is not served
-        // by the BouncyCastle release in use, so its parameters are given here).
-        private static readonly ECDomainParameters Curve25519Domain = MakeCurve25519Domain();
-
-        private static ECDomainParameters MakeCurve25519Domain()
-        {
-            BigInteger n = new BigInteger(1, Hex.Decode("1000000000000000000000000000000014DEF9DEA2F79CD65812631A5CF5D3ED"));
-            BigInteger h = BigInteger.ValueOf(8);
-            var curve = new FpCurve(
-                new BigInteger(1, Hex.Decode("7FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFED")),
-                new BigInteger(1, Hex.Decode("2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA984914A144")),
-                new BigInteger(1, Hex.Decode("7B425ED097B425ED097B425ED097B425ED097B425ED097B4260B5E9C7710C864")),
-                n, h);
-            var g = curve.DecodePoint(Hex.Decode("04"
-                + "2AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAD245A"
-                + "20AE19A1B8A086B4E01EDD2C7748D14C923D4D7E6D7C61B229E9C5A27ECED3D9"));
-            return new ECDomainParameters(curve, g, n, h);
-        }
+        private static readonly ECDomainParameters Curve25519Domain = new ECDomainParameters(Constants.Curve25519);
 
         private AsymmetricCipherKeyPair GenerateKeyPair()
         {
