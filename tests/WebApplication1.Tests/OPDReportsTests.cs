@@ -106,5 +106,25 @@ namespace WebApplication1.Tests
             Assert.Contains("Ravi Kulkarni", page);
             Assert.Contains("<td>550</td>", page);
         }
+
+        [Fact]
+        public async Task IPD_running_collection_lists_the_transactions_of_the_users_department()
+        {
+            app.Query("insert into tblpatienttransaction (Amount,balanceamount,Date,FinancialYear,Patient_id,receiptmainid,ReturnAMount,Status3,transactioid,typeofdepartment) values (200,0,'2025-04-04','7',901,'R-78',0,0,'78','ALL')");
+            string page = await (await app.Post("/AccountReport/IPDRunningIndex", ("FirstCurrentdate", "2025-04-01"), ("secondCurrentdate", "2025-04-30"))).Content.ReadAsStringAsync();
+            Assert.Contains("Ravi Kulkarni", page);
+            Assert.Contains("<td>200</td>", page);
+        }
+
+        [Fact]
+        public async Task Ayushman_and_OPD_pathology_collections_list_their_own_bills()
+        {
+            var p = await Register("Vikram", "Rao", "9000000077");
+            app.Query("insert into tblopdbillingAyushman (androidstatus4,currentdate,Departmentbillno,Discount,patienthid,Paymod,ReturnAmount,status113,Statusdepartment,toalreceive,totalbalance,userid) values ('0',@d,1,0,@v,'Cash',0,0,'ALL',450,0,1)", ("@d", Today), ("@v", p.Visit));
+            app.Query("update tblopdbilling set Statusdepartment='P' where patienthid=@v", ("@v", p.Visit));
+            Assert.Contains("Vikram Rao", await Report("/AccountReport/AyushmanCollectionIndex"));
+            Assert.Contains("Vikram Rao", await Report("/AccountReport/OPDPathologyCollectionIndex"));
+            Assert.DoesNotContain("Vikram Rao", await Report("/AccountReport/OPDcollectionIndex"));
+        }
     }
 }
