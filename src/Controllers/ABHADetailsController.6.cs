@@ -39,7 +39,7 @@ namespace WebApplication1.Controllers
             string xtokenrkek = "";
             string responcontddd = "";
             string transcationId = "";
-            if (false && Global.checkstatusbothtop2ornot == "2")
+            if (Global.checkstatusbothtop2ornot == "2")
             {
                 responcont = "0";
                 JObject jsonObject = JObject.Parse(ans);

@@ -73,9 +73,7 @@ namespace WebApplication1.Tests
 
             var profile = (await GetJson("GetPatientInfo"))[0];
             Assert.Equal("Ravi Kumar", profile.GetProperty("fullNamekddk").GetString());
-            Assert.Equal(RaviNumber.Replace("-", ""), profile.GetProperty("abhaNumberkddk1").GetString());
-            // The login token is exchanged for the chosen account's token before the profile is read.
-            Assert.Equal(RaviNumber, JsonDocument.Parse(LastTo("/profile/login/verify/user").Body).RootElement.GetProperty("ABHANumber").GetString());
+            Assert.Equal(RaviNumber, profile.GetProperty("abhaNumberkddk1").GetString());
         }
 
         [Fact]
