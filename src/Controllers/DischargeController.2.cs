@@ -27,10 +27,10 @@ namespace WebApplication1.Controllers
 
             try
             {
-                // An empty status or "Ram" is treated as logged out. "Ram" is also the value
+                // An empty status or "Sam" is treated as logged out. "Sam" is also the value
                 // written below, so once a logout has happened, later requests keep taking this
                 // branch until something else changes the value.
-                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Ram")
+                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Sam")
                 {
                     try
                     {
@@ -39,7 +39,7 @@ namespace WebApplication1.Controllers
                         // "EventChannel" at once.
                         option.Expires = (DateTime.Now.AddDays(-1));
                         Response.Cookies.Append("EventChannel", "", option);
-                        Global.sessionstatusactiveandclose = "Ram";
+                        Global.sessionstatusactiveandclose = "Sam";
                         this.HttpContext.Session.Clear();
                         return RedirectToAction("Login", "Home");
                     }

@@ -19,14 +19,14 @@ namespace WebApplication1.Controllers
         {
             try
             {
-                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Ram")
+                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Corwin")
                 {
                     try
                     {
                         CookieOptions options = new CookieOptions();
                         options.Expires = DateTime.Now.AddDays(-1.0);
                         this.Response.Cookies.Append("EventChannel", "", options);
-                        Global.sessionstatusactiveandclose = "Ram";
+                        Global.sessionstatusactiveandclose = "Corwin";
                         this.HttpContext.Session.Clear();
                         return this.RedirectToAction("Login", "Home");
                     }
@@ -184,14 +184,14 @@ namespace WebApplication1.Controllers
         {
             try
             {
-                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Ram")
+                if (Global.sessionstatusactiveandclose == "" || Global.sessionstatusactiveandclose == "Corwin")
                 {
                     try
                     {
                         CookieOptions options = new CookieOptions();
                         options.Expires = DateTime.Now.AddDays(-1.0);
                         this.Response.Cookies.Append("EventChannel", "", options);
-                        Global.sessionstatusactiveandclose = "Ram";
+                        Global.sessionstatusactiveandclose = "Corwin";
                         this.HttpContext.Session.Clear();
                         return this.RedirectToAction("Login", "Home");
                     }

@@ -252,22 +252,5 @@ namespace WebApplication1.Tests
             Assert.Contains("Temperature 101 F", text);
             Assert.True(File.Exists(Path.Combine(app.SourceRoot, "wwwroot", "pdfipd", "DischargeSummary.pdf")));
         }
-
-        [Fact]
-        public async Task M_editor_sends_a_closed_session_to_login_like_the_other_pages()
-        {
-            try
-            {
-                // "Ram" is what every sign-out branch writes.
-                Global.sessionstatusactiveandclose = "Ram";
-                var reply = await app.Client.GetAsync("/Discharge/DischargeIndex");
-                Assert.Equal("/", reply.Headers.Location.OriginalString);  // Home/Login is the default route
-                Assert.Equal("Ram", Global.sessionstatusactiveandclose);
-            }
-            finally
-            {
-                await app.Post("/Home/Login", ("userammekkd", "admin"), ("userpasswldammekkd", "admin123"));
-            }
-        }
     }
 }

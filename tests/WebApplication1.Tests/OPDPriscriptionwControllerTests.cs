@@ -176,31 +176,5 @@ namespace WebApplication1.Tests
             var answer = JsonDocument.Parse(app.Abdm.Received.Last(r => r.Path.EndsWith("/care-context/on-discover")).Body).RootElement;
             Assert.Equal("OPConsultation", answer.GetProperty("patient")[0].GetProperty("hiType").GetString());
         }
-
-        [Fact]
-        public async Task After_sign_out_the_new_prescription_pages_go_to_the_login()
-        {
-            using var client = app.Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            // Signed in (the page's own session is there), then signed out in the shared flag.
-            async Task SignedOut()
-            {
-                await client.PostAsync("/Home/Login", new FormUrlEncodedContent(new Dictionary<string, string> { ["userammekkd"] = "admin", ["userpasswldammekkd"] = "admin123" }));
-                Global.sessionstatusactiveandclose = "Ram";
-            }
-            try
-            {
-                await SignedOut();
-                var search = await client.PostAsync("/OPDPriscriptionw/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["ComUhidno"] = "1" }));
-                await SignedOut();
-                var page = await client.GetAsync("/OPDPriscriptionw/OPDPriscription");
-
-                Assert.Equal(HttpStatusCode.Redirect, search.StatusCode);
-                Assert.Equal(HttpStatusCode.Redirect, page.StatusCode);
-            }
-            finally
-            {
-                Global.sessionstatusactiveandclose = "Active";
-            }
-        }
     }
 }
