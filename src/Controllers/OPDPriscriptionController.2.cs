@@ -51,7 +51,7 @@ namespace WebApplication1.Controllers
             SqlConnection? conn = new SqlConnection(constr);
             SqlCommand cmd1 = new SqlCommand();
             DataSet ds = new DataSet();
-            string Uhid ="", Name="", Age="",Gender="";
+            string Uhid ="", Name="", Age="",Gender="", Abhaaddress="";
             try 
             {
                 sql = "select t1.[20newrecord5] as 'uhidkd', t.abhaaddress as 'voteridcard',t.abhanumber as 'pancard',t.goudno,FORMAT(t.Currentdate,'dd-MM-yyyy') as 'dated',t1.Patientname,t1.phno,t1.address,t1.patinetage,t1.sex from tblreception_detail t inner join tblreception t1 on (t.repid=t1.repid) where t.rep_detailid=@id";
@@ -69,6 +69,8 @@ namespace WebApplication1.Controllers
                     Name = ds.Tables[0].Rows[0]["Patientname"].ToString();
                     Age = ds.Tables[0].Rows[0]["patinetage"].ToString();
                     Gender = ds.Tables[0].Rows[0]["sex"].ToString();
+                    abhanumber = ds.Tables[0].Rows[0]["pancard"].ToString();
+                    Abhaaddress = ds.Tables[0].Rows[0]["voteridcard"].ToString();
                 }
             }
             catch
@@ -103,6 +105,8 @@ namespace WebApplication1.Controllers
                         priscription.ComPatientName = Name.ToString();
                         priscription.ComAddress = Age.ToString();
                         priscription.Comsex = Gender.ToString();
+                        priscription.ABHANumber = abhanumber;
+                        priscription.PreferredAbhaAddress = Abhaaddress;
                        
 
 

@@ -77,6 +77,7 @@ namespace WebApplication1.Controllers
                         _objItemPayment.treatmentid = Convert.ToInt32(rdr1["treatmentid"].ToString());
                         treatmenid = rdr1["treatmentid"].ToString();
                         _objItemPayment.doctorid = rdr1["doctorid"].ToString();
+                        AbhaOfVisit(_objItemPayment);
                         ObjPayment.Add(_objItemPayment);
                     }
                     rdr1.Close();

@@ -4,7 +4,7 @@
 // hospital back, the stand-in writes the row the hospital code reads (table Callbacks) before it
 // answers, and keeps the callback as the latest one in the inbox; the data of the hospital's own
 // consent requests is pushed, encrypted, to the hospital's receiver before the answer too. The patient's side (granting a consent,
-// sharing a profile by scanning the hospital's QR code) happens at once or through /standin/ paths.
+// sharing a profile by scanning the hospital's QR code, looking for records from a PHR app) happens at once or through /standin/ paths.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -38,6 +38,7 @@ public sealed partial class AbdmServer
     private readonly HashSet<string> granted = new();
     private readonly HashSet<string> denying = new(StringComparer.OrdinalIgnoreCase);  // patients who deny the hospital's requests
     private readonly List<string> inbox = new();
+    private readonly Dictionary<string, string> discoveries = new();              // request id -> transaction id of a discovery sent
 
     // A callback as the hospital's receiver stores it: a Callbacks row (status '0' = new) and the
     // latest entry of the inbox the code polls.
@@ -48,6 +49,16 @@ public sealed partial class AbdmServer
         Execute("insert into Callbacks (EventType, EventData, ReceivedAt, status, callname, hospitalid) values (@EventType, @EventData, @ReceivedAt, '0', @callname, @hospitalid)",
             ("@EventType", eventType), ("@EventData", data), ("@ReceivedAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")),
             ("@callname", callname), ("@hospitalid", hospitalId));
+    }
+
+    // The account a /standin/ body names by abhaAddress or abhaNumber, else the account last used.
+    private Account? AccountOf(JsonNode? body)
+    {
+        string address = Text(body?["abhaAddress"]), number = Text(body?["abhaNumber"]);
+        lock (gate)
+            return address != "" || number != ""
+                ? accounts.FirstOrDefault(o => (address != "" && string.Equals(o.Address, address, StringComparison.OrdinalIgnoreCase)) || (number != "" && o.Number.Replace("-", "") == number.Replace("-", "")))
+                : Current;
     }
 
     private static object Permission(string from, string to, string eraseAt) => new
@@ -141,7 +152,15 @@ public sealed partial class AbdmServer
         app.MapPost(cm + "/data-flow/v3/health-information/hip/on-request", () => Results.Ok());
         app.MapPost(cm + "/data-flow/v3/health-information/notify", () => Results.StatusCode(202));
         app.MapPost(cm + "/v3/link/patient/links/sms/notify2", () => Results.StatusCode(202));
-        app.MapPost(cm + "/user-initiated-linking/v3/patient/care-context/on-discover", () => Results.StatusCode(202));
+        // The answer to a discovery the stand-in sent (/standin/discover) echoes its ids.
+        app.MapPost(cm + "/user-initiated-linking/v3/patient/care-context/on-discover", (HttpContext context) =>
+        {
+            var body = Body(context);
+            string requestId = Text(body?["response"]?["requestId"]), transactionId = Text(body?["transactionId"]);
+            lock (gate)
+                if (!discoveries.TryGetValue(requestId, out string? sent) || sent != transactionId) return Error(400, "Unknown discovery");
+            return Results.StatusCode(202);
+        });
 
         // The health-information user's push URL: what arrives is kept in Received.
         app.MapPost("/hiu/data/push", () => Results.Ok());
@@ -250,18 +269,38 @@ public sealed partial class AbdmServer
             return Results.Ok();
         });
 
+        // A patient looks for their records at the hospital from a PHR app: body {"abhaAddress": "..."}
+        // or {"abhaNumber": "..."}, else the account last used. The network's discovery request lands
+        // in the callback inbox, with its requestId and transactionId at the top.
+        app.MapPost("/standin/discover", (HttpContext context) =>
+        {
+            Account? a = AccountOf(Body(context));
+            if (a == null) return Error(404, "No such ABHA account");
+            string requestId = Guid.NewGuid().ToString(), transactionId = Guid.NewGuid().ToString(), hipId;
+            lock (gate)
+            {
+                discoveries[requestId] = transactionId;
+                hipId = received.LastOrDefault(r => r.Headers.ContainsKey("X-HIP-ID"))?.Headers["X-HIP-ID"] ?? "";
+            }
+            Callback("hip/patient/care-context/discover", hipId, requestId, new
+            {
+                requestId, timestamp = Now(), transactionId,
+                patient = new
+                {
+                    id = a.Address, name = a.Name, gender = a.Gender, yearOfBirth = a.Dob.Year,
+                    verifiedIdentifiers = new[] { new { type = "MOBILE", value = a.Mobile }, new { type = "ABHA_NUMBER", value = a.Number } },
+                    unverifiedIdentifiers = Array.Empty<object>(),
+                },
+            });
+            return Json(new { requestId, transactionId });
+        });
+
         // A patient shares their ABHA profile with the hospital (scan and share): body
         // {"abhaAddress": "..."} or {"abhaNumber": "..."}, else the account last used. The profile
         // lands in tblcallbackprofileshare under the next token number of the day.
         app.MapPost("/standin/profile-share", (HttpContext context) =>
         {
-            var body = Body(context);
-            string address = Text(body?["abhaAddress"]), number = Text(body?["abhaNumber"]);
-            Account? a;
-            lock (gate)
-                a = address != "" || number != ""
-                    ? accounts.FirstOrDefault(o => (address != "" && string.Equals(o.Address, address, StringComparison.OrdinalIgnoreCase)) || (number != "" && o.Number.Replace("-", "") == number.Replace("-", "")))
-                    : Current;
+            Account? a = AccountOf(Body(context));
             if (a == null) return Error(404, "No such ABHA account");
 
             string today = DateTime.Now.ToString("yyyy-MM-dd");

@@ -1,6 +1,7 @@
 using System.Data;
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -112,6 +113,55 @@ namespace WebApplication1.Tests
             // Saving a section again replaces the patient's rows.
             await Save("Insertchiefcomplaint", Row("911", new { Chiefcomplaintnameid = "2", Chiefcomplaintname = "Cough" }));
             Assert.Equal("2", app.Query("select Symptomsid from tblreceptiondetails where Recptid=911").Rows.Cast<DataRow>().Single()[0].ToString());
+        }
+
+        [Fact]
+        public async Task Reopening_ticks_only_the_saved_investigation_and_keeps_a_medicine_entered_as_new()
+        {
+            string visit = OpdVisitOfToday().ToString();
+            // Haemoglobin (test 1) is saved; Chest X-Ray (radiology 1) has the same id and is not.
+            await Save("InsertInvestigatindetialsdworkind", Row(visit, new { Chiefcomplaintnameid = "1", Chiefcomplaintname = "Haemoglobin" }));
+            await Save("Insertmedicinedetailsworking", Row(visit, new { Chiefcomplaintname2 = "0", Chiefcomplaintname = "Zincovit syrup", Chiefcomplaintnameid2 = "1", Chiefcomplaintname1 = "10 days", Chiefcomplaintnameid1 = "After food" }));
+            string zincovit = app.Query("select id from medicinemaster where Medicinename='Zincovit syrup'").Rows[0][0].ToString();
+
+            await app.Client.GetAsync("/IPDPrescription/Regularupdate?data1=" + visit);
+            string page = await app.Client.GetStringAsync("/IPDPrescription/IPDPrescriptionUpdate");
+
+            Assert.Contains("<option value=\"1\" selected=\"selected\">Haemoglobin</option>", page);
+            Assert.Contains("<option value=\"1\">Chest X-Ray PA View-Chest radiograph-X-Ray</option>", page);
+            // Not in the drop-down, so the page adds it to the row by its saved id and name.
+            Assert.DoesNotContain($"<option value=\"{zincovit}\">", System.Text.RegularExpressions.Regex.Match(page, "<select id=\"medicines\" hidden>.*?</select>").Value);
+            Assert.Contains($"{{\"id\":{zincovit},\"name\":\"Zincovit syrup\"", page);
+
+            // Saved the other way round, the radiology is ticked and the test is not.
+            await Save("InsertInvestigatindetialsdworkind", Row(visit, new { Chiefcomplaintnameid = "1", Chiefcomplaintname = "Chest X-Ray PA View-Chest radiograph-X-Ray" }));
+            page = await app.Client.GetStringAsync("/IPDPrescription/IPDPrescriptionUpdate");
+            Assert.Contains("<option value=\"1\">Haemoglobin</option>", page);
+            Assert.Contains("<option value=\"1\" selected=\"selected\">Chest X-Ray PA View-Chest radiograph-X-Ray</option>", page);
+        }
+
+        [Fact]
+        public async Task The_admitted_patients_care_context_is_linked_from_the_prescription_page()
+        {
+            await app.Client.GetAsync("/IPDPrescription/Regular?data1=911");
+
+            await OpdVisit.LinkCareContext(app, "IPDPrescription", await app.Client.GetStringAsync("/IPDPrescription/IPDPrescription"));
+
+            var link = JsonDocument.Parse(app.Abdm.Received.Last(r => r.Path.EndsWith("/link/carecontext")).Body).RootElement;
+            Assert.Equal("91-4444-5555-6666", link.GetProperty("abhaNumber").GetString());
+            Assert.Equal("kiran.p@sbx", link.GetProperty("abhaAddress").GetString());
+        }
+
+        [Fact]
+        public async Task A_discovery_from_a_PHR_app_is_answered_with_its_ids()
+        {
+            var discovery = await OpdVisit.Discover(app, "ravi.kumar@abdm");
+
+            Assert.Equal("Accepted", await (await app.Post("/IPDPrescription/LinkContextenctPriscriptionondiscover")).Content.ReadAsStringAsync());
+
+            var answer = JsonDocument.Parse(app.Abdm.Received.Last(r => r.Path.EndsWith("/care-context/on-discover")).Body).RootElement;
+            Assert.Equal(discovery.TransactionId, answer.GetProperty("transactionId").GetString());
+            Assert.Equal(discovery.RequestId, answer.GetProperty("response").GetProperty("requestId").GetString());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -52,6 +53,24 @@ namespace WebApplication1.Tests
             var reply = await app.Client.PostAsync(url, new StringContent(JsonSerializer.Serialize(rows), Encoding.UTF8, "application/json"));
             Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
             return await reply.Content.ReadAsStringAsync();
+        }
+
+        /// <summary>Posts what a prescription page's "Link care context" button posts: the open visit's ABHA number and address.</summary>
+        public static async Task LinkCareContext(AppFixture app, string controller, string page)
+        {
+            var shown = Regex.Match(page, "abhanumber11: '([^']*)', abhaaddress: '([^']*)'");
+            Assert.True(shown.Success);
+            var reply = await app.Post($"/{controller}/LinkContextenctPriscription",
+                ("abhanumber11", WebUtility.HtmlDecode(shown.Groups[1].Value)), ("abhaaddress", WebUtility.HtmlDecode(shown.Groups[2].Value)));
+            Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
+        }
+
+        /// <summary>A patient looks for their records from a PHR app: the stand-in sends the network's discovery; returns its ids.</summary>
+        public static async Task<(string RequestId, string TransactionId)> Discover(AppFixture app, string abhaAddress)
+        {
+            var sent = JsonDocument.Parse(await (await new HttpClient().PostAsync(app.Abdm.BaseUrl + "/standin/discover",
+                new StringContent(JsonSerializer.Serialize(new { abhaAddress }), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync()).RootElement;
+            return (sent.GetProperty("requestId").GetString(), sent.GetProperty("transactionId").GetString());
         }
 
         public static string PdfText(byte[] pdf)
@@ -233,16 +252,20 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
-        public async Task Prescription_care_context_is_linked_with_the_stored_link_token()
+        public async Task Prescription_care_context_is_linked_from_the_visits_page_with_the_stored_link_token()
         {
             await app.Post("/OPDPriscription/LinkContextenct");
             string token = OpdVisit.Value(app, "select linktoken from a200abdmlinktoken where abhaaddress='testpatient01@sbx'").ToString();
             Global.finalabdpatientmasterid = "PAT-77";
+            var v = OpdVisit.Create(app, "Test Patient", "12345678901234", "testpatient01@sbx");
+            await app.Client.GetAsync($"/OPDPriscription/Regularupdate?data1={v.Id}");
 
-            await app.Client.GetAsync("/OPDPriscription/LinkContextenctPriscription?abhanumber11=12345678901234&abhaaddress=testpatient01@sbx");
+            await OpdVisit.LinkCareContext(app, "OPDPriscription", await app.Client.GetStringAsync("/OPDPriscription/OPDPriscriptionUpdate"));
 
             var link = app.Abdm.Received.Last(r => r.Path.EndsWith("/link/carecontext"));
             Assert.Equal(token, link.Headers["X-LINK-TOKEN"]);
+            Assert.Equal("12345678901234", JsonDocument.Parse(link.Body).RootElement.GetProperty("abhaNumber").GetString());
+            Assert.Equal("testpatient01@sbx", JsonDocument.Parse(link.Body).RootElement.GetProperty("abhaAddress").GetString());
             var patient = JsonDocument.Parse(link.Body).RootElement.GetProperty("patient")[0];
             Assert.Equal("PAT-77", patient.GetProperty("referenceNumber").GetString());
             Assert.Equal("Prescription", patient.GetProperty("hiType").GetString());
@@ -251,10 +274,14 @@ namespace WebApplication1.Tests
         [Fact]
         public async Task Discovery_is_answered_with_the_consultation_care_context()
         {
+            var discovery = await OpdVisit.Discover(app, "ravi.kumar@abdm");
+
             string reply = await (await app.Post("/OPDPriscription/LinkContextenctPriscriptionondiscover")).Content.ReadAsStringAsync();
 
             Assert.Equal("Accepted", reply);
             var answer = JsonDocument.Parse(app.Abdm.Received.Last(r => r.Path.EndsWith("/care-context/on-discover")).Body).RootElement;
+            Assert.Equal(discovery.TransactionId, answer.GetProperty("transactionId").GetString());
+            Assert.Equal(discovery.RequestId, answer.GetProperty("response").GetProperty("requestId").GetString());
             Assert.Equal("OPConsultation", answer.GetProperty("patient")[0].GetProperty("hiType").GetString());
             Assert.Equal("MR", answer.GetProperty("matchedBy")[0].GetString());
         }

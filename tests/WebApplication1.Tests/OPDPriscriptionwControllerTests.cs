@@ -155,25 +155,31 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
-        public async Task Prescription_care_context_is_linked_with_the_stored_link_token()
+        public async Task Prescription_care_context_is_linked_from_the_visits_page_with_the_stored_link_token()
         {
             await app.Post("/OPDPriscriptionw/LinkContextenct");
             string token = OpdVisit.Value(app, "select linktoken from a200abdmlinktoken where abhaaddress='testpatient@sbx'").ToString();
             Global.finalabdpatientmasterid = "PAT-88";
+            var v = OpdVisit.Create(app, "Test Patient", "12345678901234", "testpatient@sbx");
+            await app.Client.GetAsync($"/OPDPriscriptionw/Regular?data1={v.Id}");
 
-            await app.Client.GetAsync("/OPDPriscriptionw/LinkContextenctPriscription?abhanumber11=12345678901234&abhaaddress=testpatient@sbx");
+            await OpdVisit.LinkCareContext(app, "OPDPriscriptionw", await app.Client.GetStringAsync("/OPDPriscriptionw/OPDPriscription"));
 
             var link = app.Abdm.Received.Last(r => r.Path.EndsWith("/link/carecontext"));
             Assert.Equal(token, link.Headers["X-LINK-TOKEN"]);
+            Assert.Equal("testpatient@sbx", JsonDocument.Parse(link.Body).RootElement.GetProperty("abhaAddress").GetString());
             Assert.Equal("PAT-88", JsonDocument.Parse(link.Body).RootElement.GetProperty("patient")[0].GetProperty("referenceNumber").GetString());
         }
 
         [Fact]
         public async Task Discovery_is_answered_with_the_consultation_care_context()
         {
+            var discovery = await OpdVisit.Discover(app, "ravi.kumar@abdm");
+
             Assert.Equal("Accepted", await (await app.Post("/OPDPriscriptionw/LinkContextenctPriscriptionondiscover")).Content.ReadAsStringAsync());
 
             var answer = JsonDocument.Parse(app.Abdm.Received.Last(r => r.Path.EndsWith("/care-context/on-discover")).Body).RootElement;
+            Assert.Equal(discovery.TransactionId, answer.GetProperty("transactionId").GetString());
             Assert.Equal("OPConsultation", answer.GetProperty("patient")[0].GetProperty("hiType").GetString());
         }
     }

@@ -224,6 +224,55 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task Editing_a_patient_with_an_ABHA_asks_the_link_token_with_the_birth_year_the_page_carries()
+        {
+            var p = await Register("Ravi", "Kumar", "9811100017", RaviNumber.Replace("-", ""), "ravi.kumar@abdm");
+            await app.Client.GetAsync($"/Reception/Regularopdupdatew?data1={p.Visit}");
+            string page = await app.Client.GetStringAsync("/Reception/IndexOPDupdatew");
+            string born = Regex.Match(page, "id=\"dateofbirthabha\" value=\"([^\"]*)\"").Groups[1].Value;
+            Assert.Equal("1990-03-20", born);
+
+            await PostJson("/Reception/InsertCustomersupdateopdw", new[] { new
+            {
+                firstname = "Ravi", secondname = "Anand", lastname = "Kumar", ComPatientName = "Ravi Anand Kumar", PatientAge = "35 Yrs", Gender = "Male",
+                Comfathername = "Ramesh", ComPhoneno = "9811100017", ComAddress = "7 Hill Road", stateNamekddk = "Maharashtra", districtNamekddk = "Pune",
+                pinCodekddk = "411002", Uhidautoid = p.Repid, ComAdharcardno = RaviNumber.Replace("-", ""), ComABHAAdharcardAddress = "ravi.kumar@abdm", dateofbirthabha = born,
+            } });
+
+            var request = JsonDocument.Parse(LastTo("/token/generate-token").Body).RootElement;
+            Assert.Equal("Ravi Anand Kumar", request.GetProperty("name").GetString());
+            Assert.Equal("1990", request.GetProperty("yearOfBirth").GetString());
+        }
+
+        [Fact]
+        public async Task Referred_by_starts_on_the_first_referring_doctor_whose_id_the_visit_keeps()
+        {
+            string page = await app.Client.GetStringAsync("/Reception/Index");
+            string first = Regex.Match(page, "<select id=\"refrenceId\">\\s*<option value=\"([^\"]*)\">Self<").Groups[1].Value;
+            Assert.Equal("1", first);
+
+            var reply = await PostJson("/Reception/InsertCustomers", Form(Patient("Usha", "", "Pawar", "9811100018", 300),
+                new { Departmentfinalname = "General Medicine", Name = "Dr. Asha Rao", Rate1 = "300", testmasterid = await AshaSlot(), refrenceId = int.Parse(first) }));
+            Assert.True((await reply.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("result").GetBoolean());
+            Assert.Equal("1", Row("select t1.totalamount from tblreception t inner join tblreception_detail t1 on t.repid=t1.repid where t.phno='9811100018'")["totalamount"].ToString());
+        }
+
+        [Fact]
+        public async Task A_registered_visit_with_an_ABHA_links_its_care_context_from_the_register()
+        {
+            await Register("Ravi", "Kumar", "9811100019", RaviNumber.Replace("-", ""), "ravi.kumar@abdm");
+            string register = await (await app.Post("/Reception/Mainindex", ("ComUhidno", ""), ("PhoneNumber", "9811100019"))).Content.ReadAsStringAsync();
+            var shown = Regex.Match(register, "onclick=\"link\\('([^']*)', '([^']*)'\\)\">Link care context");
+            Assert.Equal(RaviNumber.Replace("-", ""), shown.Groups[1].Value);
+
+            await app.Post("/Reception/LinkContextenctPriscription", ("abhanumber11", shown.Groups[1].Value), ("abhaaddress", WebUtility.HtmlDecode(shown.Groups[2].Value)));
+
+            var link = JsonDocument.Parse(LastTo("/link/carecontext").Body).RootElement;
+            Assert.Equal(RaviNumber.Replace("-", ""), link.GetProperty("abhaNumber").GetString());
+            Assert.Equal("ravi.kumar@abdm", link.GetProperty("abhaAddress").GetString());
+        }
+
+        [Fact]
         public async Task SaveOPD_goes_back_to_the_home_page()
         {
             string page = await app.Client.GetStringAsync("/Reception/SaveOPD");
