@@ -3079,6 +3079,7 @@ namespace WebApplication1.Controllers
                 Text = new Narrative
                 {
                     Status = Narrative.NarrativeStatus.Generated,
+                    Div = "<div xmlns=\"http://www.w3.org/1999/xhtml\">Generated Appointment Narrative</div>"
                 },
                 Status = Appointment.AppointmentStatus.Booked,
                 ServiceCategory = new List<CodeableConcept>

@@ -66,6 +66,12 @@ namespace WebApplication1.Tests
             Assert.StartsWith("2026-01-17T10:30", Resource(bundle, "Appointment").GetProperty("start").GetString());
             Assert.Contains("Meena Joshi", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
             Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9102").Rows[0][0]));
+
+            // Received back as a record, the bundle reads and shows its medicine and follow-up visit.
+            app.Query("insert into abdmtblaccessuhidfinal (contenddetailsd, publickeyx509) values (@c, 'OPConsultation')", ("@c", bundle.GetRawText()));
+            string record = await app.Client.GetStringAsync("/ABDMM3/ViewRecord/" + app.Query("select max(id) from abdmtblaccessuhidfinal").Rows[0][0]);
+            Assert.Contains("<td>Paracetamol 500 mg</td>", record);
+            Assert.Contains("<td>17-01-2026</td>", record);
         }
 
         [Fact]
