@@ -356,3 +356,20 @@ INSERT INTO [19abdmpriscriptiondetailsdfi] ([id], [prescriptiontype], [abhanumbe
  (9107, 'Invoice', '91-5555-6666-7777', 'meena.joshi@sbx', 'UP9101', 9101, 0, 0, 'UP9101-9', '9'),
  (9108, 'DischargeSummary', '91-4444-3333-2222', 'arun.patil@sbx', 'UP9102', 9102, 0, 0, 'UP9102-8', '8');
 SET IDENTITY_INSERT [19abdmpriscriptiondetailsdfi] OFF;
+
+-- AccountReportController
+-- The collections that the IPD and Ayushman billing of the larger program write (nothing here writes them), shown
+-- for 2025-01-01 to 2025-01-31: 901's pathology bill (typeofdepartment 'P') and ward advance (the user's department),
+-- 902's final bill at discharge with its treating doctor, and for 921's OPD visit 922 an Ayushman bill and a
+-- pathology bill (Statusdepartment 'P'). Status3 = discount, userid joins tbllab.
+INSERT INTO [tblpatienttransaction] ([transactioid], [Patient_id], [FinancialYear], [Date], [receiptmainid], [typeofdepartment], [Amount], [Status3], [balanceamount], [ReturnAMount]) VALUES
+ ('1', 901, '7', '2025-01-11', 'R-1', 'P', 250, 0, 0, 0),
+ ('2', 901, '7', '2025-01-10', 'R-2', 'ALL', 5000, 0, 0, 0),
+ ('3', 902, '7', '2025-01-12', 'R-3', 'ALL', 18000, 500, 1500, 0);
+INSERT INTO [dischargedoctorandtreatment] ([doctorid], [Recptid]) VALUES ('D1', 902);
+INSERT INTO [tblopdbillingAyushman] ([patienthid], [Departmentbillno], [currentdate], [androidstatus4], [toalreceive], [Discount], [totalbalance], [ReturnAmount], [status113], [Paymod], [Statusdepartment], [userid]) VALUES
+ (922, 1, '2025-01-11', '300', 300, 0, 0, 0, 0, 'Cash', 'ALL', 1);
+SET IDENTITY_INSERT [tblopdbilling] ON;
+INSERT INTO [tblopdbilling] ([id], [patienthid], [Departmentbillno], [currentdate], [androidstatus4], [toalreceive], [Discount], [totalbalance], [ReturnAmount], [status113], [Paymod], [Activesession], [Statusdepartment], [userid]) VALUES
+ (922, 922, 1, '2025-01-11', 250, 250, 0, 0, 0, 0, 'Cash', '7', 'P', 1);
+SET IDENTITY_INSERT [tblopdbilling] OFF;

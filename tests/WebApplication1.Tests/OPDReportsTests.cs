@@ -137,5 +137,19 @@ namespace WebApplication1.Tests
             Assert.Contains("Dr. Asha Rao", page);
             Assert.Contains("<td>1000</td>", page);
         }
+
+        [Fact]
+        public async Task Account_reports_list_the_seeded_collections_of_January_2025()
+        {
+            async Task<string> Report(string action) =>
+                await (await app.Post("/AccountReport/" + action, ("FirstCurrentdate", "2025-01-01"), ("secondCurrentdate", "2025-01-31"))).Content.ReadAsStringAsync();
+            foreach (var (action, name, total) in new[] { ("IPDPathologyIndex", "Ravi Kulkarni", "250"), ("IPDRunningIndex", "Ravi Kulkarni", "5000"),
+                ("IPDCollectionIndex", "Meena Joshi", "20000"), ("AyushmanCollectionIndex", "Sunil Pawar", "300"), ("OPDPathologyCollectionIndex", "Sunil Pawar", "250") })
+            {
+                string page = await Report(action);
+                Assert.Contains($"<td>{name}</td>", page);
+                Assert.Contains($"<td>{total}</td>", page);
+            }
+        }
     }
 }
