@@ -130,7 +130,6 @@ namespace WebApplication1.Tests
         [Fact]
         public async Task IPD_discharge_collection_lists_the_discharges_of_the_range_with_their_doctor()
         {
-            app.Query("insert into dischargedoctorandtreatment (doctorid,Recptid) values ('D1',902)");
             app.Query("insert into tblpatienttransaction (Amount,balanceamount,Date,FinancialYear,Patient_id,receiptmainid,ReturnAMount,Status3,transactioid,typeofdepartment) values (1000,0,'2025-01-12','7',902,'R-79',0,0,'79','ALL')");
             string page = await (await app.Post("/AccountReport/IPDCollectionIndex", ("FirstCurrentdate", "2025-01-01"), ("secondCurrentdate", "2025-01-31"))).Content.ReadAsStringAsync();
             Assert.Contains("Meena Joshi", page);
