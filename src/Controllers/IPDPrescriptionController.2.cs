@@ -85,7 +85,7 @@ namespace WebApplication1.Controllers
                         p1.treatmentid = Convert.ToInt32(sdr["treatmentid"].ToString());
                         treatmentID = sdr["treatmentid"].ToString();
                         p1.doctorid = sdr["doctorid"].ToString();
-                        AbhaOfVisit(p1);
+                        VisitAbha.Fill(_configuration, p1);
                         userinfo.Add(p1);
                     }
                     sdr.Close();

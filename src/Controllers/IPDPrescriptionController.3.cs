@@ -201,7 +201,7 @@ namespace WebApplication1.Controllers
                         entitydrecpd.Patietnautoid = Convert.ToInt32(tmpdata);
                         entitydrecpd.treatmentid = Convert.ToInt32(rdrrecpd["treatmentid"].ToString());
                         entitydrecpd.doctorid = rdrrecpd["doctorid"].ToString();
-                        AbhaOfVisit(entitydrecpd);
+                        VisitAbha.Fill(_configuration, entitydrecpd);
                         lstrecpd.Add(entitydrecpd);
                     }
                     rdrrecpd.Close();

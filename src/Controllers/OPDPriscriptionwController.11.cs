@@ -23,24 +23,6 @@ namespace WebApplication1.Controllers
     public partial class OPDPriscriptionwController : Controller
     {
 
-        /// <summary>
-        /// Puts the visit's ABHA number and address on the prescription page, for its care-context link.
-        /// </summary>
-        private void AbhaOfVisit(Priscription visit)
-        {
-            using (SqlConnection con = new SqlConnection(_configuration.GetConnectionString("DatabaseConnection")))
-            {
-                con.Open();
-                SqlCommand cmd = new SqlCommand("select abhanumber, abhaaddress from tblreception_detail where rep_detailid=@rep_detailid", con);
-                cmd.Parameters.AddWithValue("@rep_detailid", visit.Patietnautoid);
-                SqlDataReader rdr = cmd.ExecuteReader();
-                if (rdr.Read())
-                {
-                    visit.ABHANumber = rdr["abhanumber"].ToString();
-                    visit.PreferredAbhaAddress = rdr["abhaaddress"].ToString();
-                }
-            }
-        }
         public  void LinkContextenctPriscription(string abhanumber11,string abhaaddress)
         {
             string res = "0";

@@ -77,7 +77,7 @@ namespace WebApplication1.Controllers
                         _objItemPayment.treatmentid = Convert.ToInt32(rdr1["treatmentid"].ToString());
                         treatmenid = rdr1["treatmentid"].ToString();
                         _objItemPayment.doctorid = rdr1["doctorid"].ToString();
-                        AbhaOfVisit(_objItemPayment);
+                        VisitAbha.Fill(_configuration, _objItemPayment);
                         ObjPayment.Add(_objItemPayment);
                     }
                     rdr1.Close();

@@ -245,7 +245,7 @@ namespace WebApplication1.Controllers
                         student.Patietnautoid = Convert.ToInt32(patients1);
                         student.treatmentid = Convert.ToInt32(rd["treatmentid"].ToString());
                         student.doctorid = rd["doctorid"].ToString();
-                        AbhaOfVisit(student);
+                        VisitAbha.Fill(_configuration, student);
                         lststudentinformation.Add(student);
                     }
                     rd.Close();
