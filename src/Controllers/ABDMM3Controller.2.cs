@@ -44,7 +44,7 @@ namespace WebApplication1.Controllers
             {
                 string supportlnsupport = "";
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection con = new SqlConnection(connectionString);
+                using SqlConnection con = new SqlConnection(connectionString);
                 Global.automasteidviewrecordworkig = id;
                 if (con.State == System.Data.ConnectionState.Closed)
                 {
@@ -54,13 +54,13 @@ namespace WebApplication1.Controllers
                 {
                     string query = "select id,masterid,contenddetailsd,uploadid,privatekey,publickeyx509 from [abdmtblaccessuhidfinal] where id=@id ";
                     DataSet ds = new DataSet();
-                    SqlConnection con1 = new SqlConnection(connectionString);
+                    using SqlConnection con1 = new SqlConnection(connectionString);
                     if (con1.State == ConnectionState.Closed)
                     {
                         con1.Open();
                     }
                     SqlCommand cmd = new SqlCommand(query, con1);
-                    cmd.Parameters.AddWithValue("@id", (object)Global.automasteidviewrecordworkig ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@id", (object)id ?? DBNull.Value);
                     SqlDataAdapter da = new SqlDataAdapter(cmd);
                     da.Fill(ds);
                     if (ds != null && ds.Tables[0].Rows.Count != 0)
@@ -70,7 +70,11 @@ namespace WebApplication1.Controllers
                         supportlnsupport = ds.Tables[0].Rows[0]["contenddetailsd"].ToString();
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Error loading record: " + ex.Message);
+                    return StatusCode(500);
+                }
                 string jo = supportlnsupport;
                 var parser = new FhirJsonParser();
                 bundle = parser.Parse<Bundle>(jo);
@@ -127,17 +131,17 @@ namespace WebApplication1.Controllers
                                                         l4.Add(mr123);
                                                     }
                                                 }
-                                                M3fillrecord mr1234 = new M3fillrecord();
-                                                mr1234.Headingname = "";
-                                                mr1234.Firstrecord = "TotalNet";
-                                                mr1234.secondrecord = va1.ToString();
-                                                l4.Add(mr1234);
-                                                M3fillrecord mr12345 = new M3fillrecord();
-                                                mr12345.Headingname = "";
-                                                mr12345.Firstrecord = "TotalGross";
-                                                mr12345.secondrecord = va2.ToString();
-                                                l4.Add(mr12345);
                                             }
+                                            M3fillrecord mr1234 = new M3fillrecord();
+                                            mr1234.Headingname = "";
+                                            mr1234.Firstrecord = "TotalNet";
+                                            mr1234.secondrecord = va1.ToString();
+                                            l4.Add(mr1234);
+                                            M3fillrecord mr12345 = new M3fillrecord();
+                                            mr12345.Headingname = "";
+                                            mr12345.Firstrecord = "TotalGross";
+                                            mr12345.secondrecord = va2.ToString();
+                                            l4.Add(mr12345);
                                         }
                                     }
                                 }
@@ -320,13 +324,13 @@ namespace WebApplication1.Controllers
 
                             if (vaccineName == null)
                             {
-                                // Fall back to the recommended vaccines in the bundle
+                                // Fall back to the vaccine coding, then to the recommended vaccines in the bundle
                                 var recommendedVaccines = bundle.Entry
                                     .Where(e => e.Resource is ImmunizationRecommendation)
                                     .SelectMany(e => ((ImmunizationRecommendation)e.Resource).Recommendation)
                                     .SelectMany(r => r.VaccineCode.SelectMany(vc => vc.Coding.Select(c => new { c.Code, c.Display, c.System })))
                                     .ToList();
-                                mr.Firstrecord = string.Join(", ", recommendedVaccines.Select(v => v.Display));
+                                mr.Firstrecord = immunization.VaccineCode?.Coding?.FirstOrDefault()?.Display ?? string.Join(", ", recommendedVaccines.Select(v => v.Display));
                             }
                             else
                             {
