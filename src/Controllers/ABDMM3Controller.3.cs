@@ -43,7 +43,7 @@ namespace WebApplication1.Controllers
             try
             {
                 string DatabaseConnection = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection conn3 = new SqlConnection(DatabaseConnection);
+                using SqlConnection conn3 = new SqlConnection(DatabaseConnection);
                 if (conn3.State == System.Data.ConnectionState.Closed)
                 {
                     conn3.Open();
@@ -52,14 +52,14 @@ namespace WebApplication1.Controllers
                 {
                     string Query = @"select id,masterid,contenddetailsd,uploadid from [abdmtblaccessuhidfinal] where  id=@id ";
                     DataSet ds = new DataSet();
-                    SqlConnection conn = new SqlConnection(DatabaseConnection);
+                    using SqlConnection conn = new SqlConnection(DatabaseConnection);
                     if (conn.State == ConnectionState.Closed)
                     {
                         conn.Open();
                     }
-                    SqlCommand cmda = new SqlCommand(Query, conn);
+                    using SqlCommand cmda = new SqlCommand(Query, conn);
                     cmda.Parameters.AddWithValue("@id", Global.automasteidviewrecordworkig ?? "");
-                    SqlDataAdapter sda = new SqlDataAdapter(cmda);
+                    using SqlDataAdapter sda = new SqlDataAdapter(cmda);
                     sda.Fill(ds);
                     if (ds != null)
                     {
@@ -180,7 +180,7 @@ namespace WebApplication1.Controllers
                         while (rdr.Read())
                         {
                             GGG = GGG + 1;
-                            Productlist.Add(new ProductModel { Test_id = rdr["id"].ToString(), Actual_value = rdr["patientname"].ToString(), Feature_name = rdr["abhaaddress"].ToString(), Min_value = rdr["statusd"].ToString(), Max_value = rdr["hip"].ToString(), unit = rdr["requestedby"].ToString(), Status2 = rdr["fromdate"].ToString(), Status3 = rdr["consentid"].ToString(), Status1 = rdr["fromdate"].ToString(), Formula = rdr["todated"].ToString(), Duration = rdr["masterid"].ToString(), remark = rdr["privatekey"].ToString(), Recptid = GGG.ToString() });
+                            Productlist.Add(new ProductModel { Test_id = rdr["id"].ToString(), Actual_value = rdr["patientname"].ToString(), Feature_name = rdr["abhaaddress"].ToString(), Min_value = rdr["statusd"].ToString(), Max_value = rdr["hip"].ToString(), unit = rdr["requestedby"].ToString(), Status2 = rdr["fromdate"].ToString(), Status3 = rdr["consentid"].ToString(), Status1 = rdr["fromdate"].ToString(), Formula = rdr["todated"].ToString(), Duration = rdr["masterid"].ToString(), remark = "", Recptid = GGG.ToString() });
                         }
                         rdr.Close();
                     }
