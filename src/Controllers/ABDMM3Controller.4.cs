@@ -41,14 +41,14 @@ namespace WebApplication1.Controllers
             callquavirixservice.consentRequestId = "";
             SqlCommand sqlcmd;
             // One connection is opened on first use and reused for every command in the loop. It
-            // is never closed or disposed here.
+            // is disposed when the action returns.
             string conn = _configuration.GetConnectionString("DatabaseConnection");
             string patientm = "";
             string consentRequestId = "";
             string checkm = "0";
             string nconsentid = "";
 
-            SqlConnection abhaconn = new SqlConnection(conn);
+            using SqlConnection abhaconn = new SqlConnection(conn);
 
             string contentrec = "";
             string patientname = "";
@@ -154,7 +154,7 @@ namespace WebApplication1.Controllers
 
                 }
                 // bhgf holds the id of the callback being processed. Every "update Callbacks ...
-                // where id<=@id" marks everything up to that id as handled, so it must be set from
+                // where id=@id" marks that row as handled, so it must be set from
                 // the current row before any such update.
                 string bhgf = "";
 
@@ -275,7 +275,7 @@ namespace WebApplication1.Controllers
                                             try
                                             {
                                                 // bhgf is cleared so that a pass which finds no rows
-                                                // cannot reuse an older id in a later "id<=@id"
+                                                // cannot reuse an older id in a later callback
                                                 // update.
                                                 bhgf = "";
                                                 string sqlStatement = "select id, EventType,EventData,ReceivedAt from Callbacks where status='0' order by id desc";
@@ -496,8 +496,8 @@ namespace WebApplication1.Controllers
                                                                                                                             // Runs once per care context, but it targets the
                                                                                                                             // same callback id (bhgf) every time. Repeated
                                                                                                                             // iterations set the same row to '1' again. The
-                                                                                                                            // broader id<=@id update further down covers the
-                                                                                                                            // rest.
+                                                                                                                            // update further down also marks the notification
+                                                                                                                            // rows that started this flow.
                                                                                                                             string sqlcallbackdone = "update Callbacks set status='1' where id=@id";
                                                                                                                             if (abhaconn.State == System.Data.ConnectionState.Closed)
                                                                                                                             {
@@ -684,19 +684,20 @@ namespace WebApplication1.Controllers
                                                                                                                 catch { }
                                                                                                                 try
                                                                                                                 {
-                                                                                                                    // Marks every callback with an id less than or equal
-                                                                                                                    // to the current row as handled, not just this one.
-                                                                                                                    // Callbacks for other requests with lower ids are
-                                                                                                                    // also retired, and later polls will never see them.
+                                                                                                                    // Marks this consent callback, the consent-artefact
+                                                                                                                    // notification and the consentRequestId notification
+                                                                                                                    // that started this flow as handled.
                                                                                                                     // bhgf must hold the id of the row that was just
                                                                                                                     // processed when this runs.
-                                                                                                                    string sqlcallbacksdone = "update Callbacks set status='1' where id<=@id";
+                                                                                                                    string sqlcallbacksdone = "update Callbacks set status='1' where id=@id or id=@id1 or id=@id2";
                                                                                                                     if (abhaconn.State == System.Data.ConnectionState.Closed)
                                                                                                                     {
                                                                                                                         abhaconn.Open();
                                                                                                                     }
                                                                                                                     sqlcmd = new SqlCommand(sqlcallbacksdone, abhaconn);
                                                                                                                     sqlcmd.Parameters.AddWithValue("@id", bhgf);
+                                                                                                                    sqlcmd.Parameters.AddWithValue("@id1", sqlds1.Tables[0].Rows[j]["id"].ToString().Trim());
+                                                                                                                    sqlcmd.Parameters.AddWithValue("@id2", sqlds.Tables[0].Rows[p]["id"].ToString().Trim());
                                                                                                                     sqlcmd.ExecuteNonQuery();
                                                                                                                 }
                                                                                                                 catch { }
@@ -864,7 +865,7 @@ namespace WebApplication1.Controllers
                                                                                                             // The "same" test here is the same as in the first
                                                                                                             // artefact branch. Unlike that branch, the
                                                                                                             // per-context loop does not mark the callback row on
-                                                                                                            // its own. It relies on the id<=@id update below.
+                                                                                                            // its own. It relies on the update below.
                                                                                                             if (hipname == requestedby)
                                                                                                             {
                                                                                                                 foreach (var careContext in consentdata.Consent.ConsentDetail.careContexts)
@@ -1037,17 +1038,18 @@ namespace WebApplication1.Controllers
                                                                                                             catch { }
                                                                                                             try
                                                                                                             {
-                                                                                                                // Same range update as in the first artefact branch:
-                                                                                                                // all callbacks with id <= bhgf are set to status
-                                                                                                                // '1'. Lower-numbered callbacks that belong to other
-                                                                                                                // requests are retired as well.
-                                                                                                                string sqlcallbacksdone = "update Callbacks set status='1' where id<=@id";
+                                                                                                                // Same update as in the first artefact branch: this
+                                                                                                                // consent callback and the two notification rows
+                                                                                                                // that started this flow are set to status '1'.
+                                                                                                                string sqlcallbacksdone = "update Callbacks set status='1' where id=@id or id=@id1 or id=@id2";
                                                                                                                 if (abhaconn.State == System.Data.ConnectionState.Closed)
                                                                                                                 {
                                                                                                                     abhaconn.Open();
                                                                                                                 }
                                                                                                                 sqlcmd = new SqlCommand(sqlcallbacksdone, abhaconn);
                                                                                                                 sqlcmd.Parameters.AddWithValue("@id", bhgf);
+                                                                                                                sqlcmd.Parameters.AddWithValue("@id1", sqlds1.Tables[0].Rows[j]["id"].ToString().Trim());
+                                                                                                                sqlcmd.Parameters.AddWithValue("@id2", sqlds.Tables[0].Rows[p]["id"].ToString().Trim());
                                                                                                                 sqlcmd.ExecuteNonQuery();
                                                                                                             }
                                                                                                             catch { }
@@ -1297,11 +1299,9 @@ namespace WebApplication1.Controllers
                                         catch { }
                                         try
                                         {
-                                            // The denial path also retires every callback up to
-                                            // and including the current id. A DENIED row therefore
-                                            // closes every earlier pending callback, whichever
-                                            // request it belongs to.
-                                            string sqlStatementev1d = "update Callbacks set status='1' where id<=@id";
+                                            // The denial path marks only the current callback as
+                                            // handled.
+                                            string sqlStatementev1d = "update Callbacks set status='1' where id=@id";
                                             if (abhaconn.State == System.Data.ConnectionState.Closed)
                                             {
                                                 abhaconn.Open();
@@ -1372,11 +1372,11 @@ namespace WebApplication1.Controllers
                     try
                     {
 
-                        // Fallback exchange over every abdmtblaccessuhid row with status '1', from
-                        // any request. The first row (dj == 0) runs the full ...iyd, ...iydff and
+                        // Fallback exchange over every abdmtblaccessuhid row with status '1' of
+                        // this request. The first row (dj == 0) runs the full ...iyd, ...iydff and
                         // polling sequence. Each later row sends only ...iydf5, and then ...iydff
                         // on "Accepted".
-                        string aaf = "select id,masterid,nconsentid,requestmid,consentid from [abdmtblaccessuhid] where status='1'";
+                        string aaf = "select id,masterid,nconsentid,requestmid,consentid from [abdmtblaccessuhid] where status='1' and consentid=@consentid";
                         DataSet sqlds1d1 = new DataSet();
                         // A second connection is used for the table reads and the polling, while
                         // deletes and inserts still go through abhaconn. The two are not part of
@@ -1387,6 +1387,7 @@ namespace WebApplication1.Controllers
                             abhaconn1.Open();
                         }
                         sqlcmd = new SqlCommand(aaf, abhaconn1);
+                        sqlcmd.Parameters.AddWithValue("@consentid", requestid);
                         SqlDataAdapter sqlda111 = new SqlDataAdapter(sqlcmd);
                         sqlda111.Fill(sqlds1d1);
                         if (sqlds1d1 != null && sqlds1d1.Tables[0].Rows.Count != 0)
@@ -1492,17 +1493,18 @@ namespace WebApplication1.Controllers
                                                                         try
                                                                         {
 
-                                                                            // Before re-inserting, every abdmtblaccessuhid row
-                                                                            // with this masterid is deleted, whichever request
-                                                                            // or consent it came from. The new row then leaves
+                                                                            // Before re-inserting, the abdmtblaccessuhid rows
+                                                                            // with this masterid that belong to this request
+                                                                            // are deleted. The new row then leaves
                                                                             // first1 empty and sets typerequest to "same".
-                                                                            string sqlStatement = "delete from abdmtblaccessuhid where masterid=@masterid";
+                                                                            string sqlStatement = "delete from abdmtblaccessuhid where masterid=@masterid and consentid=@consentid";
                                                                             if (abhaconn.State == System.Data.ConnectionState.Closed)
                                                                             {
                                                                                 abhaconn.Open();
                                                                             }
                                                                             sqlcmd = new SqlCommand(sqlStatement, abhaconn);
                                                                             sqlcmd.Parameters.AddWithValue("@masterid", masterid);
+                                                                            sqlcmd.Parameters.AddWithValue("@consentid", requestid);
                                                                             sqlcmd.ExecuteNonQuery();
 
                                                                         }
