@@ -241,7 +241,7 @@ namespace WebApplication1.Controllers
                         {
                             kdkkdkdk = "Granted";
                         }
-                        Global.globalabhaaddresdnew = dr1["abhaaddress"].ToString();
+                        HttpContext.Session.SetString("globalabhaaddresdnew", dr1["abhaaddress"].ToString());
 
                         response.Add(new ABDMfinal
                         {
@@ -374,7 +374,7 @@ namespace WebApplication1.Controllers
 
                             response.Add(new ABDMfinal
                             {
-                                ABHANumberabha = Global.globalabhaaddresdnew,
+                                ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                 ABHAConsentid = dr1["consentid"].ToString(),
                                 ABHAStatus = "REVOKED",
                                 ABHAHIP = hip,
@@ -410,7 +410,7 @@ namespace WebApplication1.Controllers
                             {
                                 response.Add(new ABDMfinal
                                 {
-                                    ABHANumberabha = Global.globalabhaaddresdnew,
+                                    ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                     ABHAConsentid = dr1["consentid"].ToString(),
                                     ABHAStatus = "EXPIRED",
                                     ABHAHIP = hip,
@@ -443,7 +443,7 @@ namespace WebApplication1.Controllers
                             {
                                 response.Add(new ABDMfinal
                                 {
-                                    ABHANumberabha = Global.globalabhaaddresdnew,
+                                    ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                     ABHAConsentid = dr1["consentid"].ToString(),
                                     ABHAStatus = "EXPIRED",
                                     ABHAHIP = hip,
@@ -478,7 +478,7 @@ namespace WebApplication1.Controllers
 
                             response.Add(new ABDMfinal
                             {
-                                ABHANumberabha = Global.globalabhaaddresdnew,
+                                ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                 ABHAConsentid = dr1["consentid"].ToString(),
                                 ABHAStatus = dr1["statusd"].ToString(),
                                 ABHAHIP = hip,
