@@ -371,6 +371,7 @@ namespace WebApplication1.Controllers
 
                                 }
                             }
+                            cnn11.Close();
 
                         }
                         catch
