@@ -19,7 +19,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> GetPatientInfoaftercretede(string accessddd)
         {           
             string DatabaseConnection = _configuration!.GetConnectionString("DatabaseConnection")!;
-            SqlConnection conn = new SqlConnection(DatabaseConnection);
+            using SqlConnection conn = new SqlConnection(DatabaseConnection);
             SqlCommand cmd;
 
 
@@ -391,7 +391,7 @@ namespace WebApplication1.Controllers
                         conn.Open();
                 
                 cmd = new SqlCommand(Sqlww, conn);
-                SqlDataReader mt = cmd.ExecuteReader();
+                using SqlDataReader mt = cmd.ExecuteReader();
                
 
                 while (mt.Read())
