@@ -640,6 +640,7 @@ namespace WebApplication1.Controllers
 
 
             }
+            conn.Close();
             return Json(cc.Fillchiefcomplaintdetailsd);
         }
 
@@ -701,6 +702,7 @@ namespace WebApplication1.Controllers
 
 
             }
+            conn.Close();
             return Json(cc.Fillchiefcomplaintdetailsd);
         }
         public IActionResult ABHAFeatch()
