@@ -32,7 +32,7 @@ namespace WebApplication1.Controllers
             {
                 //////HOSPITAL CODE///////
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection connection = new SqlConnection(connectionString);
+                using SqlConnection connection = new SqlConnection(connectionString);
                 SqlCommand cmd;
                 string idfick = "";
                 Priscription dbHelperr = new Priscription();
@@ -70,6 +70,9 @@ namespace WebApplication1.Controllers
                             {
                                 ret.mobilekddk = Global.abdmmobilenumberdetailsd.ToString();
                             }
+                            abdmabhadrressdetaild = "N";
+                            gouhhidettg = "N";
+                            mobileemrjshkdskds = "";
                             ret.abhaNumberkddk1 = dr["abhaNumberkddk1"].ToString();
                             ret.abhaAddresskddk = dr["abhaAddresskddk"].ToString();
                             idfick = dr["abhaNumberkddk1"].ToString();
@@ -216,7 +219,7 @@ namespace WebApplication1.Controllers
             {
                 //////HOSPITAL CODE///////
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection connection = new SqlConnection(connectionString);
+                using SqlConnection connection = new SqlConnection(connectionString);
                 SqlCommand cmd;
                 string idfick = "";
                 Priscription dbHelperr = new Priscription();
@@ -248,6 +251,8 @@ namespace WebApplication1.Controllers
                             ret.mobilekddk = dr["mobilekddk"].ToString();
                             ret.abhaNumberkddk1 = dr["abhaNumberkddk1"].ToString();
                             ret.abhaAddresskddk = dr["abhaAddresskddk"].ToString();
+                            abdmabhadrressdetaild = "N";
+                            gouhhidettg = "N";
                             idfick = dr["abhaNumberkddk1"].ToString();
                             if (idfick != "N")
                             {
@@ -311,7 +316,7 @@ namespace WebApplication1.Controllers
             {
                 //////HOSPITAL CODE///////
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection connection = new SqlConnection(connectionString);
+                using SqlConnection connection = new SqlConnection(connectionString);
                 SqlCommand cmd;
                 Priscription dbHelperr = new Priscription();
                 //////HOSPITAL CODE///////
