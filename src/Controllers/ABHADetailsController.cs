@@ -28,7 +28,7 @@ namespace WebApplication1.Controllers
         public IActionResult AbhaDetailIndex()
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd;
             string valueofpatientaddress = "";
             string valueofpatientcontant = "";
@@ -52,7 +52,7 @@ namespace WebApplication1.Controllers
                     con.Open();
                 }
                 cmd = new SqlCommand(finalsqlquerys, con);
-                SqlDataReader dss = cmd.ExecuteReader();
+                using SqlDataReader dss = cmd.ExecuteReader();
                 while (dss.Read())
                 {
                     Priscription subpris = new Priscription();
@@ -107,7 +107,7 @@ namespace WebApplication1.Controllers
                     }
                     cmd = new SqlCommand(tesingdata, con);
                     cmd.Parameters.AddWithValue("@abhanumber", valueabhano);
-                    SqlDataReader subpris = cmd.ExecuteReader();
+                    using SqlDataReader subpris = cmd.ExecuteReader();
                     while (subpris.Read())
                     {
                         Priscription valuesperfrom = new Priscription();
@@ -150,7 +150,10 @@ namespace WebApplication1.Controllers
                 {
                     con.Open();
                 }
-                cmd.ExecuteNonQuery();
+                if (valueabhano != "")
+                {
+                    cmd.ExecuteNonQuery();
+                }
             }
             catch
             {
