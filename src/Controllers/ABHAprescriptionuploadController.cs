@@ -141,7 +141,7 @@ namespace WebApplication1.Controllers
             string imgs = data1.ToString();
             string testval = "";
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionstring);
+            using SqlConnection con = new SqlConnection(connectionstring);
             SqlCommand cmd = new SqlCommand();
 
             String uhidno = ""; String Patientname = ""; String datess = ""; String Mobileno = ""; String ageses = ""; String adressss = ""; 
@@ -1071,7 +1071,7 @@ namespace WebApplication1.Controllers
             string imgs = data1.ToString();
             string testval = "";
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionstring);
+            using SqlConnection con = new SqlConnection(connectionstring);
             SqlCommand cmd = new SqlCommand();
 
             String uhidno = ""; String Patientname = ""; String datess = ""; String Mobileno = ""; String ageses = ""; String adressss = "";
