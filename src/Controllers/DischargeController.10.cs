@@ -369,7 +369,8 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        connsnew.Close();
+                        throw;
                     }
 
                 }
