@@ -194,10 +194,10 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            // Each row overwrites the field, so only the last row read is kept.
-                            // With DISTINCT and no ORDER BY, the server decides which row comes
-                            // last when a patient has several entries.
-                            rccuss31.txtdiagnosis = dr["diagnosis"].ToString();
+                            // Each row is appended to the field, separated by commas. With
+                            // DISTINCT and no ORDER BY, the server decides the order when a
+                            // patient has several entries.
+                            rccuss31.txtdiagnosis = AppendDischargeEntry(rccuss31.txtdiagnosis, dr["diagnosis"].ToString());
                         }
                         dr.Close();
                     }
@@ -225,7 +225,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtprocedure = dr["text"].ToString();
+                            rccuss31.txtprocedure = AppendDischargeEntry(rccuss31.txtprocedure, dr["text"].ToString());
                         }
                         dr.Close();
                     }
@@ -250,7 +250,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtpresentingcomplaints = dr["Symptiomname"].ToString();
+                            rccuss31.txtpresentingcomplaints = AppendDischargeEntry(rccuss31.txtpresentingcomplaints, dr["Symptiomname"].ToString());
                         }
                         dr.Close();
                     }
@@ -276,7 +276,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtinvestigation = dr["investigation"].ToString();
+                            rccuss31.txtinvestigation = AppendDischargeEntry(rccuss31.txtinvestigation, dr["investigation"].ToString());
                         }
                         dr.Close();
                     }
@@ -301,7 +301,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehospital = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehospital = AppendDischargeEntry(rccuss31.txtcoursehospital, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -330,7 +330,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.TXTFAMILYHISTORY = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.TXTFAMILYHISTORY = AppendDischargeEntry(rccuss31.TXTFAMILYHISTORY, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -357,7 +357,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtsummaryofinvesti9 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtsummaryofinvesti9 = AppendDischargeEntry(rccuss31.txtsummaryofinvesti9, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -383,7 +383,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehositaldetails10 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehositaldetails10 = AppendDischargeEntry(rccuss31.txtcoursehositaldetails10, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -409,7 +409,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtdischargesumary11 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtdischargesumary11 = AppendDischargeEntry(rccuss31.txtdischargesumary11, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -534,7 +534,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtdiagnosis = dr["diagnosis"].ToString();
+                            rccuss31.txtdiagnosis = AppendDischargeEntry(rccuss31.txtdiagnosis, dr["diagnosis"].ToString());
 
                         }
                         dr.Close();
@@ -563,7 +563,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtprocedure = dr["text"].ToString();
+                            rccuss31.txtprocedure = AppendDischargeEntry(rccuss31.txtprocedure, dr["text"].ToString());
                         }
                         dr.Close();
                     }
@@ -591,7 +591,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtpresentingcomplaints = dr["Symptiomname"].ToString();
+                            rccuss31.txtpresentingcomplaints = AppendDischargeEntry(rccuss31.txtpresentingcomplaints, dr["Symptiomname"].ToString());
 
 
 
@@ -621,7 +621,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtinvestigation = dr["investigation"].ToString();
+                            rccuss31.txtinvestigation = AppendDischargeEntry(rccuss31.txtinvestigation, dr["investigation"].ToString());
                         }
                         dr.Close();
                     }
@@ -649,7 +649,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehospital = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehospital = AppendDischargeEntry(rccuss31.txtcoursehospital, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -680,8 +680,8 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            // As in the other sections, only the last row read is kept.
-                            rccuss31.txtconditionondischarge = dr["conditiondischargemasted"].ToString();
+                            // As in the other sections, every row read is appended.
+                            rccuss31.txtconditionondischarge = AppendDischargeEntry(rccuss31.txtconditionondischarge, dr["conditiondischargemasted"].ToString());
 
                         }
                         dr.Close();
@@ -710,7 +710,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.TXTFAMILYHISTORY = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.TXTFAMILYHISTORY = AppendDischargeEntry(rccuss31.TXTFAMILYHISTORY, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -742,7 +742,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.TXTFINALDIAGNOSIS = dr["Stattusofpatientcoursehospital"].ToString();
+                            rccuss31.TXTFINALDIAGNOSIS = AppendDischargeEntry(rccuss31.TXTFINALDIAGNOSIS, dr["Stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -772,7 +772,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtsummaryofinvesti9 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtsummaryofinvesti9 = AppendDischargeEntry(rccuss31.txtsummaryofinvesti9, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -802,7 +802,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehositaldetails10 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehositaldetails10 = AppendDischargeEntry(rccuss31.txtcoursehositaldetails10, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -817,8 +817,8 @@ namespace WebApplication1.Controllers
                 // Discharge Summary - Start
                 try
                 {
-                    // Discharge summary text: the last distinct non-empty entry for the patient
-                    // ends up in txtdischargesumary11.
+                    // Discharge summary text: every distinct non-empty entry for the patient
+                    // is appended to txtdischargesumary11.
                     querymyme = "select Distinct t1.stattusofpatientcoursehospital from tbldischargefinaltabledischargedetailsdnew11 t inner join tbldischargedetailsd11new t1 on(t.coursesinthehospotal=t1.id) where t.patientid=@patientid and t1.stattusofpatientcoursehospital!=''";
                     using (SqlConnection detailConn = new SqlConnection(constr))
                     {
@@ -834,7 +834,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtdischargesumary11 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtdischargesumary11 = AppendDischargeEntry(rccuss31.txtdischargesumary11, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -906,6 +906,11 @@ namespace WebApplication1.Controllers
             }
             //Medicine - End
             return View(varDischarge);
+        }
+
+        private static string AppendDischargeEntry(string current, string next)
+        {
+            return string.IsNullOrEmpty(current) ? next : current + ", " + next;
         }
     }
 }
