@@ -772,10 +772,10 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                throw;
             }
-            // The view is always returned, and any section that failed shows as empty rather than
-            // as an error.
+            // The view is returned unless the medicine list fails to load; any other section that
+            // failed shows as empty rather than as an error.
             return View(_Medical);
         }
     }
