@@ -141,7 +141,7 @@ namespace WebApplication1.Controllers
                                 // The loop overwrites the field for every row. When a patient has
                                 // several distinct diagnoses, only the last row the reader returns
                                 // is kept, and SQL Server does not guarantee row order without
-                                // ORDER BY. The same applies to each section loop below.
+                                // ORDER BY. The same applies to each section loop below in this block.
                                 obj2.txtdiagnosis = rd["diagnosis"].ToString();
                             }
                             rd.Close();
@@ -434,7 +434,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtdiagnosis = rd["diagnosis"].ToString();
+                                obj.txtdiagnosis = string.IsNullOrEmpty(obj.txtdiagnosis) ? rd["diagnosis"].ToString() : obj.txtdiagnosis + ", " + rd["diagnosis"].ToString();
                             }
                             rd.Close();
                         }
@@ -457,7 +457,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtprocedure = rd["text"].ToString();
+                                obj.txtprocedure = string.IsNullOrEmpty(obj.txtprocedure) ? rd["text"].ToString() : obj.txtprocedure + ", " + rd["text"].ToString();
                             }
                             rd.Close();
                         }
@@ -480,7 +480,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtpresentingcomplaints = rd["Symptiomname"].ToString();
+                                obj.txtpresentingcomplaints = string.IsNullOrEmpty(obj.txtpresentingcomplaints) ? rd["Symptiomname"].ToString() : obj.txtpresentingcomplaints + ", " + rd["Symptiomname"].ToString();
                             }
                             rd.Close();
                         }
@@ -503,7 +503,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtinvestigation = rd["investigation"].ToString();
+                                obj.txtinvestigation = string.IsNullOrEmpty(obj.txtinvestigation) ? rd["investigation"].ToString() : obj.txtinvestigation + ", " + rd["investigation"].ToString();
                             }
                             rd.Close();
                         }
@@ -526,7 +526,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtcoursehospital = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtcoursehospital = string.IsNullOrEmpty(obj.txtcoursehospital) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtcoursehospital + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -553,7 +553,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtconditionondischarge = rd["conditiondischargemasted"].ToString();
+                                obj.txtconditionondischarge = string.IsNullOrEmpty(obj.txtconditionondischarge) ? rd["conditiondischargemasted"].ToString() : obj.txtconditionondischarge + ", " + rd["conditiondischargemasted"].ToString();
                             }
                             rd.Close();
                         }
@@ -576,7 +576,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.TXTFAMILYHISTORY = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.TXTFAMILYHISTORY = string.IsNullOrEmpty(obj.TXTFAMILYHISTORY) ? rd["stattusofpatientcoursehospital"].ToString() : obj.TXTFAMILYHISTORY + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -603,7 +603,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.TXTFINALDIAGNOSIS = rd["Stattusofpatientcoursehospital"].ToString();
+                                obj.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(obj.TXTFINALDIAGNOSIS) ? rd["Stattusofpatientcoursehospital"].ToString() : obj.TXTFINALDIAGNOSIS + ", " + rd["Stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -626,7 +626,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtsummaryofinvesti9 = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtsummaryofinvesti9 = string.IsNullOrEmpty(obj.txtsummaryofinvesti9) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtsummaryofinvesti9 + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -649,7 +649,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtcoursehositaldetails10 = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtcoursehositaldetails10 = string.IsNullOrEmpty(obj.txtcoursehositaldetails10) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtcoursehositaldetails10 + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -672,7 +672,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtdischargesumary11 = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtdischargesumary11 = string.IsNullOrEmpty(obj.txtdischargesumary11) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtdischargesumary11 + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
