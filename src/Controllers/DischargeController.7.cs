@@ -1023,7 +1023,11 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                throw;
+            }
+            finally
+            {
+                con12.Close();
             }
 
             var file = ValnelorPDF.GeneratePdfwithlogo(content12, Global.logoimagebase64stringfinald);
