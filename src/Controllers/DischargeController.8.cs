@@ -18,8 +18,7 @@ namespace WebApplication1.Controllers
 
             string connetionString;
             connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn;
-            cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
 
             string deleteid = "N";
 
