@@ -17,8 +17,8 @@ namespace WebApplication1.Controllers
         /// queries, concatenates one HTML document, renders it to PDF, keeps the Base64 form in
         /// pdfbyteforsavetimepdf and returns the bytes as a download. Each query sits in its own
         /// empty catch, so a failing query leaves only its part of the page blank and the rest
-        /// still renders. The outer catch also swallows failures. In that case html holds whatever
-        /// was built so far, possibly "", and the PDF is still generated from it.
+        /// still renders. When the outer try fails, the outer catch returns a server error and
+        /// no PDF is generated.
         /// </summary>
         public IActionResult IPDPriscriptionreportnewreportsavetime(String data1)
         {
@@ -32,8 +32,8 @@ namespace WebApplication1.Controllers
                 // under the current culture. The result is a yyyy-MM-dd string with no time part.
                 string currentdate = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
 
-                // If data1 is null, ToString throws here. The outer catch takes that, and the
-                // method goes on to render a PDF from an empty html string.
+                // If data1 is null, ToString throws here. The outer catch takes that and returns a
+                // server error.
                 string s = data1.ToString();
                 // Prefixing with "" turns a null Activesession into an empty string. The
                 // financial-year filters below then match only rows whose year column equals "".
@@ -1121,15 +1121,21 @@ namespace WebApplication1.Controllers
             }
 
             catch
-            { }
+            {
+                return StatusCode(500);
+            }
+            finally
+            {
+                cone.Dispose();
+            }
 
 
             // The output path is fixed, so every call writes to the same DischargeSummary.pdf
             // under wwwroot/pdfipd.
             String filepdf = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "DischargeSummary.pdf");
 
-            // This runs even when the outer try failed. The converter then receives an empty or
-            // half-built document, which may be missing its closing tags.
+            // This runs only when the outer try completed, so the converter receives the whole
+            // document.
             PdfResult obj = ValnelorPDF.GeneratePdf(html, "DischargeSummary.pdf", filepdf);
 
             // The Base64 copy is stored before returning, so a later step in this controller can
