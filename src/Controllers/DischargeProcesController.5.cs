@@ -55,8 +55,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -197,7 +198,7 @@ namespace WebApplication1.Controllers
                         cmd.ExecuteNonQuery();
                     }
                     catch
-                    { }
+                    { insertFailed = true; }
 
 
 
@@ -206,7 +207,7 @@ namespace WebApplication1.Controllers
                 { }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         //For HIN 2.0 Exam.Find Insert start
@@ -253,8 +254,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -399,14 +401,14 @@ namespace WebApplication1.Controllers
 
                     }
                     catch
-                    { }
+                    { insertFailed = true; }
 
                 }
                 catch
                 { }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         //For HIN 2.0 Exam.Find insert end
@@ -664,7 +666,7 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
 
             try
@@ -861,6 +863,7 @@ namespace WebApplication1.Controllers
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -1144,10 +1147,10 @@ namespace WebApplication1.Controllers
 
                 }
                 catch
-                { }
+                { insertFailed = true; }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
     }
