@@ -41,8 +41,9 @@ namespace WebApplication1.Controllers
             if (o4 == "" || o4 == "") { o4 = ""; }
 
             string str = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(str);
+            using SqlConnection conn = new SqlConnection(str);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -129,14 +130,13 @@ namespace WebApplication1.Controllers
                             cmd.Parameters.AddWithValue("@status1", "" + Global.usermasterid);
                             cmd.ExecuteNonQuery();
                         }
-                        catch { }
+                        catch { insertfailed = true; }
                     }
                 }
                 catch { }
             }
-            // Every failure above is swallowed, so the caller gets true whether or not any row was
-            // written.
-            d = true;
+            // Other failures above are swallowed; false when a summary row insert failed.
+            d = !insertfailed;
             return Json(new be<bool>(d));
         }
 
@@ -169,8 +169,9 @@ namespace WebApplication1.Controllers
             if (o4 == "" || o4 == "") { o4 = ""; }
 
             string str = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(str);
+            using SqlConnection conn = new SqlConnection(str);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -252,13 +253,13 @@ namespace WebApplication1.Controllers
                             cmd.Parameters.AddWithValue("@status1", "" + Global.usermasterid);
                             cmd.ExecuteNonQuery();
                         }
-                        catch { }
+                        catch { insertfailed = true; }
                     }
                 }
                 catch { }
             }
-            // Always returns true, even if inserts failed.
-            d = true;
+            // False when a detail row insert failed.
+            d = !insertfailed;
             return Json(new be<bool>(d));
         }
 
@@ -293,6 +294,7 @@ namespace WebApplication1.Controllers
             string str = _configuration.GetConnectionString("DatabaseConnection");
             SqlConnection conn = new SqlConnection(str);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -375,7 +377,7 @@ namespace WebApplication1.Controllers
                                     // the state and reopens, so the next iteration still works.
                                     conn.Close();
                                 }
-                                catch { }
+                                catch { conn.Close(); insertfailed = true; }
                             }
                         }
                         catch { }
@@ -383,8 +385,8 @@ namespace WebApplication1.Controllers
                 }
                 catch { }
             }
-            // Always returns true, even if inserts failed.
-            d = true;
+            // False when a detail row insert failed.
+            d = !insertfailed;
             return Json(new be<bool>(d));
         }
 
@@ -407,7 +409,7 @@ namespace WebApplication1.Controllers
             if (o5 == "" || o5 == "") { o5 = ""; }
 
             string str = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(str);
+            using SqlConnection conn = new SqlConnection(str);
             SqlCommand cmd;
 
             string q1 = "";
