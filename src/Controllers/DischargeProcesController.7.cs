@@ -23,7 +23,7 @@ namespace WebApplication1.Controllers
             DataSet ds3 = new DataSet();
             string _connectionstring = _configuration.GetConnectionString("DatabaseConnection");
             string ramtotalAmount = "";
-            SqlConnection cona = new(_connectionstring);
+            using SqlConnection cona = new(_connectionstring);
             #region Uhid,Name,Age,Address,Mobile
             try
             {
