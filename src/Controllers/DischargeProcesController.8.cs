@@ -45,7 +45,7 @@ namespace WebApplication1.Controllers
             DataSet ds = new DataSet();
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");//configuration
             string resultI = "";
-            SqlConnection sqlcon = new SqlConnection(connectionString);
+            using SqlConnection sqlcon = new SqlConnection(connectionString);
             try
             {
                 string currentdate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString()));
@@ -693,7 +693,10 @@ namespace WebApplication1.Controllers
                 resultI = resultI + "</tbody></table></div></td></tr>";
                 resultI = resultI + " </thead></table>  </div></div>    </div>    </form></body></html>";
             }
-            catch { }
+            catch
+            {
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
             byte[] pdfBytes = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(resultI, Global.logoimagebase64stringfinald);//logo image base64 string
             return File(pdfBytes.ToArray(), "application/pdf", "DischargeSummary.pdf");
         }
