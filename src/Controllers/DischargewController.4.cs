@@ -406,7 +406,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtdiagnosis = sd["diagnosis"].ToString();
+                                hidegetvalues.txtdiagnosis = string.IsNullOrEmpty(hidegetvalues.txtdiagnosis) ? sd["diagnosis"].ToString() : hidegetvalues.txtdiagnosis + ", " + sd["diagnosis"].ToString();
                             }
                             sd.Close();
                         }
@@ -428,7 +428,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtprocedure = sd["text"].ToString();
+                                hidegetvalues.txtprocedure = string.IsNullOrEmpty(hidegetvalues.txtprocedure) ? sd["text"].ToString() : hidegetvalues.txtprocedure + ", " + sd["text"].ToString();
                             }
                             sd.Close();
                         }
@@ -450,7 +450,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtpresentingcomplaints = sd["Symptiomname"].ToString();
+                                hidegetvalues.txtpresentingcomplaints = string.IsNullOrEmpty(hidegetvalues.txtpresentingcomplaints) ? sd["Symptiomname"].ToString() : hidegetvalues.txtpresentingcomplaints + ", " + sd["Symptiomname"].ToString();
                             }
                             sd.Close();
                         }
@@ -472,7 +472,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtinvestigation = sd["investigation"].ToString();
+                                hidegetvalues.txtinvestigation = string.IsNullOrEmpty(hidegetvalues.txtinvestigation) ? sd["investigation"].ToString() : hidegetvalues.txtinvestigation + ", " + sd["investigation"].ToString();
                             }
                             sd.Close();
                         }
@@ -494,7 +494,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtcoursehospital = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtcoursehospital = string.IsNullOrEmpty(hidegetvalues.txtcoursehospital) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtcoursehospital + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -521,7 +521,7 @@ namespace WebApplication1.Controllers
                             {
                                 // The value is read under the alias set in the query, not under
                                 // the raw column name.
-                                hidegetvalues.txtconditionondischarge = sd["conditiondischargemasted"].ToString();
+                                hidegetvalues.txtconditionondischarge = string.IsNullOrEmpty(hidegetvalues.txtconditionondischarge) ? sd["conditiondischargemasted"].ToString() : hidegetvalues.txtconditionondischarge + ", " + sd["conditiondischargemasted"].ToString();
                             }
                             sd.Close();
                         }
@@ -543,7 +543,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.TXTFAMILYHISTORY = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.TXTFAMILYHISTORY = string.IsNullOrEmpty(hidegetvalues.TXTFAMILYHISTORY) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.TXTFAMILYHISTORY + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -568,7 +568,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.TXTFINALDIAGNOSIS = sd["Stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(hidegetvalues.TXTFINALDIAGNOSIS) ? sd["Stattusofpatientcoursehospital"].ToString() : hidegetvalues.TXTFINALDIAGNOSIS + ", " + sd["Stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -590,7 +590,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtsummaryofinvesti9 = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtsummaryofinvesti9 = string.IsNullOrEmpty(hidegetvalues.txtsummaryofinvesti9) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtsummaryofinvesti9 + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -612,7 +612,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtcoursehositaldetails10 = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtcoursehositaldetails10 = string.IsNullOrEmpty(hidegetvalues.txtcoursehositaldetails10) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtcoursehositaldetails10 + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -634,7 +634,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtdischargesumary11 = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtdischargesumary11 = string.IsNullOrEmpty(hidegetvalues.txtdischargesumary11) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtdischargesumary11 + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
