@@ -59,7 +59,7 @@ namespace WebApplication1.Controllers
             DataSet hhh = new DataSet();
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             string CR = "";
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             try
             {
                 DataSet ds = new DataSet();
@@ -269,13 +269,13 @@ namespace WebApplication1.Controllers
                 CR = CR + "<tr> <td colspan='4' style='border-bottom:1px solid black;'></td></tr>";
                 CR = CR + "<tr><td colspan='4'> <div>";
                 CR = CR + "<table style='width:100%;' border='0'><tbody>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>UHID:</td><td style='text-align:left; width:40%' class='normal'>" + uhidno + "</td> <td style='width:20%' class='normal1'>IPD No.:</td><td style='text-align:left; width:26%' class='normal'> " + opno + "</td></tr>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>Patient Name:</td><td style='text-align:left; width:40%' class='normal'>" + pname + "</td> <td style='width:20%' class='normal1'>Doctor Name: </td><td style='text-align:left; width:26%' class='normal'> " + Consltant + "</td></tr>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>Guardian:</td><td style='text-align:left; width:40%' class='normal'>" + checkup + "</td> <td style='width:20%' class='normal1'> Admission Date: </td><td style='text-align:left; width:26%' class='normal'>" + date1 + "</td></tr>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>Age / Gender:</td><td style='text-align:left; width:40%' class='normal'>" + age + "</td><td style='width:20%' class='normal1'>Discharge Date:</td><td style='text-align:left; width:26%' class='normal'> " + dod + "</td></tr>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>Contact No:</td><td style='text-align:left; width:40%' class='normal'>" + number + "</td><td style='width:20%' class='normal1'>Discharge Type:</td><td style='text-align:left; width:26%' class='normal'> " + typeofdisharge + "</td></tr>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>ABHA No.:</td><td style='text-align:left; width:40%' class='normal'>" + statushhh1 + "</td><td style='width:20%' class='normal1'>ABHA Address:</td><td style='text-align:left; width:26%' class='normal'> " + statushhh2 + "</td></tr>";
-                CR = CR + "<tr> <td style='width:15%' class='normal1'>Address:</td><td style='text-align:left; width:80%' colspan='3' class='normal'>" + address + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>UHID:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(uhidno) + "</td> <td style='width:20%' class='normal1'>IPD No.:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(opno) + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>Patient Name:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(pname) + "</td> <td style='width:20%' class='normal1'>Doctor Name: </td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(Consltant) + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>Guardian:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(checkup) + "</td> <td style='width:20%' class='normal1'> Admission Date: </td><td style='text-align:left; width:26%' class='normal'>" + System.Net.WebUtility.HtmlEncode(date1) + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>Age / Gender:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(age) + "</td><td style='width:20%' class='normal1'>Discharge Date:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(dod) + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>Contact No:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(number) + "</td><td style='width:20%' class='normal1'>Discharge Type:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(typeofdisharge) + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>ABHA No.:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(statushhh1) + "</td><td style='width:20%' class='normal1'>ABHA Address:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(statushhh2) + "</td></tr>";
+                CR = CR + "<tr> <td style='width:15%' class='normal1'>Address:</td><td style='text-align:left; width:80%' colspan='3' class='normal'>" + System.Net.WebUtility.HtmlEncode(address) + "</td></tr>";
                 CR = CR + "<tr> <td colspan='4' style='border-bottom:1px solid black;'></td></tr>";
                 for (int b1 = 0; b1 < hpv1.Tables[0].Rows.Count; b1++)
                 {
@@ -801,7 +801,7 @@ namespace WebApplication1.Controllers
                 CR = CR + "</tbody></table></div></td></tr>";
                 CR = CR + " </thead></table>  </div></div>    </div>    </form></body></html>";
             }
-            catch { }
+            catch { return StatusCode(500); }
             byte[] PRec = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(CR, Global.logoimagebase64stringfinald);
             return File(PRec.ToArray<byte>(), "application/pdf", "DischargeSummary.pdf");
         }
