@@ -175,7 +175,7 @@ namespace WebApplication1.Controllers
             string wrie = "";
             // Reads the patient's bed, identity fields and an auto id. The query joins the
             // admission, the bed allocation, the room and the reception master, and only matches
-            // an IPD admission with Status up to '5', in the active financial year, with a bed row
+            // an IPD admission with Status up to '6', in the active financial year, with a bed row
             // at Status '2'. If the query finds no row or fails, bed_number and the three identity
             // values stay empty. Later inserts then store empty text for these values instead of
             // failing.
@@ -185,7 +185,7 @@ namespace WebApplication1.Controllers
                 // GROUP BY together with max(rep_detailid) reduces the rows for this admission to
                 // one row per distinct combination of the grouped columns. Only the first of those
                 // rows is read below.
-                weightinjj = "select t.voteridcard,t.pancard,t4.[20newrecord5], t.repid as 'Masterid',t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,max(t4.rep_detailid) as 'repid',concat(t.fax,' ',t.Patientname) as 'Patientname',t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate from  tblreception_detail t4 inner join tblipddetailsforbad t2 on (t2.Patientid=t4.rep_detailid) inner join tblroomename t3 on (t2.roomno=t3.id) inner join tblreception  t on(t.repid=t4.repid  ) where t4.rep_detailid=@ipdno and t4.remark='IPD' and t4.Status<='5' and t4.FinancialYear=@session and t2.Status='2' GROUP BY t.repid,t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,t.Patientname,t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate,t.fax,t.voteridcard,t.pancard,t4.[20newrecord5]";
+                weightinjj = "select t.voteridcard,t.pancard,t4.[20newrecord5], t.repid as 'Masterid',t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,max(t4.rep_detailid) as 'repid',concat(t.fax,' ',t.Patientname) as 'Patientname',t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate from  tblreception_detail t4 inner join tblipddetailsforbad t2 on (t2.Patientid=t4.rep_detailid) inner join tblroomename t3 on (t2.roomno=t3.id) inner join tblreception  t on(t.repid=t4.repid  ) where t4.rep_detailid=@ipdno and t4.remark='IPD' and t4.Status<='6' and t4.FinancialYear=@session and t2.Status='2' GROUP BY t.repid,t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,t.Patientname,t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate,t.fax,t.voteridcard,t.pancard,t4.[20newrecord5]";
 
 
                 if (cnn.State == ConnectionState.Closed)
@@ -217,6 +217,7 @@ namespace WebApplication1.Controllers
             // condition sections. If a lookup after an insert finds nothing, the section writes
             // the id left over from an earlier section rather than an empty value.
             string wrwutqhjvfh7 = "";
+            SqlTransaction diagtx = null;
 
             try
             {
@@ -286,7 +287,8 @@ namespace WebApplication1.Controllers
                     {
                         cnn.Open();
                     }
-                    command5 = new SqlCommand(weightinjj, cnn);
+                    diagtx = cnn.BeginTransaction();
+                    command5 = new SqlCommand(weightinjj, cnn, diagtx);
                     command5.Parameters.AddWithValue("@ipdno", ipdno);
                     command5.ExecuteNonQuery();
                 }
@@ -301,17 +303,25 @@ namespace WebApplication1.Controllers
                 {
                     cnn.Open();
                 }
-                command5 = new SqlCommand(weightinjj, cnn);
+                command5 = new SqlCommand(weightinjj, cnn, diagtx);
                 command5.Parameters.AddWithValue("@ipdno", ipdno);
                 command5.Parameters.AddWithValue("@id", wrwutqhjvfh7);
                 command5.Parameters.AddWithValue("@currentdate", currentdate);
                 command5.Parameters.AddWithValue("@bedno", bed_number);
                 command5.Parameters.AddWithValue("@session", activesession);
                 command5.ExecuteNonQuery();
+                diagtx?.Commit();
             }
             catch
             {
+                try
+                {
+                    diagtx?.Rollback();
+                }
+                catch
+                {
 
+                }
             }
 
             // An empty procedure removes the stored procedure and adds nothing new, so clearing
@@ -1884,9 +1894,9 @@ namespace WebApplication1.Controllers
 
 
                 // Status '6' marks the admission as discharged. This update matches on the id
-                // only, without the financial year filter used in the first query. After this, the
-                // first query, which requires Status up to '5', no longer finds the patient. So a
-                // repeat save keeps an empty bed number and empty identity values.
+                // only, without the financial year filter used in the first query. The first
+                // query accepts Status up to '6', so a repeat save still finds the patient's bed
+                // number and identity values.
                 string test1 = "Update tblreception_detail set Status='6' where rep_detailid=@ipdno ";
                 command5 = new SqlCommand(test1, cnn);
                 command5.Parameters.AddWithValue("@ipdno", ipdno);
@@ -1959,7 +1969,7 @@ namespace WebApplication1.Controllers
                     dpplu11 = new DataSet();
                     SqlDataAdapter adaw = new SqlDataAdapter(command5);
                     adaw.Fill(dpplu11);
-                    if (dpplu11 == null || dpplu11.Tables[0].Rows.Count == 0)
+                    if ((dpplu11 == null || dpplu11.Tables[0].Rows.Count == 0) && XXXXXXX8 != "")
                     {
                         try
                         {
@@ -1991,6 +2001,7 @@ namespace WebApplication1.Controllers
 
 
 
+            cnn.Close();
             // The response only echoes the input. It does not report which of the steps above
             // succeeded.
             return Json(customers);
