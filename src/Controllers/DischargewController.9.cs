@@ -60,7 +60,7 @@ namespace WebApplication1.Controllers
                 }
                 try
                 {
-                    shnew122 = customers[i].txtvitalresultvalues.ToString();
+                    shnew122 = customers[i].txtvitalresultvalues?.ToString() ?? "";
                 }
                 catch
                 {
