@@ -94,8 +94,7 @@ namespace WebApplication1.Controllers
                         Models.IPDdischarge C = new Models.IPDdischarge();
 
                         // "un" and "PatientID" must be non-null integers. A null or non-numeric
-                        // value throws, which ends the read, and the view gets a model with no
-                        // list set.
+                        // value throws, which ends the read and fails the request.
                         C.RepmasterID = Convert.ToInt32(dr["un"]);
                         C.PatientID = Convert.ToInt32(dr["PatientID"]);
                         // phno and address are each selected twice. Reading by name returns the
@@ -113,21 +112,21 @@ namespace WebApplication1.Controllers
                         C.sex = dr["Sex"].ToString();
                         LD.Add(C);
                     }
-                    // The list is assigned only after every row has been read, so a failure
-                    // partway leaves the model without a list rather than a partial one.
+                    // The list is assigned only after every row has been read; a failure fails
+                    // the request.
                     model.FillRecordipddischarge = LD;
                 }
             }
             catch
             {
-
+                throw;
             }
 
 
 
 
-            // Any database failure is swallowed, and the page still renders from the model as
-            // built so far.
+            // Any database failure is passed on to the caller; otherwise the page renders from
+            // the model as built.
             return View(model);
         }
 
@@ -255,9 +254,9 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                throw;
             }
-            // If the query or mapping fails, the view receives a model with no list set.
+            // If the query or mapping fails, the error is passed on to the caller.
             return View(model1);
 
         }
