@@ -19,7 +19,7 @@ namespace WebApplication1.Controllers
             string text = data1.ToString();
             string cmdText = "";
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlConnection = new SqlConnection(connectionString);
+            using SqlConnection sqlConnection = new SqlConnection(connectionString);
             SqlCommand sqlCommand = new SqlCommand();
             string text2 = "";
             string text3 = "";
