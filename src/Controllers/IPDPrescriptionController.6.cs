@@ -16,6 +16,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertchiefcomplaint([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -204,14 +205,15 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        con.Close();
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
 
@@ -219,6 +221,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertdiagnosisdetailsd([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -405,13 +408,15 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        con.Close();
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
         [HttpPost]
@@ -946,7 +951,7 @@ namespace WebApplication1.Controllers
 
                     }
                 }
-                else
+                else if (test == "R")
                 {
                     try
                     {
