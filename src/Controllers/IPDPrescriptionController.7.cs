@@ -22,6 +22,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertpasthistory([FromBody] List<Priscription> user)
         {
             bool col = false;
+            bool insertfailed = false;
             string datetime = DateTime.Parse(DateTime.Now.ToShortDateString()).ToString("yyyy-MM-dd");
             string treatmentid = "";
             string regid = "";
@@ -227,13 +228,13 @@ namespace WebApplication1.Controllers
 
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
             }
 
 
-            col = true;
+            col = !insertfailed;
 
             return Json(new
             {
@@ -250,6 +251,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertallergieshistory([FromBody] List<Priscription> user)
         {
             bool col = false;
+            bool insertfailed = false;
             string datetime = DateTime.Parse(DateTime.Now.ToShortDateString()).ToString("yyyy-MM-dd");
             string treatmentid = "";
             string regid = "";
@@ -455,13 +457,13 @@ namespace WebApplication1.Controllers
 
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
             }
 
 
-            col = true;
+            col = !insertfailed;
 
             return Json(new
             {
@@ -483,6 +485,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertmedicinedetailsworking([FromBody] List<Priscription> user)
         {
             bool col = false;
+            bool insertfailed = false;
             string datetime = DateTime.Parse(DateTime.Now.ToShortDateString()).ToString("yyyy-MM-dd");
             string time = DateTime.Parse(DateTime.Now.ToShortTimeString()).ToString("hh:mm tt");
             string treatmentid = "";
@@ -789,7 +792,7 @@ namespace WebApplication1.Controllers
 
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
 
@@ -823,12 +826,12 @@ namespace WebApplication1.Controllers
 
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
 
             }
-            col = true;
+            col = !insertfailed;
 
             return Json(new
             {
@@ -890,7 +893,7 @@ namespace WebApplication1.Controllers
 
             string conn = _configuration.GetConnectionString("DatabaseConnection");
            
-            SqlConnection cons = new SqlConnection(conn);
+            using SqlConnection cons = new SqlConnection(conn);
             SqlCommand cmd;
             string insertaddress = "";
             try
