@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
             string docid = data1.ToString();
             string dataquery = "";
             string ConnectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection connection = new SqlConnection(ConnectionString);
+            using SqlConnection connection = new SqlConnection(ConnectionString);
             SqlCommand command = new SqlCommand();
             string newuoid = "";
             string newuoname = "";
