@@ -312,7 +312,7 @@ namespace WebApplication1.Controllers
             string getcurrenttime222 = "";
             DataSet dsMainDetails;
             String todaydated = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
-            SqlConnection cone = new SqlConnection(connectionString);
+            using SqlConnection cone = new SqlConnection(connectionString);
             DataSet Map_speciality22 = new DataSet();
             SqlCommand cmd;
             DataSet dshospitaldetailspk = new DataSet();
@@ -513,7 +513,7 @@ namespace WebApplication1.Controllers
            
             DataSet dsMainDetails;
             String todaydated = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
-            SqlConnection cone = new SqlConnection(connectionString);
+            using SqlConnection cone = new SqlConnection(connectionString);
             DataSet Map_speciality211 = new DataSet();
             SqlCommand cmd;
             DataSet dshospitaldetailspk1 = new DataSet();
@@ -875,7 +875,11 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    throw;
+                }
+                finally
+                {
+                    cone.Close();
                 }
 
                 response = true;
@@ -925,7 +929,7 @@ namespace WebApplication1.Controllers
                     cmd.ExecuteNonQuery();
                      }
                 catch
-                { }
+                { cone.Close(); throw; }
                 try
                 {
                     string query1 = "update tblopdrediologytable set Status='2' where RadilogyMasterid=@radiologyid and patientid=@patientid" +
@@ -945,7 +949,11 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    throw;
+                }
+                finally
+                {
+                    cone.Close();
                 }
 
                 response = true;
