@@ -83,7 +83,7 @@ namespace WebApplication1.Controllers
             try
             {
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection connection = new SqlConnection(connectionString);
+                using SqlConnection connection = new SqlConnection(connectionString);
                 string selectQuery = @"SELECT id,Treatmentname FROM tbltreatmentmaster where Status='0' and Statusdepartment='ALL' and Treatmentname=@Treatmentname";
                 if (connection.State == ConnectionState.Closed)
                 {
@@ -111,11 +111,13 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
             catch
             {
+                throw;
             }
             return RedirectToAction("index");
         }
@@ -172,6 +174,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return RedirectToAction("index");
         }
@@ -227,6 +230,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return RedirectToAction("index");
         }
