@@ -382,7 +382,7 @@ namespace WebApplication1.Controllers
             string email = "";
             string website = "";
 
-            SqlConnection scn = new SqlConnection(conString);
+            using SqlConnection scn = new SqlConnection(conString);
             SqlCommand sqlComm = new SqlCommand();
 
             try
@@ -806,7 +806,7 @@ namespace WebApplication1.Controllers
             string email = "";
             string website = "";
 
-            SqlConnection scn = new SqlConnection(conString);
+            using SqlConnection scn = new SqlConnection(conString);
             SqlCommand sqlComm = new SqlCommand();
 
             try
