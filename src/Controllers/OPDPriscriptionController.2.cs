@@ -48,7 +48,7 @@ namespace WebApplication1.Controllers
             string Hrdocterautoid = HttpContext.Session.GetString("Autopatientpatientopdpriscriot");
             string a = Hrdocterautoid ?? "";
             string? abhanumber = "";
-            SqlConnection? conn = new SqlConnection(constr);
+            using SqlConnection? conn = new SqlConnection(constr);
             SqlCommand cmd1 = new SqlCommand();
             DataSet ds = new DataSet();
             string Uhid ="", Name="", Age="",Gender="", Abhaaddress="";
