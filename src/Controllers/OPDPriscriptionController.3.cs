@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
             string Recptid = data1.ToString();
             string qry = "";
             string sqlconn = _configuration.GetConnectionString("DatabaseConnection");
-            Microsoft.Data.SqlClient.SqlConnection myconnection = new Microsoft.Data.SqlClient.SqlConnection(sqlconn);
+            using Microsoft.Data.SqlClient.SqlConnection myconnection = new Microsoft.Data.SqlClient.SqlConnection(sqlconn);
             Microsoft.Data.SqlClient.SqlCommand mycommand = new Microsoft.Data.SqlClient.SqlCommand();
             string ssn = "", PatientName = "", DateOfBirth = "", phonenumber = "", Address = "", age = "";
             System.Data.DataSet dsssn = new DataSet();
