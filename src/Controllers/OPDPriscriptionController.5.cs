@@ -92,7 +92,7 @@ namespace WebApplication1.Controllers
             catch { }
             if (doctorid == "") { doctorid = ""; }
             var connection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myConnection = new SqlConnection(connection);
+            using SqlConnection myConnection = new SqlConnection(connection);
 
             try
             {
@@ -224,7 +224,7 @@ namespace WebApplication1.Controllers
                     cmd.ExecuteNonQuery();
                     myConnection.Close();
                 }
-                catch { }
+                catch { return Json(new { ChiefcomplaintGet = false }); }
             }
             objcheck = true;
             return Json(new { ChiefcomplaintGet = objcheck });
@@ -254,7 +254,7 @@ namespace WebApplication1.Controllers
             catch { }
             if (doctorid == "") { doctorid = ""; }
             var connection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myConnection = new SqlConnection(connection);
+            using SqlConnection myConnection = new SqlConnection(connection);
 
             try
             {
@@ -357,11 +357,12 @@ namespace WebApplication1.Controllers
                     cmd.Parameters.AddWithValue("@doctorid", doctorid);
                     cmd.Parameters.AddWithValue("@FinancialYear", Convert.ToString(Global.Activesession) ?? "");
                     cmd.Parameters.AddWithValue("@Status1", Convert.ToString(Global.usermasterid) ?? "");
+                    if (diseaseid == "") { return Json(new { DiagnosisGet = false }); }
                     if (myConnection.State == ConnectionState.Closed) { myConnection.Open(); }
                     cmd.ExecuteNonQuery();
                     myConnection.Close();
                 }
-                catch { }
+                catch { return Json(new { DiagnosisGet = false }); }
             }
             objcheck = true;
             return Json(new { DiagnosisGet = objcheck });
@@ -390,7 +391,7 @@ namespace WebApplication1.Controllers
             catch { }
             if (doctorid == "") { doctorid = ""; }
             var connection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myConnection = new SqlConnection(connection);
+            using SqlConnection myConnection = new SqlConnection(connection);
 
             try
             {
@@ -495,7 +496,7 @@ namespace WebApplication1.Controllers
                     cmd.ExecuteNonQuery();
                     myConnection.Close();
                 }
-                catch { }
+                catch { return Json(new { DiagnosisGet = false }); }
             }
             objcheck = true;
             return Json(new { DiagnosisGet = objcheck });
@@ -524,7 +525,7 @@ namespace WebApplication1.Controllers
             catch { }
             if (doctorid == "") { doctorid = ""; }
             var connection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myConnection = new SqlConnection(connection);
+            using SqlConnection myConnection = new SqlConnection(connection);
 
             try
             {
@@ -633,7 +634,7 @@ namespace WebApplication1.Controllers
                             cmd.ExecuteNonQuery();
                             myConnection.Close();
                         }
-                        catch { }
+                        catch { return Json(new { DiagnosisGet = false }); }
                     }
                     catch { }
                 }
