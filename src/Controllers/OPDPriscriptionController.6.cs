@@ -29,7 +29,7 @@ namespace WebApplication1.Controllers
             try { doctorautoid = user[0].doctorid.ToString(); } catch { }
             if (doctorautoid == "") { doctorautoid = ""; }
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myconnection = new SqlConnection(connectionstring);
+            using SqlConnection myconnection = new SqlConnection(connectionstring);
             SqlCommand mycommand;
             try
             {
@@ -172,7 +172,7 @@ namespace WebApplication1.Controllers
                         mycommand.ExecuteNonQuery();
                         myconnection.Close();
                     }
-                    catch { }
+                    catch { return Json(new be<bool>(result)); }
                 }
                 else
                 {
@@ -191,7 +191,7 @@ namespace WebApplication1.Controllers
                         mycommand.ExecuteNonQuery();
                         myconnection.Close();
                     }
-                    catch { }
+                    catch { return Json(new be<bool>(result)); }
                 }
                 #endregion
 
@@ -220,7 +220,7 @@ namespace WebApplication1.Controllers
             try { doctorautoid = user[0].doctorid.ToString(); } catch { }
             if (doctorautoid == "") { doctorautoid = ""; }
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myconnection = new SqlConnection(connectionstring);
+            using SqlConnection myconnection = new SqlConnection(connectionstring);
             SqlCommand mycommand;
 
             #region doctorpriscription Query
@@ -303,7 +303,7 @@ namespace WebApplication1.Controllers
                                 myconnection.Close();
 
                             }
-                            catch { }
+                            catch { return Json(new be<bool>(result)); }
                             try
                             {
 
@@ -353,7 +353,7 @@ namespace WebApplication1.Controllers
                         mycommand.ExecuteNonQuery();
                         myconnection.Close();
                     }
-                    catch { }
+                    catch { return Json(new be<bool>(result)); }
                 }
                 catch { }
                 #endregion
@@ -381,7 +381,7 @@ namespace WebApplication1.Controllers
             try { doctorautoid = user[0].doctorid.ToString(); } catch { }
             if (doctorautoid == "") { doctorautoid = ""; }
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myconnection = new SqlConnection(connectionstring);
+            using SqlConnection myconnection = new SqlConnection(connectionstring);
             SqlCommand mycommand;
             try
             {
@@ -526,7 +526,7 @@ namespace WebApplication1.Controllers
                         mycommand.ExecuteNonQuery();
                         myconnection.Close();
                     }
-                    catch { }
+                    catch { myconnection.Close(); return Json(new be<bool>(result)); }
                     #endregion
                 }
                 catch { }
