@@ -63,7 +63,9 @@ namespace WebApplication1.Controllers
                 doctorid = "";
             }          
             string Connectionstr = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(Connectionstr);
+            Boolean saved = true;
+            using var scope = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Required, new System.Transactions.TransactionOptions { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }, System.Transactions.TransactionScopeAsyncFlowOption.Enabled);
+            using SqlConnection con = new SqlConnection(Connectionstr);
 
             SqlCommand oda;
 
@@ -170,7 +172,7 @@ namespace WebApplication1.Controllers
                         }
                         catch
                         {
-
+                            saved = false;
                         }
                         if (medicinenotfound == "N")
                         {
@@ -189,7 +191,7 @@ namespace WebApplication1.Controllers
                                 oda.ExecuteNonQuery();
                                 con.Close();
                             }
-                            catch { }
+                            catch { saved = false; }
                             try
                             {
                                 
@@ -208,7 +210,7 @@ namespace WebApplication1.Controllers
                                     medicinename = dt1.Tables[0].Rows[0]["id"].ToString();
                                 }
                             }
-                            catch { }
+                            catch { saved = false; }
                         }
                     }
                     catch { }
@@ -345,7 +347,7 @@ namespace WebApplication1.Controllers
                     con.Close();
 
                 }
-                catch { }
+                catch { saved = false; }
                     try
                 {
                     
@@ -370,11 +372,14 @@ namespace WebApplication1.Controllers
                         con.Close();
                
                 }
-                catch { }
+                catch { saved = false; }
             }
 
-
-            Message = true;
+            if (saved)
+            {
+                scope.Complete();
+            }
+            Message = saved;
 
             return Json(new
             {
@@ -427,7 +432,7 @@ namespace WebApplication1.Controllers
                 doctorid = "";
             }
             string Connectionstr = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(Connectionstr);
+            using SqlConnection con = new SqlConnection(Connectionstr);
             SqlCommand oda;
             string remark = "";
             try
