@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
           
             string UHIDNo = data1.ToString();
           
-            string qur = ""; string connectionString = ""; connectionString = _configuration.GetConnectionString("DatabaseConnection"); SqlConnection sqlConnnection1 = new SqlConnection(connectionString); SqlCommand cmd2 = new SqlCommand();
+            string qur = ""; string connectionString = ""; connectionString = _configuration.GetConnectionString("DatabaseConnection"); using SqlConnection sqlConnnection1 = new SqlConnection(connectionString); SqlCommand cmd2 = new SqlCommand();
             string UHID = ""; string PatientName = ""; string Currentdate = ""; string mobilephoneNo = ""; string age = ""; string Address = "";
             DataSet ds2 = new DataSet();
             string upgrad = ""; string voter = "";
@@ -546,7 +546,10 @@ namespace WebApplication1.Controllers
 
                         }
                     }
-                    pdfAttachment += " </tbody></table> </td></tr>";
+                    if (dvs != null && dvs.Tables[0].Rows.Count > 0)
+                    {
+                        pdfAttachment += " </tbody></table> </td></tr>";
+                    }
                     pdfAttachment += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
 
