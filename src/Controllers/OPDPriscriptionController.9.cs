@@ -13,7 +13,7 @@ namespace WebApplication1.Controllers
             string rid = data1.ToString();
             string selectQuery = "";
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
             string patid = "";
             string pname = "";
