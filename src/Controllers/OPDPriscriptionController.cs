@@ -56,7 +56,7 @@ namespace WebApplication1.Controllers
             // If the body has no "Patientid" property, rid stays at its default value. Every row
             // below copies RepId into Recptid, so all items carry the same patient id.
             var res = data.TryGetProperty("Patientid", out rid);
-            string RepId = rid.GetString();
+            string RepId = rid.ValueKind == System.Text.Json.JsonValueKind.String ? rid.GetString() : "";
             List<ProductModel> OPDDoctortlist = new List<ProductModel>();
             try
             {
