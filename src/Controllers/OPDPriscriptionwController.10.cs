@@ -24,7 +24,7 @@ namespace WebApplication1.Controllers
             string Patientid = data1.ToString();
             string test = "";
             string sqlconnection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlcon = new SqlConnection(sqlconnection);
+            using SqlConnection sqlcon = new SqlConnection(sqlconnection);
             SqlCommand cmd = new SqlCommand();
             string goundnumber = "";
             string patientname = "";
