@@ -28,7 +28,7 @@ namespace WebApplication1.Controllers
             string sql = "";
 
             string connectionStr = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionStr);
+            using SqlConnection conn = new SqlConnection(connectionStr);
 
 
 
