@@ -53,8 +53,10 @@ namespace WebApplication1.Controllers
 
 
                         var connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-                        var con = new SqlConnection(connectionstring);
+                        using var con = new SqlConnection(connectionstring);
                         string query, qry;
+                        bool ok = true;
+                        SqlTransaction tran = null;
 
                         SqlCommand cmd1, cmd;
                         try
@@ -64,12 +66,15 @@ namespace WebApplication1.Controllers
                                 cmd1.Parameters.AddWithValue("@Recptid", Patietnautoid);
                                 if (con.State == System.Data.ConnectionState.Closed)
                                         con.Open();
+                                tran = con.BeginTransaction();
+                                cmd1.Transaction = tran;
                                 cmd1.ExecuteNonQuery();
                         }
                         catch
                         {
+                                ok = false;
                         }
-                        for (int i = 0; i < user.Count; i++)
+                        for (int i = 0; ok && i < user.Count; i++)
                         {
                                 string cname = "";
                                 string Status = "";
@@ -100,7 +105,7 @@ namespace WebApplication1.Controllers
                                                         qry = "Select id from tblsymptionmaster where Symptiomname=@name and Status='0'";
                                                         if (con.State == System.Data.ConnectionState.Closed)
                                                                 con.Open();
-                                                        cmd = new SqlCommand(qry, con);
+                                                        cmd = new SqlCommand(qry, con, tran);
                                                         cmd.Parameters.AddWithValue("@name", cname);
                                                         DataSet ds = new DataSet();
                                                         SqlDataAdapter da = new SqlDataAdapter(cmd);
@@ -110,12 +115,13 @@ namespace WebApplication1.Controllers
                                                                 try
                                                                 {
                                                                         query = "insert into tblsymptionmaster(Symptiomname,status2) values(@name,'0')";
-                                                                        cmd = new SqlCommand(query, con);
+                                                                        cmd = new SqlCommand(query, con, tran);
                                                                         cmd.Parameters.AddWithValue("@name", cname);
                                                                         if (con.State == System.Data.ConnectionState.Closed)
                                                                                 con.Open();
                                                                         cmd.ExecuteNonQuery();
-                                                                        con.Close();
+                                                                        if (tran == null)
+                                                                                con.Close();
                                                                 }
                                                                 catch
                                                                 {
@@ -125,7 +131,7 @@ namespace WebApplication1.Controllers
                                                                         qry = "Select id from tblsymptionmaster where Symptiomname=@name  and Status='0' and status2='0'";
                                                                         if (con.State == System.Data.ConnectionState.Closed)
                                                                                 con.Open();
-                                                                        cmd = new SqlCommand(qry, con);
+                                                                        cmd = new SqlCommand(qry, con, tran);
                                                                         cmd.Parameters.AddWithValue("@name", cname);
                                                                         DataSet dsd = new DataSet();
                                                                         SqlDataAdapter dad = new SqlDataAdapter(cmd);
@@ -161,7 +167,7 @@ namespace WebApplication1.Controllers
                                 {
                                         try
                                         {
-                                                cmd = new SqlCommand("insert into tblreceptiondetails (Recptid,treatmentid,doctorid,Symptomsid,date,FinancialYear,type,Status1) values(@Recptid,@treatmentid,@doctorid,@Symptomsid,@date,@FinancialYear,'OPD',@Status1)", con);
+                                                cmd = new SqlCommand("insert into tblreceptiondetails (Recptid,treatmentid,doctorid,Symptomsid,date,FinancialYear,type,Status1) values(@Recptid,@treatmentid,@doctorid,@Symptomsid,@date,@FinancialYear,'OPD',@Status1)", con, tran);
                                                 cmd.Parameters.AddWithValue("@Recptid", Patietnautoid);
                                                 cmd.Parameters.AddWithValue("@treatmentid", treatmentid);
                                                 cmd.Parameters.AddWithValue("@doctorid", doctorid);
@@ -172,17 +178,28 @@ namespace WebApplication1.Controllers
                                                 if (con.State == System.Data.ConnectionState.Closed)
                                                         con.Open();
                                                 cmd.ExecuteNonQuery();
-                                                con.Close();
+                                                if (tran == null)
+                                                        con.Close();
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                                 catch
                                 {
                                 }
                         }
-                        f = true;
+                        if (tran != null)
+                        {
+                                if (ok)
+                                        tran.Commit();
+                                else
+                                {
+                                        try { tran.Rollback(); } catch { }
+                                }
+                        }
+                        f = ok;
 
                         return Json(new be<bool>(f));
                 }
