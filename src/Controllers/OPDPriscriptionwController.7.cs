@@ -73,8 +73,9 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -228,10 +229,10 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
             }
-            responseString = true;
+            responseString = !insertfailed;
             return Json(new { data = responseString });
         }
 
@@ -284,7 +285,7 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
 
             try
@@ -500,8 +501,9 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -767,7 +769,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
 
@@ -797,13 +799,13 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
 
 
             }
-            responseString = true;
+            responseString = !insertfailed;
             return Json(new { data = responseString });
         }
 
@@ -860,7 +862,7 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
 
             string addnazalspray = "";
