@@ -19,7 +19,7 @@ namespace WebApplication1.Controllers
             var test1 = data1.ToString();
             string sqlQuery2 = "";
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection newSqlConnection = new SqlConnection(connectionString);
+            using SqlConnection newSqlConnection = new SqlConnection(connectionString);
             SqlCommand SQLCommand = new SqlCommand();
             string goudno = "";
             string apptname = "";
