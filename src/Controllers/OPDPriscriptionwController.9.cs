@@ -13,7 +13,7 @@ namespace WebApplication1.Controllers
             string Recptdetailsid = data1.ToString();
             string Query = "";
             string DatabaseConnection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection _con = new SqlConnection(DatabaseConnection);
+            using SqlConnection _con = new SqlConnection(DatabaseConnection);
             SqlCommand _cmd = new SqlCommand();
             string goudno = "", pat_name = "", datedy = "", Phoneno = "", patientage = "", address = "";
             string pancard = "", voteridcard = "";
