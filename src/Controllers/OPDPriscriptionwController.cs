@@ -303,8 +303,7 @@ namespace WebApplication1.Controllers
         /// <summary>
         /// Stores the chosen visit key under "Autopatientpatientopdpriscriot" in the session. The
         /// editor action reads it from there, so the key must match on both sides. A null data1
-        /// makes SetString throw; the empty catch swallows that and the redirect still happens,
-        /// leaving any earlier value in place.
+        /// makes SetString throw; the catch then returns a bad request instead of redirecting.
         /// </summary>
         public IActionResult Regularupdate(string data1)
         {
@@ -314,8 +313,9 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
-            // The redirect happens on every call, whether or not the session write succeeded.
+            // The redirect happens only when the session write succeeded.
             return RedirectToAction("OPDPriscriptionUpdate");
         }
         #endregion
