@@ -97,15 +97,18 @@ namespace WebApplication1.Controllers
                         user.ComABHAAdharcardAddressnew = rdr["abhaaddress"].ToString();
                         users.Add(user);
                     }
-                    // This is only set when the query finishes. If it throws, the error is
-                    // swallowed below and the view gets a Priscription whose list was never
-                    // assigned.
+                    // This is only set when the query finishes. If it throws, the catch below
+                    // gives the view an empty list and a model error instead.
                     Presed.Fillrecordopdcollectionreport = users;
 
                 }
 
             }
-            catch { }
+            catch (Exception)
+            {
+                Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+            }
 
             return View(Presed);
         }
@@ -229,7 +232,11 @@ namespace WebApplication1.Controllers
 
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
 
