@@ -71,20 +71,6 @@ namespace WebApplication1.Controllers
                         recepmasterautoid = updates[i].Rectestopdsid;
                         testId = updates[i].TestId;
                         broudfeaturesvalue = updates[i].widalreprot;
-                        try
-                        {
-                            string sql = "delete from tblpathologyprocess  where patientid=@patientid and testid=@testid and receiptmasterid=@receiptmasterid and testtype=@testtype";
-                            SqlCommand cmd = new SqlCommand(sql, connection);
-                            cmd.Parameters.AddWithValue("@patientid", patientautoid ?? "");
-                            cmd.Parameters.AddWithValue("@testid", testId.ToString());
-                            cmd.Parameters.AddWithValue("@receiptmasterid", recepmasterautoid ?? "");
-                            cmd.Parameters.AddWithValue("@testtype", broudfeaturesvalue.ToString());
-                            if (connection.State == ConnectionState.Closed) { connection.Open(); }
-                            cmd.ExecuteNonQuery();
-                            connection.Close();
-                        }
-                        catch
-                        { }
                     }
                 }
             }
@@ -104,6 +90,13 @@ namespace WebApplication1.Controllers
                     {
                         try
                         {
+                            string sql = "delete from tblpathologyprocess  where patientid=@patientid and testid=@testid and receiptmasterid=@receiptmasterid and testtype=@testtype";
+                            SqlCommand cmddelete = new SqlCommand(sql, connection, transaction);
+                            cmddelete.Parameters.AddWithValue("@patientid", patientautoid ?? "");
+                            cmddelete.Parameters.AddWithValue("@testid", testId.ToString());
+                            cmddelete.Parameters.AddWithValue("@receiptmasterid", recepmasterautoid ?? "");
+                            cmddelete.Parameters.AddWithValue("@testtype", broudfeaturesvalue.ToString());
+                            cmddelete.ExecuteNonQuery();
                             foreach (var update in updates)
                             {
                                 patientautoid = update.Recptid;
@@ -162,7 +155,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch
                                 {
-
+                                    throw;
                                 }
                             }
                             transaction.Commit();
@@ -1025,6 +1018,7 @@ namespace WebApplication1.Controllers
 
             }
 
+            con.Dispose();
             List<string> pdffiles = new List<string>();
             for (int i = 0; i < totalreports; i++)
             {
@@ -1801,7 +1795,14 @@ namespace WebApplication1.Controllers
             cmd.Parameters.AddWithValue("@repdetailid", patientautoid);
             cmd.Parameters.AddWithValue("@receiptmasterid", testidnew);
             SqlDataAdapter ff4472 = new SqlDataAdapter(cmd);
-            ff4472.Fill(dsfg);
+            try
+            {
+                ff4472.Fill(dsfg);
+            }
+            finally
+            {
+                con.Dispose();
+            }
             if (dsfg != null && dsfg.Tables[0].Rows.Count != 0)
             {
                 broudfortast = dsfg.Tables[0].Rows[0]["testtype"].ToString();
