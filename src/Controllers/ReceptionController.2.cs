@@ -279,7 +279,7 @@ namespace WebApplication1.Controllers
                 var connectionStringUat = _configuration.GetConnectionString("DatabaseConnection");
                 SqlCommand cmd;
                 string connectionString = connectionStringUat;
-                SqlConnection connection1 = new SqlConnection(connectionString);
+                using SqlConnection connection1 = new SqlConnection(connectionString);
                 string sqlStatement = "select top 1 t.repid,t1.rep_detailid from tblreception t inner join tblreception_detail t1 on(t.repid=t1.repid) where pancard=@pancard order by t1.rep_detailid desc";
                 if (connection1.State == ConnectionState.Closed)
                     connection1.Open();
