@@ -219,7 +219,7 @@ namespace WebApplication1.Controllers
             try
             {
                 string connstring = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection conn = new SqlConnection(connstring);
+                using SqlConnection conn = new SqlConnection(connstring);
 
                 string Sqlcn1234 = "select top 1 t.repid,t1.rep_detailid from tblreception t inner join tblreception_detail t1 on(t.repid=t1.repid) where t1.abhanumber=@abhanumber order by t1.rep_detailid desc";
                 if (conn.State == ConnectionState.Closed)
