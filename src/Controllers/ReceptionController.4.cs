@@ -580,7 +580,7 @@ namespace WebApplication1.Controllers
             {
                 string Connectionstringsdkdkds = _configuration.GetConnectionString("DatabaseConnection");
 
-                SqlConnection conn = new SqlConnection(Connectionstringsdkdkds);
+                using SqlConnection conn = new SqlConnection(Connectionstringsdkdkds);
                 string querysdkdkd = "select top 1 t.repid,t1.rep_detailid from tblreception t inner join tblreception_detail t1 on(t.repid=t1.repid) where pancard=@pancard order by t1.rep_detailid desc";
                 if (conn.State == System.Data.ConnectionState.Closed)
                 {
