@@ -41,7 +41,7 @@ namespace WebApplication1.Controllers
         public IActionResult AbhaDetailIndex(string data1, string data2, string data3)
         {
             String connectioString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectioString);
+            using SqlConnection con = new SqlConnection(connectioString);
             SqlCommand cmd;
 
             string vsdg = Global.finalrecordvaluetakeintextbox;
@@ -53,6 +53,7 @@ namespace WebApplication1.Controllers
             string AbhaAddress = "";
             string ABDMFullName = "";
             Global.ABDMimageofpatientdetaisd = "";
+            string abdmPhoto = "";
             string PreferredAbhaAddress = "";
 
             string Register_Mobile = "";
@@ -119,7 +120,8 @@ namespace WebApplication1.Controllers
 
 
                         ytw = "Yes";
-                        Global.ABDMimageofpatientdetaisd = dr62["photoimage"].ToString();
+                        abdmPhoto = dr62["photoimage"].ToString();
+                        Global.ABDMimageofpatientdetaisd = abdmPhoto;
                         UserModel.abhaAddresskddk = dr62["abhaaddress"].ToString();
                         UserModel.addresdkddk = dr62["address"].ToString();
                         UserModel.stateNamekddk = dr62["state"].ToString();
@@ -218,7 +220,7 @@ namespace WebApplication1.Controllers
 
                     UserModel.tokennofordownloadvalueskdd = dr1["tokenno"].ToString();
 
-                    if (Global.ABDMimageofpatientdetaisd == "")
+                    if (abdmPhoto == "")
                     {
 
 
@@ -227,8 +229,8 @@ namespace WebApplication1.Controllers
                     else
                     {
 
-                        UserModel.abhadetailsprofileimagephooto = Global.ABDMimageofpatientdetaisd.ToString();
-                        rc1cv1 = Global.ABDMimageofpatientdetaisd.ToString();
+                        UserModel.abhadetailsprofileimagephooto = abdmPhoto;
+                        rc1cv1 = abdmPhoto;
 
                     }
                     Searchlist.Add(UserModel);
