@@ -721,6 +721,7 @@ namespace WebApplication1.Controllers
                 html = html + " </thead></table>  </div></div>    </div>    </form></body></html>";
             }
             catch { }
+            con.Close();
             string absolutePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "DischargeSummary.pdf");
 
 
