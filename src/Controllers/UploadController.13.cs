@@ -38,7 +38,7 @@ namespace WebApplication1.Controllers
             var Patientid = data1.ToString();
             string query1 = "";
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
 
             string gouduid = "";
