@@ -30,8 +30,8 @@ namespace WebApplication1.Controllers
     public partial class UploadController : Controller
     {
         /// <summary>
-        /// Every failure is swallowed, so on error the final record in Global is left as it was
-        /// before this call and nothing is reported.
+        /// Every failure is swallowed, so on error the final record in Global is cleared
+        /// and nothing else is reported.
         /// </summary>
         public void createencrypdetaldsd(string encrypstindetiasld)
         {
@@ -73,7 +73,10 @@ namespace WebApplication1.Controllers
                 string enccryped = Encrypt(nextEightBytes, ivakshkey1, apjweprivateappart, reciev_pub, jsjsjs);
                 Global.finalencryptionrecord = enccryped;
             }
-            catch { }
+            catch
+            {
+                Global.finalencryptionrecord = "";
+            }
             }
     }
 }
