@@ -374,7 +374,7 @@ namespace WebApplication1.Controllers
                                     // Only the newest notify row is used; GetProperty throws if
                                     // "notification" or "consentId" is missing, and because this
                                     // part is outside an inner try, the outer catch ends the whole
-                                    // upload silently.
+                                    // upload and records the error as the status.
                                     string EventType = dtdd.Tables[0].Rows[0]["EventType"].ToString().Trim();
                                     string EventData = dtdd.Tables[0].Rows[0]["EventData"].ToString().Trim();
                                     // Parse the outer JSON
@@ -556,13 +556,13 @@ namespace WebApplication1.Controllers
                         }
                       
                         // Returning inside the try ends the method right after one attempt;
-                        // exceptions from any step above are swallowed by the catch below with no
-                        // status change.
+                        // exceptions from any step above are caught below and recorded as the
+                        // status.
                         return;
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        Global.prescriptionfinaltypeuploadstatusdone = "Error: " + ex.Message;
                     }
             }
 		}
