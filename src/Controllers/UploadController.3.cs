@@ -25,7 +25,7 @@ namespace WebApplication1.Controllers
             string ram1 = data1.ToString();
             string gf = "";
             string gf4 = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection gf411 = new SqlConnection(gf4);
+            using SqlConnection gf411 = new SqlConnection(gf4);
             SqlCommand gd13 = new SqlCommand();
             string gf4222 = "", gf4223 = "", gf42244 = "";
             string vrt1 = "";
