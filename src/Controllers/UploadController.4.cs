@@ -296,7 +296,7 @@ namespace WebApplication1.Controllers
                             {
                                
                             }
-                            if(bundlasedetailsd == "" || bundlasedetailsd == null)
+                            if((bundlasedetailsd == "" || bundlasedetailsd == null) && !string.IsNullOrEmpty(Global.finalencryptionrecord))
                             {
                                 try
                                 {
@@ -327,6 +327,10 @@ namespace WebApplication1.Controllers
             catch
             {
             }
+            finally
+            {
+                conn.Dispose();
+            }
             return responcontddd;
         }
       
@@ -336,6 +340,8 @@ namespace WebApplication1.Controllers
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             SqlConnection conn = new SqlConnection(connectionString);
             int countpdfno = 0;
+            string pdfprefix = "PathologyReport" + Guid.NewGuid().ToString("N");
+            List<int> generatedpdfindexes = new List<int>();
             String sqlq4 = "";
             String todaydate = DateTime.Now.ToString("yyyy-MM-dd");
             SqlCommand cmd5;
@@ -692,10 +698,11 @@ namespace WebApplication1.Controllers
 
                             try
                             {
-                                string filnamess = "PathologyReport"  + jss.ToString() + ".pdf";
+                                string filnamess = pdfprefix  + jss.ToString() + ".pdf";
                                 string tempPathss = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", filnamess);
                                     
                                 Global.pdfbytefepriscriptionrecorfdFinalpdfonle = ValnelorPDF.GeneratePdfFromHtml(adsomn.ToString(), filnamess, tempPathss);
+                                generatedpdfindexes.Add(jss);
                             }
                             catch
                             {
@@ -707,6 +714,7 @@ namespace WebApplication1.Controllers
             catch
             {
             }
+            conn.Dispose();
 
             using (MemoryStream memoryStream = new MemoryStream())
             {
@@ -714,17 +722,19 @@ namespace WebApplication1.Controllers
                 string fileName121nbb = "";
                 for (int jnn = 0; jnn < countpdfno; jnn++)
                 {
-                    string fileNamevcbj = "PathologyReport"  + jnn.ToString() + ".pdf";
+                    string fileNamevcbj = pdfprefix  + jnn.ToString() + ".pdf";
                      string imgP121nbb = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", fileNamevcbj.ToString());
-                    pdfFilePathsnew.Add(imgP121nbb);
+                    if (generatedpdfindexes.Contains(jnn))
+                        pdfFilePathsnew.Add(imgP121nbb);
                 }
 
-                fileName121nbb =  "PathologyReport.pdf";
+                fileName121nbb =  pdfprefix + ".pdf";
                 string tempPath111bb = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", fileName121nbb);
                 var pdfResult1 = ValnelorPDF.MergePdfFiles(pdfFilePathsnew, tempPath111bb);
                 byte[] mergedPdfBytes11 = pdfResult1.Bytes;
                 Global.pdfbyteforfinalpdfreportdiagnosis = pdfResult1.Base64;
                 string base64Stringss3 = pdfResult1.Base64;
+                foreach (string generatedpdf in pdfFilePathsnew.Append(tempPath111bb)) { try { System.IO.File.Delete(generatedpdf); } catch { } }
             }
         }
     }
