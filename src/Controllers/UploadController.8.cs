@@ -30,7 +30,7 @@ namespace WebApplication1.Controllers
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             // One connection is shared by every query below. Each query reopens it when it is
             // closed, because the facility profile step closes it part way through.
-            SqlConnection conn = new SqlConnection(connectionString);
+            using SqlConnection conn = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
             string uhid = "";
             string nme = "";
@@ -1217,11 +1217,14 @@ namespace WebApplication1.Controllers
                 // wwwroot/pdfipd/OPDConsultPriscription.pdf path. Concurrent calls share that path
                 // and the global result.
                 string startupPath1ss = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDConsultPriscription.pdf");
-                // Conversion errors are swallowed. The global then keeps whatever bytes it held
-                // before this call.
+                // Conversion errors are swallowed. The global is then cleared so no earlier
+                // call's bytes remain.
                 Global.pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(stabheder.ToString(), "OPDConsultPriscription.pdf", startupPath1ss);
             }
-            catch { }
+            catch
+            {
+                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+            }
         }
     }
 }
