@@ -74,9 +74,9 @@ namespace WebApplication1.Controllers
                         neww.Patietnautoid = Convert.ToInt32(readzero["patientmasterid"].ToString());
                         neww.ABHAPatietnautoid = readzero["patientautoid"].ToString();
                         neww.ComUhidno = readzero["goudno"].ToString();
-                        // Convert.ToInt32 throws on an empty or non-numeric OPD/IPD number. The
-                        // catch below then drops the whole list, not just that row.
-                        neww.OPDOpdno = Convert.ToInt32(readzero["opdnoipdno"].ToString());
+                        // An empty or non-numeric OPD/IPD number is read as 0 for that row.
+                        int.TryParse(readzero["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        neww.OPDOpdno = opdnoipdnovalue;
                         neww.paymenttype = readzero["remark"].ToString();
                         neww.ComPatientName = readzero["Patientname"].ToString();
                         neww.ABHAName = readzero["pancard"].ToString();
@@ -212,9 +212,8 @@ namespace WebApplication1.Controllers
                     });
 
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    // This timestamp uses local time with an hour offset. The other calls send UTC
-                    // with a literal Z.
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    // Like the other calls, this timestamp is sent in UTC with a literal Z.
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
 
 
@@ -607,8 +606,9 @@ namespace WebApplication1.Controllers
 
 
                         // Status 1 marks the row as in progress. The selection below looks only at
-                        // statustype 1, so this update must run before it.
-                        string query11 = "UPDATE [19abdmpriscriptiondetailsdfi]  SET statustype = @StatusType   WHERE patientmasterid = @PatientId and id = @uploadmasteautoid";
+                        // statustype 1, so this update must run before it. A row already uploaded
+                        // (status 5) is left as it is and the list is shown again.
+                        string query11 = "UPDATE [19abdmpriscriptiondetailsdfi]  SET statustype = @StatusType   WHERE statustype <> 5 and patientmasterid = @PatientId and id = @uploadmasteautoid";
 
 
                         using (SqlCommand cmd = new SqlCommand(query11, con))
@@ -619,7 +619,10 @@ namespace WebApplication1.Controllers
 
                             cmd.Parameters.Add("@uploadmasteautoid", SqlDbType.VarChar).Value = uploadmasteautoid;
 
-                            cmd.ExecuteNonQuery();
+                            if (cmd.ExecuteNonQuery() == 0)
+                            {
+                                return RedirectToAction("UploadRecord");
+                            }
 
                         }
 
