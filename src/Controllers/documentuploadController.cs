@@ -275,7 +275,7 @@ namespace WebApplication1.Controllers
             string hfbdm = HttpContext.Session.GetString("AutopatientregularDocument");
             string secondid = HttpContext.Session.GetString("Secondabdmpatientid");
             string constr = this._configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(constr);
+            using SqlConnection con = new SqlConnection(constr);
             string fileName = Path.GetFileName(imageFile.FileName);
             string contentType = imageFile.ContentType;
             byte[] pdfBytes;
