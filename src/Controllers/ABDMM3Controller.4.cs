@@ -1381,7 +1381,7 @@ namespace WebApplication1.Controllers
                         // A second connection is used for the table reads and the polling, while
                         // deletes and inserts still go through abhaconn. The two are not part of
                         // one transaction.
-                        SqlConnection abhaconn1 = new SqlConnection(conn);
+                        using SqlConnection abhaconn1 = new SqlConnection(conn);
                         if (abhaconn1.State == System.Data.ConnectionState.Closed)
                         {
                             abhaconn1.Open();

@@ -159,7 +159,7 @@ namespace WebApplication1.Controllers
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             int intid = Convert.ToInt32(UrlEncryptionValnelorHelper.Decrypt(id));
-            SqlConnection connection = new SqlConnection(connectionString);
+            using SqlConnection connection = new SqlConnection(connectionString);
             try
             {
                 string query = @"update tbltreatmentmaster set Treatmentname=@Treatmentname where Id='" + intid.ToString() + "'";
@@ -216,7 +216,7 @@ namespace WebApplication1.Controllers
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             int intid = Convert.ToInt32(UrlEncryptionValnelorHelper.Decrypt(id));
-            SqlConnection connection = new SqlConnection(connectionString);
+            using SqlConnection connection = new SqlConnection(connectionString);
             try
             {
                 string query = @"delete from tbltreatmentmaster where Id='" + intid.ToString() + "'";

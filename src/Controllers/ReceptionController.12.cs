@@ -439,7 +439,7 @@ namespace WebApplication1.Controllers
         {
           
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString);
+            using SqlConnection conn = new SqlConnection(connectionString);
             SqlCommand command;
             string ABHANumberenter1 = "";
             string PreferredAbhaAddressenter="";

@@ -216,7 +216,7 @@ namespace WebApplication1.Controllers
 
             string Connectionstring = _configuration.GetConnectionString("DatabaseConnection");
 
-            SqlConnection conn = new SqlConnection(Connectionstring);
+            using SqlConnection conn = new SqlConnection(Connectionstring);
             try
             {
                 string responcontddd = "";

@@ -80,7 +80,7 @@ namespace WebApplication1.Controllers
                     {
                         SqlCommand cmd;
                         string connectiongetpat = _configuration.GetConnectionString("DatabaseConnection");
-                        SqlConnection conGetpat = new SqlConnection(connectiongetpat);
+                        using SqlConnection conGetpat = new SqlConnection(connectiongetpat);
 
                         string patienthhh = "select tokenno,f3,f4,Format(f5,'yyyy-MM-dd') as 'f5',f6,f7,f8,f9,f10,f2,f1 from tblcallbackprofileshare where status='0' and f2=@abhaaddress";
                         if (conGetpat.State == System.Data.ConnectionState.Closed)
@@ -229,7 +229,7 @@ namespace WebApplication1.Controllers
                 {
                     SqlCommand cmd;
                     string connection = _configuration.GetConnectionString("DatabaseConnection");
-                    SqlConnection con = new SqlConnection(connection);
+                    using SqlConnection con = new SqlConnection(connection);
                     string patient = "SELECT [id],[firstname],[secondname],[lastname],[dateofbirthdae],[addresdkddk],[stateNamekddk],[districtNamekddk],[pinCodekddk],[mobilekddk],[abhaNumberkddk1],[abhaAddresskddk],[fullNamekddk],[genderfinald],[base64Image]  FROM [19abundaleabdmn]   where [abhaNumberkddk1]=@abhanumber";
                     if (con.State == System.Data.ConnectionState.Closed)
                     {
@@ -407,7 +407,7 @@ namespace WebApplication1.Controllers
                 SqlCommand Cmd;
 
                 string connection = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection sql = new SqlConnection(connection);
+                using SqlConnection sql = new SqlConnection(connection);
 
                 int j;
                 for (j = 0; j <= 0; j++)
@@ -784,7 +784,7 @@ namespace WebApplication1.Controllers
                 SqlCommand Cmd;
 
                 string connection = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection sql = new SqlConnection(connection);
+                using SqlConnection sql = new SqlConnection(connection);
 
                 int j;
                 for (j = 0; j <= 0; j++)

@@ -22,7 +22,7 @@ namespace WebApplication1.Controllers
             string? tokenpriscription = "0";
             SqlCommand cmd;
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionstring);
+            using SqlConnection conn = new SqlConnection(connectionstring);
             string? valuemonthd1;
             string chekdateformate999 = "{0:yyyy-MM-dd}";
             DateTime adaa1 = DateTime.Now;
