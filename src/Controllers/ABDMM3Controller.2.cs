@@ -45,7 +45,7 @@ namespace WebApplication1.Controllers
                 string supportlnsupport = "";
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
                 using SqlConnection con = new SqlConnection(connectionString);
-                Global.automasteidviewrecordworkig = id;
+                HttpContext.Session.SetString("automasteidviewrecordworkig", id ?? "");
                 if (con.State == System.Data.ConnectionState.Closed)
                 {
                     con.Open();

@@ -58,7 +58,7 @@ namespace WebApplication1.Controllers
                         conn.Open();
                     }
                     using SqlCommand cmda = new SqlCommand(Query, conn);
-                    cmda.Parameters.AddWithValue("@id", Global.automasteidviewrecordworkig ?? "");
+                    cmda.Parameters.AddWithValue("@id", HttpContext.Session.GetString("automasteidviewrecordworkig") ?? "");
                     using SqlDataAdapter sda = new SqlDataAdapter(cmda);
                     sda.Fill(ds);
                     if (ds != null)
@@ -159,7 +159,7 @@ namespace WebApplication1.Controllers
             List<ProductModel> Productlist = new List<ProductModel>();
             try
             {
-                string datess = Global.currentdatefinalactual;
+                string datess = HttpContext.Session.GetString("currentdatefinalactual");
 
                 string qu2 = "select  t2.privatekey,t2.id, t.patientname,t.abhaaddress,t.statusd,t1.second2 as 'hip',t.requestedby,t.expirydate,t.consentid,t.fromdate,t.todated,t1.masterid " +
 "from a19abhanumberconsentrequest t inner join abdmtblaccessuhid t1 on(t.consentid = t1.consentid) inner join  abdmtblaccessuhidfinal t2 on(t1.masterid = t2.masterid and t1.consentid=t2.publickeys)  " +
@@ -171,7 +171,7 @@ namespace WebApplication1.Controllers
                 {
                     SqlCommand cmd = new SqlCommand(qu2, con);
                     cmd.Parameters.AddWithValue("@finaltoday", datess ?? "");
-                    cmd.Parameters.AddWithValue("@consentid", Global.automasteidviewrecordworkigfirststepkd ?? "");
+                    cmd.Parameters.AddWithValue("@consentid", HttpContext.Session.GetString("automasteidviewrecordworkigfirststepkd") ?? "");
                     cmd.Parameters.AddWithValue("@hip", Treatementmasteiddd ?? "");
                     con.Open();
                     SqlDataReader rdr = cmd.ExecuteReader();

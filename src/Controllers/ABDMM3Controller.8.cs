@@ -163,7 +163,7 @@ namespace WebApplication1.Controllers
         }
 
         /// <summary>
-        /// The records received for consent Global.automasteidviewrecordworkigfirststepkd (set by
+        /// The records received for the consent in session "automasteidviewrecordworkigfirststepkd" (set by
         /// ReceivedViewrecord): the page lists the providers (hip) of its care contexts and loads
         /// each one's records through GetCitiesByDepartmentm3record.
         /// </summary>
@@ -173,7 +173,7 @@ namespace WebApplication1.Controllers
             using (SqlConnection connection = new SqlConnection(_configuration.GetConnectionString("DatabaseConnection")))
             {
                 SqlCommand command = new SqlCommand("select distinct second2 from abdmtblaccessuhid where consentid=@consentid and second2 is not null", connection);
-                command.Parameters.AddWithValue("@consentid", Global.automasteidviewrecordworkigfirststepkd ?? "");
+                command.Parameters.AddWithValue("@consentid", HttpContext.Session.GetString("automasteidviewrecordworkigfirststepkd") ?? "");
                 connection.Open();
                 using (SqlDataReader reader = command.ExecuteReader())
                 {

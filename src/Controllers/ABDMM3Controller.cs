@@ -140,8 +140,8 @@ namespace WebApplication1.Controllers
         }
         public IActionResult ReceivedViewrecord(string abhaautoid, string curentdate)
         {
-            Global.automasteidviewrecordworkigfirststepkd = abhaautoid.ToString();
-            Global.currentdatefinalactual = curentdate.ToString();
+            HttpContext.Session.SetString("automasteidviewrecordworkigfirststepkd", abhaautoid.ToString());
+            HttpContext.Session.SetString("currentdatefinalactual", curentdate.ToString());
             return RedirectToAction("IndexAll");
         }
         [HttpGet]
@@ -499,12 +499,12 @@ namespace WebApplication1.Controllers
         }
         public IActionResult ReceivedViewrecordAll(int abhaautoid)
         {
-            Global.automasteidviewrecordworkig = abhaautoid.ToString();
+            HttpContext.Session.SetString("automasteidviewrecordworkig", abhaautoid.ToString());
             return RedirectToAction("ViewRecord", new { id = abhaautoid });
         }
         public IActionResult ViewRecordAll()
         {
-            ViewRecord(Global.automasteidviewrecordworkig);
+            ViewRecord(HttpContext.Session.GetString("automasteidviewrecordworkig"));
             return View(bundle);
         }
     }

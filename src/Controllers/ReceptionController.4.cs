@@ -571,7 +571,7 @@ namespace WebApplication1.Controllers
             Global.pdfABHAAddressid = patientId111;
             if (Global.checkstatusbothtop2ornot == "2")
             {
-                var smaekdskkkdyCchyyda = Task.Run(async () => await mobileverifyrecordwlfidkkkddd(Global.finalverifycheckrecord));
+                var smaekdskkkdyCchyyda = Task.Run(async () => await mobileverifyrecordwlfidkkkddd(patientId));
                 smaekdskkkdyCchyyda.Wait();
                 string resultcyyda = smaekdskkkdyCchyyda.Result;
             }
@@ -587,7 +587,7 @@ namespace WebApplication1.Controllers
                     conn.Open();
                 }
                 SqlCommand cmd45sdkkd = new SqlCommand(querysdkdkd, conn);
-                cmd45sdkkd.Parameters.AddWithValue("@pancard", Global.finalverifycheckrecord ?? "");
+                cmd45sdkkd.Parameters.AddWithValue("@pancard", patientId ?? "");
                 SqlDataAdapter adptrsdkdkds = new SqlDataAdapter(cmd45sdkkd);
                 DataSet ds22sdss = new DataSet();
                 adptrsdkdkds.Fill(ds22sdss);
