@@ -354,7 +354,8 @@ namespace WebApplication1.Controllers
                         AddProfileParameters(cmd);
                         if (conn.State == System.Data.ConnectionState.Closed)
                             conn.Open();
-                        cmd.ExecuteNonQuery();
+                        if (as10 != "")
+                            cmd.ExecuteNonQuery();
 
                     }
 
