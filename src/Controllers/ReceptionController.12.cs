@@ -444,6 +444,7 @@ namespace WebApplication1.Controllers
             string ABHANumberenter1 = "";
             string PreferredAbhaAddressenter="";
             Global.ABDMimageofpatientdetaisd = "";
+            string abdmPhoto = "";
             string Nameenter = "";
             string Genderenter = "";
             string Dobenter = "";
@@ -482,13 +483,13 @@ namespace WebApplication1.Controllers
                     prisecription.genderfinald = reader["genderfinald"].ToString();
                     prisecription.tokennofordownloadvalueskdd = reader["tokenno"].ToString();
                   
-                    if(Global.ABDMimageofpatientdetaisd=="")
+                    if(abdmPhoto=="")
                     {
                         prisecription.abhadetailsprofileimagephooto = null;
                     }
                     else
                     {
-                        prisecription.abhadetailsprofileimagephooto = Global.ABDMimageofpatientdetaisd.ToString();
+                        prisecription.abhadetailsprofileimagephooto = abdmPhoto;
                     }
 
                     
