@@ -460,7 +460,7 @@ namespace WebApplication1.Controllers
                         var content = JsonConvert.SerializeObject(valuesRegisterDevice);
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
-                        client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+                        client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Sessiontokevalues);
 
                         var inputMessage1 = new StringContent(content, Encoding.UTF8, "application/json");
@@ -527,7 +527,7 @@ namespace WebApplication1.Controllers
 
                     var content = JsonConvert.SerializeObject(valuesRegisterDevice);
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
 
                     var inputMessage2 = new StringContent(content, Encoding.UTF8, "application/json");

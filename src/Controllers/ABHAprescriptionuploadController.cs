@@ -1652,7 +1652,7 @@ namespace WebApplication1.Controllers
                         grantType = Global.grantTypework
                     });
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     
                     var data = new StringContent(jsonData, Encoding.UTF8, "application/json");

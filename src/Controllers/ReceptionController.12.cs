@@ -230,7 +230,7 @@ namespace WebApplication1.Controllers
 
                     string jsonDataarra = JsonConvert.SerializeObject(new { clientId = "YOUR_CLIENT_ID", clientSecret = "YOUR_CLIENT_SECRET", grantType = Global.grantTypework });
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
                     StringContent content = new StringContent(jsonDataarra, Encoding.UTF8, "application/json");
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -297,7 +297,7 @@ namespace WebApplication1.Controllers
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
                        
-                        client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+                        client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Sessiontokevalues);
                         StringContent content = new StringContent(jsonData, Encoding.UTF8, "application/json");
 
