@@ -144,7 +144,7 @@ namespace WebApplication1.Controllers
 
             JsonElement idsElement = default;
             request.TryGetProperty("Treatementmasteiddd", out idsElement);
-            string Treatementmasteiddd = idsElement.GetString();
+            string Treatementmasteiddd = idsElement.ValueKind == System.Text.Json.JsonValueKind.String ? idsElement.GetString() : "";
 
             string Regularpathsex = HttpContext.Session.GetString("Regularpathsex");
 
