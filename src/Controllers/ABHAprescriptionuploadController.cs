@@ -724,7 +724,10 @@ namespace WebApplication1.Controllers
                         }
                     }
 
-                    html = html + " </tbody></table> </td></tr>";
+                    if (ds130 != null && ds130.Tables[0].Rows.Count > 0)
+                    {
+                        html = html + " </tbody></table> </td></tr>";
+                    }
                     html = html + "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
 
                 }
