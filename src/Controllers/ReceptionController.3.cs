@@ -192,6 +192,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
             return RedirectToAction("Indexupdate");
         }
