@@ -175,6 +175,26 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task An_invoice_record_shows_its_totals_once()
+        {
+            const string bundle = """
+                {"resourceType":"Bundle","type":"document","entry":[
+                 {"resource":{"resourceType":"Composition","status":"final","type":{"text":"Invoice"},"date":"2025-01-10","author":[{"display":"Dr. Asha Rao"}],"title":"Invoice","section":[{"title":"Invoice Details","entry":[{"reference":"Invoice/i1"}]}]}},
+                 {"resource":{"resourceType":"Invoice","id":"i1","status":"issued","lineItem":[
+                  {"chargeItemCodeableConcept":{"text":"Consultation"},"priceComponent":[{"type":"base","code":{"text":"Consultation"},"amount":{"value":60,"currency":"INR"}}]},
+                  {"chargeItemCodeableConcept":{"text":"Dressing"},"priceComponent":[{"type":"base","code":{"text":"Dressing"},"amount":{"value":40,"currency":"INR"}}]}],
+                  "totalNet":{"value":100,"currency":"INR"},"totalGross":{"value":118,"currency":"INR"}}}]}
+                """;
+            app.Query("insert into abdmtblaccessuhidfinal (masterid, contenddetailsd, publickeyx509) values ('invoice-test', @b, 'Invoice')", ("@b", bundle));
+            string id = app.Query("select max(id) from abdmtblaccessuhidfinal where masterid='invoice-test'").Rows[0][0].ToString();
+
+            string record = await app.Client.GetStringAsync("/ABDMM3/ViewRecord/" + id);
+            Assert.Contains("<td>Dressing</td>", record);
+            Assert.Single(Regex.Matches(record, "TotalNet"));
+            Assert.Single(Regex.Matches(record, "TotalGross"));
+        }
+
+        [Fact]
         public async Task Pushed_health_information_is_decrypted_and_stored_for_the_care_context()
         {
             string consentId = await GrantedConsent("Neha Joshi");

@@ -99,6 +99,22 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task Detail_page_without_a_verified_profile_leaves_the_reception_rows_as_they_are()
+        {
+            var saved = app.Query("select * from [19abundaleabdmn]");
+            app.Query("delete from [19abundaleabdmn]");
+            await app.Client.GetStringAsync("/ABHADetails/AbhaDetailIndex");
+            var row = app.Query("select phno, address, Patientname from tblreception where repid=902").Rows[0].ItemArray;
+
+            var columns = saved.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName).Where(c => c != "id").ToArray();
+            foreach (System.Data.DataRow r in saved.Rows)
+            {
+                app.Query($"insert into [19abundaleabdmn] ({string.Join(",", columns)}) values ({string.Join(",", columns.Select(c => "@" + c))})", columns.Select(c => ("@" + c, r[c])).ToArray());
+            }
+            Assert.Equal(new object[] { "9876500902", "Baner, Pune", "Meena Joshi" }, row);
+        }
+
+        [Fact]
         public async Task Aadhaar_enrolment_creates_an_ABHA_and_its_profile_is_fetched()
         {
             await Enrol();
