@@ -139,7 +139,7 @@ namespace WebApplication1.Controllers
                             // Each row overwrites the previous value, so only the last row read is
                             // kept. The query has no ORDER BY, so which distinct value ends up
                             // last is not fixed by the query. The same holds for every
-                            // single-value section below.
+                            // single-value section below in this block.
                             emp.txtdiagnosis = dr["diagnosis"].ToString();
                            
                         }
@@ -461,7 +461,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtdiagnosis = dr["diagnosis"].ToString();
+                            empppc.txtdiagnosis = AppendDischargeEntry(empppc.txtdiagnosis, dr["diagnosis"].ToString());
 
                         }
                         dr.Close();
@@ -487,7 +487,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtprocedure = dr["text"].ToString();
+                            empppc.txtprocedure = AppendDischargeEntry(empppc.txtprocedure, dr["text"].ToString());
                         }
                         dr.Close();
                     }
@@ -512,7 +512,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtpresentingcomplaints = dr["Symptiomname"].ToString();
+                            empppc.txtpresentingcomplaints = AppendDischargeEntry(empppc.txtpresentingcomplaints, dr["Symptiomname"].ToString());
                         }
                         dr.Close();
                     }
@@ -537,7 +537,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtinvestigation = dr["investigation"].ToString();
+                            empppc.txtinvestigation = AppendDischargeEntry(empppc.txtinvestigation, dr["investigation"].ToString());
                         }
                         dr.Close();
                     }
@@ -562,7 +562,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtcoursehospital = dr["stattusofpatientcoursehospital"].ToString();
+                            empppc.txtcoursehospital = AppendDischargeEntry(empppc.txtcoursehospital, dr["stattusofpatientcoursehospital"].ToString());
                         }
                         dr.Close();
                     }
@@ -592,7 +592,7 @@ namespace WebApplication1.Controllers
                         {
                             // The cast column is read through its alias, conditiondischargemasted.
                             // Renaming the alias in the SQL breaks this lookup.
-                            empppc.txtconditionondischarge = dr["conditiondischargemasted"].ToString();
+                            empppc.txtconditionondischarge = AppendDischargeEntry(empppc.txtconditionondischarge, dr["conditiondischargemasted"].ToString());
                         }
                         dr.Close();
                     }
@@ -617,7 +617,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.TXTFAMILYHISTORY = dr["stattusofpatientcoursehospital"].ToString();
+                            empppc.TXTFAMILYHISTORY = AppendDischargeEntry(empppc.TXTFAMILYHISTORY, dr["stattusofpatientcoursehospital"].ToString());
                         }
                         dr.Close();
                     }
@@ -644,7 +644,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.TXTFINALDIAGNOSIS = dr["Stattusofpatientcoursehospital"].ToString();
+                            empppc.TXTFINALDIAGNOSIS = AppendDischargeEntry(empppc.TXTFINALDIAGNOSIS, dr["Stattusofpatientcoursehospital"].ToString());
                         }
                         dr.Close();
                     }
@@ -669,7 +669,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtsummaryofinvesti9 = dr["stattusofpatientcoursehospital"].ToString();
+                            empppc.txtsummaryofinvesti9 = AppendDischargeEntry(empppc.txtsummaryofinvesti9, dr["stattusofpatientcoursehospital"].ToString());
                         }
                         dr.Close();
                     }
@@ -694,7 +694,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtcoursehositaldetails10 = dr["stattusofpatientcoursehospital"].ToString();
+                            empppc.txtcoursehositaldetails10 = AppendDischargeEntry(empppc.txtcoursehositaldetails10, dr["stattusofpatientcoursehospital"].ToString());
                         }
                         dr.Close();
                     }
@@ -719,7 +719,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
-                            empppc.txtdischargesumary11 = dr["stattusofpatientcoursehospital"].ToString();
+                            empppc.txtdischargesumary11 = AppendDischargeEntry(empppc.txtdischargesumary11, dr["stattusofpatientcoursehospital"].ToString());
                         }
                         dr.Close();
                     }
