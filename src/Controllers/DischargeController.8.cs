@@ -220,6 +220,7 @@ namespace WebApplication1.Controllers
             }
 
             string diagnosisid = "";
+            SqlTransaction diagtx = null;
             // diagnois
             try
             {
@@ -300,7 +301,8 @@ namespace WebApplication1.Controllers
                     {
                         cnn.Open();
                     }
-                    SqlCommand cmd6 = new SqlCommand(sql, cnn);
+                    diagtx = cnn.BeginTransaction();
+                    SqlCommand cmd6 = new SqlCommand(sql, cnn, diagtx);
                     cmd6.Parameters.AddWithValue("@patientid", patinetid);
                     cmd6.ExecuteNonQuery();
                 }
@@ -316,18 +318,25 @@ namespace WebApplication1.Controllers
                 {
                     cnn.Open();
                 }
-                SqlCommand cmd7 = new SqlCommand(sql, cnn);
+                SqlCommand cmd7 = new SqlCommand(sql, cnn, diagtx);
                 cmd7.Parameters.AddWithValue("@patientid", patinetid);
                 cmd7.Parameters.AddWithValue("@id", diagnosisid);
                 cmd7.Parameters.AddWithValue("@date", date);
                 cmd7.Parameters.AddWithValue("@bedno", Bedno);
                 cmd7.Parameters.AddWithValue("@session", $"{Global.Activesession}");
                 cmd7.ExecuteNonQuery();
-
+                diagtx?.Commit();
             }
             catch
             {
+                try
+                {
+                    diagtx?.Rollback();
+                }
+                catch
+                {
 
+                }
             }
 
 
