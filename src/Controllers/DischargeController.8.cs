@@ -2265,7 +2265,7 @@ namespace WebApplication1.Controllers
                 adp.Fill(ds6);
 
 
-                if (ds6 == null || ds6.Tables[0].Rows.Count == 0)
+                if ((ds6 == null || ds6.Tables[0].Rows.Count == 0) && cat != "")
                 {
 
 
