@@ -49,7 +49,7 @@ namespace WebApplication1.Controllers
 
                     try
                     {
-                        txtvitalresultvalues = customers[k].txtvitalresultvalues.ToString();
+                        txtvitalresultvalues = customers[k].txtvitalresultvalues?.ToString() ?? "";
                     }
                     catch
                     {
