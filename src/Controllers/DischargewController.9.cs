@@ -362,6 +362,8 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    con.Close();
+                    throw;
                 }
 
             }
