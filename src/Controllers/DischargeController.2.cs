@@ -19,7 +19,8 @@ namespace WebApplication1.Controllers
         /// <summary>
         /// Builds the discharge summary page for the patient whose id is held in the
         /// "AutoPatientDischarge" session key. Every section is loaded in its own try block, so a
-        /// failing query leaves only that section null or unset and the page still renders.
+        /// failing query leaves only that section null or unset and the page still renders; a
+        /// failure in the medicine list fails the request.
         /// </summary>
         public IActionResult DischargeIndex()
         {
@@ -895,14 +896,13 @@ namespace WebApplication1.Controllers
                         empnew34vital.Add(rccuss31);
                     }
                     dr.Close();
-                    // Not reached if any row fails to read, so the view may get an unset medicine
-                    // list.
+                    // Not reached if any row fails to read; the error then fails the request.
                     varDischarge.FillMedicinenamevalues = empnew34vital;
                 }
             }
             catch
             {
-                
+                throw;
             }
             //Medicine - End
             return View(varDischarge);

@@ -21,7 +21,8 @@ namespace WebApplication1.Controllers
             /// Builds the discharge summary view model for the patient id held in the
             /// "AutoPatientDischarge" session key. Each lookup runs in its own try block with an
             /// empty catch, so a failing query leaves its part of the model unset and the page
-            /// still renders with whatever the other lookups loaded.
+            /// still renders with whatever the other lookups loaded. A failure in the medicine
+            /// list fails the request.
             /// </summary>
             public IActionResult DischargeProcess()
             {
@@ -719,15 +720,14 @@ namespace WebApplication1.Controllers
                             }
                             rd.Close();
                             // The list is assigned only after every row has been read. An error
-                            // partway through leaves FillMedicinenamevalues unset rather than
-                            // filled with only some of the rows.
+                            // partway through fails the request.
                             r.FillMedicinenamevalues = processdrecordME;
                         }
                     }
                 }
                 catch
                 {
-
+                    throw;
                 }
                 return View(r);
             }

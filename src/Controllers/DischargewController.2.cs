@@ -503,7 +503,7 @@ namespace WebApplication1.Controllers
                     dischargeprocess.FillMedicinenamevalues = data;
                 }
             }
-            catch { }
+            catch { throw; }
             return View(dischargeprocess);
         }
     }

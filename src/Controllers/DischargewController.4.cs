@@ -14,7 +14,8 @@ namespace WebApplication1.Controllers
     {
         /// <summary>
         /// Builds the single view model for the discharge update form. Each section below is loaded
-        /// on its own, and a failure in one section leaves only that section unset.
+        /// on its own, and a failure in one section leaves only that section unset; a failure in
+        /// the medicine list fails the request.
         /// </summary>
         public IActionResult DischargeUpdateProcess()
         {
@@ -678,17 +679,17 @@ namespace WebApplication1.Controllers
                         }
                         sdr.Close();
                         // As with vitals, the medicine list is assigned only after every row has
-                        // been read. A failure mid-read leaves FillMedicinenamevalues unset.
+                        // been read. A failure mid-read fails the request.
                         bind.FillMedicinenamevalues = list2;
                     }
                 }
             }
             catch (Exception ex)
             {
-
+                throw;
             }
-            // The model is returned even when every section failed, so the view must cope with
-            // null lists and empty fields.
+            // The model is returned unless the medicine list fails; any other section that
+            // failed reaches the view as a null list or empty field.
             return View(bind);
        
         }

@@ -12,7 +12,7 @@ namespace WebApplication1.Controllers
            /// Builds the discharge view for the patient whose id is in the "AutoPatientDischarge"
            /// session value. Each section runs its own query inside its own try, so a failure only
            /// leaves that section's field or list unset (null or default) and the rest of the page
-           /// still loads.
+           /// still loads. A failure in the medicine list fails the request.
            /// </summary>
            public IActionResult DischargeProcess()
         {
@@ -796,17 +796,17 @@ namespace WebApplication1.Controllers
 					}
 					MyReader2.Close();
 					// Like the other lists, this is assigned only after the loop completes. A
-					// failed query leaves FillMedicinenamevalues unset.
+					// failed query fails the request.
 					n.FillMedicinenamevalues = a3;
 				}
 			}
 			catch
 			{
-
+				throw;
 			}
 
 
-			// Any list whose query failed reaches the view as null, not empty.
+			// Any other list whose query failed reaches the view as null, not empty.
 			return View(n);
         }
     }
