@@ -68,6 +68,7 @@ namespace WebApplication1.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
             return View(objhead);
         }
@@ -186,6 +187,7 @@ namespace WebApplication1.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
             return View(objhead);
         }
@@ -253,6 +255,7 @@ namespace WebApplication1.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
             return View(objhead);
         }
@@ -373,6 +376,7 @@ namespace WebApplication1.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
             return View(objhead);
         }

@@ -84,9 +84,8 @@ namespace WebApplication1.Controllers
                     while (reader.Read())
                     {
                         IPDdischarge res = new IPDdischarge();
-                        // Convert.ToInt32 throws on a NULL repid or rep_detailid. The outer catch
-                        // then discards every row read so far, and the view receives a model with
-                        // no list assigned.
+                        // Convert.ToInt32 throws on a NULL repid or rep_detailid, which fails the
+                        // request.
                         res.RepmasterID = Convert.ToInt32(reader["un"]);
                         res.PatientID = Convert.ToInt32(reader["PatientID"]);
                         res.UHID = (reader["uh"]).ToString();
@@ -99,20 +98,19 @@ namespace WebApplication1.Controllers
                         res.sex = (reader["Sex"]).ToString();
                         response.Add(res);
                     }
-                    // The list is attached only after every row has been read, so a failure
-                    // partway through leaves FillRecordipddischarge unset rather than partly
-                    // filled.
+                    // The list is attached only after every row has been read; a failure fails
+                    // the request.
                     rptmodel.FillRecordipddischarge = response;
                 }
 
             }
             catch
             {
-
+                throw;
             }
 
-            // The view is returned even when loading failed, so the screen shows an empty list
-            // instead of an error.
+            // Any loading failure is passed on to the caller; otherwise the view shows the
+            // list.
             return View(rptmodel);
         }
         [HttpPost]
@@ -215,7 +213,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                throw;
             }
 
             return View(rptmodel);

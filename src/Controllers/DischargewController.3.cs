@@ -98,6 +98,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return View(pr);
         }
@@ -269,6 +270,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return View(pr);
         }
@@ -362,6 +364,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return View(pr);
         }
@@ -562,6 +565,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return View(pr);
         }
