@@ -313,19 +313,19 @@ namespace WebApplication1.Controllers
                 content12 = content12 + "<tr><td style='width:40%'></td><td style='text-align:center;padding:6px;'colspan='2' ><span><b>Discharge Summary</b></span></td><td style='width:30%'><b></b></td></tr><tr> <td colspan='4' style='border-bottom:1px solid black;'></td></tr>";
                 content12 = content12 + "<tr><td colspan='4'> <div>";
                 content12 = content12 + "<table style='width:100%;' border='0'><tbody>";
-                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>UHID:</td><td style='text-align:left; width:40%' class='normal'>" + goudno + "</td> <td style='width:20%' class='normal1'>IPD No.:</td><td style='text-align:left; width:26%' class='normal'> " + txtUHID + "</td></tr>";
-                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Patient Name:</td><td style='text-align:left; width:40%' class='normal'>" + txtname + "</td> <td style='width:20%' class='normal1'>Doctor Name: </td><td style='text-align:left; width:26%' class='normal'> " + doctorname1 + "</td></tr><tr> <td style='width:15%' class='normal1'>Guardian:</td><td style='text-align:left; width:40%' class='normal'>" + guardianname+ "</td> ";
+                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>UHID:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(goudno) + "</td> <td style='width:20%' class='normal1'>IPD No.:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(txtUHID) + "</td></tr>";
+                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Patient Name:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(txtname) + "</td> <td style='width:20%' class='normal1'>Doctor Name: </td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(doctorname1) + "</td></tr><tr> <td style='width:15%' class='normal1'>Guardian:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(guardianname)+ "</td> ";
 
-                content12 = content12 + "<td style='width:20%' class='normal1'> Admission Date: </td><td style='text-align:left; width:26%' class='normal'>" + cat + "</td></tr>";
+                content12 = content12 + "<td style='width:20%' class='normal1'> Admission Date: </td><td style='text-align:left; width:26%' class='normal'>" + System.Net.WebUtility.HtmlEncode(cat) + "</td></tr>";
 
-                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Age / Gender:</td><td style='text-align:left; width:40%' class='normal'>" + age + "</td><td style='width:20%' class='normal1'>Discharge Date:</td><td style='text-align:left; width:26%' class='normal'> " + dod + "</td></tr>";
+                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Age / Gender:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(age) + "</td><td style='width:20%' class='normal1'>Discharge Date:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(dod) + "</td></tr>";
 
-                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Contact No:</td><td style='text-align:left; width:40%' class='normal'>" + txtphno1 + "</td><td style='width:20%' class='normal1'>Discharge Type:</td><td style='text-align:left; width:26%' class='normal'> " + Status4 + "</td></tr>";
+                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Contact No:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(txtphno1) + "</td><td style='width:20%' class='normal1'>Discharge Type:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(Status4) + "</td></tr>";
 
 
-                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>ABHA No.:</td><td style='text-align:left; width:40%' class='normal'>" + abhanumber + "</td><td style='width:20%' class='normal1'>ABHA Address:</td><td style='text-align:left; width:26%' class='normal'> " + abhaaddress+ "</td></tr>";
+                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>ABHA No.:</td><td style='text-align:left; width:40%' class='normal'>" + System.Net.WebUtility.HtmlEncode(abhanumber) + "</td><td style='width:20%' class='normal1'>ABHA Address:</td><td style='text-align:left; width:26%' class='normal'> " + System.Net.WebUtility.HtmlEncode(abhaaddress)+ "</td></tr>";
                 
-                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Address:</td><td style='text-align:left; width:80%' colspan='3' class='normal'>" + txtaddress + "</td></tr>";
+                content12 = content12 + "<tr> <td style='width:15%' class='normal1'>Address:</td><td style='text-align:left; width:80%' colspan='3' class='normal'>" + System.Net.WebUtility.HtmlEncode(txtaddress) + "</td></tr>";
 
                 
 
