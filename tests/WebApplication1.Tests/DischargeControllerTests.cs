@@ -213,6 +213,33 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task Every_summary_page_shows_all_final_diagnoses_of_the_patient()
+        {
+            var p = app.Admit("Prakash Wagh");
+            foreach (string name in new[] { "Anaemia", "Dengue fever" })
+            {
+                app.Query("insert into tblfinaldiagnosisdetailsnew (stattusofpatientcoursehospital) values (@name)", ("@name", name));
+                app.Query("insert into tbldischargefinaltablefinaldiagnosisdetails (patientid,coursesinthehospotal) values (@id,(select max(id) from tblfinaldiagnosisdetailsnew))", ("@id", p.Id.ToString()));
+            }
+            foreach (string open in new[] { "Processdetailsd", "ProcessdetailsdM", "ProcessdetailsdUpdate" })
+            {
+                var page = (await app.Client.GetAsync($"/Discharge/{open}?data1={p.Id}")).Headers.Location.OriginalString;
+                Assert.Matches(">(Anaemia, Dengue fever|Dengue fever, Anaemia)</textarea>", await app.Client.GetStringAsync(page));
+            }
+        }
+
+        [Fact]
+        public async Task Saving_the_summary_again_keeps_the_bed_and_queues_the_pdf_once()
+        {
+            var p = app.Admit("Sanjay Gore", abha: "91-4444-5555-6666");
+            await app.PostJson("/Discharge/Insertremarkandnextappointment", DischargeData.Summary(p.Id, "Jaundice"));
+            await app.PostJson("/Discharge/Insertremarkandnextappointment", DischargeData.Summary(p.Id, "Jaundice"));
+            Assert.NotEqual("", app.Scalar("select field3 from tblDischargediagnosis where patientid=@id", ("@id", p.Id.ToString())).ToString());
+            var queued = app.Query("select patientautoid from [19abdmpriscriptiondetailsdfi] where patientmasterid=@id and prescriptiontype='DischargeSummary'", ("@id", p.Id)).Rows().Single();
+            Assert.Equal(p.AutoId, queued["patientautoid"].ToString());
+        }
+
+        [Fact]
         public async Task Medicine_search_offers_snomed_terms_from_four_letters_and_names_from_the_medicine_master()
         {
             string terms = await app.Client.GetStringAsync("/Discharge/AutoComplete?prefix=ibuprofen&prefix1=ibuprofen");
