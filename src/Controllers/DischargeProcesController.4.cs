@@ -529,6 +529,7 @@ namespace WebApplication1.Controllers
             var Connection = _configuration.GetConnectionString("DatabaseConnection");
             SqlConnection con = new SqlConnection(Connection);
             SqlCommand cmd;
+            bool insertfailed = false;
 
 
             try
@@ -750,9 +751,10 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    insertfailed = true;
                 }
             }
-            check = true;
+            check = !insertfailed;
             return Json(new { success = check });
 
 

@@ -458,6 +458,7 @@ namespace WebApplication1.Controllers
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -611,12 +612,12 @@ namespace WebApplication1.Controllers
                         }
                     }
                     catch
-                    { }
+                    { insertFailed = true; }
 
                 }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         //For HIN 2.0 ABDM Vital Sign Result Insert end
@@ -668,6 +669,7 @@ namespace WebApplication1.Controllers
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -803,7 +805,7 @@ namespace WebApplication1.Controllers
 
                         }
                         catch
-                        { }
+                        { insertFailed = true; }
                     }
 
                 }
@@ -811,7 +813,7 @@ namespace WebApplication1.Controllers
                 { }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         // for HIN 2.0 ABDM Investigation Ref. Insert End

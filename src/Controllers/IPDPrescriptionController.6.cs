@@ -423,6 +423,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> InsertExamfindigdetailsd([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -608,19 +609,21 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
         [HttpPost]
         public async Task<JsonResult> InsertExamfindigdetailsdvital([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -726,20 +729,21 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
         [HttpPost]
         public async Task<JsonResult> InsertInvestigatindetialsdworkind([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string time = string.Format("{0:hh:mm tt}", DateTime.Parse(DateTime.Now.ToShortTimeString())).ToString();
             string treatmid = "";
@@ -948,7 +952,7 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        insertfailed = true;
                     }
                 }
                 else if (test == "R")
@@ -970,10 +974,11 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        insertfailed = true;
                     }
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
 
@@ -981,6 +986,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> insertintoadvicepreventive([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -1166,13 +1172,14 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
     }
