@@ -527,7 +527,7 @@ namespace WebApplication1.Controllers
 
 
             var Connection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(Connection);
+            using SqlConnection con = new SqlConnection(Connection);
             SqlCommand cmd;
             bool insertfailed = false;
 

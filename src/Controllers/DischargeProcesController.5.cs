@@ -456,7 +456,7 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
             bool insertFailed = false;
 
@@ -863,7 +863,7 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
             bool insertFailed = false;
 

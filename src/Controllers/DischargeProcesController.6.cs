@@ -292,7 +292,7 @@ namespace WebApplication1.Controllers
             if (o4 == "" || o4 == "") { o4 = ""; }
 
             string str = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(str);
+            using SqlConnection conn = new SqlConnection(str);
             SqlCommand cmd;
             bool insertfailed = false;
 

@@ -60,7 +60,7 @@ namespace WebApplication1.Controllers
            
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
        
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -265,7 +265,7 @@ namespace WebApplication1.Controllers
            
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
           
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -467,7 +467,7 @@ namespace WebApplication1.Controllers
            
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
          
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -666,7 +666,7 @@ namespace WebApplication1.Controllers
             }
             
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -788,7 +788,7 @@ namespace WebApplication1.Controllers
           
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
            
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -1030,7 +1030,7 @@ namespace WebApplication1.Controllers
 
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
           
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {

@@ -65,7 +65,7 @@ namespace WebApplication1.Controllers
 
             string conn = _configuration.GetConnectionString("DatabaseConnection");
            
-            SqlConnection connn = new SqlConnection(conn);
+            using SqlConnection connn = new SqlConnection(conn);
             SqlCommand cmdd;
 
             try
@@ -294,7 +294,7 @@ namespace WebApplication1.Controllers
 
             string conn = _configuration.GetConnectionString("DatabaseConnection");
             
-            SqlConnection connn = new SqlConnection(conn);
+            using SqlConnection connn = new SqlConnection(conn);
             SqlCommand cmdd;
 
             try
@@ -529,7 +529,7 @@ namespace WebApplication1.Controllers
             }
 
             string conn = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cons = new SqlConnection(conn);
+            using SqlConnection cons = new SqlConnection(conn);
             SqlCommand cmd;
 
             try

@@ -18,7 +18,7 @@ namespace WebApplication1.Controllers
         {
             string ab = "0";
             var connectionString1 = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString1);
+            using SqlConnection conn = new SqlConnection(connectionString1);
             string todaydate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortTimeString()));
             try
             {
@@ -204,7 +204,7 @@ namespace WebApplication1.Controllers
             string aadhaarNo1 = name;
             string getResp = "0";
             var connectionString1 = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString1);
+            using SqlConnection conn = new SqlConnection(connectionString1);
             string todaydate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortTimeString()));
             try
             {
