@@ -369,7 +369,7 @@ namespace WebApplication1.Controllers
             string conn = _configuration.GetConnectionString("DatabaseConnection");
             JsonElement patientidElement = default;
             ((dynamic)request).TryGetProperty("Patientid", out patientidElement);
-            string Recptid = patientidElement.GetString();
+            string Recptid = patientidElement.ValueKind == System.Text.Json.JsonValueKind.String ? patientidElement.GetString() : "";
             List<ProductModel> lResult = new List<ProductModel>();
             try
             {

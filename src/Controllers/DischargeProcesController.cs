@@ -31,9 +31,8 @@ namespace WebApplication1.Controllers
         public JsonResult GetCitiesByDepartment([FromBody] dynamic request)
         {
             string CS = this._configuration.GetConnectionString("DatabaseConnection");
-            // The body must carry a string Patientid property; if it is missing, GetProperty
-            // throws before the try block and the request fails.
-            string patid = request.GetProperty("Patientid").GetString();
+            // A missing or non-string Patientid gives an empty id.
+            string patid = request.TryGetProperty("Patientid", out System.Text.Json.JsonElement p) && p.ValueKind == System.Text.Json.JsonValueKind.String ? p.GetString() : "";
 
             List<ProductModel> lstProduct = new List<ProductModel>();
             try
