@@ -138,7 +138,10 @@ namespace WebApplication1.Controllers
             {
                 HttpContext.Session.SetString("Autopatientpatientopdpriscriot", data1);
             }
-            catch { }
+            catch
+            {
+                return BadRequest();
+            }
             return RedirectToAction("IPDPrescription");
         }
         public IActionResult IPDPrescription()

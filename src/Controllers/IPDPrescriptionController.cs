@@ -381,11 +381,13 @@ namespace WebApplication1.Controllers
             try
             {
                 // The chosen row's value is passed on only through the session. A null data1
-                // throws in SetString and is ignored, so the redirect still happens and the target
-                // action finds nothing new stored.
+                // throws in SetString and gets 400 Bad Request instead of the redirect.
                 HttpContext.Session.SetString("Autopatientpatientopdpriscriot", data1);
             }
-            catch { }
+            catch
+            {
+                return BadRequest();
+            }
             // This redirects to an action named IPDPrescriptionUpdate on this controller, which
             // takes no route values; that action reads the visit from the session key.
             return RedirectToAction("IPDPrescriptionUpdate");
