@@ -843,7 +843,10 @@ namespace WebApplication1.Controllers
 
                 #region Plaz1
 
-                ramtotalAmount += " </tbody></table> </td></tr>";
+                if (dsopdslipdsid != null && dsopdslipdsid.Tables[0].Rows.Count > 0)
+                {
+                    ramtotalAmount += " </tbody></table> </td></tr>";
+                }
                 #endregion
 
                 #region MainPlaze2

@@ -675,7 +675,10 @@ namespace WebApplication1.Controllers
                         }
                     }
                 }
-                resultI = resultI + " </tbody></table> </td></tr>";
+                if (ds1t != null && ds1t.Tables[0].Rows.Count > 0)
+                {
+                    resultI = resultI + " </tbody></table> </td></tr>";
+                }
                 resultI = resultI + "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 if (nextappointment != "")
                 {

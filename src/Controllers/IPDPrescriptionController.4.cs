@@ -483,7 +483,10 @@ namespace WebApplication1.Controllers
                             }
                         }
                     }
-                    html += " </tbody></table> </td></tr>";
+                    if (dataSet12 != null && dataSet12.Tables[0].Rows.Count > 0)
+                    {
+                        html += " </tbody></table> </td></tr>";
+                    }
                     html += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (dataSet4.Tables[0].Rows[i]["Head"].ToString() == "Investigation")

@@ -545,7 +545,10 @@ namespace WebApplication1.Controllers
                         }
                     }
 
-                    template += " </tbody></table> </td></tr>";
+                    if (ds2 != null && ds2.Tables[0].Rows.Count > 0)
+                    {
+                        template += " </tbody></table> </td></tr>";
+                    }
                     template += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
 
