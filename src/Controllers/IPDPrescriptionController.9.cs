@@ -174,7 +174,7 @@ namespace WebApplication1.Controllers
                         grantType = Global.grantTypework
                     });
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     var content = new StringContent(requestBody, Encoding.UTF8, "application/json");
                     var response = await client.PostAsync(apiUrl, content);
