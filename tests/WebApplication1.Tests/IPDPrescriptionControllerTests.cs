@@ -116,6 +116,21 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task A_failed_diagnosis_row_is_reported_and_the_rows_after_it_are_still_saved()
+        {
+            Assert.Equal("{\"success\":false}", await Save("Insertdiagnosisdetailsd",
+                Row("911", new { Chiefcomplaintnameid = "x", Chiefcomplaintname = "bad" }), Row("911", new { Chiefcomplaintnameid = "2", Chiefcomplaintname = "Essential hypertension" })));
+            Assert.Equal("2", app.Query("select provisionaldiagnosisid from tblreceptionprovisiondiagnosisdetails where Recptid=911").Rows.Cast<DataRow>().Single()[0].ToString());
+        }
+
+        [Fact]
+        public async Task An_investigation_in_neither_master_is_not_saved_as_a_radiology_order()
+        {
+            await Save("InsertInvestigatindetialsdworkind", Row("911", new { Chiefcomplaintnameid = "1", Chiefcomplaintname = "Thyroid profile" }));
+            Assert.Empty(app.Query("select RadilogyMasterid from tblopdrediologytable where Patientid=911").Rows);
+        }
+
+        [Fact]
         public async Task Reopening_ticks_only_the_saved_investigation_and_keeps_a_medicine_entered_as_new()
         {
             string visit = OpdVisitOfToday().ToString();
