@@ -63,7 +63,7 @@ sealed class Session : IDisposable
                 var msg = _tds.Read();
                 if (msg == null) break;
                 var w = new TokenWriter { PacketData = _tds.PacketSize - 8 };
-                if ((msg.Status & 0x18) != 0) ResetConnection(w);
+                if ((msg.Status & 0x18) != 0) ResetConnection(w, (msg.Status & 0x10) != 0);
                 switch (msg.Type)
                 {
                     case 0x12: _tds.Write(0x04, PreLoginResponse()); continue;
@@ -144,9 +144,9 @@ sealed class Session : IDisposable
         return packetSize;
     }
 
-    void ResetConnection(TokenWriter w)
+    void ResetConnection(TokenWriter w, bool keepTran = false)
     {
-        if (TranCount > 0) { try { Exec("ROLLBACK"); } catch { } TranCount = 0; _tranId = null; }
+        if (TranCount > 0 && !keepTran) { try { Exec("ROLLBACK"); } catch { } TranCount = 0; _tranId = null; }
         NoCount = false; IdentityInsert = null; LastIdentity = null; LastRowCount = 0;
         w.EnvChangeBytes(18, null, null);
     }
