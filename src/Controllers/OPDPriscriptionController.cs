@@ -117,7 +117,7 @@ namespace WebApplication1.Controllers
             System.Text.Json.JsonElement rid;
 
             var res = data.TryGetProperty("Patientid", out rid);
-            string RepId = rid.GetString();
+            string RepId = rid.ValueKind == System.Text.Json.JsonValueKind.String ? rid.GetString() : "";
             List<ProductModel> OPDDoctortlist = new List<ProductModel>();
             try
             {
