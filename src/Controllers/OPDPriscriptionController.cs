@@ -475,12 +475,10 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
-
+                return BadRequest();
             }
 
-            // The redirect happens even if storing data1 failed, so the next page has to cope with
-            // a missing session value.
+            // The redirect happens only when storing data1 succeeded.
             return RedirectToAction("OPDPriscriptionUpdate");
 
         }

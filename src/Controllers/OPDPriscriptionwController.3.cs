@@ -175,7 +175,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("OPDPriscription");
         }
