@@ -551,7 +551,7 @@ namespace WebApplication1.Controllers
             try { doctorautoid = user[0].doctorid.ToString(); } catch { }
             if (doctorautoid == "") { doctorautoid = ""; }
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection myconnection = new SqlConnection(connectionstring);
+            using SqlConnection myconnection = new SqlConnection(connectionstring);
             SqlCommand mycommand;
             try
             {
@@ -696,7 +696,7 @@ namespace WebApplication1.Controllers
                         mycommand.ExecuteNonQuery();
                         myconnection.Close();
                     }
-                    catch { }
+                    catch { return Json(new be<bool>(result)); }
                     #endregion
                 }
                 catch { }

@@ -245,8 +245,9 @@ namespace WebApplication1.Controllers
                                 doctorid = "";
                         }
                         var connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-                        var con = new SqlConnection(connectionstring);
+                        using var con = new SqlConnection(connectionstring);
                         string query, qry;
+                        bool ok = true;
 
                         SqlCommand cmd1, cmd;
                         try
@@ -367,13 +368,14 @@ namespace WebApplication1.Controllers
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                                 catch
                                 {
                                 }
                         }
-                        f = true;
+                        f = ok;
 
                         return Json(new be<bool>(f));
                 }
@@ -419,8 +421,9 @@ namespace WebApplication1.Controllers
                                 doctorid = "";
                         }
                         var connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-                        var con = new SqlConnection(connectionstring);
+                        using var con = new SqlConnection(connectionstring);
                         string query, qry;
+                        bool ok = true;
 
                         SqlCommand cmd1, cmd;
                         try
@@ -539,13 +542,14 @@ namespace WebApplication1.Controllers
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                                 catch
                                 {
                                 }
                         }
-                        f = true;
+                        f = ok;
 
                         return Json(new be<bool>(f));
                 }
@@ -592,7 +596,8 @@ namespace WebApplication1.Controllers
                         }
 
                         var connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-                        var con = new SqlConnection(connectionstring);
+                        using var con = new SqlConnection(connectionstring);
+                        bool ok = true;
 
                         SqlCommand cmd1, cmd;
                         try
@@ -646,13 +651,14 @@ namespace WebApplication1.Controllers
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                                 catch
                                 {
                                 }
                         }
-                        f = true;
+                        f = ok;
 
                         return Json(new be<bool>(f));
                 }
@@ -699,8 +705,9 @@ namespace WebApplication1.Controllers
                                 doctorid = "";
                         }
                         var connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-                        var con = new SqlConnection(connectionstring);
+                        using var con = new SqlConnection(connectionstring);
                         string qry;
+                        bool ok = true;
                         SqlCommand cmd1, cmd;
                         try
                         {
@@ -835,6 +842,7 @@ namespace WebApplication1.Controllers
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                                 else
@@ -855,10 +863,11 @@ namespace WebApplication1.Controllers
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                         }
-                        f = true;
+                        f = ok;
 
                         return Json(new be<bool>(f));
                 }
@@ -905,8 +914,9 @@ namespace WebApplication1.Controllers
                         }
 
                         var connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-                        var con = new SqlConnection(connectionstring);
+                        using var con = new SqlConnection(connectionstring);
                         string query, qry;
+                        bool ok = true;
 
                         SqlCommand cmd1, cmd;
                         try
@@ -1025,13 +1035,14 @@ namespace WebApplication1.Controllers
                                         }
                                         catch
                                         {
+                                                ok = false;
                                         }
                                 }
                                 catch
                                 {
                                 }
                         }
-                        f = true;
+                        f = ok;
 
                         return Json(new be<bool>(f));
                 }

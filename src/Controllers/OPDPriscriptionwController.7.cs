@@ -287,6 +287,7 @@ namespace WebApplication1.Controllers
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
             using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -439,10 +440,10 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
             }
-            responseString = true;
+            responseString = !insertfailed;
             return Json(new { data = responseString });
         }
 
