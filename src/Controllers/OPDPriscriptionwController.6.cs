@@ -845,7 +845,7 @@ namespace WebApplication1.Controllers
                                                 ok = false;
                                         }
                                 }
-                                else
+                                else if (type == "R")
                                 {
                                         try
                                         {
