@@ -22,7 +22,7 @@ namespace WebApplication1.Controllers
 
             SqlCommand cmd3;
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             string dateformatchane = "{0:yyyy-MM-dd}";
             DateTime currentDateTime = DateTime.Now;
             // Formatting the parsed short time string yields today's date, e.g. "2024-05-10" style
@@ -285,7 +285,7 @@ namespace WebApplication1.Controllers
 
             SqlCommand cmd3;
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             string dateformatchane = "{0:yyyy-MM-dd}";
             DateTime currentDateTime = DateTime.Now;
             var currentDate = string.Format(dateformatchane, DateTime.Parse(currentDateTime.ToShortTimeString())).ToString();

@@ -28,7 +28,7 @@ namespace WebApplication1.Controllers
             string res = "0";
             SqlCommand cmd;
             string _connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlCon = new SqlConnection(_connectionString);
+            using SqlConnection sqlCon = new SqlConnection(_connectionString);
             string f = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortTimeString())).ToString();
             try
             {
@@ -198,7 +198,7 @@ namespace WebApplication1.Controllers
             string res = "0";
             SqlCommand cmd;
             string _connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlCon = new SqlConnection(_connectionString);
+            using SqlConnection sqlCon = new SqlConnection(_connectionString);
             string f = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortTimeString()));
             try
             {
