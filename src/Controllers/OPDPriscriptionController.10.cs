@@ -243,9 +243,7 @@ namespace WebApplication1.Controllers
                     var requestDataJointoekn = JsonConvert.SerializeObject(requestData);
                     var url = new Uri($"{SMSapiwork}");
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    // This timestamp uses local time with a "z" offset, not UTC with "Z" like the
-                    // other gateway calls.
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     var content = new StringContent(requestDataJointoekn, Encoding.UTF8, "application/json");
 

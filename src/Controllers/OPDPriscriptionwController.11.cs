@@ -168,7 +168,7 @@ namespace WebApplication1.Controllers
                     };
                     var jsonString = JsonConvert.SerializeObject(requestBodyObj);
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     var content = new StringContent(jsonString, Encoding.UTF8, "application/json");
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
