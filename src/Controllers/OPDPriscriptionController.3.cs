@@ -508,7 +508,10 @@ namespace WebApplication1.Controllers
                             }
                         }
                     }
-                    pagecontents += " </tbody></table> </td></tr>";
+                    if (ds5 != null && ds5.Tables[0].Rows.Count > 0)
+                    {
+                        pagecontents += " </tbody></table> </td></tr>";
+                    }
                     pagecontents += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
 

@@ -532,7 +532,10 @@ namespace WebApplication1.Controllers
 
                     }
 
-                    html = html + " </tbody></table> </td></tr>";
+                    if (ds4 != null && ds4.Tables[0].Rows.Count > 0)
+                    {
+                        html = html + " </tbody></table> </td></tr>";
+                    }
                     html += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (ds2.Tables[0].Rows[l]["Head"].ToString() == "Investigation")

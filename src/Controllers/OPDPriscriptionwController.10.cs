@@ -552,7 +552,10 @@ namespace WebApplication1.Controllers
                         }
 
                     }
-                    strBody = strBody + " </tbody></table> </td></tr>";
+                    if (DS2 != null && DS2.Tables[0].Rows.Count > 0)
+                    {
+                        strBody = strBody + " </tbody></table> </td></tr>";
+                    }
                     strBody = strBody + "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (ds3.Tables[0].Rows[i]["Head"].ToString() == "Investigation")

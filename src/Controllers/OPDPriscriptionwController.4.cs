@@ -883,7 +883,10 @@ namespace WebApplication1.Controllers
                     }
 
 
-                    strHtmlString += " </tbody></table> </td></tr>";
+                    if (ds5 != null && ds5.Tables[0].Rows.Count > 0)
+                    {
+                        strHtmlString += " </tbody></table> </td></tr>";
+                    }
 
                     strHtmlString += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
 

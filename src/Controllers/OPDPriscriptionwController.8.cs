@@ -520,7 +520,10 @@ namespace WebApplication1.Controllers
                             }
                         }
                     }
-                    testtese += " </tbody></table> </td></tr>";
+                    if (tasknamevv4121 != null && tasknamevv4121.Tables[0].Rows.Count > 0)
+                    {
+                        testtese += " </tbody></table> </td></tr>";
+                    }
                     testtese += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (tasknamevvv4.Tables[0].Rows[divv]["Head"].ToString() == "Investigation")

@@ -506,7 +506,10 @@ namespace WebApplication1.Controllers
                         }
                     }
 
-                    strprint += " </tbody></table> </td></tr>";
+                    if (gg1 != null && gg1.Tables[0].Rows.Count > 0)
+                    {
+                        strprint += " </tbody></table> </td></tr>";
+                    }
                     strprint += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (ds8.Tables[0].Rows[i]["Head"].ToString() == "Investigation")
