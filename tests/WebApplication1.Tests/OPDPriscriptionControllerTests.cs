@@ -174,6 +174,20 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task A_failed_medicine_save_keeps_the_saved_medicine()
+        {
+            var v = OpdVisit.Create(app, "Nitin Kale");
+            var row = OpdVisit.Row(v, ("Chiefcomplaintname", "Ibuprofen 400 mg oral tablet-317896006"), ("Chiefcomplaintname2", "0"),
+                ("Chiefcomplaintnameid2", "2"), ("Chiefcomplaintname1", "3 days"), ("Chiefcomplaintnameid1", "After food"), ("Chiefcomplaintnameid", "6"));
+            await Save("Insertmedicinedetailsworking", row);
+
+            row["Chiefcomplaintnameid2"] = "x";
+            Assert.Contains("false", await Save("Insertmedicinedetailsworking", row));
+
+            Assert.Equal(1, app.Query("select medicineid from tblreceptionmedicineopddetails where Recptid=@id", ("@id", v.Id)).Rows.Count);
+        }
+
+        [Fact]
         public async Task Finishing_closes_the_visit_stores_its_records_and_queues_them_for_ABDM()
         {
             var v = OpdVisit.Create(app, "Leela Menon", "91-4444-5555-6666", "leela@abdm");

@@ -74,6 +74,18 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task A_failed_chief_complaint_save_keeps_the_saved_complaints()
+        {
+            var v = OpdVisit.Create(app, "Asha Kulkarni");
+            await Save("Insertchiefcomplaint", Term(v, "0", "Headache"));
+
+            string reply = await Save("Insertchiefcomplaint", Term(v, "x", "Headache"));
+
+            Assert.False(JsonDocument.Parse(reply).RootElement.GetProperty("data").GetBoolean());
+            Assert.Equal(1, app.Query("select Symptomsid from tblreceptiondetails where Recptid=@id", ("@id", v.Id)).Rows.Count);
+        }
+
+        [Fact]
         public async Task Finishing_closes_the_visit_stores_the_prescription_and_queues_it_for_ABDM()
         {
             var v = OpdVisit.Create(app, "Gauri Deshmukh");
