@@ -777,7 +777,8 @@ namespace WebApplication1.Controllers
                         obb.Uhidautoid = Convert.ToInt32(reader["rep_detailid"]);
                         obb.OPDBillno = Convert.ToInt32(reader["Departmentbillno"].ToString());
                         obb.ComUhidno = reader["goudno"].ToString();
-                        obb.OPDOpdno = Convert.ToInt32(reader["opdnoipdno"]);
+                        int.TryParse(reader["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        obb.OPDOpdno = opdnoipdnovalue;
                         obb.Curentdateforreportbilling = reader["Currentdate"].ToString();
                         obb.ComPatientName = reader["Patientname"].ToString();
                         obb.ComAddress = reader["address"].ToString();
@@ -939,7 +940,8 @@ namespace WebApplication1.Controllers
                         obb.Uhidautoid = Convert.ToInt32(reader["rep_detailid"]);
                         obb.OPDBillno = Convert.ToInt32(reader["Departmentbillno"].ToString());
                         obb.ComUhidno = reader["goudno"].ToString();
-                        obb.OPDOpdno = Convert.ToInt32(reader["opdnoipdno"]);
+                        int.TryParse(reader["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        obb.OPDOpdno = opdnoipdnovalue;
                         obb.Curentdateforreportbilling = reader["Currentdate"].ToString();
                         obb.ComPatientName = reader["Patientname"].ToString();
                         obb.ComAddress = reader["address"].ToString();
@@ -1101,7 +1103,8 @@ namespace WebApplication1.Controllers
                         obb.Uhidautoid = Convert.ToInt32(reader["rep_detailid"]);
                         obb.OPDBillno = Convert.ToInt32(reader["Departmentbillno"].ToString());
                         obb.ComUhidno = reader["goudno"].ToString();
-                        obb.OPDOpdno = Convert.ToInt32(reader["opdnoipdno"]);
+                        int.TryParse(reader["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        obb.OPDOpdno = opdnoipdnovalue;
                         obb.Curentdateforreportbilling = reader["Currentdate"].ToString();
                         obb.ComPatientName = reader["Patientname"].ToString();
                         obb.ComAddress = reader["address"].ToString();

@@ -1024,7 +1024,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());
@@ -1104,7 +1105,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());
@@ -1184,7 +1186,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());
@@ -1319,7 +1322,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());

@@ -382,9 +382,9 @@ namespace WebApplication1.Controllers
 
                             Models.Priscription user = new Models.Priscription();
                             user.ComUhidno = rdr["goudno"].ToString();
-                            // Convert.ToInt32 throws on DBNull or on a non-numeric value. The
-                            // outer catch then drops the whole result set, not just that row.
-                            user.OPDOpdno = Convert.ToInt32(rdr["opdnoipdno"]);
+                            // An empty or non-numeric OPD/IPD number is read as 0 for that row.
+                            int.TryParse(rdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                            user.OPDOpdno = opdnoipdnovalue;
                             user.Curentdateforreportbilling = rdr["Currentdate"].ToString();
                             user.ComPatientName = rdr["Patientname"].ToString();
                             user.ComAddress = rdr["address"].ToString();

@@ -368,9 +368,9 @@ namespace WebApplication1.Controllers
 
                             Models.Priscription user = new Models.Priscription();
                             user.ComUhidno = rdr["goudno"].ToString();
-                            // A NULL or non-numeric opdnoipdno makes Convert.ToInt32 throw. The
-                            // swallowed exception then empties the whole report.
-                            user.OPDOpdno = Convert.ToInt32(rdr["opdnoipdno"]);
+                            // An empty or non-numeric OPD/IPD number is read as 0 for that row.
+                            int.TryParse(rdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                            user.OPDOpdno = opdnoipdnovalue;
                             user.Curentdateforreportbilling = rdr["Currentdate"].ToString();
                             user.ComPatientName = rdr["Patientname"].ToString();
                             user.ComAddress = rdr["address"].ToString();

@@ -2046,7 +2046,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
@@ -2136,7 +2137,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
@@ -2197,7 +2199,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.paymenttype = sdr["remark"].ToString();
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
@@ -2281,7 +2284,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.paymenttype = sdr["remark"].ToString();
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
@@ -2337,7 +2341,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
@@ -2418,7 +2423,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
