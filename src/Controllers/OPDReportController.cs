@@ -399,7 +399,11 @@ namespace WebApplication1.Controllers
                         Presed.Fillrecordopdcollectionreport = users;
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
             

@@ -91,13 +91,17 @@ namespace WebApplication1.Controllers
                         users.Add(user);
                     }
                     // This is assigned only after every row has been read. On any failure, the
-                    // view gets a model whose list was never assigned.
+                    // catch below gives the view an empty list and a model error instead.
                     Presed.Fillrecordopdcollectionreport = users;
 
                 }
 
             }
-            catch { }
+            catch (Exception)
+            {
+                Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+            }
 
             return View(Presed);
         }
@@ -223,7 +227,11 @@ namespace WebApplication1.Controllers
 
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
 
@@ -385,7 +393,11 @@ namespace WebApplication1.Controllers
                         Presed.Fillrecordopdcollectionreport = users;
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
             
