@@ -429,7 +429,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch
                                 {
-
+                                    throw;
                                 }
                             }
                             if (date != "0")
@@ -452,7 +452,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch
                                 {
-
+                                    throw;
                                 }
                             }
                             transaction.Commit();
