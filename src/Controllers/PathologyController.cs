@@ -751,6 +751,8 @@ namespace WebApplication1.Controllers
 
             var connectionString = _configuration.GetConnectionString("DatabaseConnection");
             int totalreports = 0;
+            string pdfprefix = "PathologyReport" + Guid.NewGuid().ToString("N");
+            List<int> generatedpdfindexes = new List<int>();
             SqlConnection con = new SqlConnection(connectionString);
             DataSet ds4;
             string currrentdate1 = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(System.DateTime.Now.ToShortDateString())).ToString();
@@ -1006,10 +1008,11 @@ namespace WebApplication1.Controllers
                         htmlstaf = htmlstaf + "</tbody></table></div></td></tr>";
                         htmlstaf = htmlstaf + " </thead></table>  </div></div>    </div>    </form></body></html>";
 
-                        string fileName1 = "PathologyReport" + i.ToString() + ".pdf";
+                        string fileName1 = pdfprefix + i.ToString() + ".pdf";
                         string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", fileName1);
 
                         var result1 = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(htmlstaf.ToString(), fileName1, filePath1);
+                        generatedpdfindexes.Add(i);
                     }
                 }
             }
@@ -1022,14 +1025,16 @@ namespace WebApplication1.Controllers
             List<string> pdffiles = new List<string>();
             for (int i = 0; i < totalreports; i++)
             {
-                string pdfname = "PathologyReport" + i.ToString() + ".pdf";
+                string pdfname = pdfprefix + i.ToString() + ".pdf";
                 string pdfpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", pdfname);
-                pdffiles.Add(pdfpath);
+                if (generatedpdfindexes.Contains(i))
+                    pdffiles.Add(pdfpath);
             }
             string mergedpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport.pdf");
             var mergedresult = HtmltoPDF.ValnelorPDF.MergePdfFiles(pdffiles, mergedpath);
             byte[] pdfbytes = mergedresult.Bytes;
             pdfbyteforsavetimepdf = mergedresult.Base64;
+            foreach (string generatedpdf in pdffiles) { try { System.IO.File.Delete(generatedpdf); } catch { } }
             return File(pdfbytes.ToArray(), "application/pdf", "PathologyReport.pdf");
         }
 
