@@ -278,6 +278,19 @@ namespace WebApplication1.Tests
             Assert.NotNull(Scalar("select id from Callbacks where EventData like '%keep-me%'"));
         }
 
+        [Fact]
+        public async Task A_failed_result_save_reports_the_failure_and_keeps_the_earlier_results()
+        {
+            var v = NewVisit("Nitin Deshmukh", "Male");
+            int rid = BookTest(v, 2);
+            Assert.Equal(HttpStatusCode.OK, (await EnterResults(v, "Male", rid, "92")).StatusCode);
+
+            var reply = await PostJson("/Pathology/SaveProductValues",
+                new[] { new { Recptid = v.Id.ToString(), Rectestopdsid = rid.ToString(), TestId = 2, FeatureId = (string)null, ActualValue = "1", Duration = "", widalreprot = 0 } });
+            Assert.Equal(HttpStatusCode.BadRequest, reply.StatusCode);
+            Assert.Equal("92", Scalar("select actualvalues from tblpathologyprocess where patientid=@id and receiptmasterid=@rid", ("@id", v.Id), ("@rid", rid))?.ToString());
+        }
+
         /// <summary>A radiology test booked on the visit today, pending its report (status '6').</summary>
         private void BookImaging(Visit v, int radiologyId) =>
             app.Query("insert into tblopdrediologytable (RadilogyMasterid,Patientid,Date,Doctorid,Time,FinancialYear,status) values (@r,@id,@today,'D1','10:10 AM','7','6')",

@@ -32,6 +32,22 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task Queue_still_lists_the_records_when_a_visit_has_no_opd_number()
+        {
+            app.Query("update tblreception_detail set opdnoipdno=NULL where rep_detailid=9102");
+            try
+            {
+                string page = await app.Client.GetStringAsync("/Upload/UploadRecord");
+                Assert.Contains("<td>Arun Patil</td>", page);
+                Assert.Contains("<td>Meena Joshi</td>", page);
+            }
+            finally
+            {
+                app.Query("update tblreception_detail set opdnoipdno=601 where rep_detailid=9102");
+            }
+        }
+
+        [Fact]
         public async Task Upload_of_a_prescription_links_the_care_context_pushes_the_encrypted_bundle_and_marks_the_row_uploaded()
         {
             JsonElement bundle = await Upload(9101, 9101);
