@@ -191,7 +191,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("DischargeUpdateProcess");
         }
@@ -232,7 +232,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("DischargeIndex");
         }
@@ -272,7 +272,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("DischargeProcess");
         }

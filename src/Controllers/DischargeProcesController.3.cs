@@ -173,7 +173,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Autopatientpatientopdpriscriot", data1);
 
             }
-            catch { }
+            catch { return BadRequest(); }
             return RedirectToAction("DischargeProcess");
         }
 

@@ -117,6 +117,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
             return RedirectToAction("DischargeProcessUpdate");
         }

@@ -193,7 +193,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("DischargeUpdateProcess");
         }
@@ -231,7 +231,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("DischargeIndex");
         }
@@ -269,7 +269,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
+                return BadRequest();
             }
             return RedirectToAction("DischargeProcess");
         }

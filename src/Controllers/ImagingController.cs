@@ -722,7 +722,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularimagingpid", data1);
             }
             catch
-            { }
+            { return BadRequest(); }
            
                 try
                 {
@@ -741,7 +741,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularimagingpid", data1);
             }
             catch
-            { }
+            { return BadRequest(); }
                 
                 try
                 {
@@ -828,7 +828,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularimagingpid", data1);
             }
             catch
-            { }
+            { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("Regularimagingpidtype", data2);

@@ -1554,7 +1554,7 @@ namespace WebApplication1.Controllers
             {
                 HttpContext.Session.SetString("Regularpath", data1);
             }
-            catch { }
+            catch { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("ptypeRegularpath", ptype);
@@ -1621,7 +1621,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularpath", data1);
                 HttpContext.Session.SetString("ptypeRegularpath", ptype ?? "");
             }
-            catch { }
+            catch { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("Regularpathsex", data2);
@@ -1640,7 +1640,7 @@ namespace WebApplication1.Controllers
             {
                 HttpContext.Session.SetString("Regularpath1", data1);
             }
-            catch { }
+            catch { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("Regularpathsex1", data2);

@@ -322,6 +322,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
             return RedirectToAction("IndexOPDupdate");
 
@@ -335,6 +336,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
             return RedirectToAction("IndexOPDupdatew");
 

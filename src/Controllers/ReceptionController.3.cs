@@ -205,6 +205,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
             return RedirectToAction("Indexupdatecharge");
         }

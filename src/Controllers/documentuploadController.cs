@@ -216,6 +216,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                return BadRequest();
             }
             try
             {
