@@ -1183,7 +1183,7 @@ namespace WebApplication1.Controllers
             string pkid = HttpContext.Session.GetString("Regularpath");
 
             request.TryGetProperty("Patientid", out JsonElement patientidd);
-            string items = patientidd.GetString();
+            string items = patientidd.ValueKind == JsonValueKind.String ? patientidd.GetString() : "";
             var gender = HttpContext.Session.GetString("Regularpathsex");
             string sdrffe = "";
             var connectionString = _configuration.GetConnectionString("DatabaseConnection");
@@ -1338,7 +1338,7 @@ namespace WebApplication1.Controllers
             string pkid = HttpContext.Session.GetString("Regularpath");
            
             request.TryGetProperty("Patientid", out JsonElement patientidd);
-            string items = patientidd.GetString();
+            string items = patientidd.ValueKind == JsonValueKind.String ? patientidd.GetString() : "";
             var gender = HttpContext.Session.GetString("Regularpathsex");
             string sdrffe = "";
             var connectionString = _configuration.GetConnectionString("DatabaseConnection");
