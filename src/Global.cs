@@ -71,9 +71,7 @@ namespace WebApplication1
         public static string prescriptionfinaltypeuploadstatusdone = "";
         public static string ABDMimageofpatientdetaisd = "";
         public static string abdmxTOKENFORFERIYABDM = "";
-        public static string globalabhaaddresdnew = "";
         public static string uhidprifix = "";
-        public static string currentdatefinalactual="";
         public static string pdfreprtornotmalrcrystal = "1";
         public static string pdfdepartmentheader = "";
         public static string pdfdepartmentheaderwithlabname = "";
@@ -239,8 +237,6 @@ namespace WebApplication1
 
         public static string Sessionabdmfinalworkingevery19minute = "https://callback.hospital.example/webhook/callback";
 
-        public static string automasteidviewrecordworkig = "";
-        public static string automasteidviewrecordworkigfirststepkd = "";
         public static string checkstatusbothtop2ornot = "0";
         public static string RamRequestid = "";
         public static string RamConsentid = "";
