@@ -43,7 +43,7 @@ namespace WebApplication1.Controllers
             try
             {
                 string DatabaseConnection = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection conn3 = new SqlConnection(DatabaseConnection);
+                using SqlConnection conn3 = new SqlConnection(DatabaseConnection);
                 if (conn3.State == System.Data.ConnectionState.Closed)
                 {
                     conn3.Open();
@@ -52,14 +52,14 @@ namespace WebApplication1.Controllers
                 {
                     string Query = @"select id,masterid,contenddetailsd,uploadid from [abdmtblaccessuhidfinal] where  id=@id ";
                     DataSet ds = new DataSet();
-                    SqlConnection conn = new SqlConnection(DatabaseConnection);
+                    using SqlConnection conn = new SqlConnection(DatabaseConnection);
                     if (conn.State == ConnectionState.Closed)
                     {
                         conn.Open();
                     }
-                    SqlCommand cmda = new SqlCommand(Query, conn);
-                    cmda.Parameters.AddWithValue("@id", Global.automasteidviewrecordworkig ?? "");
-                    SqlDataAdapter sda = new SqlDataAdapter(cmda);
+                    using SqlCommand cmda = new SqlCommand(Query, conn);
+                    cmda.Parameters.AddWithValue("@id", HttpContext.Session.GetString("automasteidviewrecordworkig") ?? "");
+                    using SqlDataAdapter sda = new SqlDataAdapter(cmda);
                     sda.Fill(ds);
                     if (ds != null)
                     {
@@ -144,7 +144,7 @@ namespace WebApplication1.Controllers
 
             JsonElement idsElement = default;
             request.TryGetProperty("Treatementmasteiddd", out idsElement);
-            string Treatementmasteiddd = idsElement.GetString();
+            string Treatementmasteiddd = idsElement.ValueKind == System.Text.Json.JsonValueKind.String ? idsElement.GetString() : "";
 
             string Regularpathsex = HttpContext.Session.GetString("Regularpathsex");
 
@@ -159,7 +159,7 @@ namespace WebApplication1.Controllers
             List<ProductModel> Productlist = new List<ProductModel>();
             try
             {
-                string datess = Global.currentdatefinalactual;
+                string datess = HttpContext.Session.GetString("currentdatefinalactual");
 
                 string qu2 = "select  t2.privatekey,t2.id, t.patientname,t.abhaaddress,t.statusd,t1.second2 as 'hip',t.requestedby,t.expirydate,t.consentid,t.fromdate,t.todated,t1.masterid " +
 "from a19abhanumberconsentrequest t inner join abdmtblaccessuhid t1 on(t.consentid = t1.consentid) inner join  abdmtblaccessuhidfinal t2 on(t1.masterid = t2.masterid and t1.consentid=t2.publickeys)  " +
@@ -171,7 +171,7 @@ namespace WebApplication1.Controllers
                 {
                     SqlCommand cmd = new SqlCommand(qu2, con);
                     cmd.Parameters.AddWithValue("@finaltoday", datess ?? "");
-                    cmd.Parameters.AddWithValue("@consentid", Global.automasteidviewrecordworkigfirststepkd ?? "");
+                    cmd.Parameters.AddWithValue("@consentid", HttpContext.Session.GetString("automasteidviewrecordworkigfirststepkd") ?? "");
                     cmd.Parameters.AddWithValue("@hip", Treatementmasteiddd ?? "");
                     con.Open();
                     SqlDataReader rdr = cmd.ExecuteReader();
@@ -180,7 +180,7 @@ namespace WebApplication1.Controllers
                         while (rdr.Read())
                         {
                             GGG = GGG + 1;
-                            Productlist.Add(new ProductModel { Test_id = rdr["id"].ToString(), Actual_value = rdr["patientname"].ToString(), Feature_name = rdr["abhaaddress"].ToString(), Min_value = rdr["statusd"].ToString(), Max_value = rdr["hip"].ToString(), unit = rdr["requestedby"].ToString(), Status2 = rdr["fromdate"].ToString(), Status3 = rdr["consentid"].ToString(), Status1 = rdr["fromdate"].ToString(), Formula = rdr["todated"].ToString(), Duration = rdr["masterid"].ToString(), remark = rdr["privatekey"].ToString(), Recptid = GGG.ToString() });
+                            Productlist.Add(new ProductModel { Test_id = rdr["id"].ToString(), Actual_value = rdr["patientname"].ToString(), Feature_name = rdr["abhaaddress"].ToString(), Min_value = rdr["statusd"].ToString(), Max_value = rdr["hip"].ToString(), unit = rdr["requestedby"].ToString(), Status2 = rdr["fromdate"].ToString(), Status3 = rdr["consentid"].ToString(), Status1 = rdr["fromdate"].ToString(), Formula = rdr["todated"].ToString(), Duration = rdr["masterid"].ToString(), remark = "", Recptid = GGG.ToString() });
                         }
                         rdr.Close();
                     }

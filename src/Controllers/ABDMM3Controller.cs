@@ -140,8 +140,8 @@ namespace WebApplication1.Controllers
         }
         public IActionResult ReceivedViewrecord(string abhaautoid, string curentdate)
         {
-            Global.automasteidviewrecordworkigfirststepkd = abhaautoid.ToString();
-            Global.currentdatefinalactual = curentdate.ToString();
+            HttpContext.Session.SetString("automasteidviewrecordworkigfirststepkd", abhaautoid.ToString());
+            HttpContext.Session.SetString("currentdatefinalactual", curentdate.ToString());
             return RedirectToAction("IndexAll");
         }
         [HttpGet]
@@ -241,7 +241,7 @@ namespace WebApplication1.Controllers
                         {
                             kdkkdkdk = "Granted";
                         }
-                        Global.globalabhaaddresdnew = dr1["abhaaddress"].ToString();
+                        HttpContext.Session.SetString("globalabhaaddresdnew", dr1["abhaaddress"].ToString());
 
                         response.Add(new ABDMfinal
                         {
@@ -374,7 +374,7 @@ namespace WebApplication1.Controllers
 
                             response.Add(new ABDMfinal
                             {
-                                ABHANumberabha = Global.globalabhaaddresdnew,
+                                ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                 ABHAConsentid = dr1["consentid"].ToString(),
                                 ABHAStatus = "REVOKED",
                                 ABHAHIP = hip,
@@ -410,7 +410,7 @@ namespace WebApplication1.Controllers
                             {
                                 response.Add(new ABDMfinal
                                 {
-                                    ABHANumberabha = Global.globalabhaaddresdnew,
+                                    ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                     ABHAConsentid = dr1["consentid"].ToString(),
                                     ABHAStatus = "EXPIRED",
                                     ABHAHIP = hip,
@@ -443,7 +443,7 @@ namespace WebApplication1.Controllers
                             {
                                 response.Add(new ABDMfinal
                                 {
-                                    ABHANumberabha = Global.globalabhaaddresdnew,
+                                    ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                     ABHAConsentid = dr1["consentid"].ToString(),
                                     ABHAStatus = "EXPIRED",
                                     ABHAHIP = hip,
@@ -478,7 +478,7 @@ namespace WebApplication1.Controllers
 
                             response.Add(new ABDMfinal
                             {
-                                ABHANumberabha = Global.globalabhaaddresdnew,
+                                ABHANumberabha = HttpContext.Session.GetString("globalabhaaddresdnew"),
                                 ABHAConsentid = dr1["consentid"].ToString(),
                                 ABHAStatus = dr1["statusd"].ToString(),
                                 ABHAHIP = hip,
@@ -499,12 +499,12 @@ namespace WebApplication1.Controllers
         }
         public IActionResult ReceivedViewrecordAll(int abhaautoid)
         {
-            Global.automasteidviewrecordworkig = abhaautoid.ToString();
+            HttpContext.Session.SetString("automasteidviewrecordworkig", abhaautoid.ToString());
             return RedirectToAction("ViewRecord", new { id = abhaautoid });
         }
         public IActionResult ViewRecordAll()
         {
-            ViewRecord(Global.automasteidviewrecordworkig);
+            ViewRecord(HttpContext.Session.GetString("automasteidviewrecordworkig"));
             return View(bundle);
         }
     }

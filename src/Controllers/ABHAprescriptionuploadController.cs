@@ -141,7 +141,7 @@ namespace WebApplication1.Controllers
             string imgs = data1.ToString();
             string testval = "";
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionstring);
+            using SqlConnection con = new SqlConnection(connectionstring);
             SqlCommand cmd = new SqlCommand();
 
             String uhidno = ""; String Patientname = ""; String datess = ""; String Mobileno = ""; String ageses = ""; String adressss = ""; 
@@ -724,7 +724,10 @@ namespace WebApplication1.Controllers
                         }
                     }
 
-                    html = html + " </tbody></table> </td></tr>";
+                    if (ds130 != null && ds130.Tables[0].Rows.Count > 0)
+                    {
+                        html = html + " </tbody></table> </td></tr>";
+                    }
                     html = html + "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
 
                 }
@@ -1071,7 +1074,7 @@ namespace WebApplication1.Controllers
             string imgs = data1.ToString();
             string testval = "";
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionstring);
+            using SqlConnection con = new SqlConnection(connectionstring);
             SqlCommand cmd = new SqlCommand();
 
             String uhidno = ""; String Patientname = ""; String datess = ""; String Mobileno = ""; String ageses = ""; String adressss = "";
@@ -1652,7 +1655,7 @@ namespace WebApplication1.Controllers
                         grantType = Global.grantTypework
                     });
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     
                     var data = new StringContent(jsonData, Encoding.UTF8, "application/json");

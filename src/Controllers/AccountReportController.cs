@@ -286,7 +286,7 @@ namespace WebApplication1.Controllers
 
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
 
-                string querySql = "SELECT distinct t2.ReturnAMount,t.Patientname, t1.remark, t2.Amount,t1.opdnoipdno, t.[20newrecord5] as 'goudno',FORMAT(t2.Date,'dd-MM-yyyy') as 'currentdiscar' , t2.receiptmainid as 'dischargeid', FORMAT(t1.Currentdate,'dd-MM-yyyy') as 'Currentdate', t2.transactioid as 'id', t1.Status, t1.paymenttype, t2.Status3, t2.balanceamount, '' as 'Name', t2.typeofdepartment FROM   (tblreception t INNER JOIN tblreception_detail t1 ON t.repid=t1.repid) INNER JOIN tblpatienttransaction t2 ON (t1.rep_detailid=t2.Patient_id) AND (t1.FinancialYear=t2.FinancialYear)  WHERE  t1.remark='IPD' AND (t2.Date>=@dateonly AND t2.Date<=@datesecond) AND t1.Status<=6 AND t2.typeofdepartment='P' ORDER BY t2.transactioid, t1.goudno";
+                string querySql = "SELECT distinct t2.ReturnAMount,t.Patientname, t1.remark, t2.Amount,t1.opdnoipdno, t.[20newrecord5] as 'goudno',FORMAT(t2.Date,'dd-MM-yyyy') as 'currentdiscar' , t2.receiptmainid as 'dischargeid', FORMAT(t1.Currentdate,'dd-MM-yyyy') as 'Currentdate', t2.transactioid as 'id', t1.Status, t1.paymenttype, t2.Status3, t2.balanceamount, '' as 'Name', t2.typeofdepartment FROM   (tblreception t INNER JOIN tblreception_detail t1 ON t.repid=t1.repid) INNER JOIN tblpatienttransaction t2 ON (t1.rep_detailid=t2.Patient_id) AND (t1.FinancialYear=t2.FinancialYear)  WHERE  t1.remark='IPD' AND (t2.Date>=@dateonly AND t2.Date<=@datesecond) AND t1.Status<=6 AND t2.typeofdepartment='P' ORDER BY t2.transactioid, t.[20newrecord5]";
                 List<Models.AccountReportdetails> recordsQ = new List<Models.AccountReportdetails>();
                 using (SqlConnection sqlConnection = new SqlConnection(connectionString))
                 {
@@ -777,7 +777,8 @@ namespace WebApplication1.Controllers
                         obb.Uhidautoid = Convert.ToInt32(reader["rep_detailid"]);
                         obb.OPDBillno = Convert.ToInt32(reader["Departmentbillno"].ToString());
                         obb.ComUhidno = reader["goudno"].ToString();
-                        obb.OPDOpdno = Convert.ToInt32(reader["opdnoipdno"]);
+                        int.TryParse(reader["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        obb.OPDOpdno = opdnoipdnovalue;
                         obb.Curentdateforreportbilling = reader["Currentdate"].ToString();
                         obb.ComPatientName = reader["Patientname"].ToString();
                         obb.ComAddress = reader["address"].ToString();
@@ -939,7 +940,8 @@ namespace WebApplication1.Controllers
                         obb.Uhidautoid = Convert.ToInt32(reader["rep_detailid"]);
                         obb.OPDBillno = Convert.ToInt32(reader["Departmentbillno"].ToString());
                         obb.ComUhidno = reader["goudno"].ToString();
-                        obb.OPDOpdno = Convert.ToInt32(reader["opdnoipdno"]);
+                        int.TryParse(reader["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        obb.OPDOpdno = opdnoipdnovalue;
                         obb.Curentdateforreportbilling = reader["Currentdate"].ToString();
                         obb.ComPatientName = reader["Patientname"].ToString();
                         obb.ComAddress = reader["address"].ToString();
@@ -1101,7 +1103,8 @@ namespace WebApplication1.Controllers
                         obb.Uhidautoid = Convert.ToInt32(reader["rep_detailid"]);
                         obb.OPDBillno = Convert.ToInt32(reader["Departmentbillno"].ToString());
                         obb.ComUhidno = reader["goudno"].ToString();
-                        obb.OPDOpdno = Convert.ToInt32(reader["opdnoipdno"]);
+                        int.TryParse(reader["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        obb.OPDOpdno = opdnoipdnovalue;
                         obb.Curentdateforreportbilling = reader["Currentdate"].ToString();
                         obb.ComPatientName = reader["Patientname"].ToString();
                         obb.ComAddress = reader["address"].ToString();

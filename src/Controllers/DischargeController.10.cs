@@ -49,7 +49,7 @@ namespace WebApplication1.Controllers
 
                     try
                     {
-                        txtvitalresultvalues = customers[k].txtvitalresultvalues.ToString();
+                        txtvitalresultvalues = customers[k].txtvitalresultvalues?.ToString() ?? "";
                     }
                     catch
                     {
@@ -369,7 +369,8 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        connsnew.Close();
+                        throw;
                     }
 
                 }

@@ -19,7 +19,8 @@ namespace WebApplication1.Controllers
         /// <summary>
         /// Builds the discharge summary page for the patient whose id is held in the
         /// "AutoPatientDischarge" session key. Every section is loaded in its own try block, so a
-        /// failing query leaves only that section null or unset and the page still renders.
+        /// failing query leaves only that section null or unset and the page still renders; a
+        /// failure in the medicine list fails the request.
         /// </summary>
         public IActionResult DischargeIndex()
         {
@@ -194,10 +195,10 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            // Each row overwrites the field, so only the last row read is kept.
-                            // With DISTINCT and no ORDER BY, the server decides which row comes
-                            // last when a patient has several entries.
-                            rccuss31.txtdiagnosis = dr["diagnosis"].ToString();
+                            // Each row is appended to the field, separated by commas. With
+                            // DISTINCT and no ORDER BY, the server decides the order when a
+                            // patient has several entries.
+                            rccuss31.txtdiagnosis = AppendDischargeEntry(rccuss31.txtdiagnosis, dr["diagnosis"].ToString());
                         }
                         dr.Close();
                     }
@@ -225,7 +226,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtprocedure = dr["text"].ToString();
+                            rccuss31.txtprocedure = AppendDischargeEntry(rccuss31.txtprocedure, dr["text"].ToString());
                         }
                         dr.Close();
                     }
@@ -250,7 +251,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtpresentingcomplaints = dr["Symptiomname"].ToString();
+                            rccuss31.txtpresentingcomplaints = AppendDischargeEntry(rccuss31.txtpresentingcomplaints, dr["Symptiomname"].ToString());
                         }
                         dr.Close();
                     }
@@ -276,7 +277,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtinvestigation = dr["investigation"].ToString();
+                            rccuss31.txtinvestigation = AppendDischargeEntry(rccuss31.txtinvestigation, dr["investigation"].ToString());
                         }
                         dr.Close();
                     }
@@ -301,7 +302,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehospital = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehospital = AppendDischargeEntry(rccuss31.txtcoursehospital, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -330,7 +331,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.TXTFAMILYHISTORY = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.TXTFAMILYHISTORY = AppendDischargeEntry(rccuss31.TXTFAMILYHISTORY, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -357,7 +358,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtsummaryofinvesti9 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtsummaryofinvesti9 = AppendDischargeEntry(rccuss31.txtsummaryofinvesti9, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -383,7 +384,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehositaldetails10 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehositaldetails10 = AppendDischargeEntry(rccuss31.txtcoursehositaldetails10, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -409,7 +410,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtdischargesumary11 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtdischargesumary11 = AppendDischargeEntry(rccuss31.txtdischargesumary11, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -534,7 +535,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtdiagnosis = dr["diagnosis"].ToString();
+                            rccuss31.txtdiagnosis = AppendDischargeEntry(rccuss31.txtdiagnosis, dr["diagnosis"].ToString());
 
                         }
                         dr.Close();
@@ -563,7 +564,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtprocedure = dr["text"].ToString();
+                            rccuss31.txtprocedure = AppendDischargeEntry(rccuss31.txtprocedure, dr["text"].ToString());
                         }
                         dr.Close();
                     }
@@ -591,7 +592,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtpresentingcomplaints = dr["Symptiomname"].ToString();
+                            rccuss31.txtpresentingcomplaints = AppendDischargeEntry(rccuss31.txtpresentingcomplaints, dr["Symptiomname"].ToString());
 
 
 
@@ -621,7 +622,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader dr = cmdnew3.ExecuteReader();
                         while (dr.Read())
                         {
-                            rccuss31.txtinvestigation = dr["investigation"].ToString();
+                            rccuss31.txtinvestigation = AppendDischargeEntry(rccuss31.txtinvestigation, dr["investigation"].ToString());
                         }
                         dr.Close();
                     }
@@ -649,7 +650,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehospital = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehospital = AppendDischargeEntry(rccuss31.txtcoursehospital, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -680,8 +681,8 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            // As in the other sections, only the last row read is kept.
-                            rccuss31.txtconditionondischarge = dr["conditiondischargemasted"].ToString();
+                            // As in the other sections, every row read is appended.
+                            rccuss31.txtconditionondischarge = AppendDischargeEntry(rccuss31.txtconditionondischarge, dr["conditiondischargemasted"].ToString());
 
                         }
                         dr.Close();
@@ -710,7 +711,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.TXTFAMILYHISTORY = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.TXTFAMILYHISTORY = AppendDischargeEntry(rccuss31.TXTFAMILYHISTORY, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -742,7 +743,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.TXTFINALDIAGNOSIS = dr["Stattusofpatientcoursehospital"].ToString();
+                            rccuss31.TXTFINALDIAGNOSIS = AppendDischargeEntry(rccuss31.TXTFINALDIAGNOSIS, dr["Stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -772,7 +773,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtsummaryofinvesti9 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtsummaryofinvesti9 = AppendDischargeEntry(rccuss31.txtsummaryofinvesti9, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -802,7 +803,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtcoursehositaldetails10 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtcoursehositaldetails10 = AppendDischargeEntry(rccuss31.txtcoursehositaldetails10, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -817,8 +818,8 @@ namespace WebApplication1.Controllers
                 // Discharge Summary - Start
                 try
                 {
-                    // Discharge summary text: the last distinct non-empty entry for the patient
-                    // ends up in txtdischargesumary11.
+                    // Discharge summary text: every distinct non-empty entry for the patient
+                    // is appended to txtdischargesumary11.
                     querymyme = "select Distinct t1.stattusofpatientcoursehospital from tbldischargefinaltabledischargedetailsdnew11 t inner join tbldischargedetailsd11new t1 on(t.coursesinthehospotal=t1.id) where t.patientid=@patientid and t1.stattusofpatientcoursehospital!=''";
                     using (SqlConnection detailConn = new SqlConnection(constr))
                     {
@@ -834,7 +835,7 @@ namespace WebApplication1.Controllers
                         while (dr.Read())
                         {
 
-                            rccuss31.txtdischargesumary11 = dr["stattusofpatientcoursehospital"].ToString();
+                            rccuss31.txtdischargesumary11 = AppendDischargeEntry(rccuss31.txtdischargesumary11, dr["stattusofpatientcoursehospital"].ToString());
 
                         }
                         dr.Close();
@@ -895,17 +896,21 @@ namespace WebApplication1.Controllers
                         empnew34vital.Add(rccuss31);
                     }
                     dr.Close();
-                    // Not reached if any row fails to read, so the view may get an unset medicine
-                    // list.
+                    // Not reached if any row fails to read; the error then fails the request.
                     varDischarge.FillMedicinenamevalues = empnew34vital;
                 }
             }
             catch
             {
-                
+                throw;
             }
             //Medicine - End
             return View(varDischarge);
+        }
+
+        private static string AppendDischargeEntry(string current, string next)
+        {
+            return string.IsNullOrEmpty(current) ? next : current + ", " + next;
         }
     }
 }

@@ -21,7 +21,8 @@ namespace WebApplication1.Controllers
             /// Builds the discharge summary view model for the patient id held in the
             /// "AutoPatientDischarge" session key. Each lookup runs in its own try block with an
             /// empty catch, so a failing query leaves its part of the model unset and the page
-            /// still renders with whatever the other lookups loaded.
+            /// still renders with whatever the other lookups loaded. A failure in the medicine
+            /// list fails the request.
             /// </summary>
             public IActionResult DischargeProcess()
             {
@@ -141,7 +142,7 @@ namespace WebApplication1.Controllers
                                 // The loop overwrites the field for every row. When a patient has
                                 // several distinct diagnoses, only the last row the reader returns
                                 // is kept, and SQL Server does not guarantee row order without
-                                // ORDER BY. The same applies to each section loop below.
+                                // ORDER BY. The same applies to each section loop below in this block.
                                 obj2.txtdiagnosis = rd["diagnosis"].ToString();
                             }
                             rd.Close();
@@ -434,7 +435,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtdiagnosis = rd["diagnosis"].ToString();
+                                obj.txtdiagnosis = string.IsNullOrEmpty(obj.txtdiagnosis) ? rd["diagnosis"].ToString() : obj.txtdiagnosis + ", " + rd["diagnosis"].ToString();
                             }
                             rd.Close();
                         }
@@ -457,7 +458,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtprocedure = rd["text"].ToString();
+                                obj.txtprocedure = string.IsNullOrEmpty(obj.txtprocedure) ? rd["text"].ToString() : obj.txtprocedure + ", " + rd["text"].ToString();
                             }
                             rd.Close();
                         }
@@ -480,7 +481,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtpresentingcomplaints = rd["Symptiomname"].ToString();
+                                obj.txtpresentingcomplaints = string.IsNullOrEmpty(obj.txtpresentingcomplaints) ? rd["Symptiomname"].ToString() : obj.txtpresentingcomplaints + ", " + rd["Symptiomname"].ToString();
                             }
                             rd.Close();
                         }
@@ -503,7 +504,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtinvestigation = rd["investigation"].ToString();
+                                obj.txtinvestigation = string.IsNullOrEmpty(obj.txtinvestigation) ? rd["investigation"].ToString() : obj.txtinvestigation + ", " + rd["investigation"].ToString();
                             }
                             rd.Close();
                         }
@@ -526,7 +527,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtcoursehospital = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtcoursehospital = string.IsNullOrEmpty(obj.txtcoursehospital) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtcoursehospital + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -553,7 +554,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtconditionondischarge = rd["conditiondischargemasted"].ToString();
+                                obj.txtconditionondischarge = string.IsNullOrEmpty(obj.txtconditionondischarge) ? rd["conditiondischargemasted"].ToString() : obj.txtconditionondischarge + ", " + rd["conditiondischargemasted"].ToString();
                             }
                             rd.Close();
                         }
@@ -576,7 +577,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.TXTFAMILYHISTORY = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.TXTFAMILYHISTORY = string.IsNullOrEmpty(obj.TXTFAMILYHISTORY) ? rd["stattusofpatientcoursehospital"].ToString() : obj.TXTFAMILYHISTORY + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -603,7 +604,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.TXTFINALDIAGNOSIS = rd["Stattusofpatientcoursehospital"].ToString();
+                                obj.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(obj.TXTFINALDIAGNOSIS) ? rd["Stattusofpatientcoursehospital"].ToString() : obj.TXTFINALDIAGNOSIS + ", " + rd["Stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -626,7 +627,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtsummaryofinvesti9 = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtsummaryofinvesti9 = string.IsNullOrEmpty(obj.txtsummaryofinvesti9) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtsummaryofinvesti9 + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -649,7 +650,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtcoursehositaldetails10 = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtcoursehositaldetails10 = string.IsNullOrEmpty(obj.txtcoursehositaldetails10) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtcoursehositaldetails10 + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -672,7 +673,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtdischargesumary11 = rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtdischargesumary11 = string.IsNullOrEmpty(obj.txtdischargesumary11) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtdischargesumary11 + ", " + rd["stattusofpatientcoursehospital"].ToString();
                             }
                             rd.Close();
                         }
@@ -719,15 +720,14 @@ namespace WebApplication1.Controllers
                             }
                             rd.Close();
                             // The list is assigned only after every row has been read. An error
-                            // partway through leaves FillMedicinenamevalues unset rather than
-                            // filled with only some of the rows.
+                            // partway through fails the request.
                             r.FillMedicinenamevalues = processdrecordME;
                         }
                     }
                 }
                 catch
                 {
-
+                    throw;
                 }
                 return View(r);
             }

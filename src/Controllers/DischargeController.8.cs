@@ -18,8 +18,7 @@ namespace WebApplication1.Controllers
 
             string connetionString;
             connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn;
-            cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
 
             string deleteid = "N";
 
@@ -188,7 +187,7 @@ namespace WebApplication1.Controllers
             try
             {
                 DataSet ds6 = new DataSet();
-                sql = "select t.voteridcard,t.pancard,t4.[20newrecord5], t.repid as 'Masterid',t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,max(t4.rep_detailid) as 'repid',concat(t.fax,' ',t.Patientname) as 'Patientname',t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate from  tblreception_detail t4 inner join tblipddetailsforbad t2 on (t2.Patientid=t4.rep_detailid) inner join tblroomename t3 on (t2.roomno=t3.id) inner join tblreception  t on(t.repid=t4.repid  ) where t4.rep_detailid=@patientid and t4.remark='IPD' and t4.Status<='5' and t4.FinancialYear=@session and t2.Status='2' GROUP BY t.repid,t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,t.Patientname,t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate,t.fax,t.voteridcard,t.pancard,t4.[20newrecord5]";
+                sql = "select t.voteridcard,t.pancard,t4.[20newrecord5], t.repid as 'Masterid',t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,max(t4.rep_detailid) as 'repid',concat(t.fax,' ',t.Patientname) as 'Patientname',t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate from  tblreception_detail t4 inner join tblipddetailsforbad t2 on (t2.Patientid=t4.rep_detailid) inner join tblroomename t3 on (t2.roomno=t3.id) inner join tblreception  t on(t.repid=t4.repid  ) where t4.rep_detailid=@patientid and t4.remark='IPD' and t4.Status<='6' and t4.FinancialYear=@session and t2.Status='2' GROUP BY t.repid,t4.goudno,t3.roomno,t3.id,t4.opdnoipdno,t.Patientname,t.remark ,t.address,t.phno,t.patinetage,t.sex,t4.Currentdate,t.fax,t.voteridcard,t.pancard,t4.[20newrecord5]";
                 if (cnn.State == System.Data.ConnectionState.Closed)
                 {
                     cnn.Open();
@@ -221,6 +220,7 @@ namespace WebApplication1.Controllers
             }
 
             string diagnosisid = "";
+            SqlTransaction diagtx = null;
             // diagnois
             try
             {
@@ -301,7 +301,8 @@ namespace WebApplication1.Controllers
                     {
                         cnn.Open();
                     }
-                    SqlCommand cmd6 = new SqlCommand(sql, cnn);
+                    diagtx = cnn.BeginTransaction();
+                    SqlCommand cmd6 = new SqlCommand(sql, cnn, diagtx);
                     cmd6.Parameters.AddWithValue("@patientid", patinetid);
                     cmd6.ExecuteNonQuery();
                 }
@@ -317,18 +318,25 @@ namespace WebApplication1.Controllers
                 {
                     cnn.Open();
                 }
-                SqlCommand cmd7 = new SqlCommand(sql, cnn);
+                SqlCommand cmd7 = new SqlCommand(sql, cnn, diagtx);
                 cmd7.Parameters.AddWithValue("@patientid", patinetid);
                 cmd7.Parameters.AddWithValue("@id", diagnosisid);
                 cmd7.Parameters.AddWithValue("@date", date);
                 cmd7.Parameters.AddWithValue("@bedno", Bedno);
                 cmd7.Parameters.AddWithValue("@session", $"{Global.Activesession}");
                 cmd7.ExecuteNonQuery();
-
+                diagtx?.Commit();
             }
             catch
             {
+                try
+                {
+                    diagtx?.Rollback();
+                }
+                catch
+                {
 
+                }
             }
 
 
@@ -2257,7 +2265,7 @@ namespace WebApplication1.Controllers
                 adp.Fill(ds6);
 
 
-                if (ds6 == null || ds6.Tables[0].Rows.Count == 0)
+                if ((ds6 == null || ds6.Tables[0].Rows.Count == 0) && cat != "")
                 {
 
 

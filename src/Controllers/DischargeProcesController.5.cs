@@ -55,8 +55,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -197,7 +198,7 @@ namespace WebApplication1.Controllers
                         cmd.ExecuteNonQuery();
                     }
                     catch
-                    { }
+                    { insertFailed = true; }
 
 
 
@@ -206,7 +207,7 @@ namespace WebApplication1.Controllers
                 { }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         //For HIN 2.0 Exam.Find Insert start
@@ -253,8 +254,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -399,14 +401,14 @@ namespace WebApplication1.Controllers
 
                     }
                     catch
-                    { }
+                    { insertFailed = true; }
 
                 }
                 catch
                 { }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         //For HIN 2.0 Exam.Find insert end
@@ -454,8 +456,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -609,12 +612,12 @@ namespace WebApplication1.Controllers
                         }
                     }
                     catch
-                    { }
+                    { insertFailed = true; }
 
                 }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         //For HIN 2.0 ABDM Vital Sign Result Insert end
@@ -664,8 +667,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -801,7 +805,7 @@ namespace WebApplication1.Controllers
 
                         }
                         catch
-                        { }
+                        { insertFailed = true; }
                     }
 
                 }
@@ -809,7 +813,7 @@ namespace WebApplication1.Controllers
                 { }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
         // for HIN 2.0 ABDM Investigation Ref. Insert End
@@ -859,8 +863,9 @@ namespace WebApplication1.Controllers
 
 
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             SqlCommand cmd = new SqlCommand();
+            bool insertFailed = false;
 
             try
             {
@@ -1144,10 +1149,10 @@ namespace WebApplication1.Controllers
 
                 }
                 catch
-                { }
+                { insertFailed = true; }
 
             }
-            getPriscription = true;
+            getPriscription = !insertFailed;
             return Json(new be<Boolean>(getPriscription));
         }
     }

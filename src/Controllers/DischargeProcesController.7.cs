@@ -23,7 +23,7 @@ namespace WebApplication1.Controllers
             DataSet ds3 = new DataSet();
             string _connectionstring = _configuration.GetConnectionString("DatabaseConnection");
             string ramtotalAmount = "";
-            SqlConnection cona = new(_connectionstring);
+            using SqlConnection cona = new(_connectionstring);
             #region Uhid,Name,Age,Address,Mobile
             try
             {
@@ -843,7 +843,10 @@ namespace WebApplication1.Controllers
 
                 #region Plaz1
 
-                ramtotalAmount += " </tbody></table> </td></tr>";
+                if (dsopdslipdsid != null && dsopdslipdsid.Tables[0].Rows.Count > 0)
+                {
+                    ramtotalAmount += " </tbody></table> </td></tr>";
+                }
                 #endregion
 
                 #region MainPlaze2

@@ -45,7 +45,7 @@ namespace WebApplication1.Controllers
             DataSet ds = new DataSet();
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");//configuration
             string resultI = "";
-            SqlConnection sqlcon = new SqlConnection(connectionString);
+            using SqlConnection sqlcon = new SqlConnection(connectionString);
             try
             {
                 string currentdate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString()));
@@ -675,7 +675,10 @@ namespace WebApplication1.Controllers
                         }
                     }
                 }
-                resultI = resultI + " </tbody></table> </td></tr>";
+                if (ds1t != null && ds1t.Tables[0].Rows.Count > 0)
+                {
+                    resultI = resultI + " </tbody></table> </td></tr>";
+                }
                 resultI = resultI + "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 if (nextappointment != "")
                 {
@@ -693,7 +696,10 @@ namespace WebApplication1.Controllers
                 resultI = resultI + "</tbody></table></div></td></tr>";
                 resultI = resultI + " </thead></table>  </div></div>    </div>    </form></body></html>";
             }
-            catch { }
+            catch
+            {
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
             byte[] pdfBytes = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(resultI, Global.logoimagebase64stringfinald);//logo image base64 string
             return File(pdfBytes.ToArray(), "application/pdf", "DischargeSummary.pdf");
         }

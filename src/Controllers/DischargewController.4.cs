@@ -14,7 +14,8 @@ namespace WebApplication1.Controllers
     {
         /// <summary>
         /// Builds the single view model for the discharge update form. Each section below is loaded
-        /// on its own, and a failure in one section leaves only that section unset.
+        /// on its own, and a failure in one section leaves only that section unset; a failure in
+        /// the medicine list fails the request.
         /// </summary>
         public IActionResult DischargeUpdateProcess()
         {
@@ -406,7 +407,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtdiagnosis = sd["diagnosis"].ToString();
+                                hidegetvalues.txtdiagnosis = string.IsNullOrEmpty(hidegetvalues.txtdiagnosis) ? sd["diagnosis"].ToString() : hidegetvalues.txtdiagnosis + ", " + sd["diagnosis"].ToString();
                             }
                             sd.Close();
                         }
@@ -428,7 +429,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtprocedure = sd["text"].ToString();
+                                hidegetvalues.txtprocedure = string.IsNullOrEmpty(hidegetvalues.txtprocedure) ? sd["text"].ToString() : hidegetvalues.txtprocedure + ", " + sd["text"].ToString();
                             }
                             sd.Close();
                         }
@@ -450,7 +451,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtpresentingcomplaints = sd["Symptiomname"].ToString();
+                                hidegetvalues.txtpresentingcomplaints = string.IsNullOrEmpty(hidegetvalues.txtpresentingcomplaints) ? sd["Symptiomname"].ToString() : hidegetvalues.txtpresentingcomplaints + ", " + sd["Symptiomname"].ToString();
                             }
                             sd.Close();
                         }
@@ -472,7 +473,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtinvestigation = sd["investigation"].ToString();
+                                hidegetvalues.txtinvestigation = string.IsNullOrEmpty(hidegetvalues.txtinvestigation) ? sd["investigation"].ToString() : hidegetvalues.txtinvestigation + ", " + sd["investigation"].ToString();
                             }
                             sd.Close();
                         }
@@ -494,7 +495,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtcoursehospital = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtcoursehospital = string.IsNullOrEmpty(hidegetvalues.txtcoursehospital) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtcoursehospital + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -521,7 +522,7 @@ namespace WebApplication1.Controllers
                             {
                                 // The value is read under the alias set in the query, not under
                                 // the raw column name.
-                                hidegetvalues.txtconditionondischarge = sd["conditiondischargemasted"].ToString();
+                                hidegetvalues.txtconditionondischarge = string.IsNullOrEmpty(hidegetvalues.txtconditionondischarge) ? sd["conditiondischargemasted"].ToString() : hidegetvalues.txtconditionondischarge + ", " + sd["conditiondischargemasted"].ToString();
                             }
                             sd.Close();
                         }
@@ -543,7 +544,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.TXTFAMILYHISTORY = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.TXTFAMILYHISTORY = string.IsNullOrEmpty(hidegetvalues.TXTFAMILYHISTORY) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.TXTFAMILYHISTORY + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -568,7 +569,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.TXTFINALDIAGNOSIS = sd["Stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(hidegetvalues.TXTFINALDIAGNOSIS) ? sd["Stattusofpatientcoursehospital"].ToString() : hidegetvalues.TXTFINALDIAGNOSIS + ", " + sd["Stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -590,7 +591,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtsummaryofinvesti9 = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtsummaryofinvesti9 = string.IsNullOrEmpty(hidegetvalues.txtsummaryofinvesti9) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtsummaryofinvesti9 + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -612,7 +613,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtcoursehositaldetails10 = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtcoursehositaldetails10 = string.IsNullOrEmpty(hidegetvalues.txtcoursehositaldetails10) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtcoursehositaldetails10 + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -634,7 +635,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtdischargesumary11 = sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtdischargesumary11 = string.IsNullOrEmpty(hidegetvalues.txtdischargesumary11) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtdischargesumary11 + ", " + sd["stattusofpatientcoursehospital"].ToString();
                             }
                             sd.Close();
                         }
@@ -678,17 +679,17 @@ namespace WebApplication1.Controllers
                         }
                         sdr.Close();
                         // As with vitals, the medicine list is assigned only after every row has
-                        // been read. A failure mid-read leaves FillMedicinenamevalues unset.
+                        // been read. A failure mid-read fails the request.
                         bind.FillMedicinenamevalues = list2;
                     }
                 }
             }
             catch (Exception ex)
             {
-
+                throw;
             }
-            // The model is returned even when every section failed, so the view must cope with
-            // null lists and empty fields.
+            // The model is returned unless the medicine list fails; any other section that
+            // failed reaches the view as a null list or empty field.
             return View(bind);
        
         }

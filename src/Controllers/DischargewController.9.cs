@@ -60,7 +60,7 @@ namespace WebApplication1.Controllers
                 }
                 try
                 {
-                    shnew122 = customers[i].txtvitalresultvalues.ToString();
+                    shnew122 = customers[i].txtvitalresultvalues?.ToString() ?? "";
                 }
                 catch
                 {
@@ -362,6 +362,8 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    con.Close();
+                    throw;
                 }
 
             }

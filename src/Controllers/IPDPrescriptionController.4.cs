@@ -19,7 +19,7 @@ namespace WebApplication1.Controllers
             string text = data1.ToString();
             string cmdText = "";
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlConnection = new SqlConnection(connectionString);
+            using SqlConnection sqlConnection = new SqlConnection(connectionString);
             SqlCommand sqlCommand = new SqlCommand();
             string text2 = "";
             string text3 = "";
@@ -483,7 +483,10 @@ namespace WebApplication1.Controllers
                             }
                         }
                     }
-                    html += " </tbody></table> </td></tr>";
+                    if (dataSet12 != null && dataSet12.Tables[0].Rows.Count > 0)
+                    {
+                        html += " </tbody></table> </td></tr>";
+                    }
                     html += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (dataSet4.Tables[0].Rows[i]["Head"].ToString() == "Investigation")

@@ -16,6 +16,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertchiefcomplaint([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -59,7 +60,7 @@ namespace WebApplication1.Controllers
            
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
        
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -204,14 +205,15 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        con.Close();
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
 
@@ -219,6 +221,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> Insertdiagnosisdetailsd([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -262,7 +265,7 @@ namespace WebApplication1.Controllers
            
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
           
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -405,19 +408,22 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        con.Close();
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
         [HttpPost]
         public async Task<JsonResult> InsertExamfindigdetailsd([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -461,7 +467,7 @@ namespace WebApplication1.Controllers
            
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
          
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -603,19 +609,21 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
         [HttpPost]
         public async Task<JsonResult> InsertExamfindigdetailsdvital([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -658,7 +666,7 @@ namespace WebApplication1.Controllers
             }
             
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -721,20 +729,21 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
         [HttpPost]
         public async Task<JsonResult> InsertInvestigatindetialsdworkind([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string time = string.Format("{0:hh:mm tt}", DateTime.Parse(DateTime.Now.ToShortTimeString())).ToString();
             string treatmid = "";
@@ -779,7 +788,7 @@ namespace WebApplication1.Controllers
           
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
            
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -943,10 +952,10 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
-
+                        insertfailed = true;
                     }
                 }
-                else
+                else if (test == "R")
                 {
                     try
                     {
@@ -965,10 +974,11 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        insertfailed = true;
                     }
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
 
@@ -976,6 +986,7 @@ namespace WebApplication1.Controllers
         public async Task<JsonResult> insertintoadvicepreventive([FromBody] List<Priscription> user)
         {
             bool success = false;
+            bool insertfailed = false;
             string todate = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
             string treatmid = "";
             string Patientid = "";
@@ -1019,7 +1030,7 @@ namespace WebApplication1.Controllers
 
             string connection = ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
           
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             SqlCommand cmd;
             try
             {
@@ -1161,13 +1172,14 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        insertfailed = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            success = true;
+            success = !insertfailed;
             return Json(new { Success = success });
         }
     }

@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
             string docid = data1.ToString();
             string dataquery = "";
             string ConnectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection connection = new SqlConnection(ConnectionString);
+            using SqlConnection connection = new SqlConnection(ConnectionString);
             SqlCommand command = new SqlCommand();
             string newuoid = "";
             string newuoname = "";
@@ -545,7 +545,10 @@ namespace WebApplication1.Controllers
                         }
                     }
 
-                    template += " </tbody></table> </td></tr>";
+                    if (ds2 != null && ds2.Tables[0].Rows.Count > 0)
+                    {
+                        template += " </tbody></table> </td></tr>";
+                    }
                     template += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
 

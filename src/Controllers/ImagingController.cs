@@ -312,7 +312,7 @@ namespace WebApplication1.Controllers
             string getcurrenttime222 = "";
             DataSet dsMainDetails;
             String todaydated = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
-            SqlConnection cone = new SqlConnection(connectionString);
+            using SqlConnection cone = new SqlConnection(connectionString);
             DataSet Map_speciality22 = new DataSet();
             SqlCommand cmd;
             DataSet dshospitaldetailspk = new DataSet();
@@ -513,7 +513,7 @@ namespace WebApplication1.Controllers
            
             DataSet dsMainDetails;
             String todaydated = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortDateString())).ToString();
-            SqlConnection cone = new SqlConnection(connectionString);
+            using SqlConnection cone = new SqlConnection(connectionString);
             DataSet Map_speciality211 = new DataSet();
             SqlCommand cmd;
             DataSet dshospitaldetailspk1 = new DataSet();
@@ -722,7 +722,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularimagingpid", data1);
             }
             catch
-            { }
+            { return BadRequest(); }
            
                 try
                 {
@@ -741,7 +741,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularimagingpid", data1);
             }
             catch
-            { }
+            { return BadRequest(); }
                 
                 try
                 {
@@ -828,7 +828,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularimagingpid", data1);
             }
             catch
-            { }
+            { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("Regularimagingpidtype", data2);
@@ -875,7 +875,11 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    throw;
+                }
+                finally
+                {
+                    cone.Close();
                 }
 
                 response = true;
@@ -925,7 +929,7 @@ namespace WebApplication1.Controllers
                     cmd.ExecuteNonQuery();
                      }
                 catch
-                { }
+                { cone.Close(); throw; }
                 try
                 {
                     string query1 = "update tblopdrediologytable set Status='2' where RadilogyMasterid=@radiologyid and patientid=@patientid" +
@@ -945,7 +949,11 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    throw;
+                }
+                finally
+                {
+                    cone.Close();
                 }
 
                 response = true;
@@ -1016,7 +1024,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());
@@ -1096,7 +1105,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());
@@ -1176,7 +1186,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());
@@ -1311,7 +1322,8 @@ namespace WebApplication1.Controllers
                         Priscription rt = new Priscription();
                         rt.Uhidautoid = Convert.ToInt32((dr["un"]));
                         rt.ComUhidno = (dr["uh"].ToString());
-                        rt.OPDOpdno = Convert.ToInt32((dr["opdnoipdno"]));
+                        int.TryParse(dr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        rt.OPDOpdno = opdnoipdnovalue;
 
                         rt.ComPatientName = (dr["Patientname1"].ToString());
                         rt.Comfathername = (dr["Fathername"].ToString());

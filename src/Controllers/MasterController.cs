@@ -83,7 +83,7 @@ namespace WebApplication1.Controllers
             try
             {
                 string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-                SqlConnection connection = new SqlConnection(connectionString);
+                using SqlConnection connection = new SqlConnection(connectionString);
                 string selectQuery = @"SELECT id,Treatmentname FROM tbltreatmentmaster where Status='0' and Statusdepartment='ALL' and Treatmentname=@Treatmentname";
                 if (connection.State == ConnectionState.Closed)
                 {
@@ -111,11 +111,13 @@ namespace WebApplication1.Controllers
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
             catch
             {
+                throw;
             }
             return RedirectToAction("index");
         }
@@ -157,7 +159,7 @@ namespace WebApplication1.Controllers
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             int intid = Convert.ToInt32(UrlEncryptionValnelorHelper.Decrypt(id));
-            SqlConnection connection = new SqlConnection(connectionString);
+            using SqlConnection connection = new SqlConnection(connectionString);
             try
             {
                 string query = @"update tbltreatmentmaster set Treatmentname=@Treatmentname where Id='" + intid.ToString() + "'";
@@ -172,6 +174,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return RedirectToAction("index");
         }
@@ -213,7 +216,7 @@ namespace WebApplication1.Controllers
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
             int intid = Convert.ToInt32(UrlEncryptionValnelorHelper.Decrypt(id));
-            SqlConnection connection = new SqlConnection(connectionString);
+            using SqlConnection connection = new SqlConnection(connectionString);
             try
             {
                 string query = @"delete from tbltreatmentmaster where Id='" + intid.ToString() + "'";
@@ -227,6 +230,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                throw;
             }
             return RedirectToAction("index");
         }

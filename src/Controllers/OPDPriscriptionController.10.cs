@@ -22,7 +22,7 @@ namespace WebApplication1.Controllers
 
             SqlCommand cmd3;
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             string dateformatchane = "{0:yyyy-MM-dd}";
             DateTime currentDateTime = DateTime.Now;
             // Formatting the parsed short time string yields today's date, e.g. "2024-05-10" style
@@ -243,9 +243,7 @@ namespace WebApplication1.Controllers
                     var requestDataJointoekn = JsonConvert.SerializeObject(requestData);
                     var url = new Uri($"{SMSapiwork}");
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    // This timestamp uses local time with a "z" offset, not UTC with "Z" like the
-                    // other gateway calls.
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     var content = new StringContent(requestDataJointoekn, Encoding.UTF8, "application/json");
 
@@ -285,7 +283,7 @@ namespace WebApplication1.Controllers
 
             SqlCommand cmd3;
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connectionString);
+            using SqlConnection con = new SqlConnection(connectionString);
             string dateformatchane = "{0:yyyy-MM-dd}";
             DateTime currentDateTime = DateTime.Now;
             var currentDate = string.Format(dateformatchane, DateTime.Parse(currentDateTime.ToShortTimeString())).ToString();

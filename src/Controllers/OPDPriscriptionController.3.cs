@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
             string Recptid = data1.ToString();
             string qry = "";
             string sqlconn = _configuration.GetConnectionString("DatabaseConnection");
-            Microsoft.Data.SqlClient.SqlConnection myconnection = new Microsoft.Data.SqlClient.SqlConnection(sqlconn);
+            using Microsoft.Data.SqlClient.SqlConnection myconnection = new Microsoft.Data.SqlClient.SqlConnection(sqlconn);
             Microsoft.Data.SqlClient.SqlCommand mycommand = new Microsoft.Data.SqlClient.SqlCommand();
             string ssn = "", PatientName = "", DateOfBirth = "", phonenumber = "", Address = "", age = "";
             System.Data.DataSet dsssn = new DataSet();
@@ -508,7 +508,10 @@ namespace WebApplication1.Controllers
                             }
                         }
                     }
-                    pagecontents += " </tbody></table> </td></tr>";
+                    if (ds5 != null && ds5.Tables[0].Rows.Count > 0)
+                    {
+                        pagecontents += " </tbody></table> </td></tr>";
+                    }
                     pagecontents += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
 

@@ -56,7 +56,7 @@ namespace WebApplication1.Controllers
             // If the body has no "Patientid" property, rid stays at its default value. Every row
             // below copies RepId into Recptid, so all items carry the same patient id.
             var res = data.TryGetProperty("Patientid", out rid);
-            string RepId = rid.GetString();
+            string RepId = rid.ValueKind == System.Text.Json.JsonValueKind.String ? rid.GetString() : "";
             List<ProductModel> OPDDoctortlist = new List<ProductModel>();
             try
             {
@@ -117,7 +117,7 @@ namespace WebApplication1.Controllers
             System.Text.Json.JsonElement rid;
 
             var res = data.TryGetProperty("Patientid", out rid);
-            string RepId = rid.GetString();
+            string RepId = rid.ValueKind == System.Text.Json.JsonValueKind.String ? rid.GetString() : "";
             List<ProductModel> OPDDoctortlist = new List<ProductModel>();
             try
             {
@@ -475,12 +475,10 @@ namespace WebApplication1.Controllers
             }
             catch
             {
-
-
+                return BadRequest();
             }
 
-            // The redirect happens even if storing data1 failed, so the next page has to cope with
-            // a missing session value.
+            // The redirect happens only when storing data1 succeeded.
             return RedirectToAction("OPDPriscriptionUpdate");
 
         }

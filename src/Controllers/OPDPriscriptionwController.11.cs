@@ -28,7 +28,7 @@ namespace WebApplication1.Controllers
             string res = "0";
             SqlCommand cmd;
             string _connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlCon = new SqlConnection(_connectionString);
+            using SqlConnection sqlCon = new SqlConnection(_connectionString);
             string f = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortTimeString())).ToString();
             try
             {
@@ -168,7 +168,7 @@ namespace WebApplication1.Controllers
                     };
                     var jsonString = JsonConvert.SerializeObject(requestBodyObj);
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     var content = new StringContent(jsonString, Encoding.UTF8, "application/json");
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
@@ -198,7 +198,7 @@ namespace WebApplication1.Controllers
             string res = "0";
             SqlCommand cmd;
             string _connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection sqlCon = new SqlConnection(_connectionString);
+            using SqlConnection sqlCon = new SqlConnection(_connectionString);
             string f = string.Format("{0:yyyy-MM-dd}", DateTime.Parse(DateTime.Now.ToShortTimeString()));
             try
             {

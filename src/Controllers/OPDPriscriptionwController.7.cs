@@ -73,8 +73,9 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -228,10 +229,10 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
             }
-            responseString = true;
+            responseString = !insertfailed;
             return Json(new { data = responseString });
         }
 
@@ -284,8 +285,9 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -438,10 +440,10 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
             }
-            responseString = true;
+            responseString = !insertfailed;
             return Json(new { data = responseString });
         }
 
@@ -500,8 +502,9 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
+            bool insertfailed = false;
 
             try
             {
@@ -767,7 +770,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
 
@@ -797,13 +800,13 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
-
+                    insertfailed = true;
                 }
 
 
 
             }
-            responseString = true;
+            responseString = !insertfailed;
             return Json(new { data = responseString });
         }
 
@@ -860,7 +863,7 @@ namespace WebApplication1.Controllers
             }
 
             string connetionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection cnn = new SqlConnection(connetionString);
+            using SqlConnection cnn = new SqlConnection(connetionString);
             SqlCommand cmd;
 
             string addnazalspray = "";

@@ -13,7 +13,7 @@ namespace WebApplication1.Controllers
             string Recptdetailsid = data1.ToString();
             string Query = "";
             string DatabaseConnection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection _con = new SqlConnection(DatabaseConnection);
+            using SqlConnection _con = new SqlConnection(DatabaseConnection);
             SqlCommand _cmd = new SqlCommand();
             string goudno = "", pat_name = "", datedy = "", Phoneno = "", patientage = "", address = "";
             string pancard = "", voteridcard = "";
@@ -506,7 +506,10 @@ namespace WebApplication1.Controllers
                         }
                     }
 
-                    strprint += " </tbody></table> </td></tr>";
+                    if (gg1 != null && gg1.Tables[0].Rows.Count > 0)
+                    {
+                        strprint += " </tbody></table> </td></tr>";
+                    }
                     strprint += "<tr><td colspan='5' style='border-bottom:1px solid black;'></td></tr>";
                 }
                 if (ds8.Tables[0].Rows[i]["Head"].ToString() == "Investigation")

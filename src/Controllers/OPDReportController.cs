@@ -97,15 +97,18 @@ namespace WebApplication1.Controllers
                         user.ComABHAAdharcardAddressnew = rdr["abhaaddress"].ToString();
                         users.Add(user);
                     }
-                    // This is only set when the query finishes. If it throws, the error is
-                    // swallowed below and the view gets a Priscription whose list was never
-                    // assigned.
+                    // This is only set when the query finishes. If it throws, the catch below
+                    // gives the view an empty list and a model error instead.
                     Presed.Fillrecordopdcollectionreport = users;
 
                 }
 
             }
-            catch { }
+            catch (Exception)
+            {
+                Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+            }
 
             return View(Presed);
         }
@@ -229,7 +232,11 @@ namespace WebApplication1.Controllers
 
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
 
@@ -375,9 +382,9 @@ namespace WebApplication1.Controllers
 
                             Models.Priscription user = new Models.Priscription();
                             user.ComUhidno = rdr["goudno"].ToString();
-                            // Convert.ToInt32 throws on DBNull or on a non-numeric value. The
-                            // outer catch then drops the whole result set, not just that row.
-                            user.OPDOpdno = Convert.ToInt32(rdr["opdnoipdno"]);
+                            // An empty or non-numeric OPD/IPD number is read as 0 for that row.
+                            int.TryParse(rdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                            user.OPDOpdno = opdnoipdnovalue;
                             user.Curentdateforreportbilling = rdr["Currentdate"].ToString();
                             user.ComPatientName = rdr["Patientname"].ToString();
                             user.ComAddress = rdr["address"].ToString();
@@ -392,7 +399,11 @@ namespace WebApplication1.Controllers
                         Presed.Fillrecordopdcollectionreport = users;
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
             

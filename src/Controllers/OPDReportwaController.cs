@@ -91,13 +91,17 @@ namespace WebApplication1.Controllers
                         users.Add(user);
                     }
                     // This is assigned only after every row has been read. On any failure, the
-                    // view gets a model whose list was never assigned.
+                    // catch below gives the view an empty list and a model error instead.
                     Presed.Fillrecordopdcollectionreport = users;
 
                 }
 
             }
-            catch { }
+            catch (Exception)
+            {
+                Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+            }
 
             return View(Presed);
         }
@@ -223,7 +227,11 @@ namespace WebApplication1.Controllers
 
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
 
@@ -368,9 +376,9 @@ namespace WebApplication1.Controllers
 
                             Models.Priscription user = new Models.Priscription();
                             user.ComUhidno = rdr["goudno"].ToString();
-                            // A NULL or non-numeric opdnoipdno makes Convert.ToInt32 throw. The
-                            // swallowed exception then empties the whole report.
-                            user.OPDOpdno = Convert.ToInt32(rdr["opdnoipdno"]);
+                            // An empty or non-numeric OPD/IPD number is read as 0 for that row.
+                            int.TryParse(rdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                            user.OPDOpdno = opdnoipdnovalue;
                             user.Curentdateforreportbilling = rdr["Currentdate"].ToString();
                             user.ComPatientName = rdr["Patientname"].ToString();
                             user.ComAddress = rdr["address"].ToString();
@@ -385,7 +393,11 @@ namespace WebApplication1.Controllers
                         Presed.Fillrecordopdcollectionreport = users;
                     }
                 }
-                catch { }
+                catch (Exception)
+                {
+                    Presed.Fillrecordopdcollectionreport = new List<Models.Priscription>();
+                    ModelState.AddModelError(string.Empty, "The report could not be loaded.");
+                }
 
 
             

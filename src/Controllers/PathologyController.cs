@@ -71,20 +71,6 @@ namespace WebApplication1.Controllers
                         recepmasterautoid = updates[i].Rectestopdsid;
                         testId = updates[i].TestId;
                         broudfeaturesvalue = updates[i].widalreprot;
-                        try
-                        {
-                            string sql = "delete from tblpathologyprocess  where patientid=@patientid and testid=@testid and receiptmasterid=@receiptmasterid and testtype=@testtype";
-                            SqlCommand cmd = new SqlCommand(sql, connection);
-                            cmd.Parameters.AddWithValue("@patientid", patientautoid ?? "");
-                            cmd.Parameters.AddWithValue("@testid", testId.ToString());
-                            cmd.Parameters.AddWithValue("@receiptmasterid", recepmasterautoid ?? "");
-                            cmd.Parameters.AddWithValue("@testtype", broudfeaturesvalue.ToString());
-                            if (connection.State == ConnectionState.Closed) { connection.Open(); }
-                            cmd.ExecuteNonQuery();
-                            connection.Close();
-                        }
-                        catch
-                        { }
                     }
                 }
             }
@@ -104,6 +90,13 @@ namespace WebApplication1.Controllers
                     {
                         try
                         {
+                            string sql = "delete from tblpathologyprocess  where patientid=@patientid and testid=@testid and receiptmasterid=@receiptmasterid and testtype=@testtype";
+                            SqlCommand cmddelete = new SqlCommand(sql, connection, transaction);
+                            cmddelete.Parameters.AddWithValue("@patientid", patientautoid ?? "");
+                            cmddelete.Parameters.AddWithValue("@testid", testId.ToString());
+                            cmddelete.Parameters.AddWithValue("@receiptmasterid", recepmasterautoid ?? "");
+                            cmddelete.Parameters.AddWithValue("@testtype", broudfeaturesvalue.ToString());
+                            cmddelete.ExecuteNonQuery();
                             foreach (var update in updates)
                             {
                                 patientautoid = update.Recptid;
@@ -162,7 +155,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch
                                 {
-
+                                    throw;
                                 }
                             }
                             transaction.Commit();
@@ -436,7 +429,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch
                                 {
-
+                                    throw;
                                 }
                             }
                             if (date != "0")
@@ -459,7 +452,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch
                                 {
-
+                                    throw;
                                 }
                             }
                             transaction.Commit();
@@ -758,6 +751,8 @@ namespace WebApplication1.Controllers
 
             var connectionString = _configuration.GetConnectionString("DatabaseConnection");
             int totalreports = 0;
+            string pdfprefix = "PathologyReport" + Guid.NewGuid().ToString("N");
+            List<int> generatedpdfindexes = new List<int>();
             SqlConnection con = new SqlConnection(connectionString);
             DataSet ds4;
             string currrentdate1 = String.Format("{0:yyyy-MM-dd}", DateTime.Parse(System.DateTime.Now.ToShortDateString())).ToString();
@@ -1013,10 +1008,11 @@ namespace WebApplication1.Controllers
                         htmlstaf = htmlstaf + "</tbody></table></div></td></tr>";
                         htmlstaf = htmlstaf + " </thead></table>  </div></div>    </div>    </form></body></html>";
 
-                        string fileName1 = "PathologyReport" + i.ToString() + ".pdf";
+                        string fileName1 = pdfprefix + i.ToString() + ".pdf";
                         string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", fileName1);
 
                         var result1 = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(htmlstaf.ToString(), fileName1, filePath1);
+                        generatedpdfindexes.Add(i);
                     }
                 }
             }
@@ -1025,17 +1021,20 @@ namespace WebApplication1.Controllers
 
             }
 
+            con.Dispose();
             List<string> pdffiles = new List<string>();
             for (int i = 0; i < totalreports; i++)
             {
-                string pdfname = "PathologyReport" + i.ToString() + ".pdf";
+                string pdfname = pdfprefix + i.ToString() + ".pdf";
                 string pdfpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", pdfname);
-                pdffiles.Add(pdfpath);
+                if (generatedpdfindexes.Contains(i))
+                    pdffiles.Add(pdfpath);
             }
             string mergedpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport.pdf");
             var mergedresult = HtmltoPDF.ValnelorPDF.MergePdfFiles(pdffiles, mergedpath);
             byte[] pdfbytes = mergedresult.Bytes;
             pdfbyteforsavetimepdf = mergedresult.Base64;
+            foreach (string generatedpdf in pdffiles) { try { System.IO.File.Delete(generatedpdf); } catch { } }
             return File(pdfbytes.ToArray(), "application/pdf", "PathologyReport.pdf");
         }
 
@@ -1184,7 +1183,7 @@ namespace WebApplication1.Controllers
             string pkid = HttpContext.Session.GetString("Regularpath");
 
             request.TryGetProperty("Patientid", out JsonElement patientidd);
-            string items = patientidd.GetString();
+            string items = patientidd.ValueKind == JsonValueKind.String ? patientidd.GetString() : "";
             var gender = HttpContext.Session.GetString("Regularpathsex");
             string sdrffe = "";
             var connectionString = _configuration.GetConnectionString("DatabaseConnection");
@@ -1339,7 +1338,7 @@ namespace WebApplication1.Controllers
             string pkid = HttpContext.Session.GetString("Regularpath");
            
             request.TryGetProperty("Patientid", out JsonElement patientidd);
-            string items = patientidd.GetString();
+            string items = patientidd.ValueKind == JsonValueKind.String ? patientidd.GetString() : "";
             var gender = HttpContext.Session.GetString("Regularpathsex");
             string sdrffe = "";
             var connectionString = _configuration.GetConnectionString("DatabaseConnection");
@@ -1555,7 +1554,7 @@ namespace WebApplication1.Controllers
             {
                 HttpContext.Session.SetString("Regularpath", data1);
             }
-            catch { }
+            catch { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("ptypeRegularpath", ptype);
@@ -1622,7 +1621,7 @@ namespace WebApplication1.Controllers
                 HttpContext.Session.SetString("Regularpath", data1);
                 HttpContext.Session.SetString("ptypeRegularpath", ptype ?? "");
             }
-            catch { }
+            catch { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("Regularpathsex", data2);
@@ -1641,7 +1640,7 @@ namespace WebApplication1.Controllers
             {
                 HttpContext.Session.SetString("Regularpath1", data1);
             }
-            catch { }
+            catch { return BadRequest(); }
             try
             {
                 HttpContext.Session.SetString("Regularpathsex1", data2);
@@ -1801,7 +1800,14 @@ namespace WebApplication1.Controllers
             cmd.Parameters.AddWithValue("@repdetailid", patientautoid);
             cmd.Parameters.AddWithValue("@receiptmasterid", testidnew);
             SqlDataAdapter ff4472 = new SqlDataAdapter(cmd);
-            ff4472.Fill(dsfg);
+            try
+            {
+                ff4472.Fill(dsfg);
+            }
+            finally
+            {
+                con.Dispose();
+            }
             if (dsfg != null && dsfg.Tables[0].Rows.Count != 0)
             {
                 broudfortast = dsfg.Tables[0].Rows[0]["testtype"].ToString();
@@ -2045,7 +2051,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
@@ -2135,7 +2142,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
@@ -2196,7 +2204,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.paymenttype = sdr["remark"].ToString();
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
@@ -2280,7 +2289,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.paymenttype = sdr["remark"].ToString();
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
@@ -2336,7 +2346,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();
@@ -2417,7 +2428,8 @@ namespace WebApplication1.Controllers
                         Priscription info = new Priscription();
                         info.Uhidautoid = Convert.ToInt32((sdr["un"]));
                         info.ComUhidno = sdr["uh"].ToString();
-                        info.OPDOpdno = Convert.ToInt32((sdr["opdnoipdno"]));
+                        int.TryParse(sdr["opdnoipdno"].ToString(), out int opdnoipdnovalue);
+                        info.OPDOpdno = opdnoipdnovalue;
                         info.ComPatientName = sdr["Patientname1"].ToString();
                         info.Comfathername = sdr["Fathername"].ToString();
                         info.ComAdharcardno = sdr["adharcard"].ToString();

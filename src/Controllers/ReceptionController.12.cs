@@ -230,7 +230,7 @@ namespace WebApplication1.Controllers
 
                     string jsonDataarra = JsonConvert.SerializeObject(new { clientId = "YOUR_CLIENT_ID", clientSecret = "YOUR_CLIENT_SECRET", grantType = Global.grantTypework });
                     client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
-                    client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffz"));
+                    client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
                     StringContent content = new StringContent(jsonDataarra, Encoding.UTF8, "application/json");
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -297,7 +297,7 @@ namespace WebApplication1.Controllers
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
                        
-                        client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+                        client.DefaultRequestHeaders.Add("TIMESTAMP", System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Sessiontokevalues);
                         StringContent content = new StringContent(jsonData, Encoding.UTF8, "application/json");
 
@@ -439,11 +439,12 @@ namespace WebApplication1.Controllers
         {
           
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString);
+            using SqlConnection conn = new SqlConnection(connectionString);
             SqlCommand command;
             string ABHANumberenter1 = "";
             string PreferredAbhaAddressenter="";
             Global.ABDMimageofpatientdetaisd = "";
+            string abdmPhoto = "";
             string Nameenter = "";
             string Genderenter = "";
             string Dobenter = "";
@@ -482,13 +483,13 @@ namespace WebApplication1.Controllers
                     prisecription.genderfinald = reader["genderfinald"].ToString();
                     prisecription.tokennofordownloadvalueskdd = reader["tokenno"].ToString();
                   
-                    if(Global.ABDMimageofpatientdetaisd=="")
+                    if(abdmPhoto=="")
                     {
                         prisecription.abhadetailsprofileimagephooto = null;
                     }
                     else
                     {
-                        prisecription.abhadetailsprofileimagephooto = Global.ABDMimageofpatientdetaisd.ToString();
+                        prisecription.abhadetailsprofileimagephooto = abdmPhoto;
                     }
 
                     

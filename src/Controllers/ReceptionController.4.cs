@@ -216,7 +216,7 @@ namespace WebApplication1.Controllers
 
             string Connectionstring = _configuration.GetConnectionString("DatabaseConnection");
 
-            SqlConnection conn = new SqlConnection(Connectionstring);
+            using SqlConnection conn = new SqlConnection(Connectionstring);
             try
             {
                 string responcontddd = "";
@@ -571,7 +571,7 @@ namespace WebApplication1.Controllers
             Global.pdfABHAAddressid = patientId111;
             if (Global.checkstatusbothtop2ornot == "2")
             {
-                var smaekdskkkdyCchyyda = Task.Run(async () => await mobileverifyrecordwlfidkkkddd(Global.finalverifycheckrecord));
+                var smaekdskkkdyCchyyda = Task.Run(async () => await mobileverifyrecordwlfidkkkddd(patientId));
                 smaekdskkkdyCchyyda.Wait();
                 string resultcyyda = smaekdskkkdyCchyyda.Result;
             }
@@ -580,14 +580,14 @@ namespace WebApplication1.Controllers
             {
                 string Connectionstringsdkdkds = _configuration.GetConnectionString("DatabaseConnection");
 
-                SqlConnection conn = new SqlConnection(Connectionstringsdkdkds);
+                using SqlConnection conn = new SqlConnection(Connectionstringsdkdkds);
                 string querysdkdkd = "select top 1 t.repid,t1.rep_detailid from tblreception t inner join tblreception_detail t1 on(t.repid=t1.repid) where pancard=@pancard order by t1.rep_detailid desc";
                 if (conn.State == System.Data.ConnectionState.Closed)
                 {
                     conn.Open();
                 }
                 SqlCommand cmd45sdkkd = new SqlCommand(querysdkdkd, conn);
-                cmd45sdkkd.Parameters.AddWithValue("@pancard", Global.finalverifycheckrecord ?? "");
+                cmd45sdkkd.Parameters.AddWithValue("@pancard", patientId ?? "");
                 SqlDataAdapter adptrsdkdkds = new SqlDataAdapter(cmd45sdkkd);
                 DataSet ds22sdss = new DataSet();
                 adptrsdkdkds.Fill(ds22sdss);
