@@ -435,7 +435,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtdiagnosis = string.IsNullOrEmpty(obj.txtdiagnosis) ? rd["diagnosis"].ToString() : obj.txtdiagnosis + ", " + rd["diagnosis"].ToString();
+                                obj.txtdiagnosis = AppendDischargeEntry(obj.txtdiagnosis, rd["diagnosis"].ToString());
                             }
                             rd.Close();
                         }
@@ -458,7 +458,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtprocedure = string.IsNullOrEmpty(obj.txtprocedure) ? rd["text"].ToString() : obj.txtprocedure + ", " + rd["text"].ToString();
+                                obj.txtprocedure = AppendDischargeEntry(obj.txtprocedure, rd["text"].ToString());
                             }
                             rd.Close();
                         }
@@ -481,7 +481,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtpresentingcomplaints = string.IsNullOrEmpty(obj.txtpresentingcomplaints) ? rd["Symptiomname"].ToString() : obj.txtpresentingcomplaints + ", " + rd["Symptiomname"].ToString();
+                                obj.txtpresentingcomplaints = AppendDischargeEntry(obj.txtpresentingcomplaints, rd["Symptiomname"].ToString());
                             }
                             rd.Close();
                         }
@@ -504,7 +504,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtinvestigation = string.IsNullOrEmpty(obj.txtinvestigation) ? rd["investigation"].ToString() : obj.txtinvestigation + ", " + rd["investigation"].ToString();
+                                obj.txtinvestigation = AppendDischargeEntry(obj.txtinvestigation, rd["investigation"].ToString());
                             }
                             rd.Close();
                         }
@@ -527,7 +527,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtcoursehospital = string.IsNullOrEmpty(obj.txtcoursehospital) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtcoursehospital + ", " + rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtcoursehospital = AppendDischargeEntry(obj.txtcoursehospital, rd["stattusofpatientcoursehospital"].ToString());
                             }
                             rd.Close();
                         }
@@ -554,7 +554,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtconditionondischarge = string.IsNullOrEmpty(obj.txtconditionondischarge) ? rd["conditiondischargemasted"].ToString() : obj.txtconditionondischarge + ", " + rd["conditiondischargemasted"].ToString();
+                                obj.txtconditionondischarge = AppendDischargeEntry(obj.txtconditionondischarge, rd["conditiondischargemasted"].ToString());
                             }
                             rd.Close();
                         }
@@ -577,7 +577,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.TXTFAMILYHISTORY = string.IsNullOrEmpty(obj.TXTFAMILYHISTORY) ? rd["stattusofpatientcoursehospital"].ToString() : obj.TXTFAMILYHISTORY + ", " + rd["stattusofpatientcoursehospital"].ToString();
+                                obj.TXTFAMILYHISTORY = AppendDischargeEntry(obj.TXTFAMILYHISTORY, rd["stattusofpatientcoursehospital"].ToString());
                             }
                             rd.Close();
                         }
@@ -604,7 +604,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(obj.TXTFINALDIAGNOSIS) ? rd["Stattusofpatientcoursehospital"].ToString() : obj.TXTFINALDIAGNOSIS + ", " + rd["Stattusofpatientcoursehospital"].ToString();
+                                obj.TXTFINALDIAGNOSIS = AppendDischargeEntry(obj.TXTFINALDIAGNOSIS, rd["Stattusofpatientcoursehospital"].ToString());
                             }
                             rd.Close();
                         }
@@ -627,7 +627,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtsummaryofinvesti9 = string.IsNullOrEmpty(obj.txtsummaryofinvesti9) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtsummaryofinvesti9 + ", " + rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtsummaryofinvesti9 = AppendDischargeEntry(obj.txtsummaryofinvesti9, rd["stattusofpatientcoursehospital"].ToString());
                             }
                             rd.Close();
                         }
@@ -650,7 +650,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtcoursehositaldetails10 = string.IsNullOrEmpty(obj.txtcoursehositaldetails10) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtcoursehositaldetails10 + ", " + rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtcoursehositaldetails10 = AppendDischargeEntry(obj.txtcoursehositaldetails10, rd["stattusofpatientcoursehospital"].ToString());
                             }
                             rd.Close();
                         }
@@ -673,7 +673,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader rd = com.ExecuteReader();
                             while (rd.Read())
                             {
-                                obj.txtdischargesumary11 = string.IsNullOrEmpty(obj.txtdischargesumary11) ? rd["stattusofpatientcoursehospital"].ToString() : obj.txtdischargesumary11 + ", " + rd["stattusofpatientcoursehospital"].ToString();
+                                obj.txtdischargesumary11 = AppendDischargeEntry(obj.txtdischargesumary11, rd["stattusofpatientcoursehospital"].ToString());
                             }
                             rd.Close();
                         }

@@ -908,7 +908,7 @@ namespace WebApplication1.Controllers
             return View(varDischarge);
         }
 
-        private static string AppendDischargeEntry(string current, string next)
+        internal static string AppendDischargeEntry(string current, string next)
         {
             return string.IsNullOrEmpty(current) ? next : current + ", " + next;
         }

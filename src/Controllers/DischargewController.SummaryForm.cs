@@ -472,7 +472,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtdiagnosis = string.IsNullOrEmpty(a2.txtdiagnosis) ? MyReader2["diagnosis"].ToString() : a2.txtdiagnosis + ", " + MyReader2["diagnosis"].ToString();
+							a2.txtdiagnosis = DischargeController.AppendDischargeEntry(a2.txtdiagnosis, MyReader2["diagnosis"].ToString());
 
 						}
 						MyReader2.Close();
@@ -499,7 +499,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtprocedure = string.IsNullOrEmpty(a2.txtprocedure) ? MyReader2["text"].ToString() : a2.txtprocedure + ", " + MyReader2["text"].ToString();
+							a2.txtprocedure = DischargeController.AppendDischargeEntry(a2.txtprocedure, MyReader2["text"].ToString());
 
 						}
 						MyReader2.Close();
@@ -527,7 +527,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtpresentingcomplaints = string.IsNullOrEmpty(a2.txtpresentingcomplaints) ? MyReader2["Symptiomname"].ToString() : a2.txtpresentingcomplaints + ", " + MyReader2["Symptiomname"].ToString();
+							a2.txtpresentingcomplaints = DischargeController.AppendDischargeEntry(a2.txtpresentingcomplaints, MyReader2["Symptiomname"].ToString());
 
 						}
 						MyReader2.Close();
@@ -554,7 +554,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtinvestigation = string.IsNullOrEmpty(a2.txtinvestigation) ? MyReader2["investigation"].ToString() : a2.txtinvestigation + ", " + MyReader2["investigation"].ToString();
+							a2.txtinvestigation = DischargeController.AppendDischargeEntry(a2.txtinvestigation, MyReader2["investigation"].ToString());
 
 						}
 						MyReader2.Close();
@@ -581,7 +581,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtcoursehospital = string.IsNullOrEmpty(a2.txtcoursehospital) ? MyReader2["stattusofpatientcoursehospital"].ToString() : a2.txtcoursehospital + ", " + MyReader2["stattusofpatientcoursehospital"].ToString();
+							a2.txtcoursehospital = DischargeController.AppendDischargeEntry(a2.txtcoursehospital, MyReader2["stattusofpatientcoursehospital"].ToString());
 
 						}
 						MyReader2.Close();
@@ -610,7 +610,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtconditionondischarge = string.IsNullOrEmpty(a2.txtconditionondischarge) ? MyReader2["conditiondischargemasted"].ToString() : a2.txtconditionondischarge + ", " + MyReader2["conditiondischargemasted"].ToString();
+							a2.txtconditionondischarge = DischargeController.AppendDischargeEntry(a2.txtconditionondischarge, MyReader2["conditiondischargemasted"].ToString());
 
 						}
 						MyReader2.Close();
@@ -637,7 +637,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.TXTFAMILYHISTORY = string.IsNullOrEmpty(a2.TXTFAMILYHISTORY) ? MyReader2["stattusofpatientcoursehospital"].ToString() : a2.TXTFAMILYHISTORY + ", " + MyReader2["stattusofpatientcoursehospital"].ToString();
+							a2.TXTFAMILYHISTORY = DischargeController.AppendDischargeEntry(a2.TXTFAMILYHISTORY, MyReader2["stattusofpatientcoursehospital"].ToString());
 
 						}
 						MyReader2.Close();
@@ -669,7 +669,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(a2.TXTFINALDIAGNOSIS) ? MyReader2["Stattusofpatientcoursehospital"].ToString() : a2.TXTFINALDIAGNOSIS + ", " + MyReader2["Stattusofpatientcoursehospital"].ToString();
+							a2.TXTFINALDIAGNOSIS = DischargeController.AppendDischargeEntry(a2.TXTFINALDIAGNOSIS, MyReader2["Stattusofpatientcoursehospital"].ToString());
 
 						}
 						MyReader2.Close();
@@ -696,7 +696,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtsummaryofinvesti9 = string.IsNullOrEmpty(a2.txtsummaryofinvesti9) ? MyReader2["stattusofpatientcoursehospital"].ToString() : a2.txtsummaryofinvesti9 + ", " + MyReader2["stattusofpatientcoursehospital"].ToString();
+							a2.txtsummaryofinvesti9 = DischargeController.AppendDischargeEntry(a2.txtsummaryofinvesti9, MyReader2["stattusofpatientcoursehospital"].ToString());
 
 						}
 						MyReader2.Close();
@@ -723,7 +723,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtcoursehositaldetails10 = string.IsNullOrEmpty(a2.txtcoursehositaldetails10) ? MyReader2["stattusofpatientcoursehospital"].ToString() : a2.txtcoursehositaldetails10 + ", " + MyReader2["stattusofpatientcoursehospital"].ToString();
+							a2.txtcoursehositaldetails10 = DischargeController.AppendDischargeEntry(a2.txtcoursehositaldetails10, MyReader2["stattusofpatientcoursehospital"].ToString());
 
 						}
 						MyReader2.Close();
@@ -751,7 +751,7 @@ namespace WebApplication1.Controllers
 						SqlDataReader MyReader2 = MyCommand2.ExecuteReader();
 						while (MyReader2.Read())
 						{
-							a2.txtdischargesumary11 = string.IsNullOrEmpty(a2.txtdischargesumary11) ? MyReader2["stattusofpatientcoursehospital"].ToString() : a2.txtdischargesumary11 + ", " + MyReader2["stattusofpatientcoursehospital"].ToString();
+							a2.txtdischargesumary11 = DischargeController.AppendDischargeEntry(a2.txtdischargesumary11, MyReader2["stattusofpatientcoursehospital"].ToString());
 
 						}
 						MyReader2.Close();

@@ -300,7 +300,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtdiagnosis = string.IsNullOrEmpty(model.txtdiagnosis) ? reader["diagnosis"].ToString() : model.txtdiagnosis + ", " + reader["diagnosis"].ToString();
+                            model.txtdiagnosis = DischargeController.AppendDischargeEntry(model.txtdiagnosis, reader["diagnosis"].ToString());
                         }
                         reader.Close();
                     }
@@ -317,7 +317,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtprocedure = string.IsNullOrEmpty(model.txtprocedure) ? reader["text"].ToString() : model.txtprocedure + ", " + reader["text"].ToString();
+                            model.txtprocedure = DischargeController.AppendDischargeEntry(model.txtprocedure, reader["text"].ToString());
                         }
                         reader.Close();
                     }
@@ -334,7 +334,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtpresentingcomplaints = string.IsNullOrEmpty(model.txtpresentingcomplaints) ? reader["Symptiomname"].ToString() : model.txtpresentingcomplaints + ", " + reader["Symptiomname"].ToString();
+                            model.txtpresentingcomplaints = DischargeController.AppendDischargeEntry(model.txtpresentingcomplaints, reader["Symptiomname"].ToString());
                         }
                         reader.Close();
                     }
@@ -351,7 +351,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtinvestigation = string.IsNullOrEmpty(model.txtinvestigation) ? reader["investigation"].ToString() : model.txtinvestigation + ", " + reader["investigation"].ToString();
+                            model.txtinvestigation = DischargeController.AppendDischargeEntry(model.txtinvestigation, reader["investigation"].ToString());
                         }
                         reader.Close();
                     }
@@ -368,7 +368,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtcoursehospital = string.IsNullOrEmpty(model.txtcoursehospital) ? reader["stattusofpatientcoursehospital"].ToString() : model.txtcoursehospital + ", " + reader["stattusofpatientcoursehospital"].ToString();
+                            model.txtcoursehospital = DischargeController.AppendDischargeEntry(model.txtcoursehospital, reader["stattusofpatientcoursehospital"].ToString());
                         }
                         reader.Close();
                     }
@@ -385,7 +385,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtconditionondischarge = string.IsNullOrEmpty(model.txtconditionondischarge) ? reader["conditiondischargemasted"].ToString() : model.txtconditionondischarge + ", " + reader["conditiondischargemasted"].ToString();
+                            model.txtconditionondischarge = DischargeController.AppendDischargeEntry(model.txtconditionondischarge, reader["conditiondischargemasted"].ToString());
                         }
                         reader.Close();
                     }
@@ -402,7 +402,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.TXTFAMILYHISTORY = string.IsNullOrEmpty(model.TXTFAMILYHISTORY) ? reader["stattusofpatientcoursehospital"].ToString() : model.TXTFAMILYHISTORY + ", " + reader["stattusofpatientcoursehospital"].ToString();
+                            model.TXTFAMILYHISTORY = DischargeController.AppendDischargeEntry(model.TXTFAMILYHISTORY, reader["stattusofpatientcoursehospital"].ToString());
                         }
                         reader.Close();
                     }
@@ -419,7 +419,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(model.TXTFINALDIAGNOSIS) ? reader["Stattusofpatientcoursehospital"].ToString() : model.TXTFINALDIAGNOSIS + ", " + reader["Stattusofpatientcoursehospital"].ToString();
+                            model.TXTFINALDIAGNOSIS = DischargeController.AppendDischargeEntry(model.TXTFINALDIAGNOSIS, reader["Stattusofpatientcoursehospital"].ToString());
                         }
                         reader.Close();
                     }
@@ -436,7 +436,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtsummaryofinvesti9 = string.IsNullOrEmpty(model.txtsummaryofinvesti9) ? reader["stattusofpatientcoursehospital"].ToString() : model.txtsummaryofinvesti9 + ", " + reader["stattusofpatientcoursehospital"].ToString();
+                            model.txtsummaryofinvesti9 = DischargeController.AppendDischargeEntry(model.txtsummaryofinvesti9, reader["stattusofpatientcoursehospital"].ToString());
                         }
                         reader.Close();
                     }
@@ -453,7 +453,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtcoursehositaldetails10 = string.IsNullOrEmpty(model.txtcoursehositaldetails10) ? reader["stattusofpatientcoursehospital"].ToString() : model.txtcoursehositaldetails10 + ", " + reader["stattusofpatientcoursehospital"].ToString();
+                            model.txtcoursehositaldetails10 = DischargeController.AppendDischargeEntry(model.txtcoursehositaldetails10, reader["stattusofpatientcoursehospital"].ToString());
                         }
                         reader.Close();
                     }
@@ -470,7 +470,7 @@ namespace WebApplication1.Controllers
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            model.txtdischargesumary11 = string.IsNullOrEmpty(model.txtdischargesumary11) ? reader["stattusofpatientcoursehospital"].ToString() : model.txtdischargesumary11 + ", " + reader["stattusofpatientcoursehospital"].ToString();
+                            model.txtdischargesumary11 = DischargeController.AppendDischargeEntry(model.txtdischargesumary11, reader["stattusofpatientcoursehospital"].ToString());
                         }
                         reader.Close();
                     }

@@ -407,7 +407,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtdiagnosis = string.IsNullOrEmpty(hidegetvalues.txtdiagnosis) ? sd["diagnosis"].ToString() : hidegetvalues.txtdiagnosis + ", " + sd["diagnosis"].ToString();
+                                hidegetvalues.txtdiagnosis = DischargeController.AppendDischargeEntry(hidegetvalues.txtdiagnosis, sd["diagnosis"].ToString());
                             }
                             sd.Close();
                         }
@@ -429,7 +429,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtprocedure = string.IsNullOrEmpty(hidegetvalues.txtprocedure) ? sd["text"].ToString() : hidegetvalues.txtprocedure + ", " + sd["text"].ToString();
+                                hidegetvalues.txtprocedure = DischargeController.AppendDischargeEntry(hidegetvalues.txtprocedure, sd["text"].ToString());
                             }
                             sd.Close();
                         }
@@ -451,7 +451,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtpresentingcomplaints = string.IsNullOrEmpty(hidegetvalues.txtpresentingcomplaints) ? sd["Symptiomname"].ToString() : hidegetvalues.txtpresentingcomplaints + ", " + sd["Symptiomname"].ToString();
+                                hidegetvalues.txtpresentingcomplaints = DischargeController.AppendDischargeEntry(hidegetvalues.txtpresentingcomplaints, sd["Symptiomname"].ToString());
                             }
                             sd.Close();
                         }
@@ -473,7 +473,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtinvestigation = string.IsNullOrEmpty(hidegetvalues.txtinvestigation) ? sd["investigation"].ToString() : hidegetvalues.txtinvestigation + ", " + sd["investigation"].ToString();
+                                hidegetvalues.txtinvestigation = DischargeController.AppendDischargeEntry(hidegetvalues.txtinvestigation, sd["investigation"].ToString());
                             }
                             sd.Close();
                         }
@@ -495,7 +495,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtcoursehospital = string.IsNullOrEmpty(hidegetvalues.txtcoursehospital) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtcoursehospital + ", " + sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtcoursehospital = DischargeController.AppendDischargeEntry(hidegetvalues.txtcoursehospital, sd["stattusofpatientcoursehospital"].ToString());
                             }
                             sd.Close();
                         }
@@ -522,7 +522,7 @@ namespace WebApplication1.Controllers
                             {
                                 // The value is read under the alias set in the query, not under
                                 // the raw column name.
-                                hidegetvalues.txtconditionondischarge = string.IsNullOrEmpty(hidegetvalues.txtconditionondischarge) ? sd["conditiondischargemasted"].ToString() : hidegetvalues.txtconditionondischarge + ", " + sd["conditiondischargemasted"].ToString();
+                                hidegetvalues.txtconditionondischarge = DischargeController.AppendDischargeEntry(hidegetvalues.txtconditionondischarge, sd["conditiondischargemasted"].ToString());
                             }
                             sd.Close();
                         }
@@ -544,7 +544,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.TXTFAMILYHISTORY = string.IsNullOrEmpty(hidegetvalues.TXTFAMILYHISTORY) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.TXTFAMILYHISTORY + ", " + sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.TXTFAMILYHISTORY = DischargeController.AppendDischargeEntry(hidegetvalues.TXTFAMILYHISTORY, sd["stattusofpatientcoursehospital"].ToString());
                             }
                             sd.Close();
                         }
@@ -569,7 +569,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.TXTFINALDIAGNOSIS = string.IsNullOrEmpty(hidegetvalues.TXTFINALDIAGNOSIS) ? sd["Stattusofpatientcoursehospital"].ToString() : hidegetvalues.TXTFINALDIAGNOSIS + ", " + sd["Stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.TXTFINALDIAGNOSIS = DischargeController.AppendDischargeEntry(hidegetvalues.TXTFINALDIAGNOSIS, sd["Stattusofpatientcoursehospital"].ToString());
                             }
                             sd.Close();
                         }
@@ -591,7 +591,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtsummaryofinvesti9 = string.IsNullOrEmpty(hidegetvalues.txtsummaryofinvesti9) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtsummaryofinvesti9 + ", " + sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtsummaryofinvesti9 = DischargeController.AppendDischargeEntry(hidegetvalues.txtsummaryofinvesti9, sd["stattusofpatientcoursehospital"].ToString());
                             }
                             sd.Close();
                         }
@@ -613,7 +613,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtcoursehositaldetails10 = string.IsNullOrEmpty(hidegetvalues.txtcoursehositaldetails10) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtcoursehositaldetails10 + ", " + sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtcoursehositaldetails10 = DischargeController.AppendDischargeEntry(hidegetvalues.txtcoursehositaldetails10, sd["stattusofpatientcoursehospital"].ToString());
                             }
                             sd.Close();
                         }
@@ -635,7 +635,7 @@ namespace WebApplication1.Controllers
                             SqlDataReader sd = cmd.ExecuteReader();
                             while (sd.Read())
                             {
-                                hidegetvalues.txtdischargesumary11 = string.IsNullOrEmpty(hidegetvalues.txtdischargesumary11) ? sd["stattusofpatientcoursehospital"].ToString() : hidegetvalues.txtdischargesumary11 + ", " + sd["stattusofpatientcoursehospital"].ToString();
+                                hidegetvalues.txtdischargesumary11 = DischargeController.AppendDischargeEntry(hidegetvalues.txtdischargesumary11, sd["stattusofpatientcoursehospital"].ToString());
                             }
                             sd.Close();
                         }
