@@ -5,6 +5,7 @@ using WebApplication1.Models;
 
 namespace WebApplication1.Controllers
 {
+    [SessionCheck]
     public class MasterController : Controller
     {
         #region configuration
@@ -212,6 +213,8 @@ namespace WebApplication1.Controllers
         }
         #endregion
         #region DeleteDepartment
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult DeleteDepartment(string id)
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");

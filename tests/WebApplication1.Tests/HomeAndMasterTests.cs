@@ -58,8 +58,14 @@ namespace WebApplication1.Tests
             Assert.Contains("Nephrology Unit", list);
 
             string deletePage = await app.Client.GetStringAsync(editLink.Replace("EditDepartment", "DeleteDepartmentnew"));
-            string deleteLink = Regex.Match(deletePage, "href=\"(/Master/DeleteDepartment/[^\"]+)\"").Groups[1].Value;
+            string deleteLink = Regex.Match(deletePage, "action=\"(/Master/DeleteDepartment/[^\"]+)\"").Groups[1].Value;
+            // A plain link, or a visitor without a login, deletes nothing.
             await app.Client.GetAsync(deleteLink);
+            using var visitor = app.Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+            Assert.Equal(HttpStatusCode.Redirect, (await visitor.GetAsync("/Master/index")).StatusCode);
+            Assert.Single(app.Query("select id from tbltreatmentmaster where Treatmentname like 'Nephrology%'").Rows);
+            string token = Regex.Match(deletePage, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            await app.Post(deleteLink, ("__RequestVerificationToken", token));
             Assert.Empty(app.Query("select id from tbltreatmentmaster where Treatmentname like 'Nephrology%'").Rows);
         }
     }
