@@ -222,7 +222,7 @@ namespace WebApplication1.Controllers
                     requestss.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     requestss.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     requestss.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);
-                    var content = new StringContent("{\r\n    \"abhaAddress\": \"" + clientip.ToString() + "\"\r\n}\r\n", null, "application/json");
+                    var content = new StringContent("{\r\n    \"abhaAddress\": " + JsonConvert.ToString(clientip.ToString()) + "\r\n}\r\n", null, "application/json");
                     requestss.Content = content;
                     var response = await client.SendAsync(requestss);
                     var responseBody1 = await response.Content.ReadAsStringAsync();

@@ -425,10 +425,10 @@ namespace WebApplication1.Controllers
                         request.Headers.Add("X-LINK-TOKEN", Global.XtokenSessionmastername);
                         request.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         request.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);
-                        // The body is built by string concatenation, so the field values are
-                        // inserted without JSON escaping. The trailing whitespace after the
+                        // The body is built by string concatenation, with the ABHA number and
+                        // address escaped as JSON strings. The trailing whitespace after the
                         // closing brace is part of the content.
-                        var content = new StringContent("{\r\n    \"abhaNumber\": \"" + abhanumber11 + "\",\r\n    \"abhaAddress\": \"" + abhaaddress + "\",\r\n    \"patient\": [\r\n        {\r\n            \"referenceNumber\": \"" + idmedic + "\",\r\n            \"display\": \"" + display + "\",\r\n            \"careContexts\": [\r\n                {\r\n                    \"referenceNumber\": \"" + idmedic + "\",\r\n                    \"display\": \"" + display + "\"\r\n                }\r\n            ],\r\n            \"hiType\": \"" + hitype + "\",\r\n            \"count\": 1\r\n        }\r\n    ]\r\n}\r\n\r\n\r\n ", null, "application/json");
+                        var content = new StringContent("{\r\n    \"abhaNumber\": " + JsonConvert.ToString(abhanumber11) + ",\r\n    \"abhaAddress\": " + JsonConvert.ToString(abhaaddress) + ",\r\n    \"patient\": [\r\n        {\r\n            \"referenceNumber\": \"" + idmedic + "\",\r\n            \"display\": \"" + display + "\",\r\n            \"careContexts\": [\r\n                {\r\n                    \"referenceNumber\": \"" + idmedic + "\",\r\n                    \"display\": \"" + display + "\"\r\n                }\r\n            ],\r\n            \"hiType\": \"" + hitype + "\",\r\n            \"count\": 1\r\n        }\r\n    ]\r\n}\r\n\r\n\r\n ", null, "application/json");
                         request.Content = content;
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13;
                         var response = await client.SendAsync(request);
