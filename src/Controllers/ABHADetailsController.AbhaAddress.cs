@@ -78,8 +78,7 @@ namespace WebApplication1.Controllers
                             var imageBytes11 = imageBytes;
                             base64Image = Convert.ToBase64String(imageBytes11);
                             var imageBytes111 = Convert.FromBase64String(base64Image = Convert.ToBase64String(imageBytes11));
-                            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-                            System.IO.File.WriteAllBytes(filePath, imageBytes);
+                            HttpContext.Session.Set("savedImage.jpg", imageBytes);
                             ViewBag.Base64Image = base64Image;
 
 
@@ -108,8 +107,7 @@ namespace WebApplication1.Controllers
                             base64Image = Convert.ToBase64String(imageBytesa);
 
                             var imageBytes11fgf = Convert.FromBase64String(base64Image = Convert.ToBase64String(imageBytesa));
-                            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-                            System.IO.File.WriteAllBytes(filePath, imageBytesa);
+                            HttpContext.Session.Set("savedImage.jpg", imageBytesa);
                             ViewBag.Base64Image = base64Image;
 
                             byte[] utf8Bytes = Encoding.UTF8.GetBytes(responseContent);

@@ -190,11 +190,8 @@ namespace WebApplication1.Controllers
                     // Convert base64 string to byte array
                     byte[] imageBytesvelibv = Convert.FromBase64String(base64Image);
 
-                    // Define the file path to save the image
-                    string filePath = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-
-                    // Save the byte array to a file
-                    System.IO.File.WriteAllBytes(filePath, imageBytes);
+                    // Keep the card in this user's session for DownloadImage
+                    HttpContext.Session.Set("savedImage.jpg", imageBytes);
 
 
 

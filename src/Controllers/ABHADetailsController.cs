@@ -182,14 +182,9 @@ namespace WebApplication1.Controllers
 
         public IActionResult DownloadImage()
         {
-            // Specify the file path of the image on your server
-            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-
-            // Check if the file exists
-            if (System.IO.File.Exists(filePath))
+            // The card this user's session downloaded last
+            if (HttpContext.Session.TryGetValue("savedImage.jpg", out byte[] fileBytes))
             {
-                // Read the file bytes
-                byte[] fileBytes = System.IO.File.ReadAllBytes(filePath);
 
                 // Return the file as a FileResult
                 return File(fileBytes, "application/octet-stream", "savedImage.jpg");
@@ -246,9 +241,7 @@ namespace WebApplication1.Controllers
                             base64Image = Convert.ToBase64String(bytedatafile);
                             string base64 = base64Image = Convert.ToBase64String(bytedatafile);
                             byte[] bytefinalDocument = Convert.FromBase64String(base64);
-                            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-                          
-                            System.IO.File.WriteAllBytes(filePath, bytedatafile);
+                            HttpContext.Session.Set("savedImage.jpg", bytedatafile);
                             ViewBag.Base64Image = base64Image;
                             var buffers = System.Text.Encoding.UTF8.GetBytes(responseContent);
                             var jsonString = System.Text.Encoding.UTF8.GetString(buffers);
@@ -275,9 +268,7 @@ namespace WebApplication1.Controllers
                             base64Image = Convert.ToBase64String(bytedatafile);
                             string base64 = base64Image = Convert.ToBase64String(bytedatafile);
                             byte[] bytefinalDocument = Convert.FromBase64String(base64);
-                            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-
-                            System.IO.File.WriteAllBytes(filePath, bytedatafile);
+                            HttpContext.Session.Set("savedImage.jpg", bytedatafile);
                             ViewBag.Base64Image = base64Image;
                             var buffers = System.Text.Encoding.UTF8.GetBytes(responseContent);
                             var jsonString = System.Text.Encoding.UTF8.GetString(buffers);

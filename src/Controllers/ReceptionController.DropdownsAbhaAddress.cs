@@ -336,10 +336,8 @@ namespace WebApplication1.Controllers
 
         public IActionResult DisplayImage()
         {
-            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-            if (System.IO.File.Exists(filePath))
+            if (HttpContext.Session.TryGetValue("savedImage.jpg", out byte[] imageBytes))
             {
-                byte[] imageBytes = System.IO.File.ReadAllBytes(filePath);
                 return File(imageBytes, "image/jpeg");
             }
             return NotFound();
@@ -347,10 +345,8 @@ namespace WebApplication1.Controllers
 
         public IActionResult DownloadImage()
         {
-            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-            if (System.IO.File.Exists(filePath))
+            if (HttpContext.Session.TryGetValue("savedImage.jpg", out byte[] imageBytes))
             {
-                byte[] imageBytes = System.IO.File.ReadAllBytes(filePath);
                 return File(imageBytes, "application/octet-stream", "savedImage.jpg");
             }
             return NotFound();
@@ -370,8 +366,7 @@ namespace WebApplication1.Controllers
             response.EnsureSuccessStatusCode();
             byte[] imageBytes = await response.Content.ReadAsByteArrayAsync();
             string base64Image = Convert.ToBase64String(imageBytes);
-            string filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "savedImage.jpg");
-            System.IO.File.WriteAllBytes(filePath, imageBytes);
+            HttpContext.Session.Set("savedImage.jpg", imageBytes);
             ViewBag.Base64Image = base64Image;
             return Json(new { success = true, base64Image = base64Image });
         }

@@ -47,6 +47,14 @@ namespace WebApplication1.Tests
             Assert.Equal(HttpStatusCode.Redirect, login.StatusCode);
         }
 
+        /// <summary>A client with a login of its own, as a second desk.</summary>
+        public async Task<HttpClient> SecondLogin()
+        {
+            var client = Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+            await client.PostAsync("/Home/Login", new FormUrlEncodedContent(new Dictionary<string, string> { ["userammekkd"] = "admin", ["userpasswldammekkd"] = "admin123" }));
+            return client;
+        }
+
         public Task<HttpResponseMessage> Post(string url, params (string Name, string Value)[] fields) =>
             Client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value))));
 

@@ -501,6 +501,10 @@ namespace WebApplication1.Tests
             Assert.Equal(image, await app.Client.GetByteArrayAsync("/Reception/DisplayImage"));
             var download = await app.Client.GetAsync("/Reception/DownloadImage");
             Assert.Equal("savedImage.jpg", download.Content.Headers.ContentDisposition.FileName);
+            // The card is no public file, and another desk's login does not get it.
+            Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/savedImage.jpg")).StatusCode);
+            using var other = await app.SecondLogin();
+            Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync("/Reception/DisplayImage")).StatusCode);
             Assert.Contains("src=\"/Reception/DisplayImage\"", await (await app.Client.PostAsync("/Reception/DownloadABDMCard", null)).Content.ReadAsStringAsync());
         }
 
