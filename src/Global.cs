@@ -270,7 +270,6 @@ namespace WebApplication1
         public static string yeardfirst = "";
         public static string Lastabdmfinalnoumnddd = "";
 
-        public static string pdfbytefepriscriptionrecorfdFinalpdfonle = "";
 
     }
 }

@@ -1062,9 +1062,10 @@ namespace WebApplication1.Controllers
             //barcode plave end
             html = html + " </thead></table>  </div></div>    </div>    </form></body></html>";
 
-            var outputPath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDPriscription.pdf");
+            var outputPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
             PdfResult pdfResult = ValnelorPDF.GeneratePdf(html, "OPDPriscription.pdf", outputPath);
+            System.IO.File.Delete(outputPath);
 
 
             return File(pdfResult.Bytes, "application/pdf", "OPDPriscription.pdf");

@@ -778,8 +778,9 @@ namespace WebApplication1.Controllers
 "    </form></body></html>";
             string filename = "OPDPriscription.pdf";
             string folderName = System.IO.Directory.GetCurrentDirectory();
-            string filepath = System.IO.Path.Combine(folderName, "wwwroot", "pdfipd", "OPDPriscription.pdf");
+            string filepath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
             var pdfResult = HtmltoPDF.ValnelorPDF.GeneratePdf(pagecontents, filename, filepath);
+            System.IO.File.Delete(filepath);
             pdfbyteforsavetimepdf = pdfResult.Base64;
             return File(pdfResult.Bytes, "application/pdf", "OPDPriscription.pdf");
         }

@@ -1237,10 +1237,11 @@ namespace WebApplication1.Controllers
 
 
 
-            var filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDPriscription.pdf");
+            var filePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
 
             var result2 = HtmltoPDF.ValnelorPDF.GeneratePdf(strHtmlString, "OPDPriscription.pdf", filePath);
+            System.IO.File.Delete(filePath);
 
             pdfbyteforsavetimepdf = result2.Base64;
 

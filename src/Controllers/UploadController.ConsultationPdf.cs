@@ -18,9 +18,9 @@ namespace WebApplication1.Controllers
     {
         /// <summary>
         /// Builds the OP consultation summary for one reception detail id and stores the PDF bytes
-        /// in Global.pdfbytefepriscriptionrecorfdFinalpdfonle. The same id is matched against
+        /// in pdfbytefepriscriptionrecorfdFinalpdfonle. The same id is matched against
         /// Recptid, Patientid and rep_detailid in different tables. The method returns nothing, so
-        /// callers read the result from that global.
+        /// callers read the result from that field.
         /// </summary>
         public void OPDconsultantsavetime(string data1) 
         {
@@ -1214,16 +1214,15 @@ namespace WebApplication1.Controllers
             try
             {
                 // The PDF file name and folder are fixed, so every call targets the same
-                // wwwroot/pdfipd/OPDConsultPriscription.pdf path. Concurrent calls share that path
-                // and the global result.
+                // wwwroot/pdfipd/OPDConsultPriscription.pdf path. Concurrent calls share that path.
                 string startupPath1ss = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDConsultPriscription.pdf");
-                // Conversion errors are swallowed. The global is then cleared so no earlier
+                // Conversion errors are swallowed. The field is then cleared so no earlier
                 // call's bytes remain.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(stabheder.ToString(), "OPDConsultPriscription.pdf", startupPath1ss);
+                pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(stabheder.ToString(), "OPDConsultPriscription.pdf", startupPath1ss);
             }
             catch
             {
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+                pdfbytefepriscriptionrecorfdFinalpdfonle = "";
             }
         }
     }

@@ -309,7 +309,7 @@ namespace WebApplication1.Controllers
                                     {
                                         updateCmd.Parameters.AddWithValue("@statuswork", "1");
                                         updateCmd.Parameters.AddWithValue("@bundaldetai", Global.encryptionrecrodfrombundales);
-                                        updateCmd.Parameters.AddWithValue("@pdfbyte", Global.pdfbytefepriscriptionrecorfdFinalpdfonle);
+                                        updateCmd.Parameters.AddWithValue("@pdfbyte", pdfbytefepriscriptionrecorfdFinalpdfonle);
                                         updateCmd.Parameters.AddWithValue("@id", automandkrecordtableid);
                                         updateCmd.Parameters.AddWithValue("@patientautoid", finalpatientmasterautoiddeta);
                                         updateCmd.ExecuteNonQuery();
@@ -701,7 +701,7 @@ namespace WebApplication1.Controllers
                                 string filnamess = pdfprefix  + jss.ToString() + ".pdf";
                                 string tempPathss = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", filnamess);
                                     
-                                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = ValnelorPDF.GeneratePdfFromHtml(adsomn.ToString(), filnamess, tempPathss);
+                                pdfbytefepriscriptionrecorfdFinalpdfonle = ValnelorPDF.GeneratePdfFromHtml(adsomn.ToString(), filnamess, tempPathss);
                                 generatedpdfindexes.Add(jss);
                             }
                             catch

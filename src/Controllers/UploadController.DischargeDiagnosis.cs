@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
         private void DischargeSummaryBundalesecond()
         {
             string encounterid = ReadBundlePatient(out Patient patient, out Practitioner practitioner, out Organization organization, out string date);
-            Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+            pdfbytefepriscriptionrecorfdFinalpdfonle = "";
             try
             {
                 IPDPriscriptionreportnewreportsavetime(encounterid);
@@ -23,7 +23,7 @@ namespace WebApplication1.Controllers
             catch
             {
             }
-            string reportbyte = Global.pdfbytefepriscriptionrecorfdFinalpdfonle;
+            string reportbyte = pdfbytefepriscriptionrecorfdFinalpdfonle;
 
             string uuiddocument = Guid.NewGuid().ToString();
             DocumentReference documentReference = new DocumentReference
@@ -69,7 +69,7 @@ namespace WebApplication1.Controllers
             {
             }
             string reportbyte = Global.pdfbyteforfinalpdfreportdiagnosis;
-            Global.pdfbytefepriscriptionrecorfdFinalpdfonle = reportbyte;
+            pdfbytefepriscriptionrecorfdFinalpdfonle = reportbyte;
 
             string uuidreport = Guid.NewGuid().ToString();
             DiagnosticReport diagnosticReport = new DiagnosticReport

@@ -725,7 +725,7 @@ namespace WebApplication1.Controllers
             string absolutePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "DischargeSummary.pdf");
 
 
-            Global.pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(html.ToString(), "DischargeSummary.pdf", absolutePath);
+            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(html.ToString(), "DischargeSummary.pdf", absolutePath);
 
         }
 

@@ -788,15 +788,15 @@ namespace WebApplication1.Controllers
             {
 
 
-                // The Global field is cleared before generation so a failed generation does not
+                // The field is cleared before generation so a failed generation does not
                 // reuse bytes from an earlier visit in the update below.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+                pdfbytefepriscriptionrecorfdFinalpdfonle = "";
 
 
                 try
                 {
                     // The generator reads the visit row id; its failure is swallowed, and the
-                    // result is then taken from the Global field below.
+                    // result is then taken from the field below.
                     OPDwellnesspdfbyteforsavintOPDImmunizationPriscription(masteidformdat);
                 }
                 catch
@@ -808,7 +808,7 @@ namespace WebApplication1.Controllers
 
 
 
-                pdfbyte = Global.pdfbytefepriscriptionrecorfdFinalpdfonle;
+                pdfbyte = pdfbytefepriscriptionrecorfdFinalpdfonle;
                 try
                 {
                     string rsltp = "Update tblreception_detail set vacinationbyte=@vacinationbyte where rep_detailid=@rep_detailid";
@@ -829,9 +829,9 @@ namespace WebApplication1.Controllers
             }
             else
             {
-                // The stored PDF is copied into the same Global field the generation path fills,
+                // The stored PDF is copied into the same field the generation path fills,
                 // so code reading that field sees this visit's PDF either way.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = pdfbyte;
+                pdfbytefepriscriptionrecorfdFinalpdfonle = pdfbyte;
 
             }
 

@@ -92,11 +92,11 @@ namespace WebApplication1.Controllers
             if(base64String=="" || base64String==null)
             {
                 // Cleared before regeneration so the call below starts from an empty value.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+                pdfbytefepriscriptionrecorfdFinalpdfonle = "";
                 try
                 {
                     // OPDconsultantsavetime is expected to leave the rendered PDF as base64 in
-                    // Global.pdfbytefepriscriptionrecorfdFinalpdfonle. Any exception is swallowed,
+                    // pdfbytefepriscriptionrecorfdFinalpdfonle. Any exception is swallowed,
                     // and the global, cleared above, is then empty.
                     OPDconsultantsavetime(pattientid);
                 }
@@ -104,7 +104,7 @@ namespace WebApplication1.Controllers
                 {
                 }
                
-                base64String = Global.pdfbytefepriscriptionrecorfdFinalpdfonle;
+                base64String = pdfbytefepriscriptionrecorfdFinalpdfonle;
                
                 try
                 {
@@ -134,9 +134,9 @@ namespace WebApplication1.Controllers
             }
             else
             {
-                // The stored PDF is copied into the same global the regeneration path fills, so
+                // The stored PDF is copied into the same field the regeneration path fills, so
                 // later code sees one place in both cases.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = base64String;
+                pdfbytefepriscriptionrecorfdFinalpdfonle = base64String;
             }
 
 

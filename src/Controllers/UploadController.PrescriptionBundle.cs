@@ -93,24 +93,24 @@ namespace WebApplication1.Controllers
             {
 
             }
-            // When no stored PDF exists, the prescription report is regenerated through Global. It
-            // is then written back to tblreception_detail, so later calls reuse the stored copy
-            // instead of rebuilding it.
+            // When no stored PDF exists, the prescription report is regenerated into
+            // pdfbytefepriscriptionrecorfdFinalpdfonle. It is then written back to
+            // tblreception_detail, so later calls reuse the stored copy instead of rebuilding it.
             if (reportbyte == "" || reportbyte == null)
             {
-                // A Global field is cleared before the report call, so a value left from an
+                // The field is cleared before the report call, so a value left from an
                 // earlier request is not picked up if generation fails.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+                pdfbytefepriscriptionrecorfdFinalpdfonle = "";
                 try
                 {
                     // The report call runs inside its own try block. If it fails, reportbyte takes
-                    // whatever the Global field holds and the code carries on.
+                    // whatever the field holds and the code carries on.
                     OPDPriscriptionreportnewreportsavetime(encounterid);
                 }
                 catch
                 {
                 }
-                reportbyte = Global.pdfbytefepriscriptionrecorfdFinalpdfonle;
+                reportbyte = pdfbytefepriscriptionrecorfdFinalpdfonle;
                 try
                 {
                     // The update is keyed on both the detail id and the active financial year. If
@@ -136,9 +136,9 @@ namespace WebApplication1.Controllers
             else
             {
 
-                // A stored PDF is copied into Global, so code reading that field sees the same
+                // A stored PDF is copied into the field, so code reading that field sees the same
                 // bytes as the bundle.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = reportbyte;
+                pdfbytefepriscriptionrecorfdFinalpdfonle = reportbyte;
             }
             //symptom
             try

@@ -119,11 +119,11 @@ namespace WebApplication1.Controllers
             catch { }
             // When the stored PDF is missing, it is rebuilt and saved.
             // OPDwellnesspdfbyteforsavint leaves the result in
-            // Global.pdfbytefepriscriptionrecorfdFinalpdfonle, cleared first and read right after
+            // pdfbytefepriscriptionrecorfdFinalpdfonle, cleared first and read right after
             // it, so a failed rebuild leaves it empty.
             if (pdfbyte == "" || pdfbyte == null)
             {
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+                pdfbytefepriscriptionrecorfdFinalpdfonle = "";
                 try
                 {
                     OPDwellnesspdfbyteforsavint(Patientid);
@@ -132,7 +132,7 @@ namespace WebApplication1.Controllers
                 catch { }
                 // This value is what gets attached as the report. It must be Base64 text, or the
                 // decode at the document reference throws.
-                pdfbyte = Global.pdfbytefepriscriptionrecorfdFinalpdfonle;
+                pdfbyte = pdfbytefepriscriptionrecorfdFinalpdfonle;
                 try
                 {
                     // The update matches on both patient id and FinancialYear from
@@ -163,9 +163,9 @@ namespace WebApplication1.Controllers
             }
             else
             {
-                // Both branches leave the PDF in the same Global. Other code reading that Global
+                // Both branches leave the PDF in the same field. Other code reading that field
                 // sees the current patient's report either way.
-                Global.pdfbytefepriscriptionrecorfdFinalpdfonle = pdfbyte;
+                pdfbytefepriscriptionrecorfdFinalpdfonle = pdfbyte;
             }
 
 

@@ -790,7 +790,7 @@ namespace WebApplication1.Controllers
 
             string ddrt12 =  Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDwellnewssPriscription.pdf");
 
-            Global.pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(vvb.ToString(), "OPDwellnewssPriscription.pdf", ddrt12);
+            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(vvb.ToString(), "OPDwellnewssPriscription.pdf", ddrt12);
         }
     }
 }

@@ -36,6 +36,7 @@ namespace WebApplication1.Controllers
         string checkonebyoneornot = "0";
         string priscriptiontypeldld = "";
         string finalpatientmasterautoiddeta = "";
+        string pdfbytefepriscriptionrecorfdFinalpdfonle = "";
         public UploadController(IConfiguration configuration)
         {  
             _configuration = configuration;   

@@ -134,6 +134,7 @@ namespace WebApplication1.Tests
             string prescription = await OpdVisit.GetPdfText(app, $"/OPDPriscriptionw/OPDPriscriptionreportnewreport?data1={v.Id}");
             Assert.Contains("Paracetamol 500 mg", prescription);
             Assert.Contains("Next Appointment Date : " + next.ToString("d-M-yyyy"), prescription);
+            Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/OPDPriscription.pdf")).StatusCode);   // no public copy
             string consultation = await OpdVisit.GetPdfText(app, $"/OPDPriscriptionw/OPDconsultantsavetime?data1={v.Id}");
             Assert.Contains("Chief Complaints Fever", consultation);
             Assert.DoesNotContain("Paracetamol", consultation);
