@@ -231,8 +231,6 @@ namespace WebApplication1
         public static string Sessionmastername = "";
         public static string oldtxtidSessionmastername = "";
         public static string mobilenodetialsd = "";
-        public static string XtokenSessionmastername = "";
-        public static string finalrecordvaluetakeintextbox = "";
         public static string finalabdpatientmasterid = "";
 
         public static string Sessionabdmfinalworkingevery19minute = "https://callback.hospital.example/webhook/callback";

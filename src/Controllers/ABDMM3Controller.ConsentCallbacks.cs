@@ -668,7 +668,7 @@ namespace WebApplication1.Controllers
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@finaltoday", finaltoday);
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@contentrec", hitype.Trim());
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@abhanumber", (object)Global.abhanumberglobalvalues ?? "");
-                                                                                                                                sqlcmd.Parameters.AddWithValue("@linktoken", (object)Global.XtokenSessionmastername ?? "");
+                                                                                                                                sqlcmd.Parameters.AddWithValue("@linktoken", (object)HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@requestid", consentid);
                                                                                                                                 if (abhaconn.State == System.Data.ConnectionState.Closed)
                                                                                                                                 {
@@ -1020,7 +1020,7 @@ namespace WebApplication1.Controllers
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@finaltoday", finaltoday);
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@contentrec", hitype.Trim());
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@abhanumber", (object)Global.abhanumberglobalvalues ?? "");
-                                                                                                                                sqlcmd.Parameters.AddWithValue("@linktoken", (object)Global.XtokenSessionmastername ?? "");
+                                                                                                                                sqlcmd.Parameters.AddWithValue("@linktoken", (object)HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                                                                                                                                 sqlcmd.Parameters.AddWithValue("@requestid", consentid);
                                                                                                                                 if (abhaconn.State == System.Data.ConnectionState.Closed)
                                                                                                                                 {

@@ -817,7 +817,7 @@ namespace WebApplication1.Controllers
                 if (responcontddd.Contains("message"))
                 {
 
-                    Global.finalrecordvaluetakeintextbox = responcontddd.ToString();
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responcontddd.ToString());
                     JObject obj = JObject.Parse(responcontddd);
 
 

@@ -77,7 +77,7 @@ namespace WebApplication1.Controllers
         }
         public JsonResult GetPatientInfo(int patientId)
         {
-            var fialselelctvalues = Global.finalrecordvaluetakeintextbox;
+            var fialselelctvalues = HttpContext.Session.GetString("finalrecordvaluetakeintextbox") ?? "";
             string aadhaarNumber = "";
             string abhaAddress = "";
             string fullName = "";
@@ -302,7 +302,7 @@ namespace WebApplication1.Controllers
                                                             cmdd.Parameters.AddWithValue("@finaltoday", todate);
                                                             cmdd.Parameters.AddWithValue("@contentrec", fialselelctvalues);
                                                             cmdd.Parameters.AddWithValue("@abhanumber", Global.abhanumberglobalvalues ?? "");
-                                                            cmdd.Parameters.AddWithValue("@linktoken", Global.XtokenSessionmastername ?? "");
+                                                            cmdd.Parameters.AddWithValue("@linktoken", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
 
                                                             if (conn.State == ConnectionState.Closed)
                                                             {
@@ -360,7 +360,7 @@ namespace WebApplication1.Controllers
                                                                         cmdddc.Parameters.AddWithValue("@finaltoday", todate);
                                                                         cmdddc.Parameters.AddWithValue("@contentrec", item.ToString());
                                                                         cmdddc.Parameters.AddWithValue("@abhanumber", Global.abhanumberglobalvalues ?? "");
-                                                                        cmdddc.Parameters.AddWithValue("@linktoken", Global.XtokenSessionmastername ?? "");
+                                                                        cmdddc.Parameters.AddWithValue("@linktoken", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                                                                         cmdddc.Parameters.AddWithValue("@ramid", selectmaxidppis ?? "");
 
                                                                         if (conn.State == ConnectionState.Closed)
@@ -381,7 +381,7 @@ namespace WebApplication1.Controllers
 
                                                             stausforreq = "Request Send Successfully";
 
-                                                            Global.XtokenSessionmastername = "";
+                                                            HttpContext.Session.SetString("XtokenSessionmastername", "");
                                                             Global.abhanumberglobalvalues = "";
 
 

@@ -66,7 +66,7 @@ namespace WebApplication1.Controllers
                         {
                             var client1 = new HttpClient();
                             var request = new HttpRequestMessage(HttpMethod.Get, Global.phrcardapiworkglobal);
-                            request.Headers.Add("X-token", "Bearer " + Global.XtokenSessionmastername);
+                            request.Headers.Add("X-token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
                             request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                             request.Headers.Add("Authorization", "Bearer " + Global.Sessionmastername);
@@ -90,7 +90,7 @@ namespace WebApplication1.Controllers
                         {
 
                             Apibaseurlpatient = Global.accountabhacardapiworkglobal;
-                            client.DefaultRequestHeaders.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
+                            client.DefaultRequestHeaders.Add("X-Token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
                             client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Global.Sessionmastername);
@@ -241,7 +241,7 @@ namespace WebApplication1.Controllers
 
                     try
                     {
-                        JObject obj = JObject.Parse(Global.finalrecordvaluetakeintextbox);
+                        JObject obj = JObject.Parse(HttpContext.Session.GetString("finalrecordvaluetakeintextbox"));
                         string txnId = (string)obj["message"];
                         string pinCode = (string)obj["ABHAProfile"]["pinCode"];
                         string districtName = (string)obj["ABHAProfile"]["districtName"];

@@ -175,7 +175,7 @@ namespace WebApplication1.Controllers
                     responsedata = task.Result;
                     if (responsedata.Contains("txnId"))
                     {
-                        Global.finalrecordvaluetakeintextbox = responsedata.ToString();
+                        HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata.ToString());
                         var Message = JObject.Parse(responsedata);
                         string Sessionmastername = Message["txnId"].ToString();
                         Global.oldtxtidSessionmastername = Sessionmastername;
@@ -216,7 +216,7 @@ namespace WebApplication1.Controllers
                     responsedata = task.Result;
                     if (responsedata.Contains("txnId"))
                     {
-                        Global.finalrecordvaluetakeintextbox = responsedata.ToString();
+                        HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata.ToString());
                         var Message = JObject.Parse(responsedata);
                         string Sessionmastername = Message["txnId"].ToString();
                         Global.oldtxtidSessionmastername = Sessionmastername;
@@ -559,13 +559,13 @@ namespace WebApplication1.Controllers
                 responsedata = task.Result;
                 if (responsedata.Contains("txnId"))
                 {
-                    Global.finalrecordvaluetakeintextbox = responsedata;
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata ?? "");
                     var Message = JObject.Parse(responsedata);
                     string Sessionmastername = Message["txnId"].ToString();
                     printingresult = Message["message"].ToString();
                     if (responsedata.Contains("token"))
                     {
-                        Global.finalrecordvaluetakeintextbox = responsedata.ToString();
+                        HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata.ToString());
                         Global.checkstatusbothtop2ornot = "4";
                         var Messageremionaldata = JObject.Parse(responsedata);
                         Global.abhanumberpresentornot = (bool?)Messageremionaldata["isNew"] == true ? "New" : "Old";
@@ -576,7 +576,7 @@ namespace WebApplication1.Controllers
                             string Sessiontoken = Messagetwo["token"].ToString();
                             Global.abdmxTOKENFORFERIYABDM = Sessiontoken;
                             string Sessiontokenss = Messagetwo["refreshToken"]?.ToString();
-                            Global.XtokenSessionmastername = Sessiontoken;
+                            HttpContext.Session.SetString("XtokenSessionmastername", Sessiontoken ?? "");
                         }
                         catch (Exception e)
                         {

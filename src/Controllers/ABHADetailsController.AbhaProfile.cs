@@ -30,7 +30,7 @@ namespace WebApplication1.Controllers
             SqlConnection conn = new SqlConnection(con);
             SqlCommand cmd;
 
-            string ans = Global.finalrecordvaluetakeintextbox;
+            string ans = HttpContext.Session.GetString("finalrecordvaluetakeintextbox") ?? "";
             string abhaNumber = "", abhaAddress = "", fname = "", statename = "", districtname = "", pincode = "";
             string abhastatus = "", addressdetails = "", mobilenumber = "", datofofbirthyfinal = "";
             List<Priscription> modalypriscription = null;
@@ -50,7 +50,7 @@ namespace WebApplication1.Controllers
                     txtId = jsonObject["txnId"].ToString();
                 }
                 catch { }
-                Global.XtokenSessionmastername = xtokenrkek;
+                HttpContext.Session.SetString("XtokenSessionmastername", xtokenrkek ?? "");
 
                 var task = Task.Run(async () => {
                     var result = await GetAccessAsync();
@@ -74,7 +74,7 @@ namespace WebApplication1.Controllers
                     if (Global.Sessionmastername != "")
                     {
                         Sessiontokevalues = Global.Sessionmastername;
-                        Global.XtokenSessionmastername = xtokenrkek;
+                        HttpContext.Session.SetString("XtokenSessionmastername", xtokenrkek ?? "");
 
                         try
                         {
@@ -213,7 +213,7 @@ namespace WebApplication1.Controllers
                         {
                             xtokenrkek = jsonObject["token"].ToString();
                         }
-                        Global.XtokenSessionmastername = xtokenrkek;
+                        HttpContext.Session.SetString("XtokenSessionmastername", xtokenrkek ?? "");
                         var task = Task.Run(async () => {
                             var result = await GetAccessAsync();
                             return result;

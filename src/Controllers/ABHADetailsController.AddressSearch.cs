@@ -34,7 +34,7 @@ namespace WebApplication1.Controllers
 
                 if (resultagin.Contains("txnId"))
                 {
-                    Global.finalrecordvaluetakeintextbox = resultagin.ToString();
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", resultagin.ToString());
                     var jsonObject = JObject.Parse(resultagin);
                     string jwtToken = jsonObject["txnId"].ToString();
 
@@ -365,7 +365,7 @@ namespace WebApplication1.Controllers
 
                         if (resultagin.Contains("message"))
                         {
-                            Global.finalrecordvaluetakeintextbox = resultagin.ToString();
+                            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", resultagin.ToString());
                             var jsonObject = JObject.Parse(resultagin);
                             result1 = jsonObject["message"].ToString();
 
@@ -397,7 +397,7 @@ namespace WebApplication1.Controllers
 
                         if (resultagin.Contains("txnId"))
                         {
-                            Global.finalrecordvaluetakeintextbox = resultagin.ToString();
+                            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", resultagin.ToString());
                             var jsonObject = JObject.Parse(resultagin);
                             result1 = jsonObject["message"].ToString();
 
@@ -618,7 +618,7 @@ namespace WebApplication1.Controllers
 
                 if (resultagin.Contains("txnId"))
                 {
-                    Global.finalrecordvaluetakeintextbox = resultagin.ToString();
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", resultagin.ToString());
                     var jsonObject = JObject.Parse(resultagin);
                     string jwtToken = jsonObject["txnId"].ToString();
                     Global.oldtxtidSessionmastername = jwtToken;

@@ -23,7 +23,7 @@ namespace WebApplication1.Controllers
             SqlCommand cmd;
 
 
-            string check = Global.finalrecordvaluetakeintextbox;
+            string check = HttpContext.Session.GetString("finalrecordvaluetakeintextbox") ?? "";
 
             string tokenencoded = "";
             string responseContent = "";
@@ -46,7 +46,7 @@ namespace WebApplication1.Controllers
 
 
 
-                    Global.XtokenSessionmastername = tokenencoded;
+                    HttpContext.Session.SetString("XtokenSessionmastername", tokenencoded ?? "");
 
 
 

@@ -291,7 +291,7 @@ namespace WebApplication1.Controllers
                             ret.abhadetailsprofileimagephooto = dr["base64Image"].ToString();
                             Global.ABDMimageofpatientdetaisd = dr["base64Image"].ToString();
                             ret.tokennofordownloadvalueskdd = dr["tokennof"].ToString();
-                            Global.XtokenSessionmastername = dr["tokennof"].ToString();
+                            HttpContext.Session.SetString("XtokenSessionmastername", dr["tokennof"].ToString());
                             ret.ABHAStatusdetaild = dr["statusd"].ToString();
                             ret.messaekdkdkdk = dr["messagedd"].ToString();
                             ret.abdmabhadrressdetaildcreateindex = abdmabhadrressdetaild.ToString();

@@ -227,7 +227,7 @@ namespace WebApplication1.Controllers
                         using (var client = new HttpClient())
                         {
                             var request1 = new HttpRequestMessage(HttpMethod.Get, Global.phrcardapiworkglobal);
-                            request1.Headers.Add("X-token", "Bearer " + Global.XtokenSessionmastername);
+                            request1.Headers.Add("X-token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
                             request1.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                             request1.Headers.Add("Authorization", "Bearer " + Global.Sessionmastername);
@@ -253,7 +253,7 @@ namespace WebApplication1.Controllers
                         using (var client = new HttpClient())
                         {
                             var request1 = new HttpRequestMessage(HttpMethod.Get, Global.accountabhacardapiworkglobal);
-                            request1.Headers.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
+                            request1.Headers.Add("X-Token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
                             request1.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                             request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                             request1.Headers.Add("Authorization", "Bearer " + Global.Sessionmastername);

@@ -39,7 +39,7 @@ namespace WebApplication1.Controllers
 
                 if (dset != null && dset.Tables[0].Rows.Count > 0)
                 {
-                    Global.XtokenSessionmastername = dset.Tables[0].Rows[0]["linktoken"].ToString();
+                    HttpContext.Session.SetString("XtokenSessionmastername", dset.Tables[0].Rows[0]["linktoken"].ToString());
                 }
             }
             catch
@@ -100,7 +100,7 @@ namespace WebApplication1.Controllers
                         requestMessage.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         requestMessage.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         requestMessage.Headers.Add("X-HIP-ID", Global.xhipmasteid.ToString());
-                        requestMessage.Headers.Add("X-LINK-TOKEN", Global.XtokenSessionmastername);
+                        requestMessage.Headers.Add("X-LINK-TOKEN", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                         requestMessage.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         requestMessage.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);
                         var content = new StringContent("{\r\n    \"abhaNumber\": " + JsonConvert.ToString(abhanumber11) + ",\r\n    \"abhaAddress\": " + JsonConvert.ToString(abhaaddress) + ",\r\n    \"patient\": [\r\n        {\r\n            \"referenceNumber\": \"" + patientReferenceNumber + "\",\r\n            \"display\": \"" + caretext + "\",\r\n            \"careContexts\": [\r\n                {\r\n                    \"referenceNumber\": \"" + patientReferenceNumber + "\",\r\n                    \"display\": \"" + caretext + "\"\r\n                }\r\n            ],\r\n            \"hiType\": \"" + caretypes + "\",\r\n            \"count\": 1\r\n        }\r\n    ]\r\n}\r\n\r\n\r\n ", null, "application/json");
@@ -225,7 +225,7 @@ namespace WebApplication1.Controllers
 
                 if (dset != null && dset.Tables[0].Rows.Count > 0)
                 {
-                    Global.XtokenSessionmastername = dset.Tables[0].Rows[0]["linktoken"].ToString();
+                    HttpContext.Session.SetString("XtokenSessionmastername", dset.Tables[0].Rows[0]["linktoken"].ToString());
 
                     getResp = "1";
                 }
@@ -296,7 +296,7 @@ namespace WebApplication1.Controllers
                             {
                                 JObject jsonObject = JObject.Parse(linktokenvalues);
                                 string value = jsonObject["linkToken"].ToString();
-                                Global.XtokenSessionmastername = value;
+                                HttpContext.Session.SetString("XtokenSessionmastername", value ?? "");
                                 linktokenvalues = "Link Token Generated Successfully";
 
                                 try

@@ -969,7 +969,7 @@ namespace WebApplication1.Controllers
         public IActionResult Mainindex()
 
         {
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             //rule to logout whenever close start
             try
             {
@@ -1050,7 +1050,7 @@ namespace WebApplication1.Controllers
         public IActionResult MainindexUpdateIndex()
 
         {
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             //rule to logout whenever close start
             try
             {
@@ -1131,7 +1131,7 @@ namespace WebApplication1.Controllers
         public IActionResult MainindexReport()
 
         {
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             //rule to logout whenever close start
             try
             {

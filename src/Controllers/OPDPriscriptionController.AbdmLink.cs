@@ -48,12 +48,12 @@ namespace WebApplication1.Controllers
                 SqlDataAdapter da = new SqlDataAdapter(cmd3);
                 DataSet ds = new DataSet();
                 da.Fill(ds);
-                // Only the first matching row is used. With no match,
-                // Global.XtokenSessionmastername keeps whatever value an earlier request left in
-                // it.
+                // Only the first matching row is used. With no match, the session's
+                // "XtokenSessionmastername" keeps whatever value an earlier request of this user
+                // left in it.
                 if (ds != null && ds.Tables[0].Rows.Count != 0)
                 {
-                    Global.XtokenSessionmastername = ds.Tables[0].Rows[0]["linktoken"].ToString();
+                    HttpContext.Session.SetString("XtokenSessionmastername", ds.Tables[0].Rows[0]["linktoken"].ToString());
                 }
             }
             catch
@@ -154,8 +154,8 @@ namespace WebApplication1.Controllers
                         request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request1.Headers.Add("X-HIP-ID", Global.xhipmasteid.ToString());
                         // If the lookup above found nothing, this sends whatever link token an
-                        // earlier request stored, or the Global default.
-                        request1.Headers.Add("X-LINK-TOKEN", Global.XtokenSessionmastername);
+                        // earlier request of this session stored, or none.
+                        request1.Headers.Add("X-LINK-TOKEN", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                         request1.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         request1.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);
                         var content = new StringContent(text, null, "application/json");
@@ -313,7 +313,7 @@ namespace WebApplication1.Controllers
                 }
                 else
                 {
-                    Global.XtokenSessionmastername = ds.Tables[0].Rows[0]["linktoken"].ToString();
+                    HttpContext.Session.SetString("XtokenSessionmastername", ds.Tables[0].Rows[0]["linktoken"].ToString());
                     responsetokenstatus = "1";
                 }
             }
@@ -378,7 +378,7 @@ namespace WebApplication1.Controllers
                             {
                                 JObject json = JObject.Parse(checkignvalid);
                                 string tokenshows = json["linkToken"].ToString();
-                                Global.XtokenSessionmastername = tokenshows;
+                                HttpContext.Session.SetString("XtokenSessionmastername", tokenshows ?? "");
                                 checkignvalid = "Link Token Generated Successfully";
 
                                 try

@@ -46,7 +46,7 @@ namespace WebApplication1.Controllers
                 da1986.Fill(tg1986);
                 if (tg1986 != null && tg1986.Tables[0].Rows.Count > 0)
                 {
-                    Global.XtokenSessionmastername = tg1986.Tables[0].Rows[0]["linktoken"].ToString();
+                    HttpContext.Session.SetString("XtokenSessionmastername", tg1986.Tables[0].Rows[0]["linktoken"].ToString());
                 }
             }
             catch
@@ -94,7 +94,7 @@ namespace WebApplication1.Controllers
                         request.Headers.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
                         request.Headers.Add("TIMESTAMP", System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request.Headers.Add("X-HIP-ID", Global.xhipmasteid.ToString());
-                        request.Headers.Add("X-LINK-TOKEN", Global.XtokenSessionmastername);
+                        request.Headers.Add("X-LINK-TOKEN", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                         request.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         request.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);
                         var content = new StringContent("{\r\n    \"abhaNumber\": " + JsonConvert.ToString(abhanumber11) + ",\r\n    \"abhaAddress\": " + JsonConvert.ToString(abhaaddress) + ",\r\n    \"patient\": [\r\n        {\r\n            \"referenceNumber\": \"" + rr88732 + "\",\r\n            \"display\": \"" + ff0 + "\",\r\n            \"careContexts\": [\r\n                {\r\n                    \"referenceNumber\": \"" + rr88732 + "\",\r\n                    \"display\": \"" + ff0 + "\"\r\n                }\r\n            ],\r\n            \"hiType\": \"" + dd0 + "\",\r\n            \"count\": 1\r\n        }\r\n    ]\r\n}\r\n\r\n\r\n ", null, "application/json");
@@ -216,7 +216,7 @@ namespace WebApplication1.Controllers
                 da1986.Fill(tg1986);
                 if (tg1986 != null && tg1986.Tables[0].Rows.Count > 0)
                 {
-                    Global.XtokenSessionmastername = tg1986.Tables[0].Rows[0]["linktoken"].ToString();
+                    HttpContext.Session.SetString("XtokenSessionmastername", tg1986.Tables[0].Rows[0]["linktoken"].ToString());
                     res = "1";
                 }
             }
@@ -263,7 +263,7 @@ namespace WebApplication1.Controllers
                             {
                                 JObject extrect6821k = JObject.Parse(GetAccessResult2_801k);
                                 string linktoken = ((JValue)extrect6821k["linkToken"]).ToString();
-                                Global.XtokenSessionmastername = linktoken;
+                                HttpContext.Session.SetString("XtokenSessionmastername", linktoken ?? "");
                                 GetAccessResult2_801k = "Link Token Generated Successfully";
                                 try
                                 {

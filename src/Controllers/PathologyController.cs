@@ -2025,7 +2025,7 @@ namespace WebApplication1.Controllers
 
         public IActionResult Mainindex()
         {
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             string conn = _configuration.GetConnectionString("DatabaseConnection");
             var temp = new Priscription();
             try
@@ -2177,7 +2177,7 @@ namespace WebApplication1.Controllers
 
         public IActionResult MainindexUpdateIndex()
         {
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             string conn = _configuration.GetConnectionString("DatabaseConnection");
             var temp = new Priscription();
             try
@@ -2319,7 +2319,7 @@ namespace WebApplication1.Controllers
 
         public IActionResult MainindexReport()
         {
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             string conn = _configuration.GetConnectionString("DatabaseConnection");
             var temp = new Priscription();
             try

@@ -49,10 +49,10 @@ namespace WebApplication1.Controllers
                 adaptabc.Fill(ds);
                 if (!(ds == null) && ds.Tables[0].Rows.Count != 0)
                 {
-                    // A stored unexpired token is copied into the global that
+                    // A stored unexpired token is copied into the session value that
                     // LinkContextenctPriscription sends as X-LINK-TOKEN. When one exists, no
                     // request goes to the exchange at all.
-                    Global.XtokenSessionmastername = (ds.Tables[0].Rows[0]["linktoken"].ToString());
+                    HttpContext.Session.SetString("XtokenSessionmastername", (ds.Tables[0].Rows[0]["linktoken"].ToString()));
 
                     tokenpriscription = "1";
                 }
@@ -147,10 +147,10 @@ namespace WebApplication1.Controllers
                                             string jsondata1 = ds.Tables[0].Rows[i]["EventData"].ToString().Trim();
                                             JObject jsonObject5 = JObject.Parse(jsondata1);
                                             string tokenid = jsonObject5["linkToken"]?.ToString();
-                                            // The global is set before the empty check. An empty
+                                            // The session value is set before the empty check. An empty
                                             // or missing linkToken therefore still replaces the
                                             // token used later as X-LINK-TOKEN.
-                                            Global.XtokenSessionmastername = tokenid;
+                                            HttpContext.Session.SetString("XtokenSessionmastername", tokenid ?? "");
                                             ppddfid = ds.Tables[0].Rows[i]["id"].ToString();
                                             if (!(tokenid == "") && tokenid != null)
                                             {
@@ -419,10 +419,10 @@ namespace WebApplication1.Controllers
                         request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request.Headers.Add("X-HIP-ID", Global.xhipmasteid.ToString());
-                        // This sends whatever token LinkContextenct last placed in the global.
+                        // This sends whatever token LinkContextenct last placed in the session.
                         // LinkContextenct must run first for this request to carry this patient's
                         // token.
-                        request.Headers.Add("X-LINK-TOKEN", Global.XtokenSessionmastername);
+                        request.Headers.Add("X-LINK-TOKEN", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                         request.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         request.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);
                         // The body is built by string concatenation, with the ABHA number and

@@ -116,7 +116,7 @@ namespace WebApplication1.Controllers
                 if (finalsenotpresponceisabha.Contains("txnId"))
                 {
 
-                    Global.finalrecordvaluetakeintextbox = finalsenotpresponceisabha.ToString();
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", finalsenotpresponceisabha.ToString());
 
                     var xml = JObject.Parse(finalsenotpresponceisabha);
 
@@ -346,7 +346,7 @@ namespace WebApplication1.Controllers
                 if (finalsenotpresponceisabha.Contains("txnId"))
                 {
 
-                    Global.finalrecordvaluetakeintextbox = finalsenotpresponceisabha.ToString();
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", finalsenotpresponceisabha.ToString());
                     var xml = JObject.Parse(finalsenotpresponceisabha);
 
 
@@ -585,7 +585,7 @@ namespace WebApplication1.Controllers
                 if (finalsenotpresponceisabha.Contains("txnId"))
                 {
 
-                    Global.finalrecordvaluetakeintextbox = finalsenotpresponceisabha.ToString();
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", finalsenotpresponceisabha.ToString());
 
                     var xml = JObject.Parse(finalsenotpresponceisabha);
 

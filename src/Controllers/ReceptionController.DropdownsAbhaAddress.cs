@@ -357,7 +357,7 @@ namespace WebApplication1.Controllers
         {
             HttpClient client = new HttpClient();
             string url = Global.accountabhacardapiworkglobal;
-            client.DefaultRequestHeaders.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
+            client.DefaultRequestHeaders.Add("X-Token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
             client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
             client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Global.Sessionmastername);

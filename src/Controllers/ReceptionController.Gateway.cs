@@ -351,7 +351,7 @@ namespace WebApplication1.Controllers
         [HttpGet]
         public JsonResult Takevaluefromabdvarification1(string name1,string email)
         {
-            string datavalues = Global.finalrecordvaluetakeintextbox;
+            string datavalues = HttpContext.Session.GetString("finalrecordvaluetakeintextbox") ?? "";
             Priscription chiefcomplaintdetailssd = new Priscription();
             List<Priscription> returndatsaverecordsd = new List<Priscription>();
             string ABHANumberenter = "";
@@ -399,7 +399,7 @@ namespace WebApplication1.Controllers
 
         public JsonResult GetPatientInfo(int patientId)
         {
-            string datavalues = Global.finalrecordvaluetakeintextbox;
+            string datavalues = HttpContext.Session.GetString("finalrecordvaluetakeintextbox") ?? "";
             string ABHANumberenter = "";
             string PreferredAbhaAddressenter = "";
             string Nameenter = "";

@@ -300,7 +300,7 @@ namespace WebApplication1.Controllers
                     }
                     if (patientId111 != "")
                     {
-                        Global.XtokenSessionmastername = patientId111.ToString();
+                        HttpContext.Session.SetString("XtokenSessionmastername", patientId111.ToString());
                     }
                 }
             }

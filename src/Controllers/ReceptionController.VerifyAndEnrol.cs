@@ -206,7 +206,7 @@ namespace WebApplication1.Controllers
 
 
 
-                        client.DefaultRequestHeaders.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
+                        client.DefaultRequestHeaders.Add("X-Token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
                         client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
 
@@ -509,7 +509,7 @@ namespace WebApplication1.Controllers
 
                     response = jsonResponse["message"].ToString();
                     Global.oldtxtidSessionmastername = txnId;
-                    Global.finalrecordvaluetakeintextbox = response_VFY_ABDMOTP_RESPONSE;
+                    HttpContext.Session.SetString("finalrecordvaluetakeintextbox", response_VFY_ABDMOTP_RESPONSE ?? "");
 
                 }
 
@@ -685,7 +685,7 @@ namespace WebApplication1.Controllers
 
                         string token = data["tokens"]?["token"]?.ToString();
                         string refreshToken = data["tokens"]?["refreshToken"]?.ToString();
-                        Global.XtokenSessionmastername = token;
+                        HttpContext.Session.SetString("XtokenSessionmastername", token ?? "");
 
 
                     }

@@ -44,7 +44,7 @@ namespace WebApplication1.Controllers
             using SqlConnection con = new SqlConnection(connectioString);
             SqlCommand cmd;
 
-            string vsdg = Global.finalrecordvaluetakeintextbox;
+            string vsdg = HttpContext.Session.GetString("finalrecordvaluetakeintextbox") ?? "";
 
 
             string PhoneNumber = "";
@@ -405,7 +405,7 @@ namespace WebApplication1.Controllers
                         };
 
                         string jsonData = JsonConvert.SerializeObject(data);
-                        client.DefaultRequestHeaders.Add("X-Token", "Bearer " + Global.XtokenSessionmastername);
+                        client.DefaultRequestHeaders.Add("X-Token", "Bearer " + HttpContext.Session.GetString("XtokenSessionmastername"));
                         client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Sessiontokevalues);
@@ -460,7 +460,7 @@ namespace WebApplication1.Controllers
         {
 
 
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
 
 
 
@@ -613,7 +613,7 @@ namespace WebApplication1.Controllers
         {
 
 
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
             Global.finalverifycheckrecord = "";
             Global.TokenProcessDetailsd = "";
 
@@ -742,7 +742,7 @@ namespace WebApplication1.Controllers
         {
 
 
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
 
 
 
@@ -870,7 +870,7 @@ namespace WebApplication1.Controllers
         {
 
 
-            Global.finalrecordvaluetakeintextbox = "";
+            HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
 
 
 

@@ -120,10 +120,9 @@ namespace WebApplication1.Controllers
                                         dateTime1 = dateTime1.AddMonths(validityminutes);
                                         string validmonths = String.Format(getcurrentdate, DateTime.Parse(dateTime1.ToShortDateString())).ToString();
 
-                                        // Later requests read the token from this shared static
-                                        // field, so concurrent uploads for different patients can
-                                        // overwrite each other's token.
-                                        Global.XtokenSessionmastername = valueslinktoken.ToString();
+                                        // Later requests of this user read the token from the
+                                        // session.
+                                        HttpContext.Session.SetString("XtokenSessionmastername", valueslinktoken.ToString());
 
                                         try
                                         {
@@ -163,7 +162,7 @@ namespace WebApplication1.Controllers
                     }
                     else
                     {
-                        Global.XtokenSessionmastername = rt.Tables[0].Rows[0]["linktoken"].ToString();
+                        HttpContext.Session.SetString("XtokenSessionmastername", rt.Tables[0].Rows[0]["linktoken"].ToString());
                     }
                 }
                 catch

@@ -472,7 +472,7 @@ namespace WebApplication1.Controllers
                         requestMessage.Headers.Add("REQUEST-ID", requestID);
                         requestMessage.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         requestMessage.Headers.Add("X-HIP-ID", Global.xhipmasteid.ToString());
-                        requestMessage.Headers.Add("X-LINK-TOKEN", Global.XtokenSessionmastername);
+                        requestMessage.Headers.Add("X-LINK-TOKEN", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                         requestMessage.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         requestMessage.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Sessiontokevalues);
 

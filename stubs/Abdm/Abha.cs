@@ -30,6 +30,9 @@ public sealed partial class AbdmServer
 
     private Account Current => current ?? accounts[0];
 
+    /// <summary>The user token given out last, as the hospital's verify step received it.</summary>
+    public string LastUserToken { get; private set; } = "";
+
     private string NewTransaction(Account? account)
     {
         string txnId = Guid.NewGuid().ToString();
@@ -41,6 +44,7 @@ public sealed partial class AbdmServer
     {
         string token = NewToken();
         tokens[token] = account;
+        LastUserToken = token;
         return token;
     }
 

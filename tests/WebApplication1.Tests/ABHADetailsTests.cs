@@ -166,6 +166,11 @@ namespace WebApplication1.Tests
 
             var download = await app.Client.GetAsync("/ABHADetails/DownloadImage");
             Assert.Equal(card, await download.Content.ReadAsByteArrayAsync());
+
+            // Another desk has neither this patient's token nor the card.
+            using var other = await app.SecondLogin();
+            Assert.Equal("", JsonDocument.Parse(await other.GetStringAsync("/ABHADetails/SendHttpRequestAsyndownloadabhacarddetailsd")).RootElement.GetProperty("message").GetString());
+            Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync("/ABHADetails/DownloadImage")).StatusCode);
         }
 
         [Fact]

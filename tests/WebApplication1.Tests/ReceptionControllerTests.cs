@@ -337,7 +337,7 @@ namespace WebApplication1.Tests
             await UseRavi();
             await Ajax("verifySendabhaREQUESTOTP", RaviNumber);
             await Ajax("verifyadharcardrequestOTPVarify", "123456");
-            string token = JsonDocument.Parse(Global.finalrecordvaluetakeintextbox).RootElement.GetProperty("token").GetString();
+            string token = app.Abdm.LastUserToken;
 
             var open = await app.Client.GetAsync($"/Reception/Regularopdupdatemobileupdate?patientId={RaviNumber}&patientId111={token}");
             Assert.Equal("/Reception/IndexOPDupdate", open.Headers.Location.OriginalString);
@@ -421,12 +421,16 @@ namespace WebApplication1.Tests
             Assert.Equal(RaviNumber, info.GetProperty("abhaNumber").GetString());
             Assert.Equal("ravi.kumar@abdm", info.GetProperty("preferredAbhaAddress").GetString());
             Assert.Equal("M", (await GetJson("/Reception/Takevaluefromabdvarification1")).GetProperty("usersinfo")[0].GetProperty("gender").GetString());
+            using (var other = await app.SecondLogin())
+            {
+                Assert.Equal("", JsonDocument.Parse(await other.GetStringAsync("/Reception/GetPatientInfo")).RootElement.GetProperty("abhaNumber").GetString());   // not another desk's patient
+            }
 
             // The Aadhaar-OTP and mobile ways end in the same read-back.
             foreach (var (ask, check) in new[] { ("verifySendAADHARCARDREQUESTOTP1", "verifyaADHARCARDrequestOTPVarify1"), ("VerifyAbDMProcess", "VerifyAbDMProcessOTP"),
                 ("sendabhamobilnosendotpforvarification", "sendabhamobilnoreceiveotpforvarification") })
             {
-                Global.finalrecordvaluetakeintextbox = "";
+                await app.Client.GetAsync("/Reception/MainindexAdvance");   // clears the verified account
                 await UseRavi();
                 Assert.Equal("OTP sent to mobile number ending with ******0001", await Ajax(ask, ask.StartsWith("send") ? "9000000001" : RaviNumber));
                 Assert.Equal("OTP verified successfully", await Ajax(check, "123456"));
