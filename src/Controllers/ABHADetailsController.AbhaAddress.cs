@@ -303,8 +303,9 @@ namespace WebApplication1.Controllers
                         try
                         {
 
-                            string queryvv = "delete from [19abundaleabdmncreate]";
+                            string queryvv = "delete from [19abundaleabdmncreate] where sessionid=@sessionid";
                             SqlCommand command = new SqlCommand(queryvv, cnn11);
+                            command.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
 
                             if (cnn11.State == System.Data.ConnectionState.Closed)
                             {
@@ -320,8 +321,9 @@ namespace WebApplication1.Controllers
                         }
                         try
                         {
-                            string queryvv = "insert into [19abundaleabdmncreate] (messagedd,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,statusd,fullNamekddk, abhaNumberkddk1,abhaAddresskddk, genderfinald, dateofbirthdae,base64Image,tokennof,txtId) values(@messagedd,@addresdkddk,@stateNamekddk,@districtNamekddk,@pinCodekddk,@mobilekddk,@statusd,@fullNamekddk,@abhaNumberkddk1,@abhaAddresskddk,@genderfinald,@dateofbirthdae,@base64Image,@tokennof,@txtId)";
+                            string queryvv = "insert into [19abundaleabdmncreate] (messagedd,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,statusd,fullNamekddk, abhaNumberkddk1,abhaAddresskddk, genderfinald, dateofbirthdae,base64Image,tokennof,txtId,sessionid) values(@messagedd,@addresdkddk,@stateNamekddk,@districtNamekddk,@pinCodekddk,@mobilekddk,@statusd,@fullNamekddk,@abhaNumberkddk1,@abhaAddresskddk,@genderfinald,@dateofbirthdae,@base64Image,@tokennof,@txtId,@sessionid)";
                             SqlCommand command = new SqlCommand(queryvv, cnn11);
+                            command.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                             AddAbhaRecordParameters(command, txnId.ToString(), addressg, stateNameg, districtNameg, pinCodeg, mobileg, status, fullNameg, abhaNumberg, abhaAddressg, genderg, dateofbirthgg, base64Imagegfff, tokennofg, txtId1kk);
 
                             if (cnn11.State == System.Data.ConnectionState.Closed)

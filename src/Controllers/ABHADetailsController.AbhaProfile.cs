@@ -133,8 +133,9 @@ namespace WebApplication1.Controllers
 
                 try
                 {
-                    string deletedata = "delete from [19abundaleabdmn]";
+                    string deletedata = "delete from [19abundaleabdmn] where sessionid=@sessionid";
                     cmd = new SqlCommand(deletedata, conn);
+                    cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
 
                     if (conn.State == ConnectionState.Closed)
                     {
@@ -147,8 +148,9 @@ namespace WebApplication1.Controllers
                 catch { }
                 try
                 {
-                    string totalqurely = "insert into [19abundaleabdmn] (addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,statusd,fullNamekddk, abhaNumberkddk1,abhaAddresskddk, genderfinald, dateofbirthdae,base64Image,tokennof,txtId) values(@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13)";
+                    string totalqurely = "insert into [19abundaleabdmn] (addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,statusd,fullNamekddk, abhaNumberkddk1,abhaAddresskddk, genderfinald, dateofbirthdae,base64Image,tokennof,txtId,sessionid) values(@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@sessionid)";
                     cmd = CreateAbhaCommand(totalqurely, conn, addressdetails, statename, districtname, pincode, mobilenumber, abhastatus, fname, abhaNumber, abhaAddress, genderfulldetanemal, datofofbirthyfinal, strimageof, xtokenrkek, txtId);
+                    cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
 
                     if (conn.State == ConnectionState.Closed)
                     {
@@ -334,8 +336,9 @@ namespace WebApplication1.Controllers
 
                 try
                 {
-                    string deletedata = "delete from [19abundaleabdmn]";
+                    string deletedata = "delete from [19abundaleabdmn] where sessionid=@sessionid";
                     cmd = new SqlCommand(deletedata, conn);
+                    cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
 
                     if (conn.State == ConnectionState.Closed)
                     {
@@ -533,8 +536,9 @@ namespace WebApplication1.Controllers
                         catch { }
                         try
                         {
-                            string totalqurely = "insert into [19abundaleabdmn] (messageboxdd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof) values(@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15)";
+                            string totalqurely = "insert into [19abundaleabdmn] (messageboxdd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof,sessionid) values(@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@sessionid)";
                             cmd = CreateAbhaCommand(totalqurely, conn, maskedmobileno, firstName11, middleName11, lastName11, dateOfBirth11, address11, stateName11, districtName11, pinCode11, mobile11, abhaNumberd11, abhaAddressd11, fullName11, gender11, base64Image11, xtokenrkek);
+                            cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
 
                             if (conn.State == ConnectionState.Closed)
                             {
@@ -598,12 +602,13 @@ namespace WebApplication1.Controllers
 
 
                 List<Priscription> chiefComplaintDetails = new List<Priscription>();
-                string selectqurely = "select messageboxdd,statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn]";
+                string selectqurely = "select messageboxdd,statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn] where sessionid=@sessionid";
                 if (conn.State == ConnectionState.Closed)
                 {
                     conn.Open();
                 }
                 cmd = new SqlCommand(selectqurely, conn);
+                cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                 SqlDataReader dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {
@@ -661,12 +666,13 @@ namespace WebApplication1.Controllers
 
 
                 List<Priscription> chiefComplaintDetails = new List<Priscription>();
-                string selectqurely = "select statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn]";
+                string selectqurely = "select statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn] where sessionid=@sessionid";
                 if (conn.State == ConnectionState.Closed)
                 {
                     conn.Open();
                 }
                 cmd = new SqlCommand(selectqurely, conn);
+                cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                 SqlDataReader dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {

@@ -101,8 +101,9 @@ namespace WebApplication1.Controllers
             {
 
 
-                string tsql = "delete from [19abundaleabdmn]";
+                string tsql = "delete from [19abundaleabdmn] where sessionid=@sessionid";
                 cmd = new SqlCommand(tsql, conn);
+                cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                 if (conn.State == System.Data.ConnectionState.Closed)
                     conn.Open();
                 cmd.ExecuteNonQuery();
@@ -297,8 +298,9 @@ namespace WebApplication1.Controllers
                     {
 
 
-                        string sqlcreatetable = "insert into [19abundaleabdmn] (firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image) values(@firstname,@secondname,@lastname,@dateofbirth,@address,@statename,@districtname,@pincode,@mobile,@abhanumber,@abhaaddress,@fullname,@gender,@photo)";
+                        string sqlcreatetable = "insert into [19abundaleabdmn] (firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,sessionid) values(@firstname,@secondname,@lastname,@dateofbirth,@address,@statename,@districtname,@pincode,@mobile,@abhanumber,@abhaaddress,@fullname,@gender,@photo,@sessionid)";
                         cmd = new SqlCommand(sqlcreatetable, conn);
+                        cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                         AddProfileParameters(cmd);
                         if (conn.State == System.Data.ConnectionState.Closed)
                             conn.Open();
@@ -386,12 +388,13 @@ namespace WebApplication1.Controllers
 
 
 
-                string Sqlww = "select firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image from [19abundaleabdmn]";
+                string Sqlww = "select firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image from [19abundaleabdmn] where sessionid=@sessionid";
                
                 if (conn.State == System.Data.ConnectionState.Closed)
                         conn.Open();
                 
                 cmd = new SqlCommand(Sqlww, conn);
+                cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                 using SqlDataReader mt = cmd.ExecuteReader();
                
 

@@ -44,12 +44,13 @@ namespace WebApplication1.Controllers
                     try
                     {
                         List<Priscription> chiefcomplaintdetails = new List<Priscription>();
-                        String query = "select messagedd,statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmncreate]";
+                        String query = "select messagedd,statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmncreate] where sessionid=@sessionid";
                         if (connection.State == ConnectionState.Closed)
                         {
                             connection.Open();
                         }
                         cmd = new SqlCommand(query, connection);
+                        cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
@@ -227,12 +228,13 @@ namespace WebApplication1.Controllers
                     try
                     {
                         List<Priscription> chiefcomplaintdetails = new List<Priscription>();
-                        String query = "select messageboxdd AS 'messagedd',statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn]";
+                        String query = "select messageboxdd AS 'messagedd',statusd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn] where sessionid=@sessionid";
                         if (connection.State == ConnectionState.Closed)
                         {
                             connection.Open();
                         }
                         cmd = new SqlCommand(query, connection);
+                        cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {
@@ -321,12 +323,13 @@ namespace WebApplication1.Controllers
                     try
                     {
                         List<Priscription> chiefcomplaintdetails = new List<Priscription>();
-                        String query = "select messageboxdd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn]";
+                        String query = "select messageboxdd,firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof from [19abundaleabdmn] where sessionid=@sessionid";
                         if (connection.State == ConnectionState.Closed)
                         {
                             connection.Open();
                         }
                         cmd = new SqlCommand(query, connection);
+                        cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                         SqlDataReader dr = cmd.ExecuteReader();
                         while (dr.Read())
                         {

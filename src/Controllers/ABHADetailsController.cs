@@ -46,12 +46,13 @@ namespace WebApplication1.Controllers
             try
             {
                 List<Priscription> pris2 = new List<Priscription>();
-                string finalsqlquerys = "SELECT messageboxdd, firstname, secondname, lastname, dateofbirthdae, addresdkddk, stateNamekddk, districtNamekddk, pinCodekddk, mobilekddk, abhaNumberkddk1, abhaAddresskddk, fullNamekddk, genderfinald, base64Image, tokennof  from [19abundaleabdmn] ";
+                string finalsqlquerys = "SELECT messageboxdd, firstname, secondname, lastname, dateofbirthdae, addresdkddk, stateNamekddk, districtNamekddk, pinCodekddk, mobilekddk, abhaNumberkddk1, abhaAddresskddk, fullNamekddk, genderfinald, base64Image, tokennof  from [19abundaleabdmn] where sessionid=@sessionid";
                 if (con.State == ConnectionState.Closed)
                 {
                     con.Open();
                 }
                 cmd = new SqlCommand(finalsqlquerys, con);
+                cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                 using SqlDataReader dss = cmd.ExecuteReader();
                 while (dss.Read())
                 {

@@ -241,7 +241,7 @@ namespace WebApplication1.Controllers
                     string aaabbvnbjuqiiphh = "";
                     try
                     {
-                        string querygr = "select firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof,txtId from [19abundaleabdmn] where abhaNumberkddk1=@abhanumber";
+                        string querygr = "select firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,tokennof,txtId from [19abundaleabdmn] where abhaNumberkddk1=@abhanumber and sessionid=@sessionid";
 
                         DataSet ds02 = new DataSet();
                         if (conn.State == System.Data.ConnectionState.Closed)
@@ -249,6 +249,7 @@ namespace WebApplication1.Controllers
                             conn.Open();
                         }
                         SqlCommand cmds = new SqlCommand(querygr, conn);
+                        cmds.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                         cmds.Parameters.AddWithValue("@abhanumber", accessddd ?? "");
                         SqlDataAdapter adptr = new SqlDataAdapter(cmds);
                         adptr.Fill(ds02);
@@ -320,8 +321,9 @@ namespace WebApplication1.Controllers
                     {
                         try
                         {
-                            string querysdjkddd = "delete from [19abundaleabdmn]";
+                            string querysdjkddd = "delete from [19abundaleabdmn] where sessionid=@sessionid";
                             SqlCommand cmd = new SqlCommand(querysdjkddd, conn);
+                            cmd.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                             if (conn.State == ConnectionState.Closed)
                             {
                                 conn.Open();
@@ -516,9 +518,10 @@ namespace WebApplication1.Controllers
                         }
                         try
                         {
-                            string querydd = "insert into [19abundaleabdmn] (firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image) values(@firstname,@secondname,@lastname,@dateofbirth,@address,@statename,@districtname,@pincode,@mobile,@abhanumber,@abhaaddress,@fullname,@gender,@base64image)";
+                            string querydd = "insert into [19abundaleabdmn] (firstname,secondname,lastname,dateofbirthdae,addresdkddk,stateNamekddk,districtNamekddk,pinCodekddk,mobilekddk,abhaNumberkddk1,abhaAddresskddk,fullNamekddk,genderfinald,base64Image,sessionid) values(@firstname,@secondname,@lastname,@dateofbirth,@address,@statename,@districtname,@pincode,@mobile,@abhanumber,@abhaaddress,@fullname,@gender,@base64image,@sessionid)";
 
                             SqlCommand cmd3ss = new SqlCommand(querydd, conn);
+                            cmd3ss.Parameters.AddWithValue("@sessionid", HttpContext.Session.Id);
                             cmd3ss.Parameters.AddWithValue("@firstname", firstname);
                             cmd3ss.Parameters.AddWithValue("@secondname", middlename);
                             cmd3ss.Parameters.AddWithValue("@lastname", lastname);

@@ -90,6 +90,14 @@ namespace WebApplication1.Tests
             Assert.Equal("1985-04-12", profile.GetProperty("dateofbirthabhanew").GetString());
             Assert.Equal("Ravi Kumar", app.Query("select fullNamekddk from [19abundaleabdmn]").Rows[0][0]);
             Assert.NotEmpty(app.Query("select abhaAddresskddk from ABDMRECORDSHOWONLINE where abhaNumberkddk1='91123456789012'").Rows);
+            using (var other = await app.SecondLogin())   // another desk enrols another patient meanwhile
+            {
+                foreach (var (action, value) in new[] { ("verifySendAADHARCARDREQUESTOTP1", "2345-6789-0123"), ("verifyaADHARCARDrequestOTPVarify1", "654321") })
+                {
+                    await other.PostAsync("/ABHADetails/" + action, new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = value, ["email"] = "" }));
+                }
+                Assert.Contains("Asha Verma", await other.GetStringAsync("/ABHADetails/GetPatientInfoaftercretede"));
+            }
 
             string page = await app.Client.GetStringAsync("/ABHADetails/AbhaDetailIndex");
             Assert.Contains("Ravi Kumar", page);
