@@ -1062,10 +1062,7 @@ namespace WebApplication1.Controllers
             //barcode plave end
             html = html + " </thead></table>  </div></div>    </div>    </form></body></html>";
 
-            var outputPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-            PdfResult pdfResult = ValnelorPDF.GeneratePdf(html, "OPDPriscription.pdf", outputPath);
-            System.IO.File.Delete(outputPath);
+            PdfResult pdfResult = ValnelorPDF.GeneratePdf(html, "OPDPriscription.pdf", null);
 
 
             return File(pdfResult.Bytes, "application/pdf", "OPDPriscription.pdf");

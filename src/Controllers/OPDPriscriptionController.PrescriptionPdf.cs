@@ -777,10 +777,7 @@ namespace WebApplication1.Controllers
 "    </div>" +
 "    </form></body></html>";
             string filename = "OPDPriscription.pdf";
-            string folderName = System.IO.Directory.GetCurrentDirectory();
-            string filepath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
-            var pdfResult = HtmltoPDF.ValnelorPDF.GeneratePdf(pagecontents, filename, filepath);
-            System.IO.File.Delete(filepath);
+            var pdfResult = HtmltoPDF.ValnelorPDF.GeneratePdf(pagecontents, filename, null);
             pdfbyteforsavetimepdf = pdfResult.Base64;
             return File(pdfResult.Bytes, "application/pdf", "OPDPriscription.pdf");
         }

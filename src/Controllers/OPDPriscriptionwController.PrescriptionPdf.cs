@@ -1237,11 +1237,7 @@ namespace WebApplication1.Controllers
 
 
 
-            var filePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-
-            var result2 = HtmltoPDF.ValnelorPDF.GeneratePdf(strHtmlString, "OPDPriscription.pdf", filePath);
-            System.IO.File.Delete(filePath);
+            var result2 = HtmltoPDF.ValnelorPDF.GeneratePdf(strHtmlString, "OPDPriscription.pdf", null);
 
             pdfbyteforsavetimepdf = result2.Base64;
 

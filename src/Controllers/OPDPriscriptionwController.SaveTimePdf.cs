@@ -821,9 +821,7 @@ namespace WebApplication1.Controllers
             strBody = strBody + "<tr> <td style='text-align:right; width:80%'  class='normal1'>" + d1 + "</td><td width:10%>&nbsp;</td><td width:10%></td></tr><tr> <td style='text-align:right; width:80%' class='normal'>" + d2 + "</td><td width:10%>&nbsp;</td><td width:10%>&nbsp;</td></tr><tr> <td style='text-align:right; width:80%' class='normal'>" + d4 + "</td><td width:10%>&nbsp;</td><td width:10%>&nbsp;</td></tr> </tbody> </table></td></tr>";
 
             strBody = strBody + " </thead></table>  </div></div>    </div>    </form></body></html>";
-            var filepath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            var pdfBytes = HtmltoPDF.ValnelorPDF.GeneratePdf(strBody, "OPDPriscription.pdf", filepath);
-            System.IO.File.Delete(filepath);
+            var pdfBytes = HtmltoPDF.ValnelorPDF.GeneratePdf(strBody, "OPDPriscription.pdf", null);
 
             pdfbyteforsavetimepdf = pdfBytes.Base64;
             return File(pdfBytes.Bytes, "application/pdf", "OPDPriscription.pdf");

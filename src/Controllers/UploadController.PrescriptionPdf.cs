@@ -1079,13 +1079,9 @@ namespace WebApplication1.Controllers
             sHTMl += " </thead></table>  </div></div>    </div>    </form></body></html>";
 
 
-            // The converter writes to a file of this call's own outside the web root, deleted
-            // once read.
-            var pdftypepath1w = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-            // The PDF bytes are kept in this request's controller for the bundle that asked for them.
-            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(sHTMl.ToString(), "OPDPriscription.pdf", pdftypepath1w);
-            System.IO.File.Delete(pdftypepath1w);
+            // No file is written; the PDF bytes are kept in this request's controller for the
+            // bundle that asked for them.
+            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(sHTMl.ToString(), "OPDPriscription.pdf", null);
 
         }
     }

@@ -19,7 +19,7 @@ namespace HtmltoPDF
         private static IBrowser browser;
         private static string userDataDir;
 
-        /// <summary>Renders the HTML, writes the PDF to outputPath and returns it.</summary>
+        /// <summary>Renders the HTML, writes the PDF to outputPath (no file when it is null) and returns it.</summary>
         public static PdfResult GeneratePdf(string html, string fileName, string outputPath)
         {
             byte[] bytes = Render(html, "");
@@ -75,6 +75,10 @@ namespace HtmltoPDF
 
         private static void WriteFile(string outputPath, byte[] bytes)
         {
+            if (outputPath == null)
+            {
+                return;
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(outputPath)));
             File.WriteAllBytes(outputPath, bytes);
         }
