@@ -17,8 +17,8 @@ namespace WebApplication1.Tests
 
         public ABHADetailsTests(AppFixture app) => this.app = app;
 
-        private async Task<string> Ajax(string action, string name, string email = "") =>
-            await (await app.Post("/ABHADetails/" + action, ("name", name), ("email", email))).Content.ReadAsStringAsync();
+        private async Task<string> Ajax(string action, string name, string email = "", HttpClient client = null) =>
+            await (await (client ?? app.Client).PostAsync("/ABHADetails/" + action, new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["email"] = email }))).Content.ReadAsStringAsync();
 
         private async Task<JsonElement> GetJson(string action) =>
             JsonDocument.Parse(await app.Client.GetStringAsync("/ABHADetails/" + action)).RootElement;
@@ -32,11 +32,11 @@ namespace WebApplication1.Tests
             Assert.Equal("OTP verified successfully", await Ajax("verifyadharcardrequestOTPVarifysecondfirastdetailsd", "123456", "Mobile OTP"));
         }
 
-        // Enrol a new ABHA by Aadhaar OTP.
-        private async Task Enrol()
+        // Enrol a new ABHA by Aadhaar OTP, at this desk or at another one.
+        private async Task Enrol(HttpClient client = null)
         {
-            await Ajax("verifySendAADHARCARDREQUESTOTP1", "2345-6789-0123");
-            Assert.Equal("Account created successfully", await Ajax("verifyaADHARCARDrequestOTPVarify1", "654321"));
+            await Ajax("verifySendAADHARCARDREQUESTOTP1", "2345-6789-0123", client: client);
+            Assert.Equal("Account created successfully", await Ajax("verifyaADHARCARDrequestOTPVarify1", "654321", client: client));
         }
 
         [Fact]
@@ -90,12 +90,9 @@ namespace WebApplication1.Tests
             Assert.Equal("1985-04-12", profile.GetProperty("dateofbirthabhanew").GetString());
             Assert.Equal("Ravi Kumar", app.Query("select fullNamekddk from [19abundaleabdmn]").Rows[0][0]);
             Assert.NotEmpty(app.Query("select abhaAddresskddk from ABDMRECORDSHOWONLINE where abhaNumberkddk1='91123456789012'").Rows);
-            using (var other = await app.SecondLogin())   // another desk enrols another patient meanwhile
+            using (var other = await app.LoggedInClient())   // another desk enrols another patient meanwhile
             {
-                foreach (var (action, value) in new[] { ("verifySendAADHARCARDREQUESTOTP1", "2345-6789-0123"), ("verifyaADHARCARDrequestOTPVarify1", "654321") })
-                {
-                    await other.PostAsync("/ABHADetails/" + action, new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = value, ["email"] = "" }));
-                }
+                await Enrol(other);
                 Assert.Contains("Asha Verma", await other.GetStringAsync("/ABHADetails/GetPatientInfoaftercretede"));
             }
 
@@ -176,7 +173,7 @@ namespace WebApplication1.Tests
             Assert.Equal(card, await download.Content.ReadAsByteArrayAsync());
 
             // Another desk has neither this patient's token nor the card.
-            using var other = await app.SecondLogin();
+            using var other = await app.LoggedInClient();
             Assert.Equal("", JsonDocument.Parse(await other.GetStringAsync("/ABHADetails/SendHttpRequestAsyndownloadabhacarddetailsd")).RootElement.GetProperty("message").GetString());
             Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync("/ABHADetails/DownloadImage")).StatusCode);
         }

@@ -1,5 +1,6 @@
 using System.Data;
 using System.Net;
+using System.Text.RegularExpressions;
 using AbdmStandIn;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -42,18 +43,21 @@ namespace WebApplication1.Tests
                 b.UseSetting("Terminology:BaseUrl", Abdm.BaseUrl);
                 b.UseSetting("Callbacks:BaseUrl", Abdm.BaseUrl);
             });
-            Client = Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            HttpResponseMessage login = await Post("/Home/Login", ("userammekkd", "admin"), ("userpasswldammekkd", "admin123"));
-            Assert.Equal(HttpStatusCode.Redirect, login.StatusCode);
+            Client = await LoggedInClient();
         }
 
-        /// <summary>A client with a login of its own, as a second desk.</summary>
-        public async Task<HttpClient> SecondLogin()
+        /// <summary>A new client with a login of its own: the fixture's Client, or a second desk.</summary>
+        public async Task<HttpClient> LoggedInClient()
         {
             var client = Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            await client.PostAsync("/Home/Login", new FormUrlEncodedContent(new Dictionary<string, string> { ["userammekkd"] = "admin", ["userpasswldammekkd"] = "admin123" }));
+            HttpResponseMessage login = await client.PostAsync("/Home/Login", new FormUrlEncodedContent(new Dictionary<string, string> { ["userammekkd"] = "admin", ["userpasswldammekkd"] = "admin123" }));
+            Assert.Equal(HttpStatusCode.Redirect, login.StatusCode);
             return client;
         }
+
+        /// <summary>The antiforgery token that a page's form carries.</summary>
+        public static string AntiforgeryToken(string page) =>
+            Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
 
         public Task<HttpResponseMessage> Post(string url, params (string Name, string Value)[] fields) =>
             Client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value))));

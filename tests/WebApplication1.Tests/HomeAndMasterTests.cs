@@ -64,8 +64,7 @@ namespace WebApplication1.Tests
             using var visitor = app.Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
             Assert.Equal(HttpStatusCode.Redirect, (await visitor.GetAsync("/Master/index")).StatusCode);
             Assert.Single(app.Query("select id from tbltreatmentmaster where Treatmentname like 'Nephrology%'").Rows);
-            string token = Regex.Match(deletePage, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-            await app.Post(deleteLink, ("__RequestVerificationToken", token));
+            await app.Post(deleteLink, ("__RequestVerificationToken", AppFixture.AntiforgeryToken(deletePage)));
             Assert.Empty(app.Query("select id from tbltreatmentmaster where Treatmentname like 'Nephrology%'").Rows);
         }
     }

@@ -79,8 +79,7 @@ namespace WebApplication1.Tests
             return (Convert.ToInt32(row["repid"]), Convert.ToInt32(row["rep_detailid"]), row["uhid"].ToString());
         }
 
-        private static string AntiforgeryToken(string page) =>
-            Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        private static string AntiforgeryToken(string page) => AppFixture.AntiforgeryToken(page);
 
         [Fact]
         public async Task Charge_lookups_list_the_items_of_a_department_and_their_rates()
@@ -421,7 +420,7 @@ namespace WebApplication1.Tests
             Assert.Equal(RaviNumber, info.GetProperty("abhaNumber").GetString());
             Assert.Equal("ravi.kumar@abdm", info.GetProperty("preferredAbhaAddress").GetString());
             Assert.Equal("M", (await GetJson("/Reception/Takevaluefromabdvarification1")).GetProperty("usersinfo")[0].GetProperty("gender").GetString());
-            using (var other = await app.SecondLogin())
+            using (var other = await app.LoggedInClient())
             {
                 Assert.Equal("", JsonDocument.Parse(await other.GetStringAsync("/Reception/GetPatientInfo")).RootElement.GetProperty("abhaNumber").GetString());   // not another desk's patient
             }
@@ -507,7 +506,7 @@ namespace WebApplication1.Tests
             Assert.Equal("savedImage.jpg", download.Content.Headers.ContentDisposition.FileName);
             // The card is no public file, and another desk's login does not get it.
             Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/savedImage.jpg")).StatusCode);
-            using var other = await app.SecondLogin();
+            using var other = await app.LoggedInClient();
             Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync("/Reception/DisplayImage")).StatusCode);
             Assert.Contains("src=\"/Reception/DisplayImage\"", await (await app.Client.PostAsync("/Reception/DownloadABDMCard", null)).Content.ReadAsStringAsync());
         }
