@@ -31,16 +31,13 @@ namespace WebApplication1
         public static string logoimagebase64stringfinald = "";
         public static string checktabnamekd = "";
         public static string sessionstatusactiveandclose = "Ram";
-        public static string abhanumberpresentornot = "";
         public static string abhanumberglobalvalues = "";
         public static string acountcheckornot = "";
         public static string User_FullName = "valnelor";
-        public static string glocalabahdetailswokedd = "";
         public static string company = "";
         public static string companyaddress = "";
         public static string companycontactno = "";
         public static string companyemailid = "";
-        public static string abdmcheckmobilenumber = "";
         /// <summary>
         /// Numeric-looking defaults such as this are held as text, so callers must parse them and
         /// handle a value that does not parse.
@@ -69,8 +66,6 @@ namespace WebApplication1
         public static string finalverifycheckrecord="";
         public static string prescriptionfinaltypeupload="";
         public static string prescriptionfinaltypeuploadstatusdone = "";
-        public static string ABDMimageofpatientdetaisd = "";
-        public static string abdmxTOKENFORFERIYABDM = "";
         public static string uhidprifix = "";
         public static string pdfreprtornotmalrcrystal = "1";
         public static string pdfdepartmentheader = "";
@@ -104,8 +99,6 @@ namespace WebApplication1
         public static string pdfPATIENTTYPE = "";
         public static string GlobalfilenamepdfPATIENTTYPE = "";
         public static string Publicconsentmasteid = "";
-        public static string globalmobilesearchdetailsd = "";
-        public static string globalabhaaddressyesornot = "";
         public static string scaneandsaretokenno = "";
         public static string publicipaddress = "MIICIjANBgkqhkiG9w0BAQEFAAOCAg8AMIICCgKCAgEAstWB95C5pHLXiYW59qyO4Xb+59KYVm9Hywbo77qETZVAyc6VIsxU+UWhd/k/YtjZibCznB+HaXWX9TVTFs9Nwgv7LRGq5uLczpZQDrU7dnGkl/urRA8p0Jv/f8T0MZdFWQgks91uFffeBmJOb58u68ZRxSYGMPe4hb9XXKDVsgoSJaRNYviH7RgAI2QhTCwLEiMqIaUX3p1SAc178ZlN8qHXSSGXvhDR1GKM+y2DIyJqlzfik7lD14mDY/I4lcbftib8cv7llkybtjX1AayfZp4XpmIXKWv8nRM488/jOAF81Bi13paKgpjQUUuwq9tb5Qd/DChytYgBTBTJFe7irDFCmTIcqPr8+IMB7tXA3YXPp3z605Z6cGoYxezUm2Nz2o6oUmarDUntDhq/PnkNergmSeSvS8gD9DHBuJkJWZweG3xOPXiKQAUBr92mdFhJGm6fitO5jsBxgpmulxpG0oKDy9lAOLWSqK92JMcbMNHn4wRikdI9HSiXrrI7fLhJYTbyU3I4v5ESdEsayHXuiwO/1C8y56egzKSw44GAtEpbAkTNEEfK5H5R0QnVBIXOvfeF4tzGvmkfOO6nNXU3o/WAdOyV3xSQ9dqLY5MEL4sJCGY1iJBIAQ452s8v0ynJG5Yq+8hNhsCVnklCzAlsIzQpnSVDUVEzv17grVAw078CAwEAAQ==";
 
@@ -229,13 +222,11 @@ namespace WebApplication1
 
 
         public static string Sessionmastername = "";
-        public static string oldtxtidSessionmastername = "";
         public static string mobilenodetialsd = "";
         public static string finalabdpatientmasterid = "";
 
         public static string Sessionabdmfinalworkingevery19minute = "https://callback.hospital.example/webhook/callback";
 
-        public static string checkstatusbothtop2ornot = "0";
         public static string RamRequestid = "";
         public static string RamConsentid = "";
         public static string Ramcarecontextid = "";

@@ -383,7 +383,7 @@ namespace WebApplication1.Controllers
                     donestatus = "Done";
                     contentformessage = (obj["message"]).ToString();
 
-                    Global.oldtxtidSessionmastername = getvalue;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", getvalue);
                     TempData["Messageotp"] = contentformessage.ToString();
                 }
 

@@ -42,7 +42,7 @@ namespace WebApplication1.Controllers
                                 authMethods = new string[] { "otp" },
                                 otp = new
                                 {
-                                    txnId = Global.oldtxtidSessionmastername,
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                                     otpValue = cms_Id.ToString()
                                 }
                             }

@@ -62,7 +62,7 @@ namespace WebApplication1.Controllers
 
                     using (var client = new HttpClient())
                     {
-                        if (Global.checkstatusbothtop2ornot == "3")
+                        if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "3")
                         {
                             var client1 = new HttpClient();
                             var request = new HttpRequestMessage(HttpMethod.Get, Global.phrcardapiworkglobal);
@@ -147,7 +147,7 @@ namespace WebApplication1.Controllers
                 }
                 JObject responseProperties33v = JObject.Parse(checkotpvalue);
                 string message11dg1v = responseProperties33v["txnId"].ToString();
-                Global.oldtxtidSessionmastername = message11dg1v;
+                HttpContext.Session.SetString("oldtxtidSessionmastername", message11dg1v);
 
 
                 JObject jsonObject11v = JObject.Parse(checkotpvalue);
@@ -188,7 +188,7 @@ namespace WebApplication1.Controllers
 
                         var requestdfv = new HttpRequestMessage(HttpMethod.Get, Global.enrollmentsuggestionpiworkglobal);
 
-                        requestdfv.Headers.Add("Transaction_Id", Global.oldtxtidSessionmastername.ToString());
+                        requestdfv.Headers.Add("Transaction_Id", (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString());
                         requestdfv.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         requestdfv.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         requestdfv.Headers.Add("Authorization", "Bearer " + Global.Sessionmastername);
@@ -233,7 +233,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject responsePropertiesssd = JObject.Parse(checkotpvalue);
                     string txnId1 = responsePropertiesssd["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = txnId1;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId1);
                     checkotpvalue1 = responsePropertiesssd["preferredAbhaAddress"].ToString();
                     string preferredAbhaAddress = responsePropertiesssd["preferredAbhaAddress"].ToString();
 
@@ -432,7 +432,7 @@ namespace WebApplication1.Controllers
                 {
                     var requestBody = new
                     {
-                        txnId = Global.oldtxtidSessionmastername,
+                        txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                         abhaAddress = aadhaar1,
                         preferred = "1"
                     };
@@ -496,7 +496,7 @@ namespace WebApplication1.Controllers
 
             if (checkotpvalue1 == "Mobile number is now successfully linked to your Account")
             {
-                if (Global.abhanumberpresentornot == "New")
+                if ((HttpContext.Session.GetString("abhanumberpresentornot") ?? "") == "New")
                 {
                     checkotpvalue1 = "New";
                 }
@@ -555,7 +555,7 @@ namespace WebApplication1.Controllers
                                 otp = new
                                 {
                                     timeStamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
-                                    txnId = Global.oldtxtidSessionmastername.ToString(),
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(),
                                     otpValue = nvjtmjfg.ToString()
                                 }
                             }
@@ -600,7 +600,7 @@ namespace WebApplication1.Controllers
             string aadhaarNo1 = name;
             string checkotpvalue = "";
             string checkotpvalue1 = "";
-            if (Global.abdmcheckmobilenumber == aadhaarNo1)
+            if ((HttpContext.Session.GetString("abdmcheckmobilenumber") ?? "") == aadhaarNo1)
             {
                 checkotpvalue1 = "Same";
             }
@@ -617,7 +617,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject responseProperties3 = JObject.Parse(checkotpvalue);
                     string message = responseProperties3["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = message;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", message);
                     checkotpvalue1 = responseProperties3["message"].ToString();
 
                 }
@@ -667,7 +667,7 @@ namespace WebApplication1.Controllers
                     {
                         var requestBody = new
                         {
-                            txnId = Global.oldtxtidSessionmastername.ToString(),
+                            txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(),
                             scope = new[] { "abha-enrol", "mobile-verify" },
                             loginHint = "mobile",
                             loginId = nvjtmjfg.ToString(),

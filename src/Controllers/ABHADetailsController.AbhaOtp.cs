@@ -178,13 +178,13 @@ namespace WebApplication1.Controllers
                         HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata.ToString());
                         var Message = JObject.Parse(responsedata);
                         string Sessionmastername = Message["txnId"].ToString();
-                        Global.oldtxtidSessionmastername = Sessionmastername;
+                        HttpContext.Session.SetString("oldtxtidSessionmastername", Sessionmastername);
 
                         printingresult = Message["message"].ToString();
                         try
                         {
                             string Sessiontoken = Message["token"].ToString();
-                            Global.abdmxTOKENFORFERIYABDM = Sessiontoken;
+                            HttpContext.Session.SetString("abdmxTOKENFORFERIYABDM", Sessiontoken);
 
 
                         }
@@ -193,7 +193,7 @@ namespace WebApplication1.Controllers
 
                         }
 
-                        Global.checkstatusbothtop2ornot = "1";
+                        HttpContext.Session.SetString("checkstatusbothtop2ornot", "1");
                     }
                 }
             }
@@ -219,11 +219,11 @@ namespace WebApplication1.Controllers
                         HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata.ToString());
                         var Message = JObject.Parse(responsedata);
                         string Sessionmastername = Message["txnId"].ToString();
-                        Global.oldtxtidSessionmastername = Sessionmastername;
+                        HttpContext.Session.SetString("oldtxtidSessionmastername", Sessionmastername);
                         try
                         {
                             string Sessiontoken = Message["token"].ToString();
-                            Global.abdmxTOKENFORFERIYABDM = Sessiontoken;
+                            HttpContext.Session.SetString("abdmxTOKENFORFERIYABDM", Sessiontoken);
 
 
                         }
@@ -234,7 +234,7 @@ namespace WebApplication1.Controllers
 
 
                         printingresult = Message["message"].ToString();
-                        Global.checkstatusbothtop2ornot = "1";
+                        HttpContext.Session.SetString("checkstatusbothtop2ornot", "1");
 
                     }
                 }
@@ -276,7 +276,7 @@ namespace WebApplication1.Controllers
                                 authMethods = new[] { "otp" },
                                 otp = new
                                 {
-                                    txnId = Global.oldtxtidSessionmastername,
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                                     otpValue = aadharcardrequ.ToString()
                                 }
                             }
@@ -350,7 +350,7 @@ namespace WebApplication1.Controllers
                     string Sessionmastername = Message["txnId"].ToString();
                     printingresult = "Done";
                     messageisneede = Message["message"].ToString();
-                    Global.oldtxtidSessionmastername = Sessionmastername;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", Sessionmastername);
 
 
                     TempData["Messageotp"] = messageisneede.ToString();
@@ -566,15 +566,15 @@ namespace WebApplication1.Controllers
                     if (responsedata.Contains("token"))
                     {
                         HttpContext.Session.SetString("finalrecordvaluetakeintextbox", responsedata.ToString());
-                        Global.checkstatusbothtop2ornot = "4";
+                        HttpContext.Session.SetString("checkstatusbothtop2ornot", "4");
                         var Messageremionaldata = JObject.Parse(responsedata);
-                        Global.abhanumberpresentornot = (bool?)Messageremionaldata["isNew"] == true ? "New" : "Old";
-                        Global.abdmcheckmobilenumber = (string)Messageremionaldata["ABHAProfile"]?["mobile"] ?? "";
+                        HttpContext.Session.SetString("abhanumberpresentornot", (bool?)Messageremionaldata["isNew"] == true ? "New" : "Old");
+                        HttpContext.Session.SetString("abdmcheckmobilenumber", (string)Messageremionaldata["ABHAProfile"]?["mobile"] ?? "");
                         var Messagetwo = JObject.Parse(responsedata);
                         try
                         {
                             string Sessiontoken = Messagetwo["token"].ToString();
-                            Global.abdmxTOKENFORFERIYABDM = Sessiontoken;
+                            HttpContext.Session.SetString("abdmxTOKENFORFERIYABDM", Sessiontoken);
                             string Sessiontokenss = Messagetwo["refreshToken"]?.ToString();
                             HttpContext.Session.SetString("XtokenSessionmastername", Sessiontoken ?? "");
                         }
@@ -622,7 +622,7 @@ namespace WebApplication1.Controllers
                                 authMethods = new[] { "otp" },
                                 otp = new
                                 {
-                                    txnId = Global.oldtxtidSessionmastername,
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                                     otpValue = aadharcardrequ.ToString()
                                 }
                             }
@@ -672,7 +672,7 @@ namespace WebApplication1.Controllers
         [HttpPost]
         public IActionResult sendabhamobilnosendotpforvarificationshowmobile(string name, string email)
         {
-            Global.globalmobilesearchdetailsd = "";
+            HttpContext.Session.SetString("globalmobilesearchdetailsd", "");
             string aadhaarNo1 = name;
             string responsedata = "";
             string printingresult = "";
@@ -691,7 +691,7 @@ namespace WebApplication1.Controllers
                 responsedata = task.Result;
                 if (responsedata.Contains("txnId"))
                 {
-                    Global.globalmobilesearchdetailsd = responsedata.ToString();
+                    HttpContext.Session.SetString("globalmobilesearchdetailsd", responsedata.ToString());
                     printingresult = "Done";
                 }
             }
@@ -710,7 +710,7 @@ namespace WebApplication1.Controllers
 
         public JsonResult GetPatientInfoshowmobilenumberwork(int patientId)
         {
-            string responsedata = Global.globalmobilesearchdetailsd;
+            string responsedata = (HttpContext.Session.GetString("globalmobilesearchdetailsd") ?? "");
             string abhanumber = "";
             string Fullname = "";
             string Gendre = "";
@@ -877,7 +877,7 @@ namespace WebApplication1.Controllers
 
                     var Message = JObject.Parse(responsedata);
                     string Sessionmastername = Message["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = Sessionmastername;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", Sessionmastername);
                     printingresult = Message["message"].ToString();
 
                 }

@@ -39,7 +39,7 @@ namespace WebApplication1.Controllers
             string xtokenrkek = "";
             string responcontddd = "";
             string transcationId = "";
-            if (Global.checkstatusbothtop2ornot == "2")
+            if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "2")
             {
                 responcont = "0";
                 JObject jsonObject = JObject.Parse(ans);
@@ -238,7 +238,7 @@ namespace WebApplication1.Controllers
                         {
                             Sessiontokevalues = Global.Sessionmastername;
                             HttpClient client = new HttpClient();
-                            if (Global.checkstatusbothtop2ornot == "3")
+                            if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "3")
                             {
                                 try
                                 {
@@ -255,7 +255,7 @@ namespace WebApplication1.Controllers
                                 }
                                 catch { }
                             }
-                            if (Global.checkstatusbothtop2ornot == "2")
+                            if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "2")
                             {
                                 string abhanumbercheck = "";
                                 HttpRequestMessage requestdotxx;
@@ -312,7 +312,7 @@ namespace WebApplication1.Controllers
                                 responcontddd = await responsedotxx.Content.ReadAsStringAsync();
 
                             }
-                            if (Global.checkstatusbothtop2ornot == "1" || Global.checkstatusbothtop2ornot == "4")
+                            if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "1" || (HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "4")
                             {
                                 try
                                 {
@@ -502,12 +502,12 @@ namespace WebApplication1.Controllers
                         catch { }
                         try
                         {
-                            if (Global.checkstatusbothtop2ornot == "1")
+                            if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "1")
                             {
                                 string maskednumber = "";
                                 try
                                 {
-                                    JObject jsonObjectmaskeddata = JObject.Parse(Global.glocalabahdetailswokedd);
+                                    JObject jsonObjectmaskeddata = JObject.Parse((HttpContext.Session.GetString("glocalabahdetailswokedd") ?? ""));
 
                                     maskednumber = jsonObjectmaskeddata["abhaAddress"].ToString();
                                 }
@@ -628,7 +628,7 @@ namespace WebApplication1.Controllers
                     cp.fullNamekddk = dr["fullNamekddk"].ToString();
                     cp.genderfinald = dr["genderfinald"].ToString();
                     cp.abhadetailsprofileimagephooto = dr["base64Image"].ToString();
-                    Global.ABDMimageofpatientdetaisd = dr["base64Image"].ToString();
+                    HttpContext.Session.SetString("ABDMimageofpatientdetaisd", dr["base64Image"].ToString());
                     cp.tokennofordownloadvalueskdd = dr["tokennof"].ToString();
                     cp.ABHAStatusdetaild = dr["statusd"].ToString();
                     cp.messaekdkdkdk = dr["messageboxdd"].ToString();
@@ -692,7 +692,7 @@ namespace WebApplication1.Controllers
                     cp.fullNamekddk = dr["fullNamekddk"].ToString();
                     cp.genderfinald = dr["genderfinald"].ToString();
                     cp.abhadetailsprofileimagephooto = dr["base64Image"].ToString();
-                    Global.ABDMimageofpatientdetaisd = dr["base64Image"].ToString();
+                    HttpContext.Session.SetString("ABDMimageofpatientdetaisd", dr["base64Image"].ToString());
                     cp.tokennofordownloadvalueskdd = dr["tokennof"].ToString();
                     cp.ABHAStatusdetaild = dr["statusd"].ToString();
                     chiefComplaintDetails.Add(cp);

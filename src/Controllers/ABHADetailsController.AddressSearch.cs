@@ -39,18 +39,18 @@ namespace WebApplication1.Controllers
                     string jwtToken = jsonObject["txnId"].ToString();
 
 
-                    Global.oldtxtidSessionmastername = jwtToken;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", jwtToken);
                     result1 = jsonObject["message"].ToString();
 
                     try
                     {
                         string jwtTokenvalueforjsonweb = jsonObject["token"].ToString();
-                        Global.abdmxTOKENFORFERIYABDM = jwtTokenvalueforjsonweb;
+                        HttpContext.Session.SetString("abdmxTOKENFORFERIYABDM", jwtTokenvalueforjsonweb);
                     }
                     catch (Exception ex)
                     { }
 
-                    Global.checkstatusbothtop2ornot = "2";
+                    HttpContext.Session.SetString("checkstatusbothtop2ornot", "2");
                 }
 
             }
@@ -85,7 +85,7 @@ namespace WebApplication1.Controllers
                         {
 
                             scope = new[] { "abha-login", "mobile-verify" },
-                            authData = new { authMethods = new[] { "otp" }, otp = new { txnId = Global.oldtxtidSessionmastername, otpValue = aadarcardidencnoding.ToString() } }
+                            authData = new { authMethods = new[] { "otp" }, otp = new { txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""), otpValue = aadarcardidencnoding.ToString() } }
                         });
 
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
@@ -126,7 +126,7 @@ namespace WebApplication1.Controllers
             string aadhaarNo1 = name + "@abdm";
             string resultagin = "";
             string result1 = "";
-            Global.glocalabahdetailswokedd = "";
+            HttpContext.Session.SetString("glocalabahdetailswokedd", "");
             string abhaidnumberofsccer = "";
             try
             {
@@ -142,7 +142,7 @@ namespace WebApplication1.Controllers
                 var jsonObject = JObject.Parse(resultagin);
                 abhaidnumberofsccer = jsonObject["healthIdNumber"].ToString();
 
-                Global.glocalabahdetailswokedd = fijalabhaaddressnoverifycode;
+                HttpContext.Session.SetString("glocalabahdetailswokedd", fijalabhaaddressnoverifycode);
 
                 if (abhaidnumberofsccer == "")
                 {
@@ -339,7 +339,7 @@ namespace WebApplication1.Controllers
             string resultagin = "";
             string result1 = "";
 
-            if (Global.globalabhaaddressyesornot == "No")
+            if ((HttpContext.Session.GetString("globalabhaaddressyesornot") ?? "") == "No")
             {
                 try
                 {
@@ -347,7 +347,7 @@ namespace WebApplication1.Controllers
                 }
                 catch { }
             }
-            else if (Global.globalabhaaddressyesornot == "Yes")
+            else if ((HttpContext.Session.GetString("globalabhaaddressyesornot") ?? "") == "Yes")
             {
                 if (email == "Mobile OTP")
                 {
@@ -372,12 +372,12 @@ namespace WebApplication1.Controllers
                             try
                             {
                                 string jwtTokenvalueforjsonweb = jsonObject["token"].ToString();
-                                Global.abdmxTOKENFORFERIYABDM = jwtTokenvalueforjsonweb;
+                                HttpContext.Session.SetString("abdmxTOKENFORFERIYABDM", jwtTokenvalueforjsonweb);
                             }
                             catch (Exception ex)
                             { }
 
-                            Global.checkstatusbothtop2ornot = "3";
+                            HttpContext.Session.SetString("checkstatusbothtop2ornot", "3");
                         }
                     }
                 }
@@ -404,12 +404,12 @@ namespace WebApplication1.Controllers
                             try
                             {
                                 string jwtTokenvalueforjsonweb = jsonObject["token"].ToString();
-                                Global.abdmxTOKENFORFERIYABDM = jwtTokenvalueforjsonweb;
+                                HttpContext.Session.SetString("abdmxTOKENFORFERIYABDM", jwtTokenvalueforjsonweb);
                             }
                             catch (Exception ex)
                             { }
 
-                            Global.checkstatusbothtop2ornot = "3";
+                            HttpContext.Session.SetString("checkstatusbothtop2ornot", "3");
                         }
                     }
                 }
@@ -448,7 +448,7 @@ namespace WebApplication1.Controllers
                         {
 
                             scope = new[] { "abha-address-login", "mobile-verify" },
-                            authData = new { authMethods = new[] { "otp" }, otp = new { txnId = Global.oldtxtidSessionmastername, otpValue = aadarcardidencnoding.ToString() } }
+                            authData = new { authMethods = new[] { "otp" }, otp = new { txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""), otpValue = aadarcardidencnoding.ToString() } }
                         });
 
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
@@ -505,7 +505,7 @@ namespace WebApplication1.Controllers
                 {
                     var jsonObject = JObject.Parse(resultagin);
                     string jwtToken = jsonObject["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = jwtToken;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", jwtToken);
                     result1 = jsonObject["message"].ToString();
                 }
             }
@@ -621,8 +621,8 @@ namespace WebApplication1.Controllers
                     HttpContext.Session.SetString("finalrecordvaluetakeintextbox", resultagin.ToString());
                     var jsonObject = JObject.Parse(resultagin);
                     string jwtToken = jsonObject["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = jwtToken;
-                    Global.checkstatusbothtop2ornot = "3";
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", jwtToken);
+                    HttpContext.Session.SetString("checkstatusbothtop2ornot", "3");
                     result1 = jsonObject["message"].ToString();
                 }
             }
@@ -656,7 +656,7 @@ namespace WebApplication1.Controllers
                         {
 
                             scope = new[] { "abha-address-login", "aadhaar-verify" },
-                            authData = new { authMethods = new[] { "otp" }, otp = new { txnId = Global.oldtxtidSessionmastername, otpValue = aadarcardidencnoding.ToString() } }
+                            authData = new { authMethods = new[] { "otp" }, otp = new { txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""), otpValue = aadarcardidencnoding.ToString() } }
                         });
 
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());

@@ -30,7 +30,7 @@ namespace WebApplication1.Controllers
         private void verifySendabhaREQUESTOTP(string abhaNumber, string abhaAddress, string otpType)
         {
             bool mobile = otpType == "Mobile OTP";
-            Global.globalabhaaddressyesornot = abhaNumber != "" ? "No" : "Yes";
+            HttpContext.Session.SetString("globalabhaaddressyesornot", abhaNumber != "" ? "No" : "Yes");
             string reply = Task.Run(() => abhaNumber != ""
                 ? (mobile ? SendHttpRequestAsyncverifySendabhaREQUESTOTP(abhaNumber, "encryptiondsedd") : SendHttpRequestAsyncverifySendAADHARCARDREQUESTOTP1abha(abhaNumber, "encryptiondsedd"))
                 : (mobile ? SendHttpRequestAsyncverifySendabhaREQUESTOTPaddressfirst(abhaAddress, "encryptiondsedd") : SendHttpRequestAsyncverifySendAADHARCARDREQUESTOTP1addresssecondde(abhaAddress, "encryptiondsedd"))).Result;
@@ -38,7 +38,7 @@ namespace WebApplication1.Controllers
             if (reply.Contains("txnId"))
             {
                 JObject json = JObject.Parse(reply);
-                Global.oldtxtidSessionmastername = json["txnId"].ToString();
+                HttpContext.Session.SetString("oldtxtidSessionmastername", json["txnId"].ToString());
                 finalresultofabdmworkinkdkd = json["message"]?.ToString() ?? "";
             }
         }
@@ -60,7 +60,7 @@ namespace WebApplication1.Controllers
                         otp = new
                         {
                             timeStamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
-                            txnId = Global.oldtxtidSessionmastername,
+                            txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                             otpValue = Valnelor(aadhaarno, Global.publicipaddress),
                             mobile = "9000000000"
                         }

@@ -415,7 +415,7 @@ namespace WebApplication1.Controllers
                     cc.fullNamekddk = mt["fullNamekddk"].ToString();
                     cc.genderfinald = mt["genderfinald"].ToString();
                     cc.abhadetailsprofileimagephooto = mt["base64Image"].ToString();
-                    Global.ABDMimageofpatientdetaisd = mt["base64Image"].ToString();
+                    HttpContext.Session.SetString("ABDMimageofpatientdetaisd", mt["base64Image"].ToString());
 
                     chiefcomplaints.Add(cc);
 

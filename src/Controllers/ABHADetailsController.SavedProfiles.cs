@@ -116,7 +116,7 @@ namespace WebApplication1.Controllers
                             ret.fullNamekddk = dr["fullNamekddk"].ToString();
                             ret.genderfinald = dr["genderfinald"].ToString();
                             ret.abhadetailsprofileimagephooto = dr["base64Image"].ToString();
-                            Global.ABDMimageofpatientdetaisd = dr["base64Image"].ToString();
+                            HttpContext.Session.SetString("ABDMimageofpatientdetaisd", dr["base64Image"].ToString());
                             ret.tokennofordownloadvalueskdd = dr["tokennof"].ToString();
                             ret.ABHAStatusdetaild = dr["statusd"].ToString();
                             ret.messaekdkdkdk = dr["messagedd"].ToString();
@@ -166,7 +166,7 @@ namespace WebApplication1.Controllers
                     HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, Global.accountabhacardapiworkglobal);
 
                     // Add headers to the request
-                    request.Headers.Add("X-Token", "Bearer " + Global.abdmxTOKENFORFERIYABDM);
+                    request.Headers.Add("X-Token", "Bearer " + (HttpContext.Session.GetString("abdmxTOKENFORFERIYABDM") ?? ""));
                     request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                     request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                     request.Headers.Add("Authorization", "Bearer " + Global.Sessionmastername);
@@ -291,7 +291,7 @@ namespace WebApplication1.Controllers
                             ret.fullNamekddk = dr["fullNamekddk"].ToString();
                             ret.genderfinald = dr["genderfinald"].ToString();
                             ret.abhadetailsprofileimagephooto = dr["base64Image"].ToString();
-                            Global.ABDMimageofpatientdetaisd = dr["base64Image"].ToString();
+                            HttpContext.Session.SetString("ABDMimageofpatientdetaisd", dr["base64Image"].ToString());
                             ret.tokennofordownloadvalueskdd = dr["tokennof"].ToString();
                             HttpContext.Session.SetString("XtokenSessionmastername", dr["tokennof"].ToString());
                             ret.ABHAStatusdetaild = dr["statusd"].ToString();
@@ -349,7 +349,7 @@ namespace WebApplication1.Controllers
                             ret.fullNamekddk = dr["fullNamekddk"].ToString();
                             ret.genderfinald = dr["genderfinald"].ToString();
                             ret.abhadetailsprofileimagephooto = dr["base64Image"].ToString();
-                            Global.ABDMimageofpatientdetaisd = dr["base64Image"].ToString();
+                            HttpContext.Session.SetString("ABDMimageofpatientdetaisd", dr["base64Image"].ToString());
                             ret.tokennofordownloadvalueskdd = dr["tokennof"].ToString();
                             ret.messaekdkdkdk = "Patient already linked with this UHID is " + dr["messageboxdd"].ToString();
                             chiefcomplaintdetails.Add(ret);

@@ -72,7 +72,7 @@ namespace WebApplication1.Controllers
                     subpris.fullNamekddk = dss["fullNamekddk"].ToString(); vallueusernamepatient = dss["fullNamekddk"].ToString();
                     subpris.genderfinald = dss["genderfinald"].ToString();
                     subpris.abhadetailsprofileimagephooto = dss["base64Image"].ToString();
-                    Global.ABDMimageofpatientdetaisd = dss["base64Image"].ToString(); imagewritedkdkd = Global.ABDMimageofpatientdetaisd;
+                    HttpContext.Session.SetString("ABDMimageofpatientdetaisd", dss["base64Image"].ToString()); imagewritedkdkd = (HttpContext.Session.GetString("ABDMimageofpatientdetaisd") ?? "");
                     subpris.tokennofordownloadvalueskdd = dss["tokennof"].ToString();
                     subpris.messaekdkdkdk = dss["messageboxdd"].ToString();
 
@@ -112,7 +112,7 @@ namespace WebApplication1.Controllers
                     while (subpris.Read())
                     {
                         Priscription valuesperfrom = new Priscription();
-                        Global.ABDMimageofpatientdetaisd = subpris["photoimage"].ToString();
+                        HttpContext.Session.SetString("ABDMimageofpatientdetaisd", subpris["photoimage"].ToString());
                         valuesperfrom.abhaAddresskddk = subpris["abhaaddress"].ToString();
                         valuesperfrom.addresdkddk = subpris["address"].ToString();
                         valuesperfrom.stateNamekddk = subpris["state"].ToString();
@@ -223,7 +223,7 @@ namespace WebApplication1.Controllers
                     string connectionString = _configuration.GetConnectionString("DatabaseConnection");
                     SqlConnection con = new SqlConnection(connectionString);
 
-                    if (Global.checkstatusbothtop2ornot == "3")
+                    if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "3")
                     {
                         using (var client = new HttpClient())
                         {

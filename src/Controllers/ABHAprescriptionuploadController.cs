@@ -1220,7 +1220,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject jsonResp70d = JObject.Parse(finalresultasy);
                     string tksnidntresponce = jsonResp70d["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = tksnidntresponce;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", tksnidntresponce);
                     responsedata = jsonResp70d["message"].ToString();
                     linktokenvaluesfocontextsession = "";
                 }

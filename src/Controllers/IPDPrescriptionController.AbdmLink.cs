@@ -264,7 +264,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject jsonObject = JObject.Parse(tok);
                     string value = jsonObject["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = value;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", value);
                     string value111 = jsonObject["message"].ToString();
                     jsonOutput = value111;
                     linktokenvaluesfocontextsession = "";
@@ -443,7 +443,7 @@ namespace WebApplication1.Controllers
             {
                 JObject jsonObject = JObject.Parse(jsonOutput);
                 string value = jsonObject["txnId"].ToString();
-                Global.oldtxtidSessionmastername = value;
+                HttpContext.Session.SetString("oldtxtidSessionmastername", value);
                 string value111 = jsonObject["message"].ToString();
                 tok = value111;
                 linktokenvaluesfocontextsession = "";

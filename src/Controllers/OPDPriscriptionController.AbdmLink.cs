@@ -84,7 +84,7 @@ namespace WebApplication1.Controllers
         }
         /// <summary>
         /// Gets a fresh gateway session, then registers one prescription care context for the
-        /// patient. The link token for the X-LINK-TOKEN header is taken from Global.
+        /// patient. The link token for the X-LINK-TOKEN header is taken from the session.
         /// </summary>
         private async Task<string> SendHttpRequestAsyncLinkContextenctPriscription(string abhanumber11,string abhaaddress)
         {
@@ -336,13 +336,13 @@ namespace WebApplication1.Controllers
                 });
                 SendHttpRequestAsynctaskresultacc.Wait();
                 tokenbLinksstatus = SendHttpRequestAsynctaskresultacc.Result;
-                // A txnId in the reply marks a pending transaction. It is kept in Global and the
+                // A txnId in the reply marks a pending transaction. It is kept in the session and the
                 // context-session flag is cleared.
                 if (tokenbLinksstatus.Contains("txnId"))
                 {
                     JObject jsson = JObject.Parse(tokenbLinksstatus);
                     string strtxid = jsson["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = strtxid;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", strtxid);
                     tokenbLinksstatustext = jsson["message"].ToString();
                     linktokenvaluesfocontextsession = "";
                 }
@@ -524,7 +524,7 @@ namespace WebApplication1.Controllers
             {
                 JObject jsson = JObject.Parse(tokenbLinksstatus);
                 string strtxid = jsson["txnId"].ToString();
-                Global.oldtxtidSessionmastername = strtxid;
+                HttpContext.Session.SetString("oldtxtidSessionmastername", strtxid);
                 responcontddd1 = jsson["message"].ToString();
                 linktokenvaluesfocontextsession = "";
             }

@@ -238,7 +238,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject o1_K11 = JObject.Parse(RespResult_K11);
                     string oldtxtid_K11 = ((JValue)o1_K11["txnId"]).ToString();
-                    Global.oldtxtidSessionmastername = oldtxtid_K11;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtid_K11);
                     GetAccessResult_K11 = ((JValue)o1_K11["message"]).ToString();
                     linktokenvaluesfocontextsession = "";
                 }
@@ -380,7 +380,7 @@ namespace WebApplication1.Controllers
             {
                 JObject o1_K11 = JObject.Parse(RespResult_K11);
                 string oldtxtid_K11 = ((JValue)o1_K11["txnId"]).ToString();
-                Global.oldtxtidSessionmastername = oldtxtid_K11;
+                HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtid_K11);
                 GetAccessResult_K11 = ((JValue)o1_K11["message"]).ToString();
                 linktokenvaluesfocontextsession = "";
             }

@@ -121,7 +121,7 @@ namespace WebApplication1.Controllers
                     var xml = JObject.Parse(finalsenotpresponceisabha);
 
                     var oldtxtidss = xml["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = oldtxtidss;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtidss);
                     finalsenotpresponmsg = xml["message"].ToString();
 
                 }
@@ -161,7 +161,7 @@ namespace WebApplication1.Controllers
                                 authMethods = new[] { "otp" },
                                 otp = new
                                 {
-                                    txnId = Global.oldtxtidSessionmastername,
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                                     otpValue = encryptedData12.ToString()
                                 }
                             }
@@ -228,7 +228,7 @@ namespace WebApplication1.Controllers
                     var xml = JObject.Parse(finalsenotpresponceisabha);
 
                     var oldtxtidss = xml["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = oldtxtidss;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtidss);
 
                     finalsendmsg = xml["message"].ToString();
 
@@ -351,7 +351,7 @@ namespace WebApplication1.Controllers
 
 
                     var oldtxtidss = xml["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = oldtxtidss;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtidss);
 
                     finalsenotpresponmsg = xml["message"].ToString();
 
@@ -394,7 +394,7 @@ namespace WebApplication1.Controllers
                                 authMethods = new[] { "otp" },
                                 otp = new
                                 {
-                                    txnId = Global.oldtxtidSessionmastername,
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                                     otpValue = encryptedData12.ToString()
                                 }
                             }
@@ -458,7 +458,7 @@ namespace WebApplication1.Controllers
 
 
                     var oldtxtidss = xml["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = oldtxtidss;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtidss);
                     finalmaxmsg = xml["message"].ToString();
 
                 }
@@ -590,7 +590,7 @@ namespace WebApplication1.Controllers
                     var xml = JObject.Parse(finalsenotpresponceisabha);
 
                     var oldtxtidss = xml["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = oldtxtidss;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", oldtxtidss);
 
                     finalmaxmsg = xml["message"].ToString();
 

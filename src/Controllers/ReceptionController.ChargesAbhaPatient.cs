@@ -572,7 +572,7 @@ namespace WebApplication1.Controllers
         {
             Global.finalverifycheckrecord = patientId;
             Global.pdfABHAAddressid = patientId111;
-            if (Global.checkstatusbothtop2ornot == "2")
+            if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "2")
             {
                 var smaekdskkkdyCchyyda = Task.Run(async () => await mobileverifyrecordwlfidkkkddd(patientId));
                 smaekdskkkdyCchyyda.Wait();

@@ -386,7 +386,7 @@ namespace WebApplication1.Controllers
                 }
                 JObject json = JObject.Parse(response);
                 string txnId = json["txnId"].ToString();
-                Global.oldtxtidSessionmastername = txnId;
+                HttpContext.Session.SetString("oldtxtidSessionmastername", txnId);
                 JObject addressJson = JObject.Parse(response);
                 string addressList = addressJson["abhaAddressList"].ToString();
                 List<string> list = JsonConvert.DeserializeObject<List<string>>(addressList);
@@ -415,7 +415,7 @@ namespace WebApplication1.Controllers
                     try
                     {
                         HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, Global.enrollmentsuggestionpiworkglobal);
-                        request.Headers.Add("Transaction_Id", Global.oldtxtidSessionmastername.ToString());
+                        request.Headers.Add("Transaction_Id", (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString());
                         request.Headers.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         request.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request.Headers.Add("Authorization", "Bearer " + Global.Sessionmastername);
@@ -454,7 +454,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject json = JObject.Parse(response);
                     string txnId = json["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = txnId;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId);
                     result = json["preferredAbhaAddress"].ToString();
                 }
             }
@@ -479,7 +479,7 @@ namespace WebApplication1.Controllers
                     string url = Global.enrollmentabhaaddressapiworkglobal;
                     using (HttpClient client = new HttpClient())
                     {
-                        string body = JsonConvert.SerializeObject(new { txnId = Global.oldtxtidSessionmastername, abhaAddress = abhaAddress, preferred = "1" });
+                        string body = JsonConvert.SerializeObject(new { txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""), abhaAddress = abhaAddress, preferred = "1" });
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", Guid.NewGuid().ToString());
                         client.DefaultRequestHeaders.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
@@ -530,7 +530,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject json = JObject.Parse(response);
                     string txnId = json["txnId"].ToString();
-                    Global.oldtxtidSessionmastername = txnId;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId);
                     result = json["message"].ToString();
                 }
             }

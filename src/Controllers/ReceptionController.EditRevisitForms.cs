@@ -280,7 +280,7 @@ namespace WebApplication1.Controllers
                 {
                     JObject jResult = JObject.Parse(response1);
                     var Otp12345 = (string)jResult["txnId"];
-                    Global.oldtxtidSessionmastername = Otp12345.ToString();
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", Otp12345.ToString());
                     messageList1 = (string)jResult["message"];
                 }
             }
@@ -321,7 +321,7 @@ namespace WebApplication1.Controllers
 
                         var body = JsonConvert.SerializeObject(new
                         {
-                            txnId = Global.oldtxtidSessionmastername.ToString(),
+                            txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(),
                             scope = new string[] { "abha-enrol", "mobile-verify" },
                             loginHint = "mobile",
                             loginId = resultregular.ToString(),

@@ -43,7 +43,7 @@ namespace WebApplication1.Controllers
 
                     using (HttpClient client = new HttpClient())
                     {
-                        StringContent content = new StringContent("{\n    \"authData\": {\n        \"authMethods\": [\n            \"otp\"\n        ],\n        \"otp\": {\n            \"timeStamp\": \"" + System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\",\n    \"txnId\": \"" + Global.oldtxtidSessionmastername.ToString() + "\",\n            \"otpValue\": \"" + encryptedResult + "\",\n            \"mobile\": \"9000000000\"\n        }\n    },\n    \"consent\": {\n        \"code\": \"abha-enrollment\",\n        \"version\": \"1.4\"\n    }\n}", null,"application/json");
+                        StringContent content = new StringContent("{\n    \"authData\": {\n        \"authMethods\": [\n            \"otp\"\n        ],\n        \"otp\": {\n            \"timeStamp\": \"" + System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "\",\n    \"txnId\": \"" + (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString() + "\",\n            \"otpValue\": \"" + encryptedResult + "\",\n            \"mobile\": \"9000000000\"\n        }\n    },\n    \"consent\": {\n        \"code\": \"abha-enrollment\",\n        \"version\": \"1.4\"\n    }\n}", null,"application/json");
 
 
 
@@ -100,7 +100,7 @@ namespace WebApplication1.Controllers
                     using (HttpClient client = new HttpClient())
                     {
 
-                        string jsonData = JsonConvert.SerializeObject(new { authMethods = new[] { "otp" }, timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), txnid = Global.oldtxtidSessionmastername.ToString(), value = encryptedResult.ToString(), requester = "abdm" });
+                        string jsonData = JsonConvert.SerializeObject(new { authMethods = new[] { "otp" }, timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), txnid = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(), value = encryptedResult.ToString(), requester = "abdm" });
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
 
@@ -156,7 +156,7 @@ namespace WebApplication1.Controllers
                     using (HttpClient client = new HttpClient())
                     {
 
-                        string jsonData = JsonConvert.SerializeObject(new { scope = new[] { "abha-login", "mobile-verify" }, authData = new { authMethods = new[] { "otp" }, otp = new { timeStamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), txnid = Global.oldtxtidSessionmastername.ToString(), value = encryptedResult.ToString() } } });
+                        string jsonData = JsonConvert.SerializeObject(new { scope = new[] { "abha-login", "mobile-verify" }, authData = new { authMethods = new[] { "otp" }, otp = new { timeStamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), txnid = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(), value = encryptedResult.ToString() } } });
                         client.DefaultRequestHeaders.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         client.DefaultRequestHeaders.Add("REQUEST-ID", System.Guid.NewGuid().ToString());
 
@@ -208,7 +208,7 @@ namespace WebApplication1.Controllers
                     JObject apiResponse = JObject.Parse(result);
                     string txnId = apiResponse["txnId"].ToString();
                     string message= apiResponse["message"].ToString();
-                    Global.oldtxtidSessionmastername = txnId;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId);
                     TempData["Messageotp"] = message.ToString();
                   
                 }
@@ -443,7 +443,7 @@ namespace WebApplication1.Controllers
             SqlCommand command;
             string ABHANumberenter1 = "";
             string PreferredAbhaAddressenter="";
-            Global.ABDMimageofpatientdetaisd = "";
+            HttpContext.Session.SetString("ABDMimageofpatientdetaisd", "");
             string abdmPhoto = "";
             string Nameenter = "";
             string Genderenter = "";

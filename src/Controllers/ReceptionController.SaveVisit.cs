@@ -594,7 +594,7 @@ namespace WebApplication1.Controllers
                                 cmd.Parameters.AddWithValue("@state", sssfrr);
                                 cmd.Parameters.AddWithValue("@distincd", ssssc);
                                 cmd.Parameters.AddWithValue("@pincode", ssstt);
-                                cmd.Parameters.AddWithValue("@photoimage", SqlText(Global.ABDMimageofpatientdetaisd));
+                                cmd.Parameters.AddWithValue("@photoimage", SqlText((HttpContext.Session.GetString("ABDMimageofpatientdetaisd") ?? "")));
                                 if (con1.State == ConnectionState.Closed) { con1.Open(); }
                                 cmd.ExecuteNonQuery();
 

@@ -59,7 +59,7 @@ namespace WebApplication1.Controllers
                                                 },
                                         otp = new
                                         {
-                                            txnId = Global.oldtxtidSessionmastername,
+                                            txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? ""),
                                             otpValue = uid.ToString()
                                         }
                                     }
@@ -198,7 +198,7 @@ namespace WebApplication1.Controllers
                                                 },
                                         otp = new
                                         {
-                                            txnId = Global.oldtxtidSessionmastername.ToString(),
+                                            txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(),
                                             otpValue = uid.ToString()
                                         }
                                     }
@@ -279,7 +279,7 @@ namespace WebApplication1.Controllers
 
 
                     response = jsonResponse["message"].ToString();
-                    Global.oldtxtidSessionmastername = txnId.ToString();
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId.ToString());
 
                 }
 
@@ -437,7 +437,7 @@ namespace WebApplication1.Controllers
                 ""authMethods"": [
 ""otp""],
                ""otp"":{{
-""txnId"": ""{Global.oldtxtidSessionmastername}"",
+""txnId"": ""{(HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "")}"",
             
          ""otpValue"": ""{uid}""
                     
@@ -508,7 +508,7 @@ namespace WebApplication1.Controllers
 
 
                     response = jsonResponse["message"].ToString();
-                    Global.oldtxtidSessionmastername = txnId;
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId);
                     HttpContext.Session.SetString("finalrecordvaluetakeintextbox", response_VFY_ABDMOTP_RESPONSE ?? "");
 
                 }
@@ -572,7 +572,7 @@ namespace WebApplication1.Controllers
                                 otp = new
                                 {
                                     timeStamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
-                                    txnId = Global.oldtxtidSessionmastername.ToString(),
+                                    txnId = (HttpContext.Session.GetString("oldtxtidSessionmastername") ?? "").ToString(),
                                     otpValue = uid.ToString(),
                                     mobile = "9000000000"
                                 }
@@ -790,7 +790,7 @@ namespace WebApplication1.Controllers
                     response = "Done";
                     messaage = jsonResponse["message"].ToString();
                     // Use the values as needed
-                    Global.oldtxtidSessionmastername = txnId.ToString();
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId.ToString());
 
                     TempData["Messageotp"] = messaage.ToString();
 
@@ -852,7 +852,7 @@ namespace WebApplication1.Controllers
                     string txnId = jsonResponse["txnId"].ToString();
                     string message = jsonResponse["message"].ToString();
                     // Use the values as needed
-                    Global.oldtxtidSessionmastername = txnId.ToString();
+                    HttpContext.Session.SetString("oldtxtidSessionmastername", txnId.ToString());
                     TempData["Messageotp"] = message.ToString();
                 }
 

@@ -52,7 +52,7 @@ namespace WebApplication1.Controllers
 
             string AbhaAddress = "";
             string ABDMFullName = "";
-            Global.ABDMimageofpatientdetaisd = "";
+            HttpContext.Session.SetString("ABDMimageofpatientdetaisd", "");
             string abdmPhoto = "";
             string PreferredAbhaAddress = "";
 
@@ -121,7 +121,7 @@ namespace WebApplication1.Controllers
 
                         ytw = "Yes";
                         abdmPhoto = dr62["photoimage"].ToString();
-                        Global.ABDMimageofpatientdetaisd = abdmPhoto;
+                        HttpContext.Session.SetString("ABDMimageofpatientdetaisd", abdmPhoto);
                         UserModel.abhaAddresskddk = dr62["abhaaddress"].ToString();
                         UserModel.addresdkddk = dr62["address"].ToString();
                         UserModel.stateNamekddk = dr62["state"].ToString();
@@ -307,7 +307,7 @@ namespace WebApplication1.Controllers
             string aadhaarNo1 = name;
             string op = "";
             string returnResult = "";
-            if (Global.abdmcheckmobilenumber == aadhaarNo1)
+            if ((HttpContext.Session.GetString("abdmcheckmobilenumber") ?? "") == aadhaarNo1)
             {
 
 
@@ -330,7 +330,7 @@ namespace WebApplication1.Controllers
                 JObject json1 = JObject.Parse(op);
 
                 string shs1 = json1["txnId"].ToString();
-                Global.oldtxtidSessionmastername = shs1;
+                HttpContext.Session.SetString("oldtxtidSessionmastername", shs1);
 
                 returnResult = json1["message"].ToString();
                 }

@@ -33,10 +33,14 @@ public sealed partial class AbdmServer
     /// <summary>The user token given out last, as the hospital's verify step received it.</summary>
     public string LastUserToken { get; private set; } = "";
 
+    /// <summary>The transaction id given out last, as the hospital's OTP request received it.</summary>
+    public string LastTransaction { get; private set; } = "";
+
     private string NewTransaction(Account? account)
     {
         string txnId = Guid.NewGuid().ToString();
         transactions[txnId] = account;
+        LastTransaction = txnId;
         return txnId;
     }
 

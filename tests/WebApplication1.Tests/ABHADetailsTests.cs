@@ -55,9 +55,15 @@ namespace WebApplication1.Tests
         public async Task Login_OTP_is_verified_against_the_transaction_of_the_request()
         {
             await Ajax("verifySendabhaREQUESTOTPaddressfirst", "ravi.kumar", "Aadhaar OTP");
+            string txnId = app.Abdm.LastTransaction;
+            using (var other = await app.LoggedInClient())
+            {
+                await Ajax("verifySendabhaREQUESTOTPaddressfirst", "ravi.kumar", "Aadhaar OTP", other);   // another desk's OTP meanwhile
+            }
             Assert.Equal("OTP verified successfully", await Ajax("verifyadharcardrequestOTPVarifysecondfirastdetailsd", "123456", "Aadhaar OTP"));
             var verify = JsonDocument.Parse(LastTo("/profile/login/verify").Body).RootElement;
             Assert.Equal("aadhaar-verify", verify.GetProperty("scope")[1].GetString());
+            Assert.Equal(txnId, verify.GetProperty("authData").GetProperty("otp").GetProperty("txnId").GetString());
         }
 
         [Fact]
@@ -149,11 +155,17 @@ namespace WebApplication1.Tests
         public async Task Enrolment_takes_a_suggested_ABHA_address_and_shows_the_new_ABHA()
         {
             await Enrol();
+            string txnId = app.Abdm.LastTransaction;
+            using (var other = await app.LoggedInClient())
+            {
+                await Enrol(other);   // another desk's enrolment meanwhile
+            }
             var suggestions = await app.Post("/ABHADetails/Verifyabhaaddresssuggestion", ("name", ""), ("email", ""));
             string address = JsonDocument.Parse(await suggestions.Content.ReadAsStringAsync()).RootElement[0].GetProperty("value").GetString();
             Assert.StartsWith("asha", address);
 
             Assert.Equal("Done", await Ajax("VerifyFinalabhaaddress", address));
+            Assert.Equal(txnId, JsonDocument.Parse(LastTo("/enrollment/enrol/abha-address").Body).RootElement.GetProperty("txnId").GetString());
             var created = (await GetJson("GetPatientInfothismelsaviocreateabha"))[0];
             Assert.Equal(address + "@abdm", created.GetProperty("abhaAddresskddk").GetString());
             Assert.Equal("Asha Verma", created.GetProperty("fullNamekddk").GetString());

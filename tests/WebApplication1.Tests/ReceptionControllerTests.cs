@@ -32,8 +32,8 @@ namespace WebApplication1.Tests
 
         private async Task<JsonElement> GetJson(string url) => JsonDocument.Parse(await app.Client.GetStringAsync(url)).RootElement;
 
-        private async Task<string> Ajax(string action, string name, string email = "") =>
-            await (await app.Post("/Reception/" + action, ("name", name), ("email", email))).Content.ReadAsStringAsync();
+        private async Task<string> Ajax(string action, string name, string email = "", HttpClient client = null) =>
+            await (await (client ?? app.Client).PostAsync("/Reception/" + action, new FormUrlEncodedContent(new Dictionary<string, string> { ["name"] = name, ["email"] = email }))).Content.ReadAsStringAsync();
 
         private AbdmStandIn.ReceivedRequest LastTo(string pathEnd) => app.Abdm.Received.Last(r => r.Path.EndsWith(pathEnd));
 
@@ -442,7 +442,11 @@ namespace WebApplication1.Tests
         {
             Assert.Equal("\"OTP sent to mobile number ending with ******0000\"", await Ajax("SendAadharOTP", "2345-6789-0124"));
             Assert.Equal("OTP sent to mobile number ending with ******0000", await Ajax("SaveRecord", "2345-6789-0124"));
-            string txnId = Global.oldtxtidSessionmastername;
+            string txnId = app.Abdm.LastTransaction;
+            using (var other = await app.LoggedInClient())
+            {
+                Assert.StartsWith("OTP sent", await Ajax("SaveRecord", "2345-6789-0127", client: other));   // another desk's enrolment meanwhile
+            }
             Assert.Equal("Account created successfully", await Ajax("SaveRecordOTP2", "654321"));
             var enrol = JsonDocument.Parse(LastTo("/enrollment/enrol/byAadhaar").Body).RootElement;
             Assert.Equal(txnId, enrol.GetProperty("authData").GetProperty("otp").GetProperty("txnId").GetString());
@@ -465,7 +469,7 @@ namespace WebApplication1.Tests
         public async Task An_OTP_to_another_mobile_during_enrolment_goes_with_the_enrolment_transaction()
         {
             await Enrol();
-            string txnId = Global.oldtxtidSessionmastername;
+            string txnId = JsonDocument.Parse(LastTo("/enrollment/enrol/abha-address").Body).RootElement.GetProperty("txnId").GetString();
             Assert.Equal("OTP sent to mobile number ending with ******0000", await Ajax("AlternetsendOTPnew", "9833300001"));
             var body = JsonDocument.Parse(LastTo("/enrollment/request/otp").Body).RootElement;
             Assert.Equal(txnId, body.GetProperty("txnId").GetString());
