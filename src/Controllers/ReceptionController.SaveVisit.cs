@@ -191,7 +191,7 @@ namespace WebApplication1.Controllers
                 {
                     tpa = varpatienttype.Text;
                 }
-                if (lawaw == "" && sraw == "" && lawaw == "")
+                if (lawaw == "" && sraw == "" && daw == "")
                 {
                     paydw = zipsa;
                 }

@@ -132,6 +132,11 @@ namespace WebApplication1.Tests
             Assert.Equal("YOUR_HIP_ID", JsonDocument.Parse(sms[0].Body).RootElement.GetProperty("notification").GetProperty("hip").GetProperty("id").GetString());
 
             Assert.Contains("Meena Devi Joshi", await app.Client.GetStringAsync("/Reception/Mainindex"));
+
+            // An insurance company alone makes the visit a company payer.
+            await PostJson("/Reception/InsertCustomers", Form(Patient("Kavita", "", "Shah", "9811100021", 300),
+                new { Departmentfinalname = "General Medicine", Name = "Dr. Asha Rao", Rate1 = "300", testmasterid = await AshaSlot(), insurancecompanyId = 1 }));
+            Assert.Equal("Company", Row("select t2.Status5 from tblreception t inner join tblreception_detail t1 on t.repid=t1.repid inner join tblpatienttypeofaccordingcompnayandtpaopd t2 on t2.receptionid=t1.rep_detailid where t.phno='9811100021'")["Status5"]);
         }
 
         [Fact]
