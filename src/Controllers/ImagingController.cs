@@ -496,8 +496,8 @@ namespace WebApplication1.Controllers
             html = html + " </thead></table>  </div></div>    </div>";
             html = html + "    </form></body></html>";
             byte[] pdfBytes = ValnelorPDF.GeneratePdfwithlogo(html, Global.logoimagebase64stringfinald);
-            string path = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "ImagingReport.pdf");
-            System.IO.File.WriteAllBytes(path, pdfBytes);
+            // Kept in this user's session for ImagingReportPdf
+            HttpContext.Session.Set("ImagingReport.pdf", pdfBytes);
             return RedirectToAction("Printimglab");
         }
 
@@ -699,14 +699,13 @@ namespace WebApplication1.Controllers
             html = html + " </thead></table>  </div></div>    </div>";
             html = html + "    </form></body></html>";
             byte[] pdfBytes = ValnelorPDF.GeneratePdfwithlogo(html, Global.logoimagebase64stringfinald);
-            string path = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "ImagingReport.pdf");
-            System.IO.File.WriteAllBytes(path, pdfBytes);
+            // Kept in this user's session for ImagingReportPdf
+            HttpContext.Session.Set("ImagingReport.pdf", pdfBytes);
             return RedirectToAction("Printimglab");
         }
         public IActionResult Printimglab()
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "ImagingReport.pdf");
-            if (System.IO.File.Exists(path))
+            if (HttpContext.Session.TryGetValue("ImagingReport.pdf", out _))
             {
                 return View("Printimglab");
             }
@@ -714,6 +713,11 @@ namespace WebApplication1.Controllers
             {
                 return NotFound();
             }
+        }
+        public IActionResult ImagingReportPdf()
+        {
+            byte[] pdf = HttpContext.Session.Get("ImagingReport.pdf");
+            return pdf == null ? NotFound() : File(pdf, "application/pdf");
         }
         public IActionResult Regularimaging(string data1, string data2)
         {

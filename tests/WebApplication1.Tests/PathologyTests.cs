@@ -354,16 +354,19 @@ namespace WebApplication1.Tests
 
             var print = await app.Client.GetAsync($"/Imaging/ImagingReportIndexsecond?data1={v.Id}&data4=1");
             Assert.Equal("/Imaging/Printimglab", print.Headers.Location.OriginalString);
-            Assert.Contains("/pdfipd/ImagingReport.pdf", await app.Client.GetStringAsync("/Imaging/Printimglab"));
-            string one = PdfText(File.ReadAllBytes(SavedPdf("ImagingReport.pdf")));
+            Assert.Contains("/Imaging/ImagingReportPdf", await app.Client.GetStringAsync("/Imaging/Printimglab"));
+            string one = PdfText(await app.Client.GetByteArrayAsync("/Imaging/ImagingReportPdf"));
             Assert.Contains("Ajay", one);
             Assert.Contains("unremarkable", one);
             Assert.DoesNotContain("Kidneys", one);
 
             await app.Post("/Imaging/Regularpathreport", ("data1", v.Id.ToString()));
-            string all = PdfText(File.ReadAllBytes(SavedPdf("ImagingReport.pdf")));
+            string all = PdfText(await app.Client.GetByteArrayAsync("/Imaging/ImagingReportPdf"));
             Assert.Contains("unremarkable", all);
             Assert.Contains("Kidneys", all);
+            Assert.False(File.Exists(SavedPdf("ImagingReport.pdf")));   // no public copy
+            using var other = await app.LoggedInClient();
+            Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync("/Imaging/ImagingReportPdf")).StatusCode);   // not another desk's report
         }
 
         /// <summary>An OPD visit of today with its bill, as the documents page lists them.</summary>
