@@ -64,8 +64,6 @@ namespace WebApplication1
         public static string TokenProcessDetailsd = "";
         public static string TokenProcessAbhaddress = "";
         public static string finalverifycheckrecord="";
-        public static string prescriptionfinaltypeupload="";
-        public static string prescriptionfinaltypeuploadstatusdone = "";
         public static string uhidprifix = "";
         public static string pdfreprtornotmalrcrystal = "1";
         public static string pdfdepartmentheader = "";
@@ -193,11 +191,7 @@ namespace WebApplication1
         public static string receivephrbundaleReceivnnonceapiworkglobal = "";
         public static string receivephrbundalereceivepublkicapiworkglobal = "";
 
-        public static string x5009publickeyusedforsendrecrodphr = "";
-        public static string noncepublickeyusedforsendrecrodphr = "";
       
-        public static string finalencryptionrecord = "";
-        public static string encryptionrecrodfrombundales = "";
 
 
         /// <summary>
@@ -227,19 +221,13 @@ namespace WebApplication1
 
         public static string Sessionabdmfinalworkingevery19minute = "https://callback.hospital.example/webhook/callback";
 
-        public static string RamRequestid = "";
-        public static string RamConsentid = "";
-        public static string Ramcarecontextid = "";
 
-        public static string finalabdpatientmasteridseocndvalues = "";
-        public static string thisabdmnumbercheckactulacontextnodd = "";
 
 
         /// <summary>
         /// These are held as strings, so any binary content must be converted to text before it is
         /// stored here.
         /// </summary>
-        public static string pdfbyteforfinalpdfreportdiagnosis = "";
         public static string pdfbyteforfinalpdfreportdischarge = "";
 
 
@@ -248,16 +236,10 @@ namespace WebApplication1
         public static string OPDConsultPriscriptionrecorfd = "";
         public static string OPDwellnewssPriscriptionfinalrecord = "";
 
-        public static string finalabdpatientmasteridseocndvaluesnew = "";
 
 
-        public static string belderenglobalcallbackid = "";
 
 
-        public static string namefirst = "";
-        public static string gendrfirst = "";
-        public static string yeardfirst = "";
-        public static string Lastabdmfinalnoumnddd = "";
 
 
     }

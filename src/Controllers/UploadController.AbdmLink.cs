@@ -50,7 +50,7 @@ namespace WebApplication1.Controllers
                     DataSet rt = new DataSet();
                     ab.Fill(rt);
                     // No stored token still valid today triggers a new one: the patient details in
-                    // the Global fields are sent, and the newest stored token for this address is
+                    // the controller's fields are sent, and the newest stored token for this address is
                     // read back afterwards.
                     if (rt == null || rt.Tables[0].Rows.Count == 0)
                     {
@@ -58,7 +58,7 @@ namespace WebApplication1.Controllers
                         string gendernameisd = "";
                         // Any gender value other than exactly "Male", including empty or null, is
                         // sent as "F".
-                        if (Global.gendrfirst== "Male")
+                        if (gendrfirst== "Male")
                         {
                             gendernameisd = "M";
                         }
@@ -72,7 +72,7 @@ namespace WebApplication1.Controllers
                         {
                             try
                             {
-                                System.Threading.Tasks.Task<string> task111 = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkContextenctlinktokengenrate(abhanumber11, abdmaddress, Global.namefirst, gendernameisd, Global.yeardfirst));
+                                System.Threading.Tasks.Task<string> task111 = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkContextenctlinktokengenrate(abhanumber11, abdmaddress, namefirst, gendernameisd, yeardfirst));
                                 task111.Wait();
                                 string statusdd = task111.Result;
                                 // An empty result also counts as success, so the code still tries
@@ -133,9 +133,9 @@ namespace WebApplication1.Controllers
                                             cmd = new SqlCommand(updatedetails, callbackconsset);
                                             cmd.Parameters.AddWithValue("@abhanumber", abhanumber11.ToString());
                                             cmd.Parameters.AddWithValue("@validmonth", validmonths);
-                                            cmd.Parameters.AddWithValue("@namepatient", Convert.ToString(Global.namefirst) ?? "");
+                                            cmd.Parameters.AddWithValue("@namepatient", Convert.ToString(namefirst) ?? "");
                                             cmd.Parameters.AddWithValue("@gendername", gendernameisd);
-                                            cmd.Parameters.AddWithValue("@years", Convert.ToString(Global.yeardfirst) ?? "");
+                                            cmd.Parameters.AddWithValue("@years", Convert.ToString(yeardfirst) ?? "");
                                             cmd.Parameters.AddWithValue("@abhaaddress", abhaaddress.ToString());
                                             if (callbackconsset.State == 0)
                                             {
@@ -177,7 +177,7 @@ namespace WebApplication1.Controllers
                     {
                         // The care-context announcement must return "Accepted" before any polling
                         // starts; any other reply records a fixed 400 message as the final status.
-                        System.Threading.Tasks.Task<string> task = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkContextenctPriscription(abhanumber11, abhaaddress, Global.thisabdmnumbercheckactulacontextnodd.ToString(), Priscriptiontypedetaikls));
+                        System.Threading.Tasks.Task<string> task = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkContextenctPriscription(abhanumber11, abhaaddress, thisabdmnumbercheckactulacontextnodd.ToString(), Priscriptiontypedetaikls));
                         task.Wait();
                         status = task.Result;
                         if (status.Contains("Accepted"))
@@ -240,7 +240,7 @@ namespace WebApplication1.Controllers
                                                     {
                                                         Global.receivephrbundaleTransactionmaster = Transactionidids;
                                                         var dataPushUrliids = ((object)jsonObject["hiRequest"]["consent"]["id"]).ToString();
-                                                        Global.RamConsentid = dataPushUrliids;
+                                                        RamConsentid = dataPushUrliids;
                                                         var dataPushUrliid = ((object)jsonObject["hiRequest"]["dataPushUrl"]).ToString();
                                                         var keyValueids = ((object)jsonObject["hiRequest"]["keyMaterial"]["dhPublicKey"]["keyValue"]).ToString();
                                                         var nonceids = ((object)jsonObject["hiRequest"]["keyMaterial"]["nonce"]).ToString();
@@ -314,7 +314,7 @@ namespace WebApplication1.Controllers
                                         // Runs the transfer report twice; the second pass
                                         // overwrites finaltypes with "Ready Record For Upload"
                                         // whatever the first pass returned, so only
-                                        // Global.prescriptionfinaltypeuploadstatusdone keeps the
+                                        // prescriptionfinaltypeuploadstatusdone keeps the
                                         // success mark.
                                         for (int i = 0; i < 2; i++)
                                         {
@@ -325,7 +325,7 @@ namespace WebApplication1.Controllers
                                             if (test1.Contains("Accepted"))
                                             {
                                                 finaltypes = "Record UPload Successfully";
-                                                Global.prescriptionfinaltypeuploadstatusdone = "FinalYes";
+                                                prescriptionfinaltypeuploadstatusdone = "FinalYes";
                                             }
                                             finaltypes = "Ready Record For Upload";
                                             try
@@ -383,11 +383,11 @@ namespace WebApplication1.Controllers
 
                                     // The notify row's EventType is sent as the request id of the
                                     // acknowledgement.
-                                    Global.RamRequestid = EventType;
-                                    Global.RamConsentid = consentId;
+                                    RamRequestid = EventType;
+                                    RamConsentid = consentId;
                                     try
                                     {
-                                        System.Threading.Tasks.Task<string> taskss = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkContextenct(Global.RamRequestid, Global.RamConsentid,Global.Ramcarecontextid));
+                                        System.Threading.Tasks.Task<string> taskss = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkContextenct(RamRequestid, RamConsentid,Ramcarecontextid));
 
                                         taskss.Wait();
                                         status111 = taskss.Result;
@@ -444,7 +444,7 @@ namespace WebApplication1.Controllers
                                                                 {
                                                                     Global.receivephrbundaleTransactionmaster = Transactionidids;
                                                                     var dataPushUrliids = ((object)jsonObject["hiRequest"]["consent"]["id"]).ToString();
-                                                                    Global.RamConsentid = dataPushUrliids;
+                                                                    RamConsentid = dataPushUrliids;
                                                                     var dataPushUrliid = ((object)jsonObject["hiRequest"]["dataPushUrl"]).ToString();
                                                                     var keyValueids = ((object)jsonObject["hiRequest"]["keyMaterial"]["dhPublicKey"]["keyValue"]).ToString();
                                                                     var nonceids = ((object)jsonObject["hiRequest"]["keyMaterial"]["nonce"]).ToString();
@@ -513,7 +513,7 @@ namespace WebApplication1.Controllers
                                             {
                                                 // Same two-pass report as the first branch;
                                                 // finaltypes always ends as "Ready Record For
-                                                // Upload", and only the global flag carries the
+                                                // Upload", and only the flag field carries the
                                                 // "FinalYes" outcome.
                                                 for (int i = 0; i < 2; i++)
                                                 {
@@ -524,7 +524,7 @@ namespace WebApplication1.Controllers
                                                     if (test1.Contains("Accepted"))
                                                     {
                                                         finaltypes = "Record UPload Successfully";
-                                                        Global.prescriptionfinaltypeuploadstatusdone = "FinalYes";
+                                                        prescriptionfinaltypeuploadstatusdone = "FinalYes";
                                                     }
                                                     finaltypes = "Ready Record For Upload";
                                                     try
@@ -551,7 +551,7 @@ namespace WebApplication1.Controllers
                         {
                             // This text is stored whatever the actual failure was, including a
                             // network exception reported as "Error: ..." by the announcement call.
-                            Global.prescriptionfinaltypeuploadstatusdone = "Error: Response status code does not indicate success: 400 (Bad Request).";
+                            prescriptionfinaltypeuploadstatusdone = "Error: Response status code does not indicate success: 400 (Bad Request).";
                         }
                       
                         // Returning inside the try ends the method right after one attempt;
@@ -561,7 +561,7 @@ namespace WebApplication1.Controllers
                     }
                     catch (Exception ex)
                     {
-                        Global.prescriptionfinaltypeuploadstatusdone = "Error: " + ex.Message;
+                        prescriptionfinaltypeuploadstatusdone = "Error: " + ex.Message;
                     }
             }
 		}
@@ -594,8 +594,8 @@ namespace WebApplication1.Controllers
                             var cordics = new[] {
                              new {
                         // Reports a single care context as DELIVERED, using the patient reference
-                        // kept in the Global field.
-                        careContextReference = Global.finalabdpatientmasteridseocndvalues,
+                        // kept in the controller's field.
+                        careContextReference = finalabdpatientmasteridseocndvalues,
                         hiStatus = "DELIVERED",
                         description = "care context DELIVERED"
                             }
@@ -605,7 +605,7 @@ namespace WebApplication1.Controllers
                             {
                                 notification = new
                                 {
-                                    consentId = Global.RamConsentid,
+                                    consentId = RamConsentid,
                                     transactionId = receivephrbundaleTransactionmaster,
                                     doneAt = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
                                     notifier = new

@@ -22,9 +22,9 @@ namespace WebApplication1.Controllers
         {
             string responcontddd = "";
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString);
+            using SqlConnection conn = new SqlConnection(connectionString);
             SqlCommand cmdnt;
-            Global.prescriptionfinaltypeupload = "";
+            prescriptionfinaltypeupload = "";
             finalpatientmasterautoiddeta = carecontenxtesdd;
             String qdsl = "";
             var bundlasedetailsd = "";
@@ -58,20 +58,20 @@ namespace WebApplication1.Controllers
                         string automandkrecordtableid = "";
                         for (int jg = 0; jg < dsddfinls.Tables[0].Rows.Count; jg++)
                         {
-                            Global.finalencryptionrecord = "";
+                            finalencryptionrecord = "";
                             bundlasedetailsd = "";
                             try
                             {
                                 automandkrecordtableid= dsddfinls.Tables[0].Rows[jg]["id"].ToString();
-                                Global.prescriptionfinaltypeupload=dsddfinls.Tables[0].Rows[jg]["prescriptiontype"].ToString();
+                                prescriptionfinaltypeupload=dsddfinls.Tables[0].Rows[jg]["prescriptiontype"].ToString();
                                 finalpatientmasterautoiddeta=dsddfinls.Tables[0].Rows[jg]["patientautoid"].ToString();
                                 String patientautoidcomnile = dsddfinls.Tables[0].Rows[jg]["patientautoidcomnile"].ToString();
                                 bundlasedetailsd = dsddfinls.Tables[0].Rows[jg]["bundaldetai"].ToString();
-                                if (Global.finalabdpatientmasteridseocndvalues== patientautoidcomnile)
+                                if (finalabdpatientmasteridseocndvalues== patientautoidcomnile)
                                 {
-                                    Global.finalabdpatientmasteridseocndvalues =patientautoidcomnile;
+                                    finalabdpatientmasteridseocndvalues =patientautoidcomnile;
                                 }
-                                if (Global.prescriptionfinaltypeupload == "Prescription")
+                                if (prescriptionfinaltypeupload == "Prescription")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -89,7 +89,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "DischargeSummary")
+                                else if (prescriptionfinaltypeupload == "DischargeSummary")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -107,7 +107,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "DiagnosticReport")
+                                else if (prescriptionfinaltypeupload == "DiagnosticReport")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -125,7 +125,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "OPConsultation")
+                                else if (prescriptionfinaltypeupload == "OPConsultation")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -143,7 +143,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "WellnessRecord")
+                                else if (prescriptionfinaltypeupload == "WellnessRecord")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -161,7 +161,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "Invoice")
+                                else if (prescriptionfinaltypeupload == "Invoice")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -179,7 +179,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "HealthDocumentRecord")
+                                else if (prescriptionfinaltypeupload == "HealthDocumentRecord")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -197,7 +197,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                else if (Global.prescriptionfinaltypeupload == "ImmunizationRecord")
+                                else if (prescriptionfinaltypeupload == "ImmunizationRecord")
                                 {
                                     if (bundlasedetailsd == "" || bundlasedetailsd == null)
                                     {
@@ -215,7 +215,7 @@ namespace WebApplication1.Controllers
                                         createencrypdetaldsd(bundlasedetailsd);
                                     }
                                 }
-                                if (Global.finalencryptionrecord == "")
+                                if (finalencryptionrecord == "")
                                 {
                                     responcontddd = "Record Not Upload";
                                 }
@@ -240,10 +240,10 @@ namespace WebApplication1.Controllers
                                                     entries = new[]
                                                     {
                                                         new {
-                                                            content = Global.finalencryptionrecord,
+                                                            content = finalencryptionrecord,
                                                             media =  "application/fhir+json",
                                                             checksum =  "string",
-                                                            careContextReference =  Global.finalabdpatientmasteridseocndvalues
+                                                            careContextReference =  finalabdpatientmasteridseocndvalues
                                                         }
                                                     },
                                                     keyMaterial = new
@@ -254,9 +254,9 @@ namespace WebApplication1.Controllers
                                                         {
                                                             expiry = Global.receivetimestampafterworkingdatapush,
                                                             parameters = "Curve25519/32byte random key",
-                                                            keyValue = Global.x5009publickeyusedforsendrecrodphr
+                                                            keyValue = x5009publickeyusedforsendrecrodphr
                                                         },
-                                                        nonce = Global.noncepublickeyusedforsendrecrodphr
+                                                        nonce = noncepublickeyusedforsendrecrodphr
                                                     }
                                                 };
 
@@ -275,13 +275,13 @@ namespace WebApplication1.Controllers
                                                     responcontddd = await response12.Content.ReadAsStringAsync();
                                                     responcontddd = response12.StatusCode.ToString();
 
-                                                    Global.prescriptionfinaltypeuploadstatusdone = "Yes";
+                                                    prescriptionfinaltypeuploadstatusdone = "Yes";
                                                 }
                                                 else
                                                 {
                                                     dictResp1.Add("Error Code:", response12.StatusCode.ToString());
                                                     dictResp1.Add("Erro: ", response12.ReasonPhrase);
-                                                    Global.prescriptionfinaltypeuploadstatusdone = "No";
+                                                    prescriptionfinaltypeuploadstatusdone = "No";
                                                 }
                                             }
                                         }
@@ -296,7 +296,7 @@ namespace WebApplication1.Controllers
                             {
                                
                             }
-                            if((bundlasedetailsd == "" || bundlasedetailsd == null) && !string.IsNullOrEmpty(Global.finalencryptionrecord))
+                            if((bundlasedetailsd == "" || bundlasedetailsd == null) && !string.IsNullOrEmpty(finalencryptionrecord))
                             {
                                 try
                                 {
@@ -308,7 +308,7 @@ namespace WebApplication1.Controllers
                                     using (SqlCommand updateCmd = new SqlCommand(asdf, conn))
                                     {
                                         updateCmd.Parameters.AddWithValue("@statuswork", "1");
-                                        updateCmd.Parameters.AddWithValue("@bundaldetai", Global.encryptionrecrodfrombundales);
+                                        updateCmd.Parameters.AddWithValue("@bundaldetai", encryptionrecrodfrombundales);
                                         updateCmd.Parameters.AddWithValue("@pdfbyte", pdfbytefepriscriptionrecorfdFinalpdfonle);
                                         updateCmd.Parameters.AddWithValue("@id", automandkrecordtableid);
                                         updateCmd.Parameters.AddWithValue("@patientautoid", finalpatientmasterautoiddeta);
@@ -338,7 +338,7 @@ namespace WebApplication1.Controllers
         public void combinepdfmergeredkworffnaldpathology(String data1)
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString);
+            using SqlConnection conn = new SqlConnection(connectionString);
             int countpdfno = 0;
             string pdfprefix = "PathologyReport" + Guid.NewGuid().ToString("N");
             List<int> generatedpdfindexes = new List<int>();
@@ -732,7 +732,7 @@ namespace WebApplication1.Controllers
                 string tempPath111bb = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", fileName121nbb);
                 var pdfResult1 = ValnelorPDF.MergePdfFiles(pdfFilePathsnew, tempPath111bb);
                 byte[] mergedPdfBytes11 = pdfResult1.Bytes;
-                Global.pdfbyteforfinalpdfreportdiagnosis = pdfResult1.Base64;
+                pdfbyteforfinalpdfreportdiagnosis = pdfResult1.Base64;
                 string base64Stringss3 = pdfResult1.Base64;
                 foreach (string generatedpdf in pdfFilePathsnew.Append(tempPath111bb)) { try { System.IO.File.Delete(generatedpdf); } catch { } }
             }

@@ -60,7 +60,7 @@ namespace WebApplication1.Controllers
         private void DiagnosisReportBundale()
         {
             string encounterid = ReadBundlePatient(out Patient patient, out Practitioner practitioner, out Organization organization, out string date);
-            Global.pdfbyteforfinalpdfreportdiagnosis = "";
+            pdfbyteforfinalpdfreportdiagnosis = "";
             try
             {
                 combinepdfmergeredkworffnaldpathology(encounterid);
@@ -68,7 +68,7 @@ namespace WebApplication1.Controllers
             catch
             {
             }
-            string reportbyte = Global.pdfbyteforfinalpdfreportdiagnosis;
+            string reportbyte = pdfbyteforfinalpdfreportdiagnosis;
             pdfbytefepriscriptionrecorfdFinalpdfonle = reportbyte;
 
             string uuidreport = Guid.NewGuid().ToString();

@@ -28,7 +28,7 @@ namespace WebApplication1.Controllers
             string html = "";
 
             string sessionFacility = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(sessionFacility);
+            using SqlConnection con = new SqlConnection(sessionFacility);
 
             try
             {

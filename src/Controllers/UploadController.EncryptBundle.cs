@@ -30,14 +30,14 @@ namespace WebApplication1.Controllers
     public partial class UploadController : Controller
     {
         /// <summary>
-        /// Every failure is swallowed, so on error the final record in Global is cleared
+        /// Every failure is swallowed, so on error the final record field is cleared
         /// and nothing else is reported.
         /// </summary>
         public void createencrypdetaldsd(string encrypstindetiasld)
         {
             try
             {
-                Global.encryptionrecrodfrombundales = encrypstindetiasld;
+                encryptionrecrodfrombundales = encrypstindetiasld;
                 string reciev_nonce = Global.receivephrbundaleReceivnnonceapiworkglobal;
                 string reciev_pub = Global.receivephrbundalereceivepublkicapiworkglobal;
                 // A new key pair and nonce are made on each call, so no earlier exchange's values
@@ -47,7 +47,7 @@ namespace WebApplication1.Controllers
                 string base64JWECompactEncodedPublicKey = GetEncodedPublicKeyAsBase64Str(keyPair.Public);
                 string base64JWECompactEncodedeB64PublicKey = GetX509EncodedPublicKeyAsBase64Str(keyPair.Public);
                 string base64JWECompactEncodedNonce0 = GenerateBase64Nonce();
-                string jsjsjs = Global.encryptionrecrodfrombundales;
+                string jsjsjs = encryptionrecrodfrombundales;
                 
                 string apjwenonceappart = "";
                 string apjweprivateappart = "";
@@ -55,8 +55,8 @@ namespace WebApplication1.Controllers
                 apjweprivateappart = base64JWEEncodedPrivateKey;
                 // The X.509-encoded public key and the nonce are stored for sending, because the
                 // receiver needs both to derive the same parameters.
-                Global.x5009publickeyusedforsendrecrodphr = base64JWECompactEncodedeB64PublicKey;
-                Global.noncepublickeyusedforsendrecrodphr = base64JWECompactEncodedNonce0;
+                x5009publickeyusedforsendrecrodphr = base64JWECompactEncodedeB64PublicKey;
+                noncepublickeyusedforsendrecrodphr = base64JWECompactEncodedNonce0;
 
                 // Both nonces are XORed so the derived parameters depend on this side's fresh
                 // nonce and the receiver's nonce together; a change to either nonce changes both
@@ -71,11 +71,11 @@ namespace WebApplication1.Controllers
                 byte[] nextEightBytes = xorOfBytes.Skip(xorOfBytes.Length - 12).Take(12).ToArray();
                 byte[] ivakshkey1 = xorOfBytes.Take(20).ToArray();
                 string enccryped = Encrypt(nextEightBytes, ivakshkey1, apjweprivateappart, reciev_pub, jsjsjs);
-                Global.finalencryptionrecord = enccryped;
+                finalencryptionrecord = enccryped;
             }
             catch
             {
-                Global.finalencryptionrecord = "";
+                finalencryptionrecord = "";
             }
             }
     }

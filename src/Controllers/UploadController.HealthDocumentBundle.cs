@@ -38,7 +38,7 @@ namespace WebApplication1.Controllers
           
             string wellnessdocumentfilebay = "";
             string connectionstring = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionstring);
+            using SqlConnection conn = new SqlConnection(connectionstring);
             DataSet ds = new DataSet();
             DataSet organizationds = new DataSet();
             string contactnumberfordoctor = "None";
@@ -460,9 +460,9 @@ namespace WebApplication1.Controllers
             // data.
             var rformatstartingpart111232333 = bundleSerializer.SerializeToString(bundle, SummaryType.False);
 
-            // The serialized bundle passes through a global field before encryption, so it is the
+            // The serialized bundle passes through a field before encryption, so it is the
             // last call's bundle that gets encrypted and stored.
-            Global.encryptionrecrodfrombundales = rformatstartingpart111232333;
+            encryptionrecrodfrombundales = rformatstartingpart111232333;
         
             var receivenonceapivalueqw234yy1 = Global.receivephrbundaleReceivnnonceapiworkglobal;
             var receivepublickeyapppiqw234yy1 = Global.receivephrbundalereceivepublkicapiworkglobal;
@@ -474,16 +474,16 @@ namespace WebApplication1.Controllers
             string publicKeyBase64 = GetEncodedPublicKeyAsBase64Str(keyPair.Public);
             string x509PublicKeyBase64 = GetX509EncodedPublicKeyAsBase64Str(keyPair.Public);
             string novcebase64234234 = GenerateBase64Nonce();
-            var rformatstartingpart111 = Global.encryptionrecrodfrombundales;
+            var rformatstartingpart111 = encryptionrecrodfrombundales;
             string nacefir = "";
             string prkeyfit = "";
             nacefir = novcebase64234234;
             prkeyfit = privateKeyBase64;
 
-            // The X.509 public key and our nonce are stored globally so the peer can be sent what
+            // The X.509 public key and our nonce are stored in fields so the peer can be sent what
             // it needs to derive the same IV, associated data and shared key.
-            Global.x5009publickeyusedforsendrecrodphr = x509PublicKeyBase64;
-            Global.noncepublickeyusedforsendrecrodphr = novcebase64234234;
+            x5009publickeyusedforsendrecrodphr = x509PublicKeyBase64;
+            noncepublickeyusedforsendrecrodphr = novcebase64234234;
 
 
             // XOR of our fresh nonce with the peer's nonce; the IV and associated data below are
@@ -498,7 +498,7 @@ namespace WebApplication1.Controllers
             // bytes only if the XOR result is shorter than 32 bytes.
             byte[] AD = xorOfBytes.Take(20).ToArray();
             string encryptionrecrod = Encrypt(iv1gcmfororgianl4, AD, prkeyfit, receivepublickeyapppiqw234yy1, rformatstartingpart111);
-            Global.finalencryptionrecord = encryptionrecrod;
+            finalencryptionrecord = encryptionrecrod;
         }
         /// <summary>
         /// Decodes each byte array into an image, then draws them all onto one white canvas in a

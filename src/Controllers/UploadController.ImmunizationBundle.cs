@@ -32,7 +32,7 @@ namespace WebApplication1.Controllers
 
             string connection = _configuration.GetConnectionString("DatabaseConnection");
            
-            SqlConnection connect = new SqlConnection(connection);
+            using SqlConnection connect = new SqlConnection(connection);
           
            
     DataSet ds = new DataSet();
@@ -781,7 +781,7 @@ namespace WebApplication1.Controllers
 
                 }
             }
-            // When no row carried a stored PDF, one is generated, read back from Global, and
+            // When no row carried a stored PDF, one is generated, read back from the field, and
             // written to the visit row so later calls reuse it. Only the value from the last
             // vaccine row decides this branch.
             if (pdfbyte == "" || pdfbyte == null)
@@ -932,9 +932,9 @@ namespace WebApplication1.Controllers
 
                 FhirJsonSerializer lrggs = new FhirJsonSerializer();
                 string jsonString64cuillaywew = lrggs.SerializeToString(myBundle);
-                // The serialized bundle JSON is kept in Global and then read back as the plaintext
+                // The serialized bundle JSON is kept in a field and then read back as the plaintext
                 // that gets encrypted.
-                Global.encryptionrecrodfrombundales = jsonString64cuillaywew;
+                encryptionrecrodfrombundales = jsonString64cuillaywew;
                 string reciverex = Global.receivephrbundaleReceivnnonceapiworkglobal;
                 string upplublic = Global.receivephrbundalereceivepublkicapiworkglobal;
 
@@ -947,7 +947,7 @@ namespace WebApplication1.Controllers
                 string x509PublicKeyBase64 = GetX509EncodedPublicKeyAsBase64Str(key1.Public);
 
                 string nonceBase64 = GenerateBase64Nonce();
-                string datza = Global.encryptionrecrodfrombundales;
+                string datza = encryptionrecrodfrombundales;
 
 
 
@@ -960,11 +960,11 @@ namespace WebApplication1.Controllers
                 verifierPrivateKey = privateKeyBase64.ToString();
 
 
-                // The X.509 public key and nonce are published through Global so the response to
+                // The X.509 public key and nonce are published through fields so the response to
                 // the network can carry them; the receiver needs both to derive the same shared
                 // key and IV, so they must come from this same key pair and nonce.
-                Global.x5009publickeyusedforsendrecrodphr = x509PublicKeyBase64.ToString();
-                Global.noncepublickeyusedforsendrecrodphr = nonceBase64.ToString();
+                x5009publickeyusedforsendrecrodphr = x509PublicKeyBase64.ToString();
+                noncepublickeyusedforsendrecrodphr = nonceBase64.ToString();
 
                 // The nonce sent here is XORed byte-by-byte with the receiver's nonce; both sides
                 // must decode to byte arrays whose XOR yields at least 20 bytes, since the next
@@ -978,9 +978,9 @@ namespace WebApplication1.Controllers
                 byte[] vvf = byte2.Skip(byte2.Length - 12).Take(12).ToArray();
                 byte[] vvs = byte2.Take(20).ToArray();
                 // The bundle is encrypted with this run's private key, the receiver's public key,
-                // and the derived IV and salt; the result is left in Global for the caller.
+                // and the derived IV and salt; the result is left in a field for the caller.
                 var final = Encrypt(vvf, vvs, verifierPrivateKey, upplublic, datza.ToString());
-                Global.finalencryptionrecord = final;
+                finalencryptionrecord = final;
 
         }
 

@@ -27,7 +27,7 @@ namespace WebApplication1.Controllers
 			string mysqlqry = "";
 
 			var getconnectiion = _configuration.GetConnectionString("DatabaseConnection");
-			SqlConnection conn = new SqlConnection(getconnectiion);
+			using SqlConnection conn = new SqlConnection(getconnectiion);
 			SqlCommand cmd = new SqlCommand();
 
 			string MRDNO = "";
@@ -184,8 +184,7 @@ namespace WebApplication1.Controllers
 			}
 
 			// Unlike the queries above, this one has no try/catch. A database error here
-			// propagates to the caller and no PDF is generated. The connection is also never
-			// closed afterwards.
+			// propagates to the caller and no PDF is generated.
 			DataSet GetReferby = new DataSet();
             mysqlqry = "select Patientname,Status1,Format(Currenttime,'yyyy-MM-dd') as 'dateddd' from tblopdtable where Patientid=@labreport";
             if (conn.State == ConnectionState.Closed)

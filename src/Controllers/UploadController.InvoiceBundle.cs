@@ -24,14 +24,14 @@ namespace WebApplication1.Controllers
         /// <summary>
         /// Builds the InvoiceRecord document bundle for the patient in
         /// finalpatientmasterautoiddeta, then encrypts its JSON for the receiver. The results go to
-        /// Global.encryptionrecrodfrombundales, Global.finalencryptionrecord and the two Global
+        /// encryptionrecrodfrombundales, finalencryptionrecord and the two
         /// key/nonce fields rather than being returned.
         /// </summary>
         public void InvoicerecordBundale()
         {
             int quantity = 1;
             string conString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection scon = new SqlConnection(conString);
+            using SqlConnection scon = new SqlConnection(conString);
 
             string Transactiondate12 = "None";
             string gender = "";
@@ -107,7 +107,7 @@ namespace WebApplication1.Controllers
             string dateTimeFormat = "yyyy-MM-ddTHH:mm:ss.fffZ";
             // ParseExact requires the full "yyyy-MM-ddTHH:mm:ss.fffZ" shape. If the reception
             // query found no row, Transactiondate12 is still "None" plus the time suffix, and this
-            // line throws, ending the method before anything is written to Global.
+            // line throws, ending the method before anything is written to the fields.
             DateTimeOffset authoredOn2 = DateTimeOffset.ParseExact(Transactiondate12, dateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
             Bundle bundle = new Bundle
             {
@@ -577,7 +577,7 @@ namespace WebApplication1.Controllers
 
              // SummaryType.False serializes every element, not a summary view.
              string jsonString = F.SerializeToString(bundle, SummaryType.False, null);
-            Global.encryptionrecrodfrombundales = jsonString;
+            encryptionrecrodfrombundales = jsonString;
 
 
 
@@ -594,7 +594,7 @@ namespace WebApplication1.Controllers
             // Generate Base64-encoded nonce
             string uuid = GenerateBase64Nonce();
 
-            string data =  Global.encryptionrecrodfrombundales ;
+            string data =  encryptionrecrodfrombundales ;
          
 
             string initial = "";
@@ -605,8 +605,8 @@ namespace WebApplication1.Controllers
             // The public key and nonce sent with the record must be the same ones used to derive
             // the key and IV below. Generating them again after this point would leave the
             // receiver unable to decrypt.
-            Global.x5009publickeyusedforsendrecrodphr = x509EncodedPublicKey;
-            Global.noncepublickeyusedforsendrecrodphr = uuid;
+            x5009publickeyusedforsendrecrodphr = x509EncodedPublicKey;
+            noncepublickeyusedforsendrecrodphr = uuid;
 
             // Both nonces are decoded from Base64 and XORed byte by byte. The last 12 bytes of the
             // result become keyBytes1 and the first 20 become ivBytes1, so the XOR result must be
@@ -621,7 +621,7 @@ namespace WebApplication1.Controllers
             // Global. Both nonces must be valid Base64, or DecodeBase64ToBytes fails before this
             // point.
             string encReocrdFromPHR = Encrypt(keyBytes1, ivBytes1, privatekey, receivephrpublickey, data);
-            Global.finalencryptionrecord = encReocrdFromPHR;
+            finalencryptionrecord = encReocrdFromPHR;
 
 
         }

@@ -17,7 +17,7 @@ namespace WebApplication1.Controllers
     {
         /// <summary>
         /// Builds the outpatient consultation document bundle for the visit in
-        /// finalpatientmasterautoiddeta, then serialises and encrypts it. Results go into Global
+        /// finalpatientmasterautoiddeta, then serialises and encrypts it. Results go into
         /// fields, not a return value: the bundle JSON, the ciphertext, and the sender public key
         /// and nonce the receiver needs.
         /// </summary>
@@ -27,7 +27,7 @@ namespace WebApplication1.Controllers
 
 
             string connection = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection con = new SqlConnection(connection);
+            using SqlConnection con = new SqlConnection(connection);
             string base64String = "";
             System.Data.DataSet ds1, ds2 = new System.Data.DataSet(), ds;
 
@@ -97,7 +97,7 @@ namespace WebApplication1.Controllers
                 {
                     // OPDconsultantsavetime is expected to leave the rendered PDF as base64 in
                     // pdfbytefepriscriptionrecorfdFinalpdfonle. Any exception is swallowed,
-                    // and the global, cleared above, is then empty.
+                    // and the field, cleared above, is then empty.
                     OPDconsultantsavetime(pattientid);
                 }
                 catch
@@ -3487,8 +3487,8 @@ namespace WebApplication1.Controllers
                    // Create the bundle JSON
             var serializerr = new FhirJsonSerializer();
             string settlementbundlesforsavevalueforownclaimphpsetcomemtioana = serializerr.SerializeToString(objPPRRec);
-            // The plain JSON is kept in a global as the message to encrypt.
-            Global.encryptionrecrodfrombundales = settlementbundlesforsavevalueforownclaimphpsetcomemtioana;
+            // The plain JSON is kept in a field as the message to encrypt.
+            encryptionrecrodfrombundales = settlementbundlesforsavevalueforownclaimphpsetcomemtioana;
 
 
 
@@ -3498,22 +3498,22 @@ namespace WebApplication1.Controllers
             string X5009 = Global.receivephrbundalereceivepublkicapiworkglobal;
 
             // A fresh key pair and nonce are made for every bundle. The public key and nonce are
-            // published through globals for the receiver to decrypt.
+            // published through fields for the receiver to decrypt.
             AsymmetricCipherKeyPair keyPair = GenerateKeyPair();
             string privateKeyBase64 = GetEncodedPrivateKeyAsBase64Str(keyPair.Private);
             string publicKeyBase64 = GetEncodedPublicKeyAsBase64Str(keyPair.Public);
             string publicccKey = GetX509EncodedPublicKeyAsBase64Str(keyPair.Public);
             string nonce = GenerateBase64Nonce();
 
-            string message = Global.encryptionrecrodfrombundales;
+            string message = encryptionrecrodfrombundales;
 
             // Encrypt the bundle for the receiver using its public key and nonce
             string nonce1 = "";
             string privateKey1 = "";
             nonce1 = nonce;
             privateKey1 = privateKeyBase64;
-            Global.x5009publickeyusedforsendrecrodphr = publicccKey;
-            Global.noncepublickeyusedforsendrecrodphr = nonce;
+            x5009publickeyusedforsendrecrodphr = publicccKey;
+            noncepublickeyusedforsendrecrodphr = nonce;
             // The shared salt and IV are derived from the XOR of the sender and receiver nonces.
             // If both decode to 32 bytes, the salt is bytes 0–19 and the IV is bytes 20–31.
             byte[] xorResult1 = Utils.CalculateXorOfBytes(Utils.DecodeBase64ToBytes(nonce1), Utils.DecodeBase64ToBytes(NIC));
@@ -3523,7 +3523,7 @@ namespace WebApplication1.Controllers
             // the plaintext. Changing the argument order would break decryption on the receiving
             // side.
             string encryptedData1 = Encrypt(last12BytesAsByteArray, first20BytesAsByteArray, privateKey1, X5009, message);
-            Global.finalencryptionrecord = encryptedData1;
+            finalencryptionrecord = encryptedData1;
 
         }
     }

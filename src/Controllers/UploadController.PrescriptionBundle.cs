@@ -57,7 +57,7 @@ namespace WebApplication1.Controllers
             uuidh = finalpatientmasterautoiddeta.ToString();
 
             string constring = Microsoft.Extensions.Configuration.ConfigurationExtensions.GetConnectionString(_configuration, "DatabaseConnection");
-            SqlConnection con = new SqlConnection(constring);
+            using SqlConnection con = new SqlConnection(constring);
             string query = "";
             try
             {
@@ -591,9 +591,9 @@ namespace WebApplication1.Controllers
                 // Serialize the FHIR resource to a JSON string
                 string jsonString = serializer11.SerializeToString(bundle2, Hl7.Fhir.Rest.SummaryType.False);
 
-                // The plaintext is kept in Global and read back from there for encryption, so both
+                // The plaintext is kept in a field and read back from there for encryption, so both
                 // hold the same JSON.
-                Global.encryptionrecrodfrombundales = jsonString;
+                encryptionrecrodfrombundales = jsonString;
                 //========================================encryption of senderprivatekey
                 string recevienonworking = Global.receivephrbundaleReceivnnonceapiworkglobal;
                 string publickeyworking = Global.receivephrbundalereceivepublkicapiworkglobal;
@@ -604,7 +604,7 @@ namespace WebApplication1.Controllers
                 string Senderpublickey = GetEncodedPublicKeyAsBase64Str(P521Bytes.Public);
                 string publickeyx509 = GetX509EncodedPublicKeyAsBase64Str(P521Bytes.Public);
                 string Nonce = GenerateBase64Nonce();
-                string plaintext = Global.encryptionrecrodfrombundales;
+                string plaintext = encryptionrecrodfrombundales;
                 string Senderping = "";
                 string direction = "";
                 // Senderping and direction are only aliases, for the sender nonce and the sender
@@ -612,11 +612,11 @@ namespace WebApplication1.Controllers
                 Senderping = Nonce;
                 direction = senderprivatekey;
 
-                // The X.509-encoded public key and the nonce go into Global, so they can travel
+                // The X.509-encoded public key and the nonce go into fields, so they can travel
                 // with the ciphertext. The receiver needs both to derive the shared secret and the
                 // XOR key, and a new key pair is generated on every call.
-                Global.x5009publickeyusedforsendrecrodphr = publickeyx509;
-                Global.noncepublickeyusedforsendrecrodphr = Nonce;
+                x5009publickeyusedforsendrecrodphr = publickeyx509;
+                noncepublickeyusedforsendrecrodphr = Nonce;
 
 
                 // The symmetric key material is the byte-wise XOR of the sender's fresh nonce and
@@ -630,12 +630,12 @@ namespace WebApplication1.Controllers
                 // The AAD is the first 20 bytes of the XOR result. With a 32-byte result it covers
                 // bytes 0 to 19, so it does not overlap the 12-byte IV taken from the end.
                 var aad = key.Take(20).ToArray();
-                // The result is kept in Global and nothing is returned. Callers read
+                // The result is kept in a field and nothing is returned. Callers read
                 // finalencryptionrecord after this method finishes.
                 string result = Encrypt(iv, aad,
                     direction, publickeyworking,
                     plaintext);
-                Global.finalencryptionrecord = result;
+                finalencryptionrecord = result;
             }
 
         }

@@ -17,7 +17,7 @@ namespace WebApplication1.Controllers
         public void WellnewBundale()
         {
             string connectionString = _configuration.GetConnectionString("DatabaseConnection");
-            SqlConnection conn = new SqlConnection(connectionString);
+            using SqlConnection conn = new SqlConnection(connectionString);
             string pdfbyte = "";
             DataSet dsRecord = new DataSet();
             string UserPermission = "None";
@@ -2064,13 +2064,13 @@ namespace WebApplication1.Controllers
                 });
             
 
-            // The JSON made here is both stored in Global.encryptionrecrodfrombundales and read
+            // The JSON made here is both stored in encryptionrecrodfrombundales and read
             // back as the plaintext to encrypt. Changing the bundle after this line has no effect
             // on what is sent.
             var serializer = new FhirJsonSerializer();
             string hipreguestbundal = serializer.SerializeToString(_ObservationBundle);
 
-            Global.encryptionrecrodfrombundales = hipreguestbundal;
+            encryptionrecrodfrombundales = hipreguestbundal;
 
             // The other party's nonce and public key must already be in these Globals before this
             // method runs. If either is not valid Base64, decoding fails before the record is
@@ -2088,7 +2088,7 @@ namespace WebApplication1.Controllers
             // Base64 nonce
             string base64Nonce = GenerateBase64Nonce();
             // Data that needs to be encrypted
-            string data = Global.encryptionrecrodfrombundales;
+            string data = encryptionrecrodfrombundales;
             // These hold our own nonce and private key as Base64 strings. The key pair and the
             // nonce are created just above, so nothing is reused between calls.
             string senderNonceTrial = "";
@@ -2099,11 +2099,11 @@ namespace WebApplication1.Controllers
             //Base64-encoded sender private key string
             senderPrivateKeyTrial = privateKey;
 
-            // The X.509 public key and the nonce stay in Global after this method returns. They
+            // The X.509 public key and the nonce stay in fields after this method returns. They
             // belong to the key pair and nonce used for this one encryption, so they go out
-            // together with Global.finalencryptionrecord.
-            Global.x5009publickeyusedforsendrecrodphr = myX509PublicKey;
-            Global.noncepublickeyusedforsendrecrodphr = base64Nonce;
+            // together with finalencryptionrecord.
+            x5009publickeyusedforsendrecrodphr = myX509PublicKey;
+            noncepublickeyusedforsendrecrodphr = base64Nonce;
             // Convert Base64-encoded strings to bytes
             byte[] receiverNonceBytesTrial = Utils.DecodeBase64ToBytes(senderNonceTrial);
             // The other party's nonce comes from Global, not from this method. Our own nonce was
@@ -2123,8 +2123,8 @@ namespace WebApplication1.Controllers
             // from Global, along with the IV and AAD derived above. A new key pair and nonce are
             // made on every call, so every call gives different ciphertext for the same bundle.
             encryptedData = Encrypt(iv, aadBytesTrial, senderPrivateKeyTrial, pubkeywellenss, data);
-            //write the encrypted record in global
-            Global.finalencryptionrecord = encryptedData;
+            //write the encrypted record in a field
+            finalencryptionrecord = encryptedData;
         }
      
     }

@@ -37,6 +37,24 @@ namespace WebApplication1.Controllers
         string priscriptiontypeldld = "";
         string finalpatientmasterautoiddeta = "";
         string pdfbytefepriscriptionrecorfdFinalpdfonle = "";
+        string Lastabdmfinalnoumnddd = "";
+        string RamConsentid = "";
+        string RamRequestid = "";
+        string Ramcarecontextid = "";
+        string belderenglobalcallbackid = "";
+        string encryptionrecrodfrombundales = "";
+        string finalabdpatientmasteridseocndvalues = "";
+        string finalabdpatientmasteridseocndvaluesnew = "";
+        string finalencryptionrecord = "";
+        string gendrfirst = "";
+        string namefirst = "";
+        string noncepublickeyusedforsendrecrodphr = "";
+        string pdfbyteforfinalpdfreportdiagnosis = "";
+        string prescriptionfinaltypeupload = "";
+        string prescriptionfinaltypeuploadstatusdone = "";
+        string thisabdmnumbercheckactulacontextnodd = "";
+        string x5009publickeyusedforsendrecrodphr = "";
+        string yeardfirst = "";
         public UploadController(IConfiguration configuration)
         {  
             _configuration = configuration;   
@@ -424,23 +442,23 @@ namespace WebApplication1.Controllers
 
 
 
-                    // The patient reference number is the patientautoid column, loaded into Global
+                    // The patient reference number is the patientautoid column, loaded into a field
                     // by the caller.
                     string patientcareId = patientToKenHu;
                     string careContextReference = "";
 
                     // The caller always sets the attempt counter to 1 or more, so the else branch
                     // is the one normally taken.
-                    if (Global.thisabdmnumbercheckactulacontextnodd == "0")
+                    if (thisabdmnumbercheckactulacontextnodd == "0")
                     {
-                        if (Global.finalabdpatientmasteridseocndvalues == "")
+                        if (finalabdpatientmasteridseocndvalues == "")
                         {
-                            careContextReference = Global.finalabdpatientmasteridseocndvaluesnew.ToString();
+                            careContextReference = finalabdpatientmasteridseocndvaluesnew.ToString();
                         }
                         else
 
                         {
-                            careContextReference = Global.finalabdpatientmasteridseocndvaluesnew.ToString();
+                            careContextReference = finalabdpatientmasteridseocndvaluesnew.ToString();
                         }
 
                     }
@@ -451,7 +469,7 @@ namespace WebApplication1.Controllers
                         // The reference is the stored base value with the attempt count appended.
                         // For example, base "P100" and attempt 3 give "P100" + "3" = "P1003". This
                         // gives each retry a distinct care context reference.
-                        careContextReference = Global.finalabdpatientmasteridseocndvaluesnew + Global.thisabdmnumbercheckactulacontextnodd.ToString();
+                        careContextReference = finalabdpatientmasteridseocndvaluesnew + thisabdmnumbercheckactulacontextnodd.ToString();
 
                     }
                       
@@ -459,7 +477,7 @@ namespace WebApplication1.Controllers
                    
                     // The caller writes this value back to the patientautoidcomnile column. The
                     // next retry therefore starts from the reference just used.
-                    Global.finalabdpatientmasteridseocndvalues = careContextReference;
+                    finalabdpatientmasteridseocndvalues = careContextReference;
 
                    
                     string requestID = Guid.NewGuid().ToString();
@@ -547,7 +565,7 @@ namespace WebApplication1.Controllers
 
             // This is cleared up front so that a value left over from an earlier upload does not
             // carry into this one.
-            Global.prescriptionfinaltypeupload = "";
+            prescriptionfinaltypeupload = "";
 
 
 
@@ -683,19 +701,19 @@ namespace WebApplication1.Controllers
                         // retries. In that case nothing is sent and the user is simply redirected.
                         if (dsas != null && dsas.Tables[0].Rows.Count != 0)
                         {
-                            Global.belderenglobalcallbackid = "";
+                            belderenglobalcallbackid = "";
                             checkonebyoneornot = "2";
 
                             string patientcheckmasterids = "";
                             for (int ixxx = 0; ixxx < dsas.Tables[0].Rows.Count; ixxx++)
                             {
-                                // These Globals are reset for each row so that the previous row's
+                                // These fields are reset for each row so that the previous row's
                                 // reference and counter cannot leak into the care context
                                 // reference being built.
-                                Global.finalabdpatientmasteridseocndvaluesnew = "";
-                                Global.thisabdmnumbercheckactulacontextnodd = "";
-                                Global.finalabdpatientmasteridseocndvalues = "";
-                                Global.prescriptionfinaltypeupload = "";
+                                finalabdpatientmasteridseocndvaluesnew = "";
+                                thisabdmnumbercheckactulacontextnodd = "";
+                                finalabdpatientmasteridseocndvalues = "";
+                                prescriptionfinaltypeupload = "";
                                 priscriptiontypeldld = dsas.Tables[0].Rows[ixxx]["prescriptiontype"].ToString();
 
                              
@@ -714,23 +732,23 @@ namespace WebApplication1.Controllers
 
                                 // This is the stored reference base. The attempt number is
                                 // appended to it when the care context reference is built.
-                                Global.finalabdpatientmasteridseocndvaluesnew = dsas.Tables[0].Rows[ixxx]["patientautoidcomnile"].ToString();
+                                finalabdpatientmasteridseocndvaluesnew = dsas.Tables[0].Rows[ixxx]["patientautoidcomnile"].ToString();
 
 
                               
-                                Global.Ramcarecontextid = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
+                                Ramcarecontextid = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
                               
                                 Global.receivephrbundalereceiveconsentrefrencedetisld = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
 
 
 
-                                Global.Lastabdmfinalnoumnddd = dsas.Tables[0].Rows[ixxx]["secondid"].ToString();
+                                Lastabdmfinalnoumnddd = dsas.Tables[0].Rows[ixxx]["secondid"].ToString();
                                
-                                Global.namefirst = dsas.Tables[0].Rows[ixxx]["Patientname"].ToString();
+                                namefirst = dsas.Tables[0].Rows[ixxx]["Patientname"].ToString();
                              
-                                Global.gendrfirst = dsas.Tables[0].Rows[ixxx]["sex"].ToString();
+                                gendrfirst = dsas.Tables[0].Rows[ixxx]["sex"].ToString();
                                
-                                Global.yeardfirst = dsas.Tables[0].Rows[ixxx]["year"].ToString();
+                                yeardfirst = dsas.Tables[0].Rows[ixxx]["year"].ToString();
 
                                 try
                                 {
@@ -754,19 +772,19 @@ namespace WebApplication1.Controllers
                                 }
 
 
-                                Global.thisabdmnumbercheckactulacontextnodd = Convert.ToString(gettingcountforabdmfinalvalues);
+                                thisabdmnumbercheckactulacontextnodd = Convert.ToString(gettingcountforabdmfinalvalues);
 
                                
                                 // The flag is set to "No" before the call. Only the values "Yes"
                                 // and "FinalYes" are treated as a successful upload afterwards.
-                                Global.prescriptionfinaltypeuploadstatusdone = "No";
+                                prescriptionfinaltypeuploadstatusdone = "No";
 
                                 LinkContextenctPriscription(abhanumber1, bcdjj, priscriptiontypeldld);
 
 
                                 // On success the row is marked 5, which the list shows as
                                 // "Upload". The updated reference and counter are saved with it.
-                                if (Global.prescriptionfinaltypeuploadstatusdone == "Yes" || Global.prescriptionfinaltypeuploadstatusdone == "FinalYes")
+                                if (prescriptionfinaltypeuploadstatusdone == "Yes" || prescriptionfinaltypeuploadstatusdone == "FinalYes")
                                 {
                                     try
                                     {
@@ -781,7 +799,7 @@ namespace WebApplication1.Controllers
 
                                         using (SqlCommand cmd = new SqlCommand(query11, con))
                                         {
-                                            cmd.Parameters.Add("@Spatientautoidcomnile", SqlDbType.VarChar).Value = Global.finalabdpatientmasteridseocndvalues;
+                                            cmd.Parameters.Add("@Spatientautoidcomnile", SqlDbType.VarChar).Value = finalabdpatientmasteridseocndvalues;
                                             // The string "5" is converted to the Int parameter
                                             // when the command executes.
                                             cmd.Parameters.Add("@statustype", SqlDbType.Int).Value = "5";
@@ -814,10 +832,10 @@ namespace WebApplication1.Controllers
 
                                     using (SqlCommand cmd = new SqlCommand(query11, con))
                                     {
-                                        cmd.Parameters.Add("@Spatientautoidcomnile", SqlDbType.VarChar).Value = Global.finalabdpatientmasteridseocndvalues;
+                                        cmd.Parameters.Add("@Spatientautoidcomnile", SqlDbType.VarChar).Value = finalabdpatientmasteridseocndvalues;
                                         cmd.Parameters.Add("@statustype", SqlDbType.Int).Value = "0";
                                         cmd.Parameters.Add("@count11", SqlDbType.Int).Value = gettingcountforabdmfinalvalues;
-                                        cmd.Parameters.Add("@typedsd", SqlDbType.VarChar).Value = Global.prescriptionfinaltypeuploadstatusdone;
+                                        cmd.Parameters.Add("@typedsd", SqlDbType.VarChar).Value = prescriptionfinaltypeuploadstatusdone;
                                         cmd.Parameters.Add("@PId", SqlDbType.Int).Value = patientcheckmasterids;
                                         cmd.Parameters.Add("@pmid", SqlDbType.Int).Value = Checksdzero;
                                         cmd.ExecuteNonQuery();
