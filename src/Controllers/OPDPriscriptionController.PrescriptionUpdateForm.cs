@@ -300,6 +300,28 @@ namespace WebApplication1.Controllers
                 catch
                 {
                 }
+                try
+                {
+                    sql = "select distinct t1.Id as 'TestId',t1.Radiology as 'Testname' from tblopdrediologytable t inner join tblradiologymaster t1 on (t.RadilogyMasterid=t1.Id) where t.Patientid=@id";
+                    using (SqlConnection sqlcon = new SqlConnection(constr))
+                    {
+                        sqlcon.Open();
+                        SqlCommand cmd = new SqlCommand(sql, sqlcon);
+                        cmd.Parameters.AddWithValue("@id", a);
+                        SqlDataReader sqr = cmd.ExecuteReader();
+                        while (sqr.Read())
+                        {
+                            Priscription priscription = new Priscription();
+                            priscription.comtxtINVESTIGATIONnames = sqr["Testname"].ToString();
+                            priscription.txtinvestigationnamedetaild = Convert.ToInt32(sqr["TestId"].ToString());
+                            getddata4.Add(priscription);
+                        }
+                        sqr.Close();
+                    }
+                }
+                catch
+                {
+                }
                 priscription1.Fillinvestigationdetailsd = getddata4;
             }
             catch

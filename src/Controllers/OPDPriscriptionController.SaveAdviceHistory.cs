@@ -88,6 +88,22 @@ namespace WebApplication1.Controllers
                     catch { }
 
                 }
+                // A radiology name, as the update form lists the saved ones, goes back to the radiology table
+                string type = "P";
+                try
+                {
+                    mycommand = new SqlCommand("select Id from tblradiologymaster where Status='1' and Radiology=@Radiology", myconnection);
+                    mycommand.Parameters.AddWithValue("@Radiology", combinerecord);
+                    DataSet dsr = new DataSet();
+                    new SqlDataAdapter(mycommand).Fill(dsr);
+                    if (dsr.Tables[0].Rows.Count != 0)
+                    {
+                        type = "R";
+                        testid = dsr.Tables[0].Rows[0]["Id"].ToString();
+                    }
+                }
+                catch { }
+                if (type == "P")
                 try
                 {
                     string query1 = "select Test_Id,Test_name from test_master where Status='0' and combinerecord=@combinerecord";
@@ -145,7 +161,6 @@ namespace WebApplication1.Controllers
                 catch { }
 
                 string testautoid = testid.ToString();
-                string type = "P";
                 #endregion
 
 

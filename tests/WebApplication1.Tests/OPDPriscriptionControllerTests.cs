@@ -1,3 +1,4 @@
+using System.Data;
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -153,14 +154,19 @@ namespace WebApplication1.Tests
             var v = OpdVisit.Create(app, "Sunil Rao");
 
             Assert.Contains("true", await Save("Insertchiefcomplaint", OpdVisit.Row(v, ("Chiefcomplaintname", "Nausea-422587007"))));
-            await Save("InsertInvestigatindetialsdworkind", OpdVisit.Row(v, ("Chiefcomplaintname", "Plain chest X-ray-168537006")));
+            // The visit's radiology row from the other prescription page is listed on the update page and kept by the save.
+            app.Query("insert into tblopdrediologytable (RadilogyMasterid,Patientid,status) values (1,@id,'6')", ("@id", v.Id));
+            await app.Client.GetAsync($"/OPDPriscription/Regularupdate?data1={v.Id}");
+            Assert.Contains("Chest X-Ray PA View", await app.Client.GetStringAsync("/OPDPriscription/OPDPriscriptionUpdate"));
+            await Save("InsertInvestigatindetialsdworkind", OpdVisit.Row(v, ("Chiefcomplaintname", "Plain chest X-ray-168537006")), OpdVisit.Row(v, ("Chiefcomplaintname", "Chest X-Ray PA View")));
+            Assert.Equal(1, Convert.ToInt32(OpdVisit.Value(app, "select RadilogyMasterid from tblopdrediologytable where Patientid=@id", ("@id", v.Id))));
             await Save("InsertExamfindigdetailsdvital", OpdVisit.Row(v, ("Chiefcomplaintname", "Pulse"), ("comtxtvitalresutlnames", "92")),
                 OpdVisit.Row(v, ("Chiefcomplaintname", "Weight"), ("comtxtvitalresutlnames", "")));
             await Save("Insertmedicinedetailsworking", OpdVisit.Row(v, ("Chiefcomplaintname", "Ibuprofen 400 mg oral tablet-317896006"), ("Chiefcomplaintname2", "0"),
                 ("Chiefcomplaintnameid2", "2"), ("Chiefcomplaintname1", "3 days"), ("Chiefcomplaintnameid1", "After food"), ("Chiefcomplaintnameid", "6"), ("resioncodedurationwi1", "for pain")));
 
             Assert.Equal("422587007", OpdVisit.Value(app, "select m.abdmstcode from tblreceptiondetails t join tblsymptionmaster m on t.Symptomsid=m.id where t.Recptid=@id", ("@id", v.Id)));
-            var test = app.Query("select m.Test_name, m.abdmstcode from tblreceptiontestopddetails t join test_master m on t.testid=m.Test_Id where t.Recptid=@id", ("@id", v.Id)).Rows[0];
+            var test = app.Query("select m.Test_name, m.abdmstcode from tblreceptiontestopddetails t join test_master m on t.testid=m.Test_Id where t.Recptid=@id", ("@id", v.Id)).Rows.Cast<DataRow>().Single();
             Assert.Equal(("Plain chest X-ray", "168537006"), (test[0].ToString(), test[1].ToString()));
             Assert.Equal(1, app.Query("select Result from tblreceptioncheckupdetails where Recptid=@id", ("@id", v.Id)).Rows.Count);
             var medicine = app.Query("select m.Medicinename, t.Status3, t.a20newrecord5, t.field3 from tblreceptionmedicineopddetails t join medicinemaster m on t.medicineid=m.id where t.Recptid=@id", ("@id", v.Id)).Rows[0];
