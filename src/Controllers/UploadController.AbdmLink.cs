@@ -224,7 +224,7 @@ namespace WebApplication1.Controllers
                                             try
                                             {
                                                 EventTypeids = dtdd.Tables[0].Rows[j]["EventType"].ToString().Trim();
-                                                Global.receivephrbundaleconsentrequestidsecomndmaste = EventTypeids;
+                                                receivephrbundaleconsentrequestidsecomndmaste = EventTypeids;
                                                 EventDataids = dtdd.Tables[0].Rows[j]["EventData"].ToString().Trim();
                                                 try
                                                 {
@@ -238,7 +238,7 @@ namespace WebApplication1.Controllers
 
                                                     if (Transactionidids != null)
                                                     {
-                                                        Global.receivephrbundaleTransactionmaster = Transactionidids;
+                                                        receivephrbundaleTransactionmaster = Transactionidids;
                                                         var dataPushUrliids = ((object)jsonObject["hiRequest"]["consent"]["id"]).ToString();
                                                         RamConsentid = dataPushUrliids;
                                                         var dataPushUrliid = ((object)jsonObject["hiRequest"]["dataPushUrl"]).ToString();
@@ -251,10 +251,10 @@ namespace WebApplication1.Controllers
                                                         // it to local time before the literal Z is appended.
                                                         string formattedTimestampids = String.Format("{0:yyyy-MM-ddTHH:mm:ss.fffZ}", DateTime.Parse(expiryids.ToString())).ToString();
 
-                                                        Global.receivetimestampafterworkingdatapush = formattedTimestampids;
-                                                        Global.receivephrbundaleapiworkglobal = dataPushUrliid;
-                                                        Global.receivephrbundalereceivepublkicapiworkglobal = keyValueids;
-                                                        Global.receivephrbundaleReceivnnonceapiworkglobal = nonceids;
+                                                        receivetimestampafterworkingdatapush = formattedTimestampids;
+                                                        receivephrbundaleapiworkglobal = dataPushUrliid;
+                                                        receivephrbundalereceivepublkicapiworkglobal = keyValueids;
+                                                        receivephrbundaleReceivnnonceapiworkglobal = nonceids;
 
                                                         recordstatus = "Receive FHIR Bundale Record";
                                                         break;
@@ -293,7 +293,7 @@ namespace WebApplication1.Controllers
                                 // The acknowledgement uses the EventType and transaction id saved
                                 // from the last parsed row; a reply without "OK" ends the upload
                                 // with no status set.
-                                System.Threading.Tasks.Task<string> task33 = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkonrequestrecroddContextenct(Global.receivephrbundaleconsentrequestidsecomndmaste, Global.receivephrbundaleTransactionmaster));
+                                System.Threading.Tasks.Task<string> task33 = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkonrequestrecroddContextenct(receivephrbundaleconsentrequestidsecomndmaste, receivephrbundaleTransactionmaster));
 
                                 task33.Wait();
                                 string test2 = task33.Result;
@@ -304,7 +304,7 @@ namespace WebApplication1.Controllers
                                     // even when the push fails.
                                     Global.checkglobalstatusdoneornot = "Yes";
 
-                                    System.Threading.Tasks.Task<string> task34 = System.Threading.Tasks.Task.Run(async () => await secondconferAsyncLinkContextenct(Global.receivephrbundaleTransactionmaster, Global.receivephrbundalereceiveconsentrefrencedetisld));
+                                    System.Threading.Tasks.Task<string> task34 = System.Threading.Tasks.Task.Run(async () => await secondconferAsyncLinkContextenct(receivephrbundaleTransactionmaster, receivephrbundalereceiveconsentrefrencedetisld));
 
                                     task34.Wait();
                                     string test3 = task34.Result;
@@ -318,7 +318,7 @@ namespace WebApplication1.Controllers
                                         // success mark.
                                         for (int i = 0; i < 2; i++)
                                         {
-                                            System.Threading.Tasks.Task<string> task11 = System.Threading.Tasks.Task.Run(async () => await FInalsendasynclinkcontextenctrecrod(Global.receivephrbundaleReceivnrequesrtmasteid, Global.receivephrbundaleTransactionmaster));
+                                            System.Threading.Tasks.Task<string> task11 = System.Threading.Tasks.Task.Run(async () => await FInalsendasynclinkcontextenctrecrod(Global.receivephrbundaleReceivnrequesrtmasteid, receivephrbundaleTransactionmaster));
 
                                             task11.Wait();
                                             string test1 = task11.Result;
@@ -432,7 +432,7 @@ namespace WebApplication1.Controllers
                                                         try
                                                         {
                                                             EventType = dtdd.Tables[0].Rows[j]["EventType"].ToString().Trim();
-                                                            Global.receivephrbundaleconsentrequestidsecomndmaste = EventType;
+                                                            receivephrbundaleconsentrequestidsecomndmaste = EventType;
                                                             string EventDataids = dtdd.Tables[0].Rows[j]["EventData"].ToString().Trim();
                                                             try
                                                             {
@@ -442,7 +442,7 @@ namespace WebApplication1.Controllers
 
                                                                 if (Transactionidids != null)
                                                                 {
-                                                                    Global.receivephrbundaleTransactionmaster = Transactionidids;
+                                                                    receivephrbundaleTransactionmaster = Transactionidids;
                                                                     var dataPushUrliids = ((object)jsonObject["hiRequest"]["consent"]["id"]).ToString();
                                                                     RamConsentid = dataPushUrliids;
                                                                     var dataPushUrliid = ((object)jsonObject["hiRequest"]["dataPushUrl"]).ToString();
@@ -454,10 +454,10 @@ namespace WebApplication1.Controllers
                                                                     // whole row.
                                                                     string formattedTimestampids = String.Format("{0:yyyy-MM-ddTHH:mm:ss.fffZ}", DateTime.Parse(expiryids.ToString())).ToString();
 
-                                                                    Global.receivetimestampafterworkingdatapush = formattedTimestampids;
-                                                                    Global.receivephrbundaleapiworkglobal = dataPushUrliid;
-                                                                    Global.receivephrbundalereceivepublkicapiworkglobal = keyValueids;
-                                                                    Global.receivephrbundaleReceivnnonceapiworkglobal = nonceids;
+                                                                    receivetimestampafterworkingdatapush = formattedTimestampids;
+                                                                    receivephrbundaleapiworkglobal = dataPushUrliid;
+                                                                    receivephrbundalereceivepublkicapiworkglobal = keyValueids;
+                                                                    receivephrbundaleReceivnnonceapiworkglobal = nonceids;
 
                                                                     recordstatus = "Receive FHIR Bundale Record";
                                                                     break;
@@ -496,7 +496,7 @@ namespace WebApplication1.Controllers
 
                                     if (recordstatus == "Receive FHIR Bundale Record")
                                     {
-                                        System.Threading.Tasks.Task<string> task33 = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkonrequestrecroddContextenct(Global.receivephrbundaleconsentrequestidsecomndmaste, Global.receivephrbundaleTransactionmaster));
+                                        System.Threading.Tasks.Task<string> task33 = System.Threading.Tasks.Task.Run(async () => await SendHttpRequestAsyncLinkonrequestrecroddContextenct(receivephrbundaleconsentrequestidsecomndmaste, receivephrbundaleTransactionmaster));
 
                                         task33.Wait();
                                         string test2 = task33.Result;
@@ -504,7 +504,7 @@ namespace WebApplication1.Controllers
                                         {
                                             Global.checkglobalstatusdoneornot = "Yes";
 
-                                            System.Threading.Tasks.Task<string> task34 = System.Threading.Tasks.Task.Run(async () => await secondconferAsyncLinkContextenct(Global.receivephrbundaleTransactionmaster, Global.receivephrbundalereceiveconsentrefrencedetisld));
+                                            System.Threading.Tasks.Task<string> task34 = System.Threading.Tasks.Task.Run(async () => await secondconferAsyncLinkContextenct(receivephrbundaleTransactionmaster, receivephrbundalereceiveconsentrefrencedetisld));
 
                                             task34.Wait();
                                             string test3 = task34.Result;
@@ -517,7 +517,7 @@ namespace WebApplication1.Controllers
                                                 // "FinalYes" outcome.
                                                 for (int i = 0; i < 2; i++)
                                                 {
-                                                    System.Threading.Tasks.Task<string> task11 = System.Threading.Tasks.Task.Run(async () => await FInalsendasynclinkcontextenctrecrod(Global.receivephrbundaleReceivnrequesrtmasteid, Global.receivephrbundaleTransactionmaster));
+                                                    System.Threading.Tasks.Task<string> task11 = System.Threading.Tasks.Task.Run(async () => await FInalsendasynclinkcontextenctrecrod(Global.receivephrbundaleReceivnrequesrtmasteid, receivephrbundaleTransactionmaster));
 
                                                     task11.Wait();
                                                     string test1 = task11.Result;
@@ -574,7 +574,7 @@ namespace WebApplication1.Controllers
             string responcontddd = "";
             // Without a consent reference from an earlier step, nothing is posted and the caller
             // gets "Record Not Upload", which does not contain "Accepted".
-            if(Global.receivephrbundalereceiveconsentrefrencedetisld=="")
+            if(receivephrbundalereceiveconsentrefrencedetisld=="")
             {
                 responcontddd = "Record Not Upload";
             }

@@ -229,7 +229,7 @@ namespace WebApplication1.Controllers
 
                                             Sessiontokevalues = Global.Sessionmastername;
                                             var dictResp1 = new Dictionary<string, string>();
-                                            string phronaurldd = Global.receivephrbundaleapiworkglobal;
+                                            string phronaurldd = receivephrbundaleapiworkglobal;
                                             using (var client1 = new HttpClient())
                                             {
                                                 var content = new
@@ -252,7 +252,7 @@ namespace WebApplication1.Controllers
                                                         curve = "Curve25519",
                                                         dhPublicKey = new
                                                         {
-                                                            expiry = Global.receivetimestampafterworkingdatapush,
+                                                            expiry = receivetimestampafterworkingdatapush,
                                                             parameters = "Curve25519/32byte random key",
                                                             keyValue = x5009publickeyusedforsendrecrodphr
                                                         },

@@ -38,8 +38,8 @@ namespace WebApplication1.Controllers
             try
             {
                 encryptionrecrodfrombundales = encrypstindetiasld;
-                string reciev_nonce = Global.receivephrbundaleReceivnnonceapiworkglobal;
-                string reciev_pub = Global.receivephrbundalereceivepublkicapiworkglobal;
+                string reciev_nonce = receivephrbundaleReceivnnonceapiworkglobal;
+                string reciev_pub = receivephrbundalereceivepublkicapiworkglobal;
                 // A new key pair and nonce are made on each call, so no earlier exchange's values
                 // are reused.
                 var keyPair = GenerateKeyPair();

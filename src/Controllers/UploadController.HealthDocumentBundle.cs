@@ -464,8 +464,8 @@ namespace WebApplication1.Controllers
             // last call's bundle that gets encrypted and stored.
             encryptionrecrodfrombundales = rformatstartingpart111232333;
         
-            var receivenonceapivalueqw234yy1 = Global.receivephrbundaleReceivnnonceapiworkglobal;
-            var receivepublickeyapppiqw234yy1 = Global.receivephrbundalereceivepublkicapiworkglobal;
+            var receivenonceapivalueqw234yy1 = receivephrbundaleReceivnnonceapiworkglobal;
+            var receivepublickeyapppiqw234yy1 = receivephrbundalereceivepublkicapiworkglobal;
 
             // A new key pair and nonce are made on every call, so each encrypted bundle gets its
             // own key material.

@@ -935,8 +935,8 @@ namespace WebApplication1.Controllers
                 // The serialized bundle JSON is kept in a field and then read back as the plaintext
                 // that gets encrypted.
                 encryptionrecrodfrombundales = jsonString64cuillaywew;
-                string reciverex = Global.receivephrbundaleReceivnnonceapiworkglobal;
-                string upplublic = Global.receivephrbundalereceivepublkicapiworkglobal;
+                string reciverex = receivephrbundaleReceivnnonceapiworkglobal;
+                string upplublic = receivephrbundalereceivepublkicapiworkglobal;
 
                 // A fresh key pair is generated on every call, so the encrypted record can only be
                 // decrypted with the public key and nonce stored just below from this same run.

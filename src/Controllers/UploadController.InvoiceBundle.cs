@@ -581,8 +581,8 @@ namespace WebApplication1.Controllers
 
 
 
-            string nonceapiprivatekey = Global.receivephrbundaleReceivnnonceapiworkglobal;
-            string receivephrpublickey = Global.receivephrbundalereceivepublkicapiworkglobal;
+            string nonceapiprivatekey = receivephrbundaleReceivnnonceapiworkglobal;
+            string receivephrpublickey = receivephrbundalereceivepublkicapiworkglobal;
 
             // Generate key pair
             AsymmetricCipherKeyPair keyPair = GenerateKeyPair();
@@ -618,7 +618,7 @@ namespace WebApplication1.Controllers
             byte[] keyBytes1 = xorResult.Skip(xorResult.Length - 12).Take(12).ToArray();
             byte[] ivBytes1 = xorResult.Take(20).ToArray();
             // Encrypts with this call's new private key and the receiver's public key taken from
-            // Global. Both nonces must be valid Base64, or DecodeBase64ToBytes fails before this
+            // the upload's fields. Both nonces must be valid Base64, or DecodeBase64ToBytes fails before this
             // point.
             string encReocrdFromPHR = Encrypt(keyBytes1, ivBytes1, privatekey, receivephrpublickey, data);
             finalencryptionrecord = encReocrdFromPHR;

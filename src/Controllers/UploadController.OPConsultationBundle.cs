@@ -3494,8 +3494,8 @@ namespace WebApplication1.Controllers
 
             // The receiver's nonce and key come from globals set before this call. Encryption
             // below depends on both being filled, in base64.
-            string NIC = Global.receivephrbundaleReceivnnonceapiworkglobal;
-            string X5009 = Global.receivephrbundalereceivepublkicapiworkglobal;
+            string NIC = receivephrbundaleReceivnnonceapiworkglobal;
+            string X5009 = receivephrbundalereceivepublkicapiworkglobal;
 
             // A fresh key pair and nonce are made for every bundle. The public key and nonce are
             // published through fields for the receiver to decrypt.

@@ -15,7 +15,7 @@ namespace WebApplication1.Controllers
         /// <summary>
         /// This builds the prescription document bundle for the visit matched by
         /// finalpatientmasterautoiddeta. It encrypts the bundle with a fresh key pair and the
-        /// receiver's public key and nonce, taken from Global, which must be set before the call.
+        /// receiver's public key and nonce, taken from the upload's fields, which must be set before the call.
         /// </summary>
         public void encryptphrbundle2()
         {
@@ -595,8 +595,8 @@ namespace WebApplication1.Controllers
                 // hold the same JSON.
                 encryptionrecrodfrombundales = jsonString;
                 //========================================encryption of senderprivatekey
-                string recevienonworking = Global.receivephrbundaleReceivnnonceapiworkglobal;
-                string publickeyworking = Global.receivephrbundalereceivepublkicapiworkglobal;
+                string recevienonworking = receivephrbundaleReceivnnonceapiworkglobal;
+                string publickeyworking = receivephrbundalereceivepublkicapiworkglobal;
                 // A fresh key pair and nonce are made on each call, so encrypting the same bundle
                 // twice never gives the same output.
                 var P521Bytes = GenerateKeyPair();

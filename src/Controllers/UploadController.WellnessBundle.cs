@@ -2072,11 +2072,11 @@ namespace WebApplication1.Controllers
 
             encryptionrecrodfrombundales = hipreguestbundal;
 
-            // The other party's nonce and public key must already be in these Globals before this
+            // The other party's nonce and public key must already be in the upload's fields before this
             // method runs. If either is not valid Base64, decoding fails before the record is
             // encrypted.
-            string responseBongleanoncewellnes = Global.receivephrbundaleReceivnnonceapiworkglobal;
-            string pubkeywellenss = Global.receivephrbundalereceivepublkicapiworkglobal;
+            string responseBongleanoncewellnes = receivephrbundaleReceivnnonceapiworkglobal;
+            string pubkeywellenss = receivephrbundalereceivepublkicapiworkglobal;
             // Generate a key pair.
             AsymmetricCipherKeyPair keyPair = GenerateKeyPair();
             // Get the private key in base64 encoded string form.
@@ -2106,7 +2106,7 @@ namespace WebApplication1.Controllers
             noncepublickeyusedforsendrecrodphr = base64Nonce;
             // Convert Base64-encoded strings to bytes
             byte[] receiverNonceBytesTrial = Utils.DecodeBase64ToBytes(senderNonceTrial);
-            // The other party's nonce comes from Global, not from this method. Our own nonce was
+            // The other party's nonce comes from the upload's field, not from this method. Our own nonce was
             // decoded on the line above, into the variable named receiverNonceBytesTrial. Both
             // nonces feed the XOR, so swapping them or taking either from elsewhere changes the IV
             // and the AAD.
@@ -2120,7 +2120,7 @@ namespace WebApplication1.Controllers
             string encryptedData;
            
             // Encrypt takes our freshly generated private key and the other party's public key
-            // from Global, along with the IV and AAD derived above. A new key pair and nonce are
+            // from the upload's field, along with the IV and AAD derived above. A new key pair and nonce are
             // made on every call, so every call gives different ciphertext for the same bundle.
             encryptedData = Encrypt(iv, aadBytesTrial, senderPrivateKeyTrial, pubkeywellenss, data);
             //write the encrypted record in a field

@@ -55,6 +55,16 @@ namespace WebApplication1.Controllers
         string thisabdmnumbercheckactulacontextnodd = "";
         string x5009publickeyusedforsendrecrodphr = "";
         string yeardfirst = "";
+        // The health-information request this upload answers (its transaction, consent, push
+        // address and key material) and the care-context reference of the row being sent.
+        string finalabdpatientmasterid = "";
+        string receivephrbundaleapiworkglobal = "";
+        string receivephrbundaleconsentrequestidsecomndmaste = "";
+        string receivephrbundaleReceivnnonceapiworkglobal = "";
+        string receivephrbundalereceiveconsentrefrencedetisld = "";
+        string receivephrbundalereceivepublkicapiworkglobal = "";
+        string receivephrbundaleTransactionmaster = "";
+        string receivetimestampafterworkingdatapush = "";
         public UploadController(IConfiguration configuration)
         {  
             _configuration = configuration;   
@@ -418,7 +428,7 @@ namespace WebApplication1.Controllers
                   
                     string patientToKenHu = "";
 
-                    patientToKenHu = Global.finalabdpatientmasterid.ToString();
+                    patientToKenHu = finalabdpatientmasterid.ToString();
 
                     // The display, careContextDisplay and hiType fields below take this value as
                     // it was passed in. The renaming that follows changes only the parameter.
@@ -725,7 +735,7 @@ namespace WebApplication1.Controllers
 
                               
 
-                                Global.finalabdpatientmasterid = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
+                                finalabdpatientmasterid = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
                            
 
                              
@@ -738,7 +748,7 @@ namespace WebApplication1.Controllers
                               
                                 Ramcarecontextid = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
                               
-                                Global.receivephrbundalereceiveconsentrefrencedetisld = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
+                                receivephrbundalereceiveconsentrefrencedetisld = dsas.Tables[0].Rows[ixxx]["patientautoid"].ToString();
 
 
 
