@@ -61,9 +61,6 @@ namespace WebApplication1
         public static string AutRamkdetailishan = "1";
         public static string AutoPatientDischargeupdate = "1";
         public static string AutoPatientDischarge = "1";
-        public static string TokenProcessDetailsd = "";
-        public static string TokenProcessAbhaddress = "";
-        public static string finalverifycheckrecord="";
         public static string uhidprifix = "";
         public static string pdfreprtornotmalrcrystal = "1";
         public static string pdfdepartmentheader = "";
@@ -75,7 +72,6 @@ namespace WebApplication1
         public static string PDFRunningHeadname = "IPD Running Bill Detail";
         public static string PDFIPDFinalHeadname = "IPD Final Bill";
         public static string pdfOPDBillno="";
-        public static string pdfABHAAddressid="";
         public static string pdfABHAAddressidABHA = "";
         public static string pdfUHID="";
         public static string pdfOPDNO="";
@@ -97,7 +93,6 @@ namespace WebApplication1
         public static string pdfPATIENTTYPE = "";
         public static string GlobalfilenamepdfPATIENTTYPE = "";
         public static string Publicconsentmasteid = "";
-        public static string scaneandsaretokenno = "";
         public static string publicipaddress = "MIICIjANBgkqhkiG9w0BAQEFAAOCAg8AMIICCgKCAgEAstWB95C5pHLXiYW59qyO4Xb+59KYVm9Hywbo77qETZVAyc6VIsxU+UWhd/k/YtjZibCznB+HaXWX9TVTFs9Nwgv7LRGq5uLczpZQDrU7dnGkl/urRA8p0Jv/f8T0MZdFWQgks91uFffeBmJOb58u68ZRxSYGMPe4hb9XXKDVsgoSJaRNYviH7RgAI2QhTCwLEiMqIaUX3p1SAc178ZlN8qHXSSGXvhDR1GKM+y2DIyJqlzfik7lD14mDY/I4lcbftib8cv7llkybtjX1AayfZp4XpmIXKWv8nRM488/jOAF81Bi13paKgpjQUUuwq9tb5Qd/DChytYgBTBTJFe7irDFCmTIcqPr8+IMB7tXA3YXPp3z605Z6cGoYxezUm2Nz2o6oUmarDUntDhq/PnkNergmSeSvS8gD9DHBuJkJWZweG3xOPXiKQAUBr92mdFhJGm6fitO5jsBxgpmulxpG0oKDy9lAOLWSqK92JMcbMNHn4wRikdI9HSiXrrI7fLhJYTbyU3I4v5ESdEsayHXuiwO/1C8y56egzKSw44GAtEpbAkTNEEfK5H5R0QnVBIXOvfeF4tzGvmkfOO6nNXU3o/WAdOyV3xSQ9dqLY5MEL4sJCGY1iJBIAQ452s8v0ynJG5Yq+8hNhsCVnklCzAlsIzQpnSVDUVEzv17grVAw078CAwEAAQ==";
 
 

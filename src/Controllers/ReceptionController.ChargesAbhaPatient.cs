@@ -94,30 +94,30 @@ namespace WebApplication1.Controllers
                         obj.Patietnautoid = Convert.ToInt32(rdkdrrev["PatientID"]);
                         obj.patienttyperegularorno = "R";
                         obj.ComAdharcardno = rdkdrrev["abhanumber"].ToString();
-                        if (Global.TokenProcessAbhaddress == "")
+                        if ((HttpContext.Session.GetString("TokenProcessAbhaddress") ?? "") == "")
                         {
-                            if (rdkdrrev["abhaaddress"].ToString() == Global.pdfABHAAddressid)
+                            if (rdkdrrev["abhaaddress"].ToString() == (HttpContext.Session.GetString("pdfABHAAddressid") ?? ""))
                             {
                                 obj.ComABHAAdharcardAddress = rdkdrrev["abhaaddress"].ToString();
-                                Global.pdfABHAAddressid = "";
+                                HttpContext.Session.SetString("pdfABHAAddressid", "");
                             }
                             else
                             {
-                                if (Global.pdfABHAAddressid == "" || Global.pdfABHAAddressid == null)
+                                if ((HttpContext.Session.GetString("pdfABHAAddressid") ?? "") == "")
                                 {
                                     obj.ComABHAAdharcardAddress = rdkdrrev["abhaaddress"].ToString();
                                 }
                                 else
                                 {
-                                    obj.ComABHAAdharcardAddress = Global.pdfABHAAddressid;
-                                    Global.pdfABHAAddressid = "";
+                                    obj.ComABHAAdharcardAddress = (HttpContext.Session.GetString("pdfABHAAddressid") ?? "");
+                                    HttpContext.Session.SetString("pdfABHAAddressid", "");
                                 }
                             }
                         }
                         else
                         {
-                            obj.ComABHAAdharcardAddress = Global.TokenProcessAbhaddress;
-                            Global.TokenProcessAbhaddress = "";
+                            obj.ComABHAAdharcardAddress = (HttpContext.Session.GetString("TokenProcessAbhaddress") ?? "");
+                            HttpContext.Session.SetString("TokenProcessAbhaddress", "");
                         }
                         string firstyerasdskll = "";
 
@@ -479,7 +479,7 @@ namespace WebApplication1.Controllers
                             abhaNumber = reco222.Replace("-", string.Empty);
 
                         }
-                        Global.finalverifycheckrecord = abhaNumber;
+                        HttpContext.Session.SetString("finalverifycheckrecord", abhaNumber ?? "");
                         try
                         {
                             abhaAddress = resultcheknbbbuyxxyy["preferredAbhaAddress"].ToString();
@@ -570,8 +570,8 @@ namespace WebApplication1.Controllers
 
         public IActionResult Indexfinalopdrecord(string patientId, string patientId111)
         {
-            Global.finalverifycheckrecord = patientId;
-            Global.pdfABHAAddressid = patientId111;
+            HttpContext.Session.SetString("finalverifycheckrecord", patientId ?? "");
+            HttpContext.Session.SetString("pdfABHAAddressid", patientId111 ?? "");
             if ((HttpContext.Session.GetString("checkstatusbothtop2ornot") ?? "0") == "2")
             {
                 var smaekdskkkdyCchyyda = Task.Run(async () => await mobileverifyrecordwlfidkkkddd(patientId));

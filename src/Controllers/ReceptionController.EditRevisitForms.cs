@@ -213,11 +213,11 @@ namespace WebApplication1.Controllers
         public IActionResult RegularAdvance(string data1, string data2, string data3)
         {
             string abhadetails = "1";
-            Global.TokenProcessAbhaddress = data1.ToString();
+            HttpContext.Session.SetString("TokenProcessAbhaddress", data1.ToString());
             string Stringdf = "";
             string tr = data3.ToString();
             Stringdf = tr.Replace("-", string.Empty);
-            Global.scaneandsaretokenno = data2.ToString();
+            HttpContext.Session.SetString("scaneandsaretokenno", data2.ToString());
             try
             {
                 string connstring = _configuration.GetConnectionString("DatabaseConnection");
@@ -236,12 +236,12 @@ namespace WebApplication1.Controllers
                 if (dt12345 == null || dt12345.Tables[0].Rows.Count == 0)
                 {
                     abhadetails = "1";
-                    Global.TokenProcessDetailsd = "1";
+                    HttpContext.Session.SetString("TokenProcessDetailsd", "1");
                 }
                 else
                 {
                     var ID = dt12345.Tables[0].Rows[0]["rep_detailid"].ToString();
-                    Global.TokenProcessDetailsd = "1";
+                    HttpContext.Session.SetString("TokenProcessDetailsd", "1");
                     abhadetails = "2";
                     try
                     {
@@ -549,27 +549,27 @@ namespace WebApplication1.Controllers
                         user.Patietnautoid = Convert.ToInt32(reader["PatientID"]);
                         user.patienttyperegularorno = "R";
                         user.ComAdharcardno = reader["abhanumber"].ToString();
-                        if (Global.TokenProcessAbhaddress == "")
+                        if ((HttpContext.Session.GetString("TokenProcessAbhaddress") ?? "") == "")
                         {
-                            if (reader["abhaaddress"].ToString() == Global.pdfABHAAddressid)
+                            if (reader["abhaaddress"].ToString() == (HttpContext.Session.GetString("pdfABHAAddressid") ?? ""))
                             {
                                 user.ComABHAAdharcardAddress = reader["abhaaddress"].ToString();
-                                Global.pdfABHAAddressid = "";
+                                HttpContext.Session.SetString("pdfABHAAddressid", "");
                             }
-                            else if (Global.pdfABHAAddressid == "" || Global.pdfABHAAddressid == null)
+                            else if ((HttpContext.Session.GetString("pdfABHAAddressid") ?? "") == "")
                             {
                                 user.ComABHAAdharcardAddress = reader["abhaaddress"].ToString();
                             }
                             else
                             {
-                                user.ComABHAAdharcardAddress = Global.pdfABHAAddressid;
-                                Global.pdfABHAAddressid = "";
+                                user.ComABHAAdharcardAddress = (HttpContext.Session.GetString("pdfABHAAddressid") ?? "");
+                                HttpContext.Session.SetString("pdfABHAAddressid", "");
                             }
                         }
                         else
                         {
-                            user.ComABHAAdharcardAddress = Global.TokenProcessAbhaddress;
-                            Global.TokenProcessAbhaddress = "";
+                            user.ComABHAAdharcardAddress = (HttpContext.Session.GetString("TokenProcessAbhaddress") ?? "");
+                            HttpContext.Session.SetString("TokenProcessAbhaddress", "");
                         }
                         string agecode = "";
                         try

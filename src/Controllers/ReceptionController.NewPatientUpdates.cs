@@ -72,9 +72,9 @@ namespace WebApplication1.Controllers
             List<Models.Priscription> userslistofabhaaddress = new List<Models.Priscription>();
 
 
-            if (Global.finalverifycheckrecord == "")
+            if ((HttpContext.Session.GetString("finalverifycheckrecord") ?? "") == "")
             {
-                if(Global.TokenProcessDetailsd=="1")
+                if((HttpContext.Session.GetString("TokenProcessDetailsd") ?? "")=="1")
                 {
                     try
                     {
@@ -88,7 +88,7 @@ namespace WebApplication1.Controllers
                             conGetpat.Open();
                         }
                         cmd = new SqlCommand(patienthhh, conGetpat);
-                        cmd.Parameters.AddWithValue("@abhaaddress", Global.TokenProcessAbhaddress ?? "");
+                        cmd.Parameters.AddWithValue("@abhaaddress", HttpContext.Session.GetString("TokenProcessAbhaddress") ?? "");
 
                         SqlDataAdapter daGetpat = new SqlDataAdapter(cmd);
                         DataSet dsGetpat = new DataSet();
@@ -236,7 +236,7 @@ namespace WebApplication1.Controllers
                         con.Open();
                     }
                     cmd = new SqlCommand(patient, con);
-                    cmd.Parameters.AddWithValue("@abhanumber", Global.finalverifycheckrecord ?? "");
+                    cmd.Parameters.AddWithValue("@abhanumber", HttpContext.Session.GetString("finalverifycheckrecord") ?? "");
 
                     SqlDataAdapter da = new SqlDataAdapter(cmd);
                     DataSet ds = new DataSet();

@@ -929,7 +929,7 @@ namespace WebApplication1.Controllers
 
                             }
                         }
-                        if (Global.TokenProcessDetailsd == "1")
+                        if ((HttpContext.Session.GetString("TokenProcessDetailsd") ?? "") == "1")
                         {
                             try
                             {
@@ -937,16 +937,16 @@ namespace WebApplication1.Controllers
                                 updateqrco = "update tblcallbackprofileshare set status='1' where f2=@f2 and Tokenno=@Tokenno";
                                 another = new SqlCommand(updateqrco, con);
                                 another.Parameters.AddWithValue("@f2", cleccardadreaa);
-                                another.Parameters.AddWithValue("@Tokenno", $"{Global.scaneandsaretokenno}");
+                                another.Parameters.AddWithValue("@Tokenno", $"{HttpContext.Session.GetString("scaneandsaretokenno") ?? ""}");
                                 if (con.State == ConnectionState.Closed)
                                 {
                                     con.Open();
                                 }
                                 another.ExecuteNonQuery();
 
-                                Global.TokenProcessDetailsd = "";
-                                Global.TokenProcessAbhaddress = "";
-                                Global.scaneandsaretokenno = "";
+                                HttpContext.Session.SetString("TokenProcessDetailsd", "");
+                                HttpContext.Session.SetString("TokenProcessAbhaddress", "");
+                                HttpContext.Session.SetString("scaneandsaretokenno", "");
                             }
                             catch
                             {

@@ -193,7 +193,7 @@ namespace WebApplication1.Controllers
                 }
                 if (lawaw == "" && sraw == "" && daw == "")
                 {
-                    paydw = zipsa;
+                    paydw = "";
                 }
                 else
                 if (lawaw == "" && lawaw == "")
@@ -1104,7 +1104,7 @@ namespace WebApplication1.Controllers
                             }
                             catch { }
                         }
-                        if (Global.TokenProcessDetailsd == "1")
+                        if ((HttpContext.Session.GetString("TokenProcessDetailsd") ?? "") == "1")
                         {
                             try
                             {
@@ -1112,12 +1112,12 @@ namespace WebApplication1.Controllers
                                 asdzxcqw123 = "update tblcallbackprofileshare set status='1' where f2=@f2 and Tokenno=@Tokenno";
                                 cmd = new SqlCommand(asdzxcqw123, con1);
                                 cmd.Parameters.AddWithValue("@f2", adharnp);
-                                cmd.Parameters.AddWithValue("@Tokenno", SqlText(Global.scaneandsaretokenno));
+                                cmd.Parameters.AddWithValue("@Tokenno", SqlText(HttpContext.Session.GetString("scaneandsaretokenno") ?? ""));
                                 if (con1.State == ConnectionState.Closed) { con1.Open(); }
                                 cmd.ExecuteNonQuery();
-                                Global.TokenProcessDetailsd = "";
-                                Global.TokenProcessAbhaddress = "";
-                                Global.scaneandsaretokenno = "";
+                                HttpContext.Session.SetString("TokenProcessDetailsd", "");
+                                HttpContext.Session.SetString("TokenProcessAbhaddress", "");
+                                HttpContext.Session.SetString("scaneandsaretokenno", "");
 
                             }
                             catch { }

@@ -614,8 +614,8 @@ namespace WebApplication1.Controllers
 
 
             HttpContext.Session.SetString("finalrecordvaluetakeintextbox", "");
-            Global.finalverifycheckrecord = "";
-            Global.TokenProcessDetailsd = "";
+            HttpContext.Session.SetString("finalverifycheckrecord", "");
+            HttpContext.Session.SetString("TokenProcessDetailsd", "");
 
 
 

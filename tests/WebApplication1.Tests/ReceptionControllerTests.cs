@@ -132,6 +132,7 @@ namespace WebApplication1.Tests
             Assert.Equal("YOUR_HIP_ID", JsonDocument.Parse(sms[0].Body).RootElement.GetProperty("notification").GetProperty("hip").GetProperty("id").GetString());
 
             Assert.Contains("Meena Devi Joshi", await app.Client.GetStringAsync("/Reception/Mainindex"));
+            Assert.Equal("Cash", Row("select Status5 from tblpatienttypeofaccordingcompnayandtpaopd where receptionid=@v", ("@v", visit["rep_detailid"]))["Status5"]);
 
             // An insurance company alone makes the visit a company payer.
             await PostJson("/Reception/InsertCustomers", Form(Patient("Kavita", "", "Shah", "9811100021", 300),
@@ -383,6 +384,9 @@ namespace WebApplication1.Tests
             await app.Client.GetAsync("/Reception/Mainindex");
             var go = await app.Client.GetAsync($"/Reception/RegularAdvance?data1={row["f2"]}&data2={token}&data3={number}");
             Assert.Equal("/Reception/Index", go.Headers.Location.OriginalString);
+            using var otherDesk = await app.LoggedInClient();
+            await otherDesk.GetAsync("/Reception/Mainindex");
+            Assert.DoesNotContain("value=\"Asha Verma\"", await otherDesk.GetStringAsync("/Reception/Index"));
             string form = await app.Client.GetStringAsync("/Reception/Index");
             Assert.Contains("value=\"Asha Verma\"", form);
             Assert.Contains("value=\"Jaipur\"", form);
@@ -400,6 +404,8 @@ namespace WebApplication1.Tests
             await Register("Ravi", "Kumar", "9811100011", RaviNumber.Replace("-", ""), "ravi.kumar@abdm");
             var known = await app.Client.GetAsync($"/Reception/Indexfinalopdrecord?patientId={RaviNumber.Replace("-", "")}&patientId111=ravi.k@abdm");
             Assert.Equal("/Reception/Indexupdate", known.Headers.Location.OriginalString);
+            using var otherDesk = await app.LoggedInClient();
+            await otherDesk.GetAsync("/Reception/Indexfinalopdrecord?patientId=91000000000000&patientId111=nobody@abdm");
             string page = await app.Client.GetStringAsync("/Reception/Indexupdate");
             Assert.Contains("value=\"9811100011\"", page);
             Assert.Contains("value=\"ravi.k@abdm\"", page);   // the address chosen at verification
