@@ -1228,7 +1228,7 @@ namespace WebApplication1.Controllers
 
                                     try
                                     {
-                                        string queryString11 = "delete from Callbacks";
+                                        string queryString11 = "delete from Callbacks where (callname='on_carecontext' or callname='hip/notify' or callname='hip/healthinformationrequest')";
                                         if (cnn.State == 0)
                                         {
                                             cnn.Open();
