@@ -41,6 +41,10 @@ namespace WebApplication1.Controllers
                 {
                     HttpContext.Session.SetString("XtokenSessionmastername", dset.Tables[0].Rows[0]["linktoken"].ToString());
                 }
+                else
+                {
+                    HttpContext.Session.SetString("XtokenSessionmastername", "");
+                }
             }
             catch
             {

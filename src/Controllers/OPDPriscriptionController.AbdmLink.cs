@@ -48,12 +48,16 @@ namespace WebApplication1.Controllers
                 SqlDataAdapter da = new SqlDataAdapter(cmd3);
                 DataSet ds = new DataSet();
                 da.Fill(ds);
-                // Only the first matching row is used. With no match, the session's
-                // "XtokenSessionmastername" keeps whatever value an earlier request of this user
-                // left in it.
+                // Only the first matching row is used. With no match, no link token is sent, so
+                // a token that an earlier request of this user left in the session is not used
+                // for this patient.
                 if (ds != null && ds.Tables[0].Rows.Count != 0)
                 {
                     HttpContext.Session.SetString("XtokenSessionmastername", ds.Tables[0].Rows[0]["linktoken"].ToString());
+                }
+                else
+                {
+                    HttpContext.Session.SetString("XtokenSessionmastername", "");
                 }
             }
             catch
@@ -153,8 +157,7 @@ namespace WebApplication1.Controllers
                         // suffix.
                         request1.Headers.Add("TIMESTAMP", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                         request1.Headers.Add("X-HIP-ID", Global.xhipmasteid.ToString());
-                        // If the lookup above found nothing, this sends whatever link token an
-                        // earlier request of this session stored, or none.
+                        // If the lookup above found nothing, this is empty.
                         request1.Headers.Add("X-LINK-TOKEN", HttpContext.Session.GetString("XtokenSessionmastername") ?? "");
                         request1.Headers.Add("X-CM-ID", Global.xsmdidhipmasteid.ToString());
                         request1.Headers.Add("Authorization", "Bearer " + Sessiontokevalues);

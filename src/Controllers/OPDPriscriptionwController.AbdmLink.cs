@@ -48,6 +48,10 @@ namespace WebApplication1.Controllers
                 {
                     HttpContext.Session.SetString("XtokenSessionmastername", tg1986.Tables[0].Rows[0]["linktoken"].ToString());
                 }
+                else
+                {
+                    HttpContext.Session.SetString("XtokenSessionmastername", "");
+                }
             }
             catch
             {

@@ -289,6 +289,12 @@ namespace WebApplication1.Tests
             var patient = JsonDocument.Parse(link.Body).RootElement.GetProperty("patient")[0];
             Assert.Equal("PAT-77", patient.GetProperty("referenceNumber").GetString());
             Assert.Equal("Prescription", patient.GetProperty("hiType").GetString());
+
+            // A patient without a stored link token is not linked with the token of the one before.
+            var other = OpdVisit.Create(app, "Neha Joshi", "98765432109876", "neha.j@sbx");
+            await app.Client.GetAsync($"/OPDPriscription/Regularupdate?data1={other.Id}");
+            await OpdVisit.LinkCareContext(app, "OPDPriscription", await app.Client.GetStringAsync("/OPDPriscription/OPDPriscriptionUpdate"));
+            Assert.Equal("", app.Abdm.Received.Last(r => r.Path.EndsWith("/link/carecontext")).Headers.GetValueOrDefault("X-LINK-TOKEN", ""));
         }
 
         [Fact]
