@@ -891,6 +891,7 @@ namespace WebApplication1.Controllers
 
             catch
             {
+                return StatusCode(500);
             }
             string filepath = Path.Combine(Directory.GetCurrentDirectory(),"wwwroot", "pdfipd", "DischargeSummary.pdf");
             var result = ValnelorPDF.GeneratePdf(ramtotalAmount, "DischargeSummary.pdf", filepath);

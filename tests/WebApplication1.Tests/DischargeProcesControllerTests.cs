@@ -146,6 +146,8 @@ namespace WebApplication1.Tests
             string text = PdfText(Convert.FromBase64String(One("select pdfbyte from tblreception_detail where rep_detailid=923")));
             Assert.Contains("Asha", text);
             Assert.Contains("Headache", text);
+            // Without a patient the report fails instead of giving an empty PDF.
+            Assert.Equal(HttpStatusCode.InternalServerError, (await app.Client.GetAsync("/DischargeProces/IPDPriscriptionreportnewreportsavetime")).StatusCode);
 
             var queue = app.Query("select addressnew, abhanumber, patientautoid, patientautoidcomnile from [19abdmpriscriptiondetailsdfi] where patientmasterid=923 and prescriptiontype='DischargeSummary'").Rows.Cast<DataRow>().Single();
             Assert.Equal(new[] { "asha.k@sbx", "91-5555-6666-7777", "9023", "9023-8" }, queue.ItemArray.Select(v => v.ToString()));
