@@ -808,8 +808,7 @@ namespace WebApplication1.Controllers
               "</div>" +
                "    </div>" +
                "    </form></body></html>";
-            string imagepath = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDwellnewssPriscription.pdf");
-            var HtmltoPdf = HtmltoPDF.ValnelorPDF.GeneratePdf(pdfAttachment, "OPDwellnewssPriscription.pdf", imagepath);
+            var HtmltoPdf = HtmltoPDF.ValnelorPDF.GeneratePdf(pdfAttachment, "OPDwellnewssPriscription.pdf", null);
             OPDwellnexxpdfbyteforsavetimepdf = HtmltoPdf.Base64;
             return File(HtmltoPdf.Bytes, "application/pdf", "OPDwellnewssPriscription.pdf");
         }

@@ -784,9 +784,7 @@ namespace WebApplication1.Controllers
             testtese += " </thead></table>  </div></div>    </div>    </form></body></html>";
 
 
-            string ddd = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDwellnewssPriscription.pdf");
-
-            PdfResult response = HtmltoPDF.ValnelorPDF.GeneratePdf(testtese, "OPDwellnewssPriscription.pdf", ddd);
+            PdfResult response = HtmltoPDF.ValnelorPDF.GeneratePdf(testtese, "OPDwellnewssPriscription.pdf", null);
 
             OPDwellnexxpdfbyteforsavetimepdf = response.Base64;
             return File(response.Bytes, "application/pdf", "OPDwellnewssPriscription.pdf");

@@ -355,10 +355,9 @@ namespace WebApplication1.Controllers
 
 			try
 			{
-				var path2 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDImmunizationPriscription.pdf");
 				// Generation errors are swallowed. If conversion fails, the byte field
 				// keeps whatever value it held before.
-				pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(htmlData.ToString(), "OPDImmunizationPriscription.pdf", path2);
+				pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(htmlData.ToString(), "OPDImmunizationPriscription.pdf", null);
 			}
 			catch
 			{

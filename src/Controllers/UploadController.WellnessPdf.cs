@@ -788,9 +788,7 @@ namespace WebApplication1.Controllers
 
             vvb += " </thead></table>  </div></div>    </div>    </form></body></html>";
 
-            string ddrt12 =  Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDwellnewssPriscription.pdf");
-
-            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(vvb.ToString(), "OPDwellnewssPriscription.pdf", ddrt12);
+            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(vvb.ToString(), "OPDwellnewssPriscription.pdf", null);
         }
     }
 }

@@ -89,6 +89,7 @@ namespace WebApplication1.Tests
         public async Task Finishing_closes_the_visit_stores_the_prescription_and_queues_it_for_ABDM()
         {
             var v = OpdVisit.Create(app, "Gauri Deshmukh");
+            app.Query("insert into Callbacks (callname, EventData, status) values ('hip/token/on-generate-token', '{\"waiting\":\"Gauri\"}', '0')");
             await Save("Insertmedicinedetailsworking", Medicine(v, "2", "Amoxicillin 500 mg", "2", "5 days", "After food"));
             DateTime next = DateTime.Today.AddDays(5);
 
@@ -103,6 +104,7 @@ namespace WebApplication1.Tests
             Assert.Contains("Amoxicillin 500 mg", prescription);
             var queued = app.Query("select prescriptiontype from [19abdmpriscriptiondetailsdfi] where patientmasterid=@id order by id", ("@id", v.Id));
             Assert.Equal(new[] { "Prescription", "OPConsultation", "WellnessRecord" }, queued.Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+            Assert.Equal(1, app.Query("select id from Callbacks where EventData like '%Gauri%'").Rows.Count);   // other callbacks stay
         }
 
         [Fact]
@@ -140,6 +142,7 @@ namespace WebApplication1.Tests
             Assert.DoesNotContain("Paracetamol", consultation);
             string wellness = await OpdVisit.GetPdfText(app, $"/OPDPriscriptionw/OPDwellnesspdfbyteforsavint?data1={v.Id}");
             Assert.Contains("Pulse-96", wellness);
+            Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/OPDwellnewssPriscription.pdf")).StatusCode);
             Assert.DoesNotContain("Fever", wellness);
         }
 

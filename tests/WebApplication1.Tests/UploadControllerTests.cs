@@ -100,6 +100,7 @@ namespace WebApplication1.Tests
             Assert.Equal("kg", weight.GetProperty("valueQuantity").GetProperty("unit").GetString());
             Assert.Contains("Meena Joshi", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
             Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9103").Rows[0][0]));
+            Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/OPDwellnewssPriscription.pdf")).StatusCode);   // no public copy
         }
 
         [Fact]
