@@ -652,10 +652,11 @@ namespace WebApplication1.Controllers
                 {
 
 
-                    // One less than the row count. The last row is never processed on its own; at
-                    // index 4 it is read as row i+1 for the second blood-pressure component. For
-                    // example, 6 rows give indices 0–4, and index 4 pairs rows 4 and 5.
-                    stockdetail1view = ds2.Tables[0].Rows.Count - 1;
+                    // Up to 4 rows, each row is processed. From 5 rows on, one less than the row
+                    // count: the last row is not processed on its own; at index 4 it is read as
+                    // row i+1 for the second blood-pressure component. For example, 6 rows give
+                    // indices 0–4, and index 4 pairs rows 4 and 5.
+                    stockdetail1view = ds2.Tables[0].Rows.Count > 4 ? ds2.Tables[0].Rows.Count - 1 : ds2.Tables[0].Rows.Count;
                 }
             }
             catch

@@ -78,6 +78,7 @@ namespace WebApplication1.Tests
             Assert.Equal("Consultation Report", Resource(bundle, "Composition").GetProperty("title").GetString());
             Assert.Contains(Resources(bundle, "Condition"), c => c.GetProperty("code").GetProperty("coding")[0].GetProperty("display").GetString() == "Fever");
             Assert.Contains(Resources(bundle, "Observation"), o => o.GetProperty("valueQuantity").GetProperty("value").GetDecimal() == 58m);
+            Assert.Contains(Resources(bundle, "Observation"), o => o.GetProperty("valueQuantity").GetProperty("value").GetDecimal() == 72m);   // the visit's one vital sign
             Assert.Equal("Paracetamol 500 mg", Resource(bundle, "MedicationRequest").GetProperty("medicationCodeableConcept").GetProperty("coding")[0].GetProperty("display").GetString());
             Assert.StartsWith("2026-01-17T10:30", Resource(bundle, "Appointment").GetProperty("start").GetString());
             Assert.Contains("Meena Joshi", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
