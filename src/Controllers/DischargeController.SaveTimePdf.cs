@@ -1130,13 +1130,9 @@ namespace WebApplication1.Controllers
             }
 
 
-            // The output path is fixed, so every call writes to the same DischargeSummary.pdf
-            // under wwwroot/pdfipd.
-            String filepdf = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "DischargeSummary.pdf");
-
             // This runs only when the outer try completed, so the converter receives the whole
             // document.
-            PdfResult obj = ValnelorPDF.GeneratePdf(html, "DischargeSummary.pdf", filepdf);
+            PdfResult obj = ValnelorPDF.GeneratePdf(html, "DischargeSummary.pdf", null);
 
             // The Base64 copy is stored before returning, so a later step in this controller can
             // use the same PDF without rendering it again.

@@ -893,8 +893,7 @@ namespace WebApplication1.Controllers
             {
                 return StatusCode(500);
             }
-            string filepath = Path.Combine(Directory.GetCurrentDirectory(),"wwwroot", "pdfipd", "DischargeSummary.pdf");
-            var result = ValnelorPDF.GeneratePdf(ramtotalAmount, "DischargeSummary.pdf", filepath);
+            var result = ValnelorPDF.GeneratePdf(ramtotalAmount, "DischargeSummary.pdf", null);
             pdfbyteforsavetimepdf = result.Base64;
             return File(result.Bytes, "application/pdf", "DischargeSummary.pdf");
         }

@@ -765,8 +765,7 @@ namespace WebApplication1.Controllers
             html = html + "  <tr> <td colspan='3'> <table style='width:100%;' border='0'><tbody> <tr> <td> <div align='center'>  <img src='" + add11 + "'  alt='Paris' width='150px' height='150px' /></div> </td> </tr> </tbody></table></td></tr>";
 
             html = html + " </thead></table>  </div></div>    </div>    </form></body></html>";
-            string mergeFilepath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDConsultPriscription.pdf");
-            var pdfresult = HtmltoPDF.ValnelorPDF.GeneratePdf(html, "OPDConsultPriscription.pdf", mergeFilepath);
+            var pdfresult = HtmltoPDF.ValnelorPDF.GeneratePdf(html, "OPDConsultPriscription.pdf", null);
             OPDconsultpdfbyteforsavetimepdf = pdfresult.Base64;
             return File(pdfresult.Bytes, "application/pdf", "OPDConsultPriscription.pdf");
         }

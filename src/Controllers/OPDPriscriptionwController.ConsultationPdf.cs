@@ -776,8 +776,7 @@ namespace WebApplication1.Controllers
             strprint = strprint + "  <tr> <td colspan='3'> <table style='width:100%;' border='0'><tbody> <tr> <td> <div align='center'>  <img src='" + imgPath02 + "'  alt='Paris' width='150px' height='150px' /></div> </td> </tr> </tbody></table></td></tr>";
             strprint += " </thead></table>  </div></div>    </div>    </form></body></html>";
 
-            string extensionextra = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDConsultPriscription.pdf");
-            var results0 = HtmltoPDF.ValnelorPDF.GeneratePdf(strprint, "OPDConsultPriscription.pdf", extensionextra);
+            var results0 = HtmltoPDF.ValnelorPDF.GeneratePdf(strprint, "OPDConsultPriscription.pdf", null);
             OPDconsultpdfbyteforsavetimepdf = results0.Base64;
 
             return File(results0.Bytes, "application/pdf", "OPDConsultPriscription.pdf");

@@ -1213,12 +1213,9 @@ namespace WebApplication1.Controllers
 
             try
             {
-                // The PDF file name and folder are fixed, so every call targets the same
-                // wwwroot/pdfipd/OPDConsultPriscription.pdf path. Concurrent calls share that path.
-                string startupPath1ss = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "OPDConsultPriscription.pdf");
                 // Conversion errors are swallowed. The field is then cleared so no earlier
                 // call's bytes remain.
-                pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(stabheder.ToString(), "OPDConsultPriscription.pdf", startupPath1ss);
+                pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(stabheder.ToString(), "OPDConsultPriscription.pdf", null);
             }
             catch
             {

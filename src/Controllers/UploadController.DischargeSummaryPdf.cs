@@ -722,10 +722,7 @@ namespace WebApplication1.Controllers
             }
             catch { }
             con.Close();
-            string absolutePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "DischargeSummary.pdf");
-
-
-            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(html.ToString(), "DischargeSummary.pdf", absolutePath);
+            pdfbytefepriscriptionrecorfdFinalpdfonle = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(html.ToString(), "DischargeSummary.pdf", null);
 
         }
 

@@ -277,7 +277,7 @@ namespace WebApplication1.Tests
             Assert.Contains("02-04-1985", text);
             Assert.Contains("91-8888-9999-0000", text);
             Assert.Contains("Temperature 101 F", text);
-            Assert.True(File.Exists(Path.Combine(app.SourceRoot, "wwwroot", "pdfipd", "DischargeSummary.pdf")));
+            Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/DischargeSummary.pdf")).StatusCode);   // no public copy
         }
     }
 }

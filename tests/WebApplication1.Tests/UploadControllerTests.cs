@@ -83,6 +83,7 @@ namespace WebApplication1.Tests
             Assert.StartsWith("2026-01-17T10:30", Resource(bundle, "Appointment").GetProperty("start").GetString());
             Assert.Contains("Meena Joshi", PdfText(Resource(bundle, "DocumentReference").GetProperty("content")[0].GetProperty("attachment")));
             Assert.Equal(5, Convert.ToInt32(app.Query("select statustype from [19abdmpriscriptiondetailsdfi] where id=9102").Rows[0][0]));
+            Assert.Equal(HttpStatusCode.NotFound, (await app.Client.GetAsync("/pdfipd/OPDConsultPriscription.pdf")).StatusCode);   // no public copy
 
             // Received back as a record, the bundle reads and shows its medicine and follow-up visit.
             app.Query("insert into abdmtblaccessuhidfinal (contenddetailsd, publickeyx509) values (@c, 'OPConsultation')", ("@c", bundle.GetRawText()));
