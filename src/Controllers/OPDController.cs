@@ -547,7 +547,7 @@ namespace WebApplication1.Controllers
 
             byte[] bytes = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(pdf, Global.logoimagebase64stringfinald);
 
-            string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdcard.pdf");
+            string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdcard" + HttpContext.Session.Id + ".pdf");
             System.IO.File.WriteAllBytes(filePath, bytes);
             return RedirectToAction("Printcard");
 
@@ -1072,14 +1072,14 @@ namespace WebApplication1.Controllers
 
             byte[] bytes = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(pdf, Global.logoimagebase64stringfinald);
 
-            string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdbill.pdf");
+            string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdbill" + HttpContext.Session.Id + ".pdf");
             System.IO.File.WriteAllBytes(filePath, bytes);
             return RedirectToAction("PrintPdf");
         }
 
         public IActionResult Printcard()
         {
-			string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdcard.pdf");
+			string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdcard" + HttpContext.Session.Id + ".pdf");
             if (System.IO.File.Exists(filePath))
             {
                 return View("Printcard");
@@ -1091,7 +1091,7 @@ namespace WebApplication1.Controllers
         }
         public IActionResult PrintPdf()
         {
-			string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdbill.pdf");
+			string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdbill" + HttpContext.Session.Id + ".pdf");
             if (System.IO.File.Exists(filePath))
             {
                 return View("PrintPdf");

@@ -1030,7 +1030,7 @@ namespace WebApplication1.Controllers
                 if (generatedpdfindexes.Contains(i))
                     pdffiles.Add(pdfpath);
             }
-            string mergedpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport.pdf");
+            string mergedpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport" + HttpContext.Session.Id + ".pdf");
             var mergedresult = HtmltoPDF.ValnelorPDF.MergePdfFiles(pdffiles, mergedpath);
             byte[] pdfbytes = mergedresult.Bytes;
             pdfbyteforsavetimepdf = mergedresult.Base64;
@@ -1982,7 +1982,7 @@ namespace WebApplication1.Controllers
             }
             
             string fileName1 = "PathologyReport.pdf";
-            string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport.pdf");
+            string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport" + HttpContext.Session.Id + ".pdf");
 
             var result1 = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(Diagnosis.ToString(), fileName1, filePath1);
 
@@ -1993,7 +1993,7 @@ namespace WebApplication1.Controllers
 
         public IActionResult PrintPathlab()
         {
-            string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport.pdf");
+            string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport" + HttpContext.Session.Id + ".pdf");
             if (System.IO.File.Exists(filePath1))
             {
                 return View("PrintPathlab");

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace WebApplication1.Tests
@@ -22,8 +23,9 @@ namespace WebApplication1.Tests
         private async Task<string> Report(string url) =>
             await (await app.Post(url, ("FirstCurrentdate", Today), ("secondCurrentdate", Today))).Content.ReadAsStringAsync();
 
-        private string Pdf(string name) =>
-            PathologyTests.PdfText(File.ReadAllBytes(Path.Combine(app.SourceRoot, "wwwroot", "pdfipd", name)));
+        // The text of the PDF that a print page shows to this desk.
+        internal static async Task<string> Shown(HttpClient desk, string page) =>
+            PathologyTests.PdfText(await desk.GetByteArrayAsync(Regex.Match(await desk.GetStringAsync(page), "src=\"([^\"]+)\"").Groups[1].Value));
 
         [Fact]
         public async Task OPD_collection_lists_todays_bills_with_their_amounts()
@@ -43,10 +45,14 @@ namespace WebApplication1.Tests
             Assert.Contains("Rohan Das", await app.Client.GetStringAsync("/OPD/IndexDuplicateCard"));
             var reply = await app.Client.GetAsync($"/OPD/Reportprocessdetiasd?data1={p.Visit}");
             Assert.Equal("/OPD/Printcard", reply.Headers.Location.OriginalString);
-            string card = Pdf("opdcard.pdf");
+            // A second desk prints another patient's card in between.
+            var other = await Register("Sneha", "Das", "9000000079");
+            using var desk = await app.LoggedInClient();
+            await desk.GetAsync($"/OPD/Reportprocessdetiasd?data1={other.Visit}");
+            string card = await Shown(app.Client, "/OPD/Printcard");
             Assert.Contains("Rohan", card);
             Assert.Contains("Asha", card);
-            Assert.Equal(HttpStatusCode.OK, (await app.Client.GetAsync("/OPD/Printcard")).StatusCode);
+            Assert.Contains("Sneha", await Shown(desk, "/OPD/Printcard"));
         }
 
         [Fact]
@@ -58,7 +64,12 @@ namespace WebApplication1.Tests
             string bill = app.Query("select id from tblopdbilling where patienthid=@v", ("@v", p.Visit)).Rows[0]["id"].ToString();
             var reply = await app.Client.GetAsync($"/OPD/ReportBillprocessdetiasd?data1={p.Visit}&data2={bill}");
             Assert.Equal("/OPD/PrintPdf", reply.Headers.Location.OriginalString);
-            string text = Pdf("opdbill.pdf");
+            var other = await Register("Vivek", "Roy", "9000000078");
+            using var desk = await app.LoggedInClient();
+            await desk.GetAsync($"/OPD/ReportBillprocessdetiasd?data1={other.Visit}&data2={app.Query("select id from tblopdbilling where patienthid=@v", ("@v", other.Visit)).Rows[0]["id"]}");
+            string text = await Shown(app.Client, "/OPD/PrintPdf");
+            Assert.DoesNotContain("Vivek", text);
+            Assert.Contains("Vivek", await Shown(desk, "/OPD/PrintPdf"));
             Assert.Contains("Ishaan", text);
             Assert.Contains("300", text);
         }

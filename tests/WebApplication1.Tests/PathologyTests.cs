@@ -186,8 +186,13 @@ namespace WebApplication1.Tests
 
             var print = await app.Client.GetAsync(link);
             Assert.Equal("/Pathology/PrintPathlab", print.Headers.Location.OriginalString);
-            Assert.Contains("/pdfipd/PathologyReport.pdf", await app.Client.GetStringAsync("/Pathology/PrintPathlab"));
-            string text = PdfText(File.ReadAllBytes(SavedPdf("PathologyReport.pdf")));
+            // A second desk prints another patient's report in between.
+            var other = NewVisit("Bhavna Kale", "Female");
+            using var desk = await app.LoggedInClient();
+            await desk.GetAsync($"/Pathology/PathologyReportIndexsecond?data1={other.Id}&data2=1&data3=0&data4=1");
+            string text = await OPDReportsTests.Shown(app.Client, "/Pathology/PrintPathlab");
+            Assert.DoesNotContain("Bhavna", text);
+            Assert.Contains("Bhavna", await OPDReportsTests.Shown(desk, "/Pathology/PrintPathlab"));
             Assert.Contains("Anita", text);
             Assert.Contains("Haemoglobin", text);
             Assert.Contains("12.9", text);
