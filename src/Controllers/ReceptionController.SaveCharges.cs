@@ -90,6 +90,7 @@ namespace WebApplication1.Controllers
 
         public async Task<JsonResult> InsertCustomerscharge([FromBody] List<Priscription> customers)
         {
+            using var numbering = numberinglock.EnterScope();
 
 
             int i;

@@ -25,6 +25,7 @@ namespace WebApplication1.Controllers
     {
         public async Task<JsonResult> InsertCustomers([FromBody] List<Priscription> customers)
         {
+            using var numbering = numberinglock.EnterScope();
             int ik;
             bool change = false;
             string uhidprefixr = "";

@@ -29,6 +29,9 @@ namespace WebApplication1.Controllers
 
         private string linktokenvaluesfocontextsession = "";
         private string Sessiontokevalues = "";
+        // New OPD, UHID and bill numbers are the highest stored number plus one, so the saves that
+        // take them run one at a time.
+        private static readonly System.Threading.Lock numberinglock = new System.Threading.Lock();
 
         public ReceptionController(IConfiguration configuration)
         {

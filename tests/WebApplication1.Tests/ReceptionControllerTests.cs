@@ -100,6 +100,13 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
+        public async Task Two_registrations_at_once_get_different_opd_numbers()
+        {
+            var visits = await Task.WhenAll(Register("Tara", "Iyer", "9811100051"), Register("Uday", "Kale", "9811100052"));
+            Assert.Equal(2, visits.Select(v => Row("select opdnoipdno from tblreception_detail where rep_detailid=@v", ("@v", v.Visit))["opdnoipdno"].ToString()).Distinct().Count());
+        }
+
+        [Fact]
         public async Task Registering_a_new_patient_writes_the_patient_the_visit_the_bill_and_its_lines()
         {
             string page = await app.Client.GetStringAsync("/Reception/Index");
