@@ -530,6 +530,9 @@ namespace WebApplication1.Controllers
             using SqlConnection con = new SqlConnection(Connection);
             SqlCommand cmd;
             bool insertfailed = false;
+            // The earlier rows are deleted and the new ones inserted in one transaction, so a
+            // failed insert leaves the earlier complaints in place.
+            SqlTransaction tx = null;
 
 
             try
@@ -539,7 +542,8 @@ namespace WebApplication1.Controllers
                 {
                     con.Open();
                 }
-                cmd = new SqlCommand(sqlvalues, con);
+                tx = con.BeginTransaction();
+                cmd = new SqlCommand(sqlvalues, con, tx);
                 cmd.Parameters.AddWithValue("@patientid", Patientid);
                 cmd.ExecuteNonQuery();
 
@@ -605,7 +609,7 @@ namespace WebApplication1.Controllers
                             {
                                 con.Open();
                             }
-                            cmd = new SqlCommand(checkgettable, con);
+                            cmd = new SqlCommand(checkgettable, con, tx);
                             cmd.Parameters.AddWithValue("@combinerecord", Chiefcomplaintnamedignosie);
                             DataSet ds1 = new DataSet();
                             SqlDataAdapter da1 = new SqlDataAdapter(cmd);
@@ -619,7 +623,7 @@ namespace WebApplication1.Controllers
                                     string codingmedicinesql = "insert into tblsymptionmaster(Symptiomname,status2,abdmstcode,combinerecord) values(@Symptiomname,'0',@abdmstcode,@combinerecord)";
 
 
-                                    cmd = new SqlCommand(codingmedicinesql, con);
+                                    cmd = new SqlCommand(codingmedicinesql, con, tx);
                                     cmd.Parameters.AddWithValue("@Symptiomname", UserInsert);
                                     cmd.Parameters.AddWithValue("@abdmstcode", previouscode);
                                     cmd.Parameters.AddWithValue("@combinerecord", Chiefcomplaintnamedignosie);
@@ -629,7 +633,7 @@ namespace WebApplication1.Controllers
                                         con.Open();
                                     }
                                     cmd.ExecuteNonQuery();
-                                    con.Close();
+                                    if (tx == null) con.Close();
 
 
 
@@ -645,7 +649,7 @@ namespace WebApplication1.Controllers
                                     {
                                         con.Open();
                                     }
-                                    cmd = new SqlCommand(sqlvaluesgetk, con);
+                                    cmd = new SqlCommand(sqlvaluesgetk, con, tx);
                                     cmd.Parameters.AddWithValue("@combinerecord", Chiefcomplaintnamedignosie);
                                     DataSet ds2 = new DataSet();
                                     SqlDataAdapter da2 = new SqlDataAdapter(cmd);
@@ -708,7 +712,7 @@ namespace WebApplication1.Controllers
                         {
                             con.Open();
                         }
-                        cmd = new SqlCommand(checkgettable, con);
+                        cmd = new SqlCommand(checkgettable, con, tx);
                         cmd.Parameters.AddWithValue("@combinerecord", Chiefcomplaintnamedignosie);
                         DataSet ds1 = new DataSet();
                         SqlDataAdapter da1 = new SqlDataAdapter(cmd);
@@ -741,7 +745,7 @@ namespace WebApplication1.Controllers
                     {
                         con.Open();
                     }
-                    cmd = new SqlCommand(sqlvalues, con);
+                    cmd = new SqlCommand(sqlvalues, con, tx);
                     cmd.Parameters.AddWithValue("@patientdiagnosis", symptioid);
                     cmd.Parameters.AddWithValue("@patientid", Patientid);
                     cmd.Parameters.AddWithValue("@FinancialYear", Global.Activesession + "");
@@ -754,6 +758,7 @@ namespace WebApplication1.Controllers
                     insertfailed = true;
                 }
             }
+            if (insertfailed) tx?.Rollback(); else tx?.Commit();
             check = !insertfailed;
             return Json(new { success = check });
 
