@@ -329,6 +329,9 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                // A section that is not saved makes the reply 500, so the page does not show the
+                // summary as saved.
+                Response.StatusCode = 500;
                 try
                 {
                     diagtx?.Rollback();
@@ -359,6 +362,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -468,6 +472,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -496,6 +501,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -599,6 +605,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -620,6 +627,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -720,6 +728,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -744,6 +753,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -848,6 +858,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -869,6 +880,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -961,6 +973,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -983,6 +996,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1072,6 +1086,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1095,6 +1110,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1185,6 +1201,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1208,6 +1225,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1297,6 +1315,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1318,6 +1337,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1413,6 +1433,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -1440,6 +1461,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1535,6 +1557,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -1558,6 +1581,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1648,6 +1672,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1741,6 +1766,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1836,6 +1862,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -1938,6 +1965,7 @@ namespace WebApplication1.Controllers
 
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
 
@@ -2039,6 +2067,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -2141,6 +2170,7 @@ namespace WebApplication1.Controllers
                 }
                 catch
                 {
+                    Response.StatusCode = 500;
 
                 }
             }
@@ -2172,6 +2202,7 @@ namespace WebApplication1.Controllers
             }
             catch
             {
+                Response.StatusCode = 500;
             }
 
 
@@ -2194,6 +2225,7 @@ namespace WebApplication1.Controllers
 
             catch
             {
+                Response.StatusCode = 500;
 
             }
 
