@@ -547,8 +547,8 @@ namespace WebApplication1.Controllers
 
             byte[] bytes = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(pdf, Global.logoimagebase64stringfinald);
 
-            string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdcard" + HttpContext.Session.Id + ".pdf");
-            System.IO.File.WriteAllBytes(filePath, bytes);
+            // Kept in this user's session for OpdcardPdf
+            HttpContext.Session.Set("opdcard.pdf", bytes);
             return RedirectToAction("Printcard");
 
 
@@ -1072,15 +1072,14 @@ namespace WebApplication1.Controllers
 
             byte[] bytes = HtmltoPDF.ValnelorPDF.GeneratePdfwithlogo(pdf, Global.logoimagebase64stringfinald);
 
-            string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdbill" + HttpContext.Session.Id + ".pdf");
-            System.IO.File.WriteAllBytes(filePath, bytes);
+            // Kept in this user's session for OpdbillPdf
+            HttpContext.Session.Set("opdbill.pdf", bytes);
             return RedirectToAction("PrintPdf");
         }
 
         public IActionResult Printcard()
         {
-			string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdcard" + HttpContext.Session.Id + ".pdf");
-            if (System.IO.File.Exists(filePath))
+            if (HttpContext.Session.TryGetValue("opdcard.pdf", out _))
             {
                 return View("Printcard");
             }
@@ -1091,8 +1090,7 @@ namespace WebApplication1.Controllers
         }
         public IActionResult PrintPdf()
         {
-			string filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "opdbill" + HttpContext.Session.Id + ".pdf");
-            if (System.IO.File.Exists(filePath))
+            if (HttpContext.Session.TryGetValue("opdbill.pdf", out _))
             {
                 return View("PrintPdf");
             }
@@ -1100,6 +1098,16 @@ namespace WebApplication1.Controllers
             {
                 return NotFound();
             }
+        }
+        public IActionResult OpdcardPdf()
+        {
+            byte[] pdf = HttpContext.Session.Get("opdcard.pdf");
+            return pdf == null ? NotFound() : File(pdf, "application/pdf");
+        }
+        public IActionResult OpdbillPdf()
+        {
+            byte[] pdf = HttpContext.Session.Get("opdbill.pdf");
+            return pdf == null ? NotFound() : File(pdf, "application/pdf");
         }
     }
 }

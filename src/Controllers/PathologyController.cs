@@ -1030,9 +1030,10 @@ namespace WebApplication1.Controllers
                 if (generatedpdfindexes.Contains(i))
                     pdffiles.Add(pdfpath);
             }
-            string mergedpath = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport" + HttpContext.Session.Id + ".pdf");
-            var mergedresult = HtmltoPDF.ValnelorPDF.MergePdfFiles(pdffiles, mergedpath);
+            var mergedresult = HtmltoPDF.ValnelorPDF.MergePdfFiles(pdffiles, null);
             byte[] pdfbytes = mergedresult.Bytes;
+            // Kept in this user's session for PathologyReportPdf
+            HttpContext.Session.Set("PathologyReport.pdf", pdfbytes);
             pdfbyteforsavetimepdf = mergedresult.Base64;
             foreach (string generatedpdf in pdffiles) { try { System.IO.File.Delete(generatedpdf); } catch { } }
             return File(pdfbytes.ToArray(), "application/pdf", "PathologyReport.pdf");
@@ -1982,9 +1983,9 @@ namespace WebApplication1.Controllers
             }
             
             string fileName1 = "PathologyReport.pdf";
-            string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport" + HttpContext.Session.Id + ".pdf");
-
-            var result1 = HtmltoPDF.ValnelorPDF.GeneratePdfFromHtml(Diagnosis.ToString(), fileName1, filePath1);
+            var result1 = HtmltoPDF.ValnelorPDF.GeneratePdf(Diagnosis.ToString(), fileName1, null);
+            // Kept in this user's session for PathologyReportPdf
+            HttpContext.Session.Set("PathologyReport.pdf", result1.Bytes);
 
             return RedirectToAction("PrintPathlab");
         }
@@ -1993,8 +1994,7 @@ namespace WebApplication1.Controllers
 
         public IActionResult PrintPathlab()
         {
-            string filePath1 = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "pdfipd", "PathologyReport" + HttpContext.Session.Id + ".pdf");
-            if (System.IO.File.Exists(filePath1))
+            if (HttpContext.Session.TryGetValue("PathologyReport.pdf", out _))
             {
                 return View("PrintPathlab");
             }
@@ -2002,6 +2002,11 @@ namespace WebApplication1.Controllers
             {
                 return NotFound();
             }
+        }
+        public IActionResult PathologyReportPdf()
+        {
+            byte[] pdf = HttpContext.Session.Get("PathologyReport.pdf");
+            return pdf == null ? NotFound() : File(pdf, "application/pdf");
         }
 
 
